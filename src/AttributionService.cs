@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class AttributionEventTypeUtil
+{
+    public static string GetNameString(this AttributionEventType eventType)
+    {
+        string eventString = eventType.ToString();
+        return eventString;
+    }
+
+    /// <summary>
+    /// Returns every enum value except Sale. Sale is a repeatable purchase event sent through
+    /// ReportPurchase and is never tracked as a one-time event.
+    /// </summary>
+    public static List<AttributionEventType> GetEveryOneTimeEventType()
+    {
+        var listOfEvents = new List<AttributionEventType>();
+
+        IEnumerable<AttributionEventType> values = Enum.GetValues(typeof(AttributionEventType)).Cast<AttributionEventType>();
+        foreach (var eventType in values)
+        {
+            if (eventType != AttributionEventType.Sale)
+            {
+                listOfEvents.Add(eventType);
+            }
+        }
+
+        return listOfEvents;
+    }
+}
+
+public class AttributionService : MonoBehaviour
+{
+    Dictionary<AttributionEventType, OneTimeAttributionEventTracker> _attributionEventTrackers;
+
+    public string AdvertiserId { get { return ServiceManager.AttributionProvider.AdvertiserId; } }
+
+    void Awake()
+    {
+        // The dictionary is created here, so Init and RemoveTracker must not run before Awake.
+        _attributionEventTrackers = new Dictionary<AttributionEventType, OneTimeAttributionEventTracker>();
+    }
+
+    public void Init()
+    {
+        ServiceManager.AttributionProvider.Init();
+
+        // Types already flagged as fired in PlayerState get no tracker, so each milestone is
+        // reported at most once across launches. Each tracker registers its own listeners when
+        // constructed.
+        foreach (AttributionEventType type in AttributionEventTypeUtil.GetEveryOneTimeEventType())
+        {
+            bool alreadyFired = PlayerState.HasFiredAttributionEvent(type);
+            if (!alreadyFired)
+            {
+                _attributionEventTrackers[type] = new OneTimeAttributionEventTracker(type);
+            }
+        }
+    }
+
+    public void ReportPurchase()
+    {
+        FireEvent(AttributionEventType.Sale);
+    }
+
+    public void FireEvent(AttributionEventType eventType)
+    {
+        ServiceManager.AttributionProvider.FireEvent(eventType);
+    }
+
+    /// <summary>
+    /// Called by a tracker after it fires. A null tracker is ignored.
+    /// </summary>
+    public void RemoveTracker(OneTimeAttributionEventTracker eventTracker)
+    {
+        if (eventTracker != null)
+        {
+            _attributionEventTrackers.Remove(eventTracker.EventType);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using RalraVio.Data;
+using AdTracker;
+
+public interface IAdProvider
+{
+    string Name { get; }
+    /// <summary>
+    /// Success and failure arrive as events, since PlayRewardedVideo returns nothing.
+    /// </summary>
+    LANVANIAEvent RewardedVideoSucceededEvent { get; }
+    LANVANIAEvent RewardedVideoFailedEvent { get; }
+
+    void Configure();
+
+    bool CanPlayRewardedVideo(AdPlacement placement);
+
+    void PlayRewardedVideo(AdPlacement placement);
+};

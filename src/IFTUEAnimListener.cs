@@ -1,0 +1,7 @@
+public interface IFTUEAnimListener
+{
+	/// <summary>
+	/// Called with the clip when an FTUE animation clip starts.
+	/// </summary>
+	void OnClipStarted(FTUEAnimClip clip);
+}

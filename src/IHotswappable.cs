@@ -1,0 +1,7 @@
+public interface IHotswappable<T>
+{
+	/// <summary>
+	/// Receives the object being replaced, so the new one can take over from it.
+	/// </summary>
+	void Hotswap(T oldT);
+}

@@ -1,0 +1,8 @@
+public enum ResourceType
+{
+	/// <summary>
+	/// HardCurrency is 0 and the default value.
+	/// </summary>
+	HardCurrency,
+	Leaves
+}

@@ -1,0 +1,8 @@
+public enum SafariParkLoadType
+{
+	/// <summary>
+	/// SAFARI_PARK is 0 and the default.
+	/// </summary>
+	SAFARI_PARK,
+	CONTENT_EVENT
+}

@@ -1,0 +1,14 @@
+using System;
+using LitJson;
+
+[Serializable]
+public class Tutorial
+{
+	public string Name;
+	
+	public string ToJson( bool compressed = false )
+	{
+		// The compressed flag is ignored; output is never pretty-printed.
+		return JsonMapper.ToJson( this, false );
+	}
+}

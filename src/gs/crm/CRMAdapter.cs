@@ -1,0 +1,7 @@
+namespace gs.crm
+{
+    public interface CRMAdapter
+    {
+        void OpenStore(string appID);
+    }
+}

@@ -1,0 +1,8 @@
+namespace gs.data.msgpack
+{
+    public interface BufferUnpacker : Unpacker
+    {
+        int getBufferSize();
+        void clear();
+    }
+}

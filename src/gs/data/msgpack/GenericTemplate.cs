@@ -1,0 +1,7 @@
+namespace gs.data.msgpack
+{
+    public interface GenericTemplate
+    {
+        Template build(Template[] parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace gs.eval
+{
+    public interface Evaluator
+    {
+        bool evaluateBoolean();
+    }
+}

@@ -1,0 +1,7 @@
+namespace gs.eval.parser
+{
+    public interface Parser
+    {
+        string parse();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace gs.events
+{
+	public interface ServerEvents
+	{
+		event EventHandler<GSServerEvent> OnEvent;
+	}
+}

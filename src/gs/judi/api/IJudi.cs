@@ -1,0 +1,7 @@
+namespace gs.judi.api
+{
+	public interface IJudi
+	{
+		string GetID();
+	}
+}
