@@ -1,7 +1,18 @@
-// Stand-in for the Unity engine (UnityEngine.ScriptableObject): not the engine, only what the game's scripts call.
+// Stand-in for the Unity engine (UnityEngine.ScriptableObject): a data object outside the scene; assets of it load from .asset files (see PrefabLoader).
+using System;
+
 namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            EngineHost.Send(so, "Awake");
+            EngineHost.Send(so, "OnEnable");
+            return so;
+        }
     }
 }
