@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class PregameClearEggAction : IPregameStrategy
 {
     private TileModel _tile = null;
