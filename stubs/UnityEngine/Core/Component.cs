@@ -43,11 +43,11 @@ namespace UnityEngine
                 _awoken = true;
                 EngineHost.Send(this, "Awake");
             }
-            bool on = active && _enabled && !_destroyed;
+            if (!active && this is MonoBehaviour mb) mb.StopAllCoroutines();
+            bool on = active && _enabled;
             if (on == _on) return;
             _on = on;
             EngineHost.Send(this, on ? "OnEnable" : "OnDisable");
-            if (!active && this is MonoBehaviour mb) mb.StopAllCoroutines();
         }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Object): names, ids, null-like when destroyed, Destroy, Instantiate, DontDestroyOnLoad.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
