@@ -1,0 +1,68 @@
+// Stand-in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationClip, AnimationCullingType):
+// keeps its clips, their states and the one last played; nothing is animated.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class AnimationState
+    {
+        public string name { get; set; }
+        public AnimationClip clip { get; set; }
+        public float speed { get; set; } = 1f;
+        public float time { get; set; }
+        public float length => clip != null ? clip.length : 0f;
+        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        private readonly List<AnimationState> _states = new List<AnimationState>();
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public AnimationCullingType cullingType { get; set; }
+        public bool isPlaying { get; private set; }
+
+        // The state of the named clip, or null when there is none.
+        public AnimationState this[string name] => _states.Find(s => s.name == name);
+
+        public void AddClip(AnimationClip clip, string newName) => _states.Add(new AnimationState { name = newName, clip = clip });
+
+        public AnimationClip GetClip(string name) => this[name]?.clip;
+
+        public bool Play() => clip != null && Play(clip.name);
+
+        public bool Play(string animation)
+        {
+            if (this[animation] == null)
+            {
+                return false;
+            }
+            isPlaying = true;
+            return true;
+        }
+
+        public void CrossFade(string animation) => Play(animation);
+
+        public AnimationState PlayQueued(string animation)
+        {
+            if (!isPlaying)
+            {
+                Play(animation);
+            }
+            return this[animation];
+        }
+
+        public void Stop() => isPlaying = false;
+
+        public IEnumerator GetEnumerator() => _states.GetEnumerator();
+    }
+}

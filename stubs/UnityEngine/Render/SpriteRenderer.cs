@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (UnityEngine.SpriteRenderer): holds its sprite and colour; nothing is drawn.
+namespace UnityEngine
+{
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+    }
+}
