@@ -8,12 +8,12 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
+    public sealed class SerializeFieldAttribute : Attribute
     {
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
+    public sealed class HideInInspectorAttribute : Attribute
     {
     }
 
@@ -35,22 +35,22 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
+    public sealed class RequireComponentAttribute : Attribute
     {
-        public RequireComponent(Type requiredComponent) { this.requiredComponent = requiredComponent; }
+        public RequireComponentAttribute(Type requiredComponent) { this.requiredComponent = requiredComponent; }
 
         public Type requiredComponent { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
+    public sealed class ExecuteInEditModeAttribute : Attribute
     {
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
+    public sealed class AddComponentMenuAttribute : Attribute
     {
-        public AddComponentMenu(string menuName) { componentMenu = menuName; }
+        public AddComponentMenuAttribute(string menuName) { componentMenu = menuName; }
 
         public string componentMenu { get; }
     }
