@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine (UnityEngine: Screen, SystemInfo, TouchScreenKeyboard and their enums): a 1080x1920 portrait phone with no keyboard shown.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+    public static class Screen
+    {
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+        public static bool autorotateToPortrait { get; set; } = true;
+        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
+        public static bool autorotateToLandscapeLeft { get; set; } = true;
+        public static bool autorotateToLandscapeRight { get; set; } = true;
+        public static float dpi { get { return 420f; } }
+
+        // Turned to landscape, width and height swap.
+        private static bool landscape { get { return orientation == ScreenOrientation.LandscapeLeft || orientation == ScreenOrientation.LandscapeRight; } }
+        public static int width { get { return landscape ? 1920 : 1080; } }
+        public static int height { get { return landscape ? 1080 : 1920; } }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "Console Host"; } }
+
+        // Made once and kept in the data folder, so it stays the same between runs.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                string path = Path.Combine(Application.persistentDataPath, "DeviceId");
+                if (!File.Exists(path))
+                    File.WriteAllText(path, Guid.NewGuid().ToString("N"));
+                return File.ReadAllText(path).Trim();
+            }
+        }
+    }
+
+    public static class TouchScreenKeyboard
+    {
+        public static bool visible { get { return false; } }
+        public static Rect area { get { return new Rect(0f, 0f, 0f, 0f); } }
+    }
+}
