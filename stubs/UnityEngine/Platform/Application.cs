@@ -11,7 +11,6 @@ namespace UnityEngine
     public enum StackTraceLogType { None, ScriptOnly, Full }
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public static class Application
     {

@@ -1,15 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine: AsyncOperation, AssetBundle and its requests, Caching): no bundle ships, so a bundle opens empty at once and holds no asset.
+// Stand-in for the Unity engine (UnityEngine: AssetBundle and its requests, Caching): no bundle ships, so a bundle opens empty at once and holds no asset.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-    public class AsyncOperation
-    {
-        public bool isDone { get; protected set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
-    }
-
     public class AssetBundle : Object
     {
         public static AssetBundle LoadFromFile(string path) { return new AssetBundle { name = Path.GetFileName(path) }; }
