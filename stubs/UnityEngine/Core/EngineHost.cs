@@ -15,7 +15,7 @@ namespace UnityEngine
         public static Action<string> SceneBuilder;
         /// <summary>The folder Resources.Load reads; a test may point it elsewhere.</summary>
         public static string ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
-        /// <summary>Exceptions thrown by the game's callbacks (each also written to stderr); the frame goes on, as in the engine.</summary>
+        /// <summary>Exceptions thrown by the game's callbacks (each also logged by Debug.LogException); the frame goes on, as in the engine.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
         internal static readonly List<GameObject> _objects = new List<GameObject>();
@@ -140,19 +140,10 @@ namespace UnityEngine
         /// <summary>Clicks the UnityEngine.UI.Button on the active object of that name or path: runs its onClick. False when there is none, or it is not interactable.</summary>
         public static bool Tap(string objectName)
         {
-            GameObject go = FindObject(objectName);
-            if (go == null) return false;
-            foreach (Component c in go._components)
-            {
-                Type t = c.GetType();
-                while (t != null && t.FullName != "UnityEngine.UI.Button") t = t.BaseType;
-                if (t == null || !((Behaviour)c).enabled) continue;
-                if (t.GetProperty("interactable")?.GetValue(c) is false) return false;
-                object onClick = t.GetProperty("onClick")?.GetValue(c) ?? t.GetField("onClick")?.GetValue(c);
-                onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
-                return true;
-            }
-            return false;
+            var button = FindObject(objectName)?.GetComponent<UnityEngine.UI.Button>();
+            if (button == null || !button.enabled || !button.interactable) return false;
+            button.onClick.Invoke();
+            return true;
         }
 
         /// <summary>Queues a touch for the next frame (one event per finger a frame); finger 0 also drives the mouse. A touch not ended stays down (Stationary).</summary>
@@ -241,7 +232,7 @@ namespace UnityEngine
         internal static void Report(Exception e)
         {
             Exceptions.Add(e);
-            Console.Error.WriteLine(e);
+            Debug.LogException(e);
         }
     }
 }
