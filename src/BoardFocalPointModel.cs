@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using LitJson;
+using LitJson.Extensions;
 using System.Text;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using LitJson;
+using LitJson.Extensions;
 using System.Text;
 
 [Serializable]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Text;
+using LitJson.Extensions;
 
 [System.Serializable]
 public class SpawnerModel

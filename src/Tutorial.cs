@@ -1,5 +1,6 @@
 using System;
 using LitJson;
+using LitJson.Extensions;
 
 [Serializable]
 public class Tutorial

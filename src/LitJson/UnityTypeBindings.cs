@@ -29,6 +29,7 @@ namespace LitJson
 				return;
 
 			registered = true;
+			JsonMemberAttributes.Register();
 
 			// FullName carries no assembly name, so Type.GetType on import resolves only types in
 			// the calling assembly or mscorlib, and returns null otherwise.

@@ -1,0 +1,108 @@
+// Stand-in for the LitJson fork's member attributes (JsonInclude, JsonIgnore), made to work on the LitJson 0.19.0 package's JsonMapper.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace LitJson
+{
+    /// <summary>A non-public field or property that JsonMapper writes and reads all the same.</summary>
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public sealed class JsonIncludeAttribute : Attribute
+    {
+    }
+
+    /// <summary>A public field or property that JsonMapper neither writes nor reads.</summary>
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public sealed class JsonIgnoreAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    /// The package's mapper reads no attributes: it lists each type's public fields and properties once, in
+    /// two private caches (type_properties for writing, object_metadata for reading). Register fills both
+    /// caches, for every loaded type whose members carry the attributes, before the mapper first meets it:
+    /// the mapper's own lists, less the ignored members, plus the included non-public ones.
+    /// </summary>
+    public static class JsonMemberAttributes
+    {
+        const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
+        static bool _registered;
+
+        public static void Register()
+        {
+            if (_registered)
+                return;
+            _registered = true;
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic)
+                    continue;
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
+                foreach (Type type in types)
+                {
+                    if (!type.ContainsGenericParameters && !type.IsInterface && !type.IsEnum && Members(type).Exists(Marked))
+                        Prepare(type);
+                }
+            }
+        }
+
+        static bool Marked(MemberInfo m)
+        {
+            return m.IsDefined(typeof(JsonIncludeAttribute), false) || m.IsDefined(typeof(JsonIgnoreAttribute), false);
+        }
+
+        // Fields and properties of the type and its bases, private ones included.
+        static List<MemberInfo> Members(Type type)
+        {
+            var members = new List<MemberInfo>();
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
+                members.AddRange(t.GetFields(Declared));
+                members.AddRange(t.GetProperties(Declared));
+            }
+            return members;
+        }
+
+        static void Prepare(Type type)
+        {
+            Type mapper = typeof(JsonMapper);
+            mapper.GetMethod("AddTypeProperties", Private).Invoke(null, new object[] { type });
+            mapper.GetMethod("AddObjectMetadata", Private).Invoke(null, new object[] { type });
+            IList written = (IList)((IDictionary)mapper.GetField("type_properties", Private).GetValue(null))[type];
+            IDictionary objectMetadata = (IDictionary)mapper.GetField("object_metadata", Private).GetValue(null);
+            object meta = objectMetadata[type];
+            IDictionary read = (IDictionary)meta.GetType().GetProperty("Properties").GetValue(meta);
+            Type metadataType = written.GetType().GetGenericArguments()[0];
+
+            for (int i = written.Count - 1; i >= 0; i--)
+            {
+                if (((MemberInfo)metadataType.GetField("Info").GetValue(written[i])).IsDefined(typeof(JsonIgnoreAttribute), true))
+                    written.RemoveAt(i);
+            }
+            foreach (string key in new List<string>((IEnumerable<string>)read.Keys))
+            {
+                if (((MemberInfo)metadataType.GetField("Info").GetValue(read[key])).IsDefined(typeof(JsonIgnoreAttribute), true))
+                    read.Remove(key);
+            }
+            foreach (MemberInfo member in Members(type))
+            {
+                if (!member.IsDefined(typeof(JsonIncludeAttribute), false) || read.Contains(member.Name))
+                    continue;
+                var field = member as FieldInfo;
+                var property = member as PropertyInfo;
+                if (field != null ? field.IsStatic : property.GetMethod == null || property.GetMethod.IsStatic)
+                    continue;
+                object data = Activator.CreateInstance(metadataType);
+                metadataType.GetField("Info").SetValue(data, member);
+                metadataType.GetField("IsField").SetValue(data, field != null);
+                metadataType.GetField("Type").SetValue(data, field != null ? field.FieldType : property.PropertyType);
+                written.Add(data);
+                read[member.Name] = data;
+            }
+        }
+    }
+}
