@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AdColony;
+using static AdColony;
 
 /// <summary>
 /// Wraps the AdColony SDK. It keeps at most one loaded ad per zone, and refills a zone after each
