@@ -1,5 +1,4 @@
 using UnityEngine;
-using TileTopia;
 
 public class ActionPostGameSafari : FSMBase
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using gs;
 using I2.Loc;
-using M3;
 using Prime31;
 using UnityEngine;
 

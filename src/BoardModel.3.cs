@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using RalraVio;
 using System.Linq;
 
 public partial class BoardModel : MatchFinderBoardContext

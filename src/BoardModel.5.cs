@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using JsonIgnoreAttribute = LitJson.JsonIgnoreAttribute;
-using SimpleJSON;
 using System.Xml.Linq;
 using System.Diagnostics;
 

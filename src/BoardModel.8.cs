@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using UA.Common.ExTween;
-using DALTETEC.Core;
 
 public partial class BoardModel : MatchFinderBoardContext
 {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
-using BestHTTP.JSON;
-using SimpleJSON;
 using System.Collections.Generic;
-using Lang = Localize;
 
 /// <summary>
 /// Board rival that advances toward its trophy. State changes drive the sleeping-Z and charge

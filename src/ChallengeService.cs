@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using LitJson;
-using P31RestKit;
 using gs.data;
 
 using System;

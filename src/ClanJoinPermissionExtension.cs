@@ -1,7 +1,6 @@
 using UnityEngine;
 using gs;
 using LitJson;
-using P31RestKit;
 
 public static class ClanJoinPermissionExtension
 {

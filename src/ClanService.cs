@@ -3,9 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SimpleModelModule;
 
-using ModestTree;
 
 /// <summary>
 /// Every call goes to ClanAccess when it exists; otherwise the callback gets a NotConnected result

@@ -1,4 +1,3 @@
-using SimpleModelModule;
 
 /// <summary>
 /// Holds either the model or the error; the other stays null.

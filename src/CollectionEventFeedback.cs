@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using LevelEditor;
-using PlayerData;
 
 /// <summary>
 /// Slides in a panel for each collected item from a collection or team collection event, one entry

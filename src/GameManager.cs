@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;

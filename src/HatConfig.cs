@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
-using TileTopia;
 
 public class HatConfig : ScriptableObject
 {

@@ -1,5 +1,3 @@
-using RalraVio.Data;
-using AdTracker;
 
 public interface IAdProvider
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using P31.ThreadSafe;
 
 /// <summary>
 /// Leaderboard row that colours the rank badge by position and highlights the local player.

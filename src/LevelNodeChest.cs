@@ -1,5 +1,4 @@
 using Match3;
-using Match3.Debugging;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TileTopia;
 using UnityEngine;
 
 public class LineBreaker : MonoBehaviour

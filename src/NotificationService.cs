@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using enums;
 using gs;
 using gs.data;
 using I2.Loc;
-using M3;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Database;
 
 /// <summary>
 /// Popup that shows a savings bank, counts its coins into the balance label with flying-coin

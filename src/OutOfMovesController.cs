@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using GoogleMobileAds.Common;
-using GoogleMobileAds.Api;
 using I2.Loc;
 
 

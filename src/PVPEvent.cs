@@ -3,9 +3,6 @@ using UnityEngine;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using M3;
-using M3.ExtensionMethods;
-using FullInspector;
 using gs;
 using gs.data;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SocialGameNetwork;
 using SocialNetworkLayer;
 using gs.id;
 using gs.data;

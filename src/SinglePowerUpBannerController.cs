@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SELVIBEX.Common;
 using UnityEngine;
 
 /// <summary>

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Prime31;
 using System.Collections.Generic;
-using SimpleJSON;
-using Prime31.MessageKit;
 
 public class SplashController : MonoBehaviour
 {

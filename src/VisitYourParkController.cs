@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NineSlice;
-using LANVANIA.UI;
 
 /// <summary>
 /// Park prompt. While open, the game state is WARNING and the camera is locked; closing restores

@@ -1,5 +1,4 @@
 using System;
-using BadWordFilter;
 using UnityEngine;
 using UnityEngine.UI;
 

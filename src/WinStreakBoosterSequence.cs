@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Match3.Utility;
 using UnityEngine;
 
 public class WinStreakBoosterSequence : BoosterSequence {

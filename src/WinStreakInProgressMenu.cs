@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using P31.ThreadSafe;
 
 /// <summary>
 /// Popup showing the current win streak, its reward icons and the player's favourite animal.

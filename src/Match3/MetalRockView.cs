@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Match3.Data.Model;
-using Match3.Debugging;
 using UnityEngine;
 
 namespace Match3

@@ -1,4 +1,3 @@
-using Match3.Data.Model;
 
 namespace Match3
 {

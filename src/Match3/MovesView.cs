@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Match3.Data.Model;
-using Match3.Debugging;
 using UnityEngine;
 using UnityEngine.UI;
 

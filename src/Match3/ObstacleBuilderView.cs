@@ -1,6 +1,4 @@
 using System;
-using Match3.Data.Model;
-using Match3.Debugging;
 using UnityEngine;
 
 namespace Match3

@@ -1,5 +1,6 @@
 // Stand-in for the LeanTween tweening library (LTDescr): one running tween and its chained settings.
 using System;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class LTDescr
@@ -43,6 +44,8 @@ public class LTDescr
     public LTDescr setEase(AnimationCurve curve) { animationCurve = curve; return this; }
     public LTDescr setDelay(float delay) { this.delay = delay; return this; }
 
+    // A parameterless delegate { } fits both forms; the plain Action one is taken, as the game's compiler did.
+    [OverloadResolutionPriority(1)]
     public LTDescr setOnComplete(Action onComplete) { _onComplete = onComplete; return this; }
     public LTDescr setOnComplete(Action<object> onComplete) { _onCompleteObject = onComplete; return this; }
     public LTDescr setOnComplete(Action<object> onComplete, object param) { _onCompleteObject = onComplete; _onCompleteParam = param; return this; }

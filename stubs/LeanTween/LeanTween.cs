@@ -1,6 +1,7 @@
 // Stand-in for the LeanTween tweening library (LeanTween): tweens kept in a list and run each frame by a hidden runner object.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -274,6 +275,7 @@ public static class LeanTween
     }
 
     /// <summary>Calls back after the delay, unless the object is cancelled or destroyed first.</summary>
+    [OverloadResolutionPriority(1)]
     public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
     {
         return add(gameObject, delayTime, null).setOnComplete(callback);

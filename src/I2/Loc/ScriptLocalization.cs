@@ -325,5 +325,7 @@ namespace I2.Loc
 		public static string animalRhino_story_2				{ get { return Get ( "animalRhino_story_2" ); } }
 		public static string animalRhino_story_3				{ get { return Get ( "animalRhino_story_3" ); } }
 		public static string animalRhino_story_4				{ get { return Get ( "animalRhino_story_4" ); } }
+		public static string try_again						{ get { return Get ( "try_again" ); } }
+		public static string reset_game						{ get { return Get ( "reset_game" ); } }
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Velvovik.Storekit.api;
 using Velvovik.Storekit.providers.jc;
-using LANVANIA.Purchasing.Data;
 using UnityEngine;
 
 namespace LANVANIA.Purchasing
