@@ -21,12 +21,13 @@ namespace LitJson
     /// <summary>
     /// The package's mapper reads no attributes: it lists each type's public fields and properties once, in
     /// two private caches (type_properties for writing, object_metadata for reading). Register fills both
-    /// caches, for every loaded type whose members carry the attributes, before the mapper first meets it:
-    /// the mapper's own lists, less the ignored members, plus the included non-public ones.
+    /// caches, for every type of the assemblies that use LitJson, before the mapper first meets it: the
+    /// mapper's own lists less the ignored members and the static ones (constants are no instance data,
+    /// and a constant read back would throw), plus the included non-public ones.
     /// </summary>
     public static class JsonMemberAttributes
     {
-        const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
+        const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
         static bool _registered;
 
@@ -37,22 +38,17 @@ namespace LitJson
             _registered = true;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly.IsDynamic)
+                if (assembly.IsDynamic || !Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == typeof(JsonMapper).Assembly.GetName().Name))
                     continue;
                 Type[] types;
                 try { types = assembly.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
                 foreach (Type type in types)
                 {
-                    if (!type.ContainsGenericParameters && !type.IsInterface && !type.IsEnum && Members(type).Exists(Marked))
+                    if ((type.IsClass || type.IsValueType) && !type.IsEnum && !type.ContainsGenericParameters && !typeof(Delegate).IsAssignableFrom(type))
                         Prepare(type);
                 }
             }
-        }
-
-        static bool Marked(MemberInfo m)
-        {
-            return m.IsDefined(typeof(JsonIncludeAttribute), false) || m.IsDefined(typeof(JsonIgnoreAttribute), false);
         }
 
         // Fields and properties of the type and its bases, private ones included.
@@ -67,6 +63,13 @@ namespace LitJson
             return members;
         }
 
+        // A member the mapper leaves out: [JsonIgnore], or static.
+        static bool Left(MemberInfo m)
+        {
+            bool isStatic = m is FieldInfo f ? f.IsStatic : ((PropertyInfo)m).GetAccessors(true)[0].IsStatic;
+            return isStatic || m.IsDefined(typeof(JsonIgnoreAttribute), true);
+        }
+
         static void Prepare(Type type)
         {
             Type mapper = typeof(JsonMapper);
@@ -78,14 +81,15 @@ namespace LitJson
             IDictionary read = (IDictionary)meta.GetType().GetProperty("Properties").GetValue(meta);
             Type metadataType = written.GetType().GetGenericArguments()[0];
 
+            FieldInfo info = metadataType.GetField("Info");
             for (int i = written.Count - 1; i >= 0; i--)
             {
-                if (((MemberInfo)metadataType.GetField("Info").GetValue(written[i])).IsDefined(typeof(JsonIgnoreAttribute), true))
+                if (Left((MemberInfo)info.GetValue(written[i])))
                     written.RemoveAt(i);
             }
             foreach (string key in new List<string>((IEnumerable<string>)read.Keys))
             {
-                if (((MemberInfo)metadataType.GetField("Info").GetValue(read[key])).IsDefined(typeof(JsonIgnoreAttribute), true))
+                if (Left((MemberInfo)info.GetValue(read[key])))
                     read.Remove(key);
             }
             foreach (MemberInfo member in Members(type))
@@ -94,8 +98,6 @@ namespace LitJson
                     continue;
                 var field = member as FieldInfo;
                 var property = member as PropertyInfo;
-                if (field != null ? field.IsStatic : property.GetMethod == null || property.GetMethod.IsStatic)
-                    continue;
                 object data = Activator.CreateInstance(metadataType);
                 metadataType.GetField("Info").SetValue(data, member);
                 metadataType.GetField("IsField").SetValue(data, field != null);
