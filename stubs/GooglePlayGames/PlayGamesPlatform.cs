@@ -15,9 +15,9 @@ namespace GooglePlayGames
         }
 
         /// <summary>Sign-in fails: there is no account here.</summary>
-        public void Authenticate(Action<bool> callback)
+        public void Authenticate(Action<bool, string> callback)
         {
-            callback?.Invoke(false);
+            callback?.Invoke(false, "not signed in");
         }
 
         public void SignOut() { }
