@@ -25,10 +25,9 @@ public class LTDescr
     internal bool _pingPong;
     internal bool _backwards;
     internal bool _onCompleteOnRepeat;
-    // The tweened value last set (a float tween sets x), passed to the update callbacks.
+    // The tweened value last set (float or Vector2), passed to the update callbacks.
     internal float _float;
-    internal Vector3 _vector;
-    internal Color _color;
+    internal Vector2 _vector;
 
     Action _onComplete;
     Action<object> _onCompleteObject;
@@ -36,8 +35,6 @@ public class LTDescr
     Action<float> _onUpdateFloat;
     Action<float, object> _onUpdateFloatObject;
     Action<Vector2> _onUpdateVector2;
-    Action<Vector3> _onUpdateVector3;
-    Action<Color> _onUpdateColor;
     object _onUpdateParam;
 
     public LTDescr setEase(LeanTweenType ease) { _ease = ease; return this; }
@@ -48,7 +45,6 @@ public class LTDescr
     [OverloadResolutionPriority(1)]
     public LTDescr setOnComplete(Action onComplete) { _onComplete = onComplete; return this; }
     public LTDescr setOnComplete(Action<object> onComplete) { _onCompleteObject = onComplete; return this; }
-    public LTDescr setOnComplete(Action<object> onComplete, object param) { _onCompleteObject = onComplete; _onCompleteParam = param; return this; }
     public LTDescr setOnCompleteParam(object param) { _onCompleteParam = param; return this; }
     /// <summary>Calls the complete callback at the end of every loop, not only the last.</summary>
     public LTDescr setOnCompleteOnRepeat(bool isOn) { _onCompleteOnRepeat = isOn; return this; }
@@ -56,8 +52,6 @@ public class LTDescr
     public LTDescr setOnUpdate(Action<float> onUpdate) { _onUpdateFloat = onUpdate; return this; }
     public LTDescr setOnUpdate(Action<float, object> onUpdate, object param = null) { _onUpdateFloatObject = onUpdate; _onUpdateParam = param; return this; }
     public LTDescr setOnUpdate(Action<Vector2> onUpdate) { _onUpdateVector2 = onUpdate; return this; }
-    public LTDescr setOnUpdate(Action<Vector3> onUpdate) { _onUpdateVector3 = onUpdate; return this; }
-    public LTDescr setOnUpdate(Action<Color> onUpdate) { _onUpdateColor = onUpdate; return this; }
     public LTDescr setOnUpdateParam(object param) { _onUpdateParam = param; return this; }
 
     /// <summary>Plays there and back: forever, or the given number of round trips.</summary>
@@ -79,8 +73,6 @@ public class LTDescr
         _onUpdateFloat?.Invoke(_float);
         _onUpdateFloatObject?.Invoke(_float, _onUpdateParam);
         _onUpdateVector2?.Invoke(_vector);
-        _onUpdateVector3?.Invoke(_vector);
-        _onUpdateColor?.Invoke(_color);
     }
 
     internal void complete()

@@ -97,7 +97,6 @@ public static class LeanTween
 
     public static LTDescr moveX(GameObject gameObject, float to, float time) { return moveAxis(gameObject, 0, to, time, false); }
     public static LTDescr moveY(GameObject gameObject, float to, float time) { return moveAxis(gameObject, 1, to, time, false); }
-    public static LTDescr moveZ(GameObject gameObject, float to, float time) { return moveAxis(gameObject, 2, to, time, false); }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
@@ -205,11 +204,6 @@ public static class LeanTween
         return add(gameObject, time, r => setAlpha(gameObject, from + (to - from) * r), () => from = getAlpha(gameObject));
     }
 
-    public static LTDescr alpha(RectTransform rectTransform, float to, float time)
-    {
-        return alpha(rectTransform.gameObject, to, time);
-    }
-
     static float getAlpha(GameObject go)
     {
         var sprite = go.GetComponent<SpriteRenderer>();
@@ -255,25 +249,6 @@ public static class LeanTween
         return d;
     }
 
-    public static LTDescr value(GameObject gameObject, Vector3 from, Vector3 to, float time)
-    {
-        LTDescr d = null;
-        d = add(gameObject, time, r => d._vector = Vector3.LerpUnclamped(from, to, r));
-        return d;
-    }
-
-    public static LTDescr value(GameObject gameObject, Color from, Color to, float time)
-    {
-        LTDescr d = null;
-        d = add(gameObject, time, r => d._color = Color.LerpUnclamped(from, to, r));
-        return d;
-    }
-
-    public static LTDescr value(GameObject gameObject, Action<Color> callOnUpdate, Color from, Color to, float time)
-    {
-        return value(gameObject, from, to, time).setOnUpdate(callOnUpdate);
-    }
-
     /// <summary>Calls back after the delay, unless the object is cancelled or destroyed first.</summary>
     [OverloadResolutionPriority(1)]
     public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
@@ -286,15 +261,10 @@ public static class LeanTween
         return add(gameObject, delayTime, null).setOnComplete(callback);
     }
 
-    public static LTDescr delayedCall(float delayTime, Action callback)
-    {
-        return add(null, delayTime, null).setOnComplete(callback);
-    }
-
     /// <summary>A delayed call tied to no object: only cancel by id or cancelAll stops it.</summary>
     public static LTDescr delayedCall_NoObject(float delayTime, Action callback)
     {
-        return delayedCall(delayTime, callback);
+        return add(null, delayTime, null).setOnComplete(callback);
     }
 
     public static void cancel(GameObject gameObject)
@@ -307,11 +277,6 @@ public static class LeanTween
     public static void cancel(GameObject gameObject, int id)
     {
         cancel(id);
-    }
-
-    public static void cancel(RectTransform rectTransform)
-    {
-        cancel(rectTransform.gameObject);
     }
 
     public static void cancel(int id)
@@ -334,11 +299,6 @@ public static class LeanTween
     public static bool isTweening(GameObject gameObject)
     {
         return _tweens.Exists(d => ReferenceEquals(d._gameObject, gameObject));
-    }
-
-    public static bool isTweening(int id)
-    {
-        return description(id) != null;
     }
 
     /// <summary>The running tween with this id, or null when it has ended or was cancelled.</summary>
