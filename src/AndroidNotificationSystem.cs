@@ -142,6 +142,10 @@ public class AndroidNotificationSystem : INotificationSystem
         }
     }
 
+    public void CheckAndReportNotifications () {}
+
+    public void RequestAppReview () {}
+
     void notificationReceivedEvent(Dictionary<string, object> dict)
 	{
 		// A remote notification is built from the payload dictionary and passed to the service.

@@ -4,6 +4,30 @@ using LANVANIA.Purchasing;
 
 namespace LANVANIA.Purchasing
 {
+	/// <summary>
+	/// A platform store: lists the products and buys them. Results arrive on the two events.
+	/// </summary>
+	public interface IAppStore
+	{
+		LANVANIAEvent<PurchaseResult> PurchaseResultEvent { get; }
+		LANVANIAEvent<ProductListResult> ProductListResultEvent { get; }
+
+		string Name { get; }
+		string AnalyticsId { get; }
+		string LocalCurrencyCode { get; }
+		bool IsSupressingErrorMessaging { get; }
+
+		void RequestProductList(ProductDefinition[] definitions, Action<ProductListResult> callback);
+		void RequestUserData();
+
+		/// <summary>
+		/// Returns an id for the request, or null when the purchase could not be requested.
+		/// </summary>
+		string Purchase(StoreProduct item);
+
+		string ToSku(string productId);
+	}
+
 	public class ProductListResult
 	{
 		public ProductListResult(string message)

@@ -60,7 +60,7 @@ namespace LANVANIA.Purchasing
 			}
 		}
 
-		public bool IsSuppressingErrorMessaging
+		public bool IsSupressingErrorMessaging
 		{
 			get { return false; }
 		}
@@ -109,6 +109,8 @@ namespace LANVANIA.Purchasing
 				callback(new ProductListResult("Product list request already in progress"));
 			}
 		}
+
+		public void RequestUserData() {}
 
 		public string Purchase(StoreProduct item)
 		{
