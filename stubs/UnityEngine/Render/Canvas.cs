@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        private Color _color = new Color(1f, 1f, 1f, 1f);
+        private Color _color = Color.white;
 
         public Color GetColor() => _color;
         public void SetColor(Color color) => _color = color;

@@ -47,7 +47,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        private bool _ownMesh;
+        [System.NonSerialized] private bool _ownMesh;
         private Mesh _sharedMesh;
 
         public Mesh sharedMesh

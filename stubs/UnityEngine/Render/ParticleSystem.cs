@@ -14,7 +14,7 @@ namespace UnityEngine
         private MinMaxCurve _startSizeX = 1f;
         private MinMaxCurve _startSizeY = 1f;
         private MinMaxCurve _startSizeZ = 1f;
-        private MinMaxGradient _startColor = new Color(1f, 1f, 1f, 1f);
+        private MinMaxGradient _startColor = Color.white;
         private MinMaxCurve _rateOverTime = 10f;
         private Burst[] _bursts = new Burst[0];
         private float _shapeRadius = 1f;

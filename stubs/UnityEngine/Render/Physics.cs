@@ -10,7 +10,7 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
+        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public class Collider2D : Behaviour

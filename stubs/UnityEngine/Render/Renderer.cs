@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material[] _materials = new Material[0];
-        private bool _ownMaterial;
+        [System.NonSerialized] private bool _ownMaterial;
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }

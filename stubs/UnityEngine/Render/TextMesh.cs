@@ -4,6 +4,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text { get; set; }
-        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+        public Color color { get; set; } = Color.white;
     }
 }
