@@ -20,7 +20,7 @@ namespace UnityEngine
             colors = new Color[0];
         }
 
-        // Appends the meshes' vertices and triangles into this one mesh.
+        // Appends the meshes' vertices, placed by their matrices, and triangles into this one mesh.
         public void CombineMeshes(CombineInstance[] combine)
         {
             var verts = new List<Vector3>();
@@ -31,7 +31,10 @@ namespace UnityEngine
                 {
                     tris.Add(t + verts.Count);
                 }
-                verts.AddRange(ci.mesh.vertices);
+                foreach (Vector3 v in ci.mesh.vertices)
+                {
+                    verts.Add(ci.transform.MultiplyPoint3x4(v));
+                }
             }
             vertices = verts.ToArray();
             triangles = tris.ToArray();
@@ -43,6 +46,7 @@ namespace UnityEngine
     {
         public Mesh mesh { get; set; }
         public int subMeshIndex { get; set; }
+        public Matrix4x4 transform { get; set; }
     }
 
     public class MeshFilter : Component
