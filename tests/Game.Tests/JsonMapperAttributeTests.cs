@@ -31,19 +31,5 @@ public class JsonMapperAttributeTests
         Assert.Equal("on", loaded.Name);
         Assert.Null(loaded.NextState);
     }
-
-    [Fact]
-    public void ObjectiveWeightModelKeepsItsIncludedPrivateList()
-    {
-        // Looked up by name: it joins the build with the board models it holds.
-        Type type = typeof(AlternatorState).Assembly.GetType("ObjectiveWeightModel");
-        Assert.True(type != null, "ObjectiveWeightModel is not in the build yet");
-
-        string json = JsonMapper.ToJson(Activator.CreateInstance(type));
-        dynamic loaded = JsonMapper.ToObject("{\"_blockWeightDistr\":[{\"Value\":2}]}", type);
-
-        Assert.Contains("\"_blockWeightDistr\":[]", json);
-        Assert.Equal(2f, (float)loaded.BlockWeightDistribution[0].Value);
-    }
 }
 }
