@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationClip, AnimationCullingType):
-// keeps its clips, their states and the one last played; nothing is animated.
+// keeps its clips, their states and whether one is playing; nothing is animated.
 using System.Collections;
 using System.Collections.Generic;
 
