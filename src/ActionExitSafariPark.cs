@@ -1,8 +1,8 @@
 public class ActionExitSafariPark : FSMBase
 {
-	public override void OnEnter( FSM inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( inFSM );
+		base.OnEnter();
 		// Closes the sign menu first, then the park panel, then leaves the state at once.
 		SafariSignMenuController sc = UnityEngine.Object.FindObjectOfType<SafariSignMenuController>();
 		if(sc != null){

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class ActionIntroCamera : FSMBase
 {
-	public override void OnEnter( FSM inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( inFSM );
+		base.OnEnter();
 
 		var endFOV    = GameConfig.instance.Cam.IntroEndFOV;
 		var duration  = GameConfig.instance.Cam.IntroTime;

@@ -3,9 +3,9 @@ using TileTopia;
 
 public class ActionIntroFirstLevel : FSMBase
 {
-	public override void OnEnter( FSM inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( inFSM );
+		base.OnEnter();
 		// If node 1 is missing or not a LevelNode nothing is shown or logged, but the state still
 		// exits.
 		LevelNode node = TrackManager.GetLevelNode( 1 ) as LevelNode;

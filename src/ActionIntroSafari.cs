@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class ActionIntroSafari : FSMBase
 {
-	public override void OnEnter( FSM inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( inFSM );
+		base.OnEnter();
 		GameManager.State = GameState.SAFARI;
 			
 		// The menu push is deferred a tenth of a second; the state exits only after the push.

@@ -3,9 +3,9 @@ using TileTopia;
 
 public class ActionPostGameSafari : FSMBase
 {
-	public override void OnEnter( FSM inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( inFSM );
+		base.OnEnter();
 		GameManager.State = GameState.SAFARI;
 		
 		// Never calls ExitState, so this state stays active until something else removes it.

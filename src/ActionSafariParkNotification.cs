@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class ActionSafariParkNotification : FSMBase
 {
-	public override void OnEnter( FSM _inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( _inFSM );
+		base.OnEnter();
 		
 		// Only a won game shows the notification; the camera stays locked until OnExit.
 		if ( GameManager.PostGameInfo.wonGame )

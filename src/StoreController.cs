@@ -491,7 +491,7 @@ public class StoreController : MonoBehaviour
             SoundManager.PlaySFX("popup_close");
 
             MenuManager.PopMenu(this.gameObject);
-            ServiceManager.Analytics.AppPopupClicked("StoreMenu", GA.SocialNetwork.ClickType.close);
+            ServiceManager.Analytics.AppPopupClicked("StoreMenu", ClickType.close);
         }
     }
 

@@ -336,7 +336,7 @@ public class StoreItemController : MonoBehaviour
                 // started either way.
                 if (_product.StoreProduct != null)
                 {
-                    ServiceManager.Analytics.AppPopupClicked("StoreMenu", _product.StoreProduct.Sku, GA.SocialNetwork.ClickType.buy);
+                    ServiceManager.Analytics.AppPopupClicked("StoreMenu", _product.StoreProduct.Sku, ClickType.buy);
                 }
 
                 ServiceManager.PurchaseService.Purchase(_product.StoreProduct, OnPurchaseCompleted);

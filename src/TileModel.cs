@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using LitJson;
 using UnityEngine;
-using Util = IXNOREN.Util;
 using SchedulAR;
 
 [System.Serializable]

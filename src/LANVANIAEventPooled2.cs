@@ -1,0 +1,11 @@
+/// <summary>
+/// Event with two arguments for objects that are pooled and reused: Dispose drops every handler, so
+/// the next user of the object starts with none.
+/// </summary>
+public class LANVANIAEventPooled<T1, T2> : LANVANIAEvent<T1, T2>
+{
+	public void Dispose()
+	{
+		Clear();
+	}
+}

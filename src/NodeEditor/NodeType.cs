@@ -1,0 +1,8 @@
+namespace NodeEditor
+{
+	public enum NodeType
+	{
+		DIALOG,
+		STAGE
+	}
+}
