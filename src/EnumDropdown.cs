@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine.UI;
 
 /// <summary>
@@ -15,12 +14,10 @@ public static class EnumDropdown
 	public static void PopulateDropdown(Dropdown dropdown, Delegate getText)
 	{
 		Type enumType = getText.Method.GetParameters()[0].ParameterType;
-		List<string> options = new List<string>();
+		dropdown.options.Clear();
 		foreach (object value in Enum.GetValues(enumType))
 		{
-			options.Add((string)getText.DynamicInvoke(value));
+			dropdown.options.Add(new Dropdown.OptionData((string)getText.DynamicInvoke(value)));
 		}
-		dropdown.ClearOptions();
-		dropdown.AddOptions(options);
 	}
 }

@@ -16,14 +16,15 @@ public static class Util
 	#region Callbacks
 
 	/// <summary>
-	/// MonoBehaviour.Invoke by the method's name, so the method must belong to behaviour.
+	/// MonoBehaviour.Invoke by the method's name, so the method must belong to behaviour. Also an
+	/// extension: this.Invoke(Method, delay).
 	/// </summary>
-	public static void Invoke(MonoBehaviour behaviour, Action method, float delay)
+	public static void Invoke(this MonoBehaviour behaviour, Action method, float delay)
 	{
 		behaviour.Invoke(method.Method.Name, delay);
 	}
 
-	public static void CancelInvoke(MonoBehaviour behaviour, Action method)
+	public static void CancelInvoke(this MonoBehaviour behaviour, Action method)
 	{
 		behaviour.CancelInvoke(method.Method.Name);
 	}
@@ -259,13 +260,12 @@ public static class Util
 	}
 
 	/// <summary>
-	/// Releases and destroys the texture, and clears the caller's reference.
+	/// Destroys the texture, which frees it, and clears the caller's reference.
 	/// </summary>
 	public static void FreeRenderTexture(ref RenderTexture texture)
 	{
 		if (texture != null)
 		{
-			texture.Release();
 			UnityEngine.Object.Destroy(texture);
 		}
 		texture = null;

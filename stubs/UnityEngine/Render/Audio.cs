@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.AudioSource, AudioClip): holds the clip and whether it is playing; no sound is made.
+// Stand-in for the Unity engine (UnityEngine.AudioSource, AudioClip): holds the clip, the loop and mute settings and whether it is playing; no sound is made.
 namespace UnityEngine
 {
     public class AudioClip : Object
@@ -9,6 +9,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = clip != null;
