@@ -19,6 +19,11 @@ public static class Log
 		write(gs.log.LogLevel.Info, context, message);
 	}
 
+	public static void Info(object context, string format, params object[] args)
+	{
+		write(gs.log.LogLevel.Info, context, string.Format(format, args));
+	}
+
 	public static void Warning(object context, string message)
 	{
 		write(gs.log.LogLevel.Warn, context, message);

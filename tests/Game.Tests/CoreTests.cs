@@ -52,5 +52,14 @@ namespace Game.Tests
 			EngineHost.RunFrames((int)(1.5f / EngineHost.FrameTime));
 			Assert.Equal(1, ticks);
 		}
+
+		[Fact]
+		public void LocalizerFillsArgumentsIntoTheText()
+		{
+			EngineHost.Reset();
+			Assert.Equal("Level 07", Localizer.Key("level_title_v0", 7.ToString("00")));
+			Assert.Equal("You placed 3!", "you_placed".Key(3.ToString()));
+			Assert.Equal("no_such_term", Localizer.Key("no_such_term"));
+		}
 	}
 }
