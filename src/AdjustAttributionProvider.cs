@@ -114,7 +114,7 @@ public class AdjustAttributionProvider : MonoBehaviour, IAttributionProvider
 
         Adjust.start(configAdjust);
 
-        Log.Info(this, string.Format("Adjust started, {0} environment", environment.ToString()));
+        Log.Info(this, "Adjust started, {0} environment", environment.ToString());
     }
 
     private static void AdjustLogCallback(string msg)
