@@ -52,7 +52,7 @@ public class AchievementService : UnityEngine.MonoBehaviour, IAchievementService
         // are activated first.
         updateExistingAchievements();
         _stats.CacheRequirements(createRequirementsCache());
-        M3AClient m3aClient = ServiceManager.M3AClient;
+        LANVANIA.GameServices.M3AClientInterface m3aClient = ServiceManager.M3AClient;
         m3aClient.ConfigChangedEvent.Register(onConfigChanged);
     }
 

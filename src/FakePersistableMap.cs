@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using gs.data;
-using gs.serialization;
 
 /// <summary>
 /// In-memory IPersistableMap stored in the dictionary itself, with access going through the Data

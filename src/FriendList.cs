@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using gs.payload;
 
 /// <summary>
 /// Represents the status of all of the players friends in our game.

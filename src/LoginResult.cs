@@ -1,5 +1,4 @@
 using UnityEngine;
-using gs.payload;
 using Spin.GameSpecific;
 
 public class LoginResult

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using gs;
 using gs.data;
-using gs.payload;
 using UnityEngine;
 
 /// <summary>

@@ -108,7 +108,7 @@ public class SplashController : MonoBehaviour
         if (!_initialized)
         {
             _initialized = true;
-			ServiceManager.M3AClient.InitService();	
+			ServiceManager.M3AClient.InitService(null);	
             MenuManager.Init();
 
             // The GS timeout is measured from here, and only on the first Start.

@@ -6,7 +6,6 @@ using gs.crm;
 using gs.data;
 using gs.popup;
 using gs.util;
-using gs.config.TL;
 
 namespace LANVANIA.GameServices {
 	/// <summary>

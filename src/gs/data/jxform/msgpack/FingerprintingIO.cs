@@ -1,3 +1,4 @@
+using Fingerprint = gs.data.rabinfingerprint.fingerprint.Fingerprint<long>;
 namespace gs.data.jxform.msgpack
 {
 	public interface FingerprintingInput

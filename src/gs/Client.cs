@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using gs.analytics;
+using gs.async;
+using gs.chat;
+using gs.clan;
+using gs.configuration;
+using gs.crm;
+using gs.data;
+using gs.di;
+using gs.gifting;
+using gs.id;
+using gs.oob;
+using gs.persist;
+using gs.pvp;
+using gs.quest;
+using gs.servertime;
+using gs.services;
+using gs.state;
+using events = gs.events;
+
+namespace gs
+{
+	/// <summary>
+	/// The services runtime, built from the descriptor M3AClient writes. It runs locally: the
+	/// state and every registered Persistable are kept on disk under the engine's persistent data
+	/// path, the clock is the device's, the config is the descriptor's config0 and the first state
+	/// its state0. What would go to the game's server (clans, chat, mail, gifts, friends, pvp,
+	/// challenges, CRM, analytics) goes to the in-process server stand-in.
+	/// The client id is the descriptor's device identifier.
+	/// </summary>
+	public class Client : AsyncOpManager, Analytics, CustomerRelationshipManager, Gifting, IdentityManager,
+		PVPEventManager, ServerTime, events.ServerEvents, OOBManager, Information
+	{
+		private static readonly log.Logger _logger = LoggerFactory.GetLogger<Client>();
+
+		private DefaultStateManager _state;
+		private DefaultConfiguration _config;
+		private Dictionary<string, OOBSource> _oobSources = new Dictionary<string, OOBSource>();
+
+		public Client(IDictionary<string, object> descriptor)
+		{
+			ClientId = Data.Opt(descriptor, "deviceIdentifier", "local");
+			Persistence = new FilePersistence(Path.Combine(UnityEngine.Application.persistentDataPath, "gs"), storageChanged);
+			_state = new DefaultStateManager(Persistence, this, Data.Opt<IDictionary<string, object>>(descriptor, "state0"));
+			_config = new DefaultConfiguration(Data.Opt<IDictionary<string, object>>(descriptor, "config0") ?? new Dictionary<string, object>());
+			ClanManager = new DefaultClanManager(this);
+			ChatManager = new DefaultChatManager(this);
+
+			// The quest manager is the class the descriptor's "di" names, built over this runtime.
+			object questType;
+			IDictionary<string, object> di = Data.Opt<IDictionary<string, object>>(descriptor, "di");
+			Type type = di != null && di.TryGetValue("gs.quest.QuestManager", out questType) ? Type.GetType((string)questType) : null;
+			QuestManager = (QuestManager)Activator.CreateInstance(type ?? typeof(DefaultQuestManager), null, _config, _state, null, this, null);
+			if (QuestManager is Lifecycle)
+			{
+				((Lifecycle)QuestManager).OnStartup();
+			}
+		}
+
+		public string ClientId { get; private set; }
+
+		public Persistence Persistence { get; private set; }
+
+		public QuestManager QuestManager { get; private set; }
+
+		public ClanManager ClanManager { get; private set; }
+
+		public ChatManager ChatManager { get; private set; }
+
+		public IDictionary<string, object> State { get { return _state.State; } }
+
+		public IDictionary<string, object> Config { get { return _config.data; } }
+
+		public string SocialId
+		{
+			get { return _state.SocialId; }
+			set { _state.SocialId = value; }
+		}
+
+		public Analytics Analytics { get { return this; } }
+		public CustomerRelationshipManager CRM { get { return this; } }
+		public Gifting Gifting { get { return this; } }
+		public IdentityManager IdentityManager { get { return this; } }
+		public PVPEventManager pvp { get { return this; } }
+		public ServerTime ServerTime { get { return this; } }
+		public events.ServerEvents ServerEvents { get { return this; } }
+		public OOBManager OOB { get { return this; } }
+
+		public event EventHandler OnStateChange { add { _state.OnChange += value; } remove { _state.OnChange -= value; } }
+		public event EventHandler OnSocialConnect { add { _state.OnSocialConnect += value; } remove { _state.OnSocialConnect -= value; } }
+		public event EventHandler OnConfigChange { add { _config.OnChange += value; } remove { _config.OnChange -= value; } }
+		public event EventHandler OnStorageFailure;
+		public event EventHandler OnStorageAvailable;
+
+		/// <summary>
+		/// Keeps the state on disk, then trades out-of-band data with the server.
+		/// </summary>
+		public void Update()
+		{
+			_state.Update();
+			Dictionary<string, object> request = Data.Obj();
+			processRequest(request);
+			processResponse(Data.Opt<IDictionary<string, object>>(Send("oob", request), "r"));
+		}
+
+		public void FireGameEvent(string trigger)
+		{
+			Send("event", Data.Obj("trigger", trigger));
+		}
+
+		/// <summary>
+		/// Sends an op to the server stand-in and returns its answer.
+		/// </summary>
+		public IDictionary<string, object> Send(string op, IDictionary<string, object> args)
+		{
+			return GameServer.Server.Call(ClientId, op, args);
+		}
+
+		/// <summary>
+		/// Sends an op and hands its "r" to success, or an APIError with the server's message to
+		/// failure.
+		/// </summary>
+		public void Call(string op, IDictionary<string, object> args, Action<IDictionary<string, object>> success, Action<APIError> failure)
+		{
+			IDictionary<string, object> response = Send(op, args);
+			if (Data.Opt(response, "status", false))
+			{
+				if (success != null) success(Data.Get<IDictionary<string, object>>(response, "r"));
+			}
+			else if (failure != null)
+			{
+				failure(new APIError(Data.Opt(response, "error", "unknown error")));
+			}
+		}
+
+		// AsyncOpManager
+
+		/// <summary>
+		/// The answer comes before this returns, so there is nothing left to cancel.
+		/// </summary>
+		public AsyncOpHandler AsyncOp(string name, IDictionary<string, object> data = null, AsyncOpCallback callback = null)
+		{
+			IDictionary<string, object> response = Send(name, data);
+			if (callback != null)
+			{
+				callback(response);
+			}
+			return null;
+		}
+
+		// Analytics
+
+		public void TrackEvent(string id, IDictionary<string, object> values = null)
+		{
+			Send("analytics.event", Data.Obj("id", id, "values", values));
+		}
+
+		public void TrackMTX(MTXTrackingData trackingData, Action<bool> callback = null)
+		{
+			IDictionary<string, object> response = Send("analytics.mtx", Data.Obj("productId", trackingData.ProductId, "quantity", trackingData.Quantity,
+				"marketId", trackingData.MarketId, "storeTransactionId", trackingData.StoreTransactionId, "responseCode", trackingData.ResponseCode));
+			if (callback != null)
+			{
+				callback(Data.Opt(response, "status", false));
+			}
+		}
+
+		public void Flush()
+		{
+		}
+
+		// CustomerRelationshipManager: the server sends no CRM events.
+
+		public CustomerRelationshipEvent checkForEvent(string trigger)
+		{
+			Send("crm.check", Data.Obj("trigger", trigger));
+			return null;
+		}
+
+		public bool isEventAvailable(string trigger)
+		{
+			return false;
+		}
+
+		public List<string> GetAvailableTriggers()
+		{
+			return new List<string>();
+		}
+
+		// Gifting
+
+		public void Request(string groupId, string type, IDictionary<string, object> parameters = null, Action<bool, string> callback = null)
+		{
+			IDictionary<string, object> response = Send("gift.request", Data.Obj("group", groupId, "type", type, "params", parameters));
+			if (callback != null) callback(Data.Opt(response, "status", false), Data.Get<string>(response, "r.id"));
+		}
+
+		public void Fulfill(string groupId, string requestId, Action<bool> callback = null)
+		{
+			giftOp("gift.fulfill", groupId, requestId, callback);
+		}
+
+		public void Accept(string groupId, string requestId, Action<bool> callback = null)
+		{
+			giftOp("gift.accept", groupId, requestId, callback);
+		}
+
+		public void GetItems(string groupId, Action<bool, List<object>> callback = null)
+		{
+			IDictionary<string, object> response = Send("gift.items", Data.Obj("group", groupId));
+			if (callback != null) callback(Data.Opt(response, "status", false), Data.Get<List<object>>(response, "r.items"));
+		}
+
+		private void giftOp(string op, string groupId, string requestId, Action<bool> callback)
+		{
+			IDictionary<string, object> response = Send(op, Data.Obj("group", groupId, "request", requestId));
+			if (callback != null) callback(Data.Opt(response, "status", false));
+		}
+
+		// IdentityManager: the player is the client id; display data is kept by the server.
+
+		public string DisplayName { get { return Data.Get<string>(DisplayData, "name"); } }
+		public string DisplayImage { get { return Data.Get<string>(DisplayData, "image"); } }
+		public IDictionary<string, object> DisplayData { get; private set; }
+		public bool Connected { get { return true; } }
+		public string UserId { get { return ClientId; } }
+
+		public void ChangeDisplayName(string name, Action<IDictionary<string, object>> success, Action<APIError> failure) { changeDisplay(Data.Obj("name", name), success, failure); }
+		public void ChangeDisplayImage(string url, Action<IDictionary<string, object>> success, Action<APIError> failure) { changeDisplay(Data.Obj("image", url), success, failure); }
+		public void ChangeDisplayData(IDictionary<string, object> data, Action<IDictionary<string, object>> success, Action<APIError> failure) { changeDisplay(Data.Obj("data", data), success, failure); }
+		public void Verify(string userId, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.verify", Data.Obj("userId", userId), success, failure); }
+		public void Create(string userId, string password, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.create", Data.Obj("userId", userId, "password", password), success, failure); }
+		public void Validate(string code, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.validate", Data.Obj("code", code), success, failure); }
+		public void Login(string userId, string password, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.login", Data.Obj("userId", userId, "password", password), success, failure); }
+		public void Logout(Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.logout", null, success, failure); }
+		public void ResetPassword(string userId, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.reset", Data.Obj("userId", userId), success, failure); }
+		public void ValidatePassword(string code, string password, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.password", Data.Obj("code", code, "password", password), success, failure); }
+		public void GetFriends(Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.friends", null, success, failure); }
+		public void GetDisplayInfo(IDictionary<string, object> ids, Action<IDictionary<string, object>> success, Action<APIError> failure) { Call("id.display", Data.Obj("ids", ids), success, failure); }
+
+		private void changeDisplay(IDictionary<string, object> change, Action<IDictionary<string, object>> success, Action<APIError> failure)
+		{
+			Call("id.change", change, (IDictionary<string, object> r) =>
+			{
+				DisplayData = Data.Get<IDictionary<string, object>>(r, "display");
+				if (success != null) success(r);
+			}, failure);
+		}
+
+		// PVPEventManager: the server holds no pvp events.
+
+		public event EventHandler OnUserIdChange;
+
+		public IDictionary<string, object> getEvents(Action<IDictionary<string, object>> success, Action<APIError> failure) { return pvpOp("pvp.events", null, success, failure); }
+		public IDictionary<string, object> getGroup(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { return pvpOp("pvp.group", eventId, success, failure); }
+		public IDictionary<string, object> updateScore(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { return pvpOp("pvp.score", eventId, success, failure); }
+		public void claimReward(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { pvpOp("pvp.claim", eventId, success, failure); }
+		public void calculateReward(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { pvpOp("pvp.calculate", eventId, success, failure); }
+		public void ackReward(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { pvpOp("pvp.ack", eventId, success, failure); }
+
+		private IDictionary<string, object> pvpOp(string op, string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure)
+		{
+			IDictionary<string, object> result = null;
+			Call(op, Data.Obj("eventId", eventId), (IDictionary<string, object> r) =>
+			{
+				result = r;
+				if (success != null) success(r);
+			}, failure);
+			return result;
+		}
+
+		// ServerTime: the device clock is the server's.
+
+		public event EventHandler OnServerTimeUpdate;
+
+		public bool IsClockValid()
+		{
+			return true;
+		}
+
+		// ServerEvents: the server pushes no events.
+
+		public event EventHandler<GSServerEvent> OnEvent;
+
+		// OOBManager
+
+		public void register(string key, OOBSource source)
+		{
+			_oobSources[key] = source;
+		}
+
+		public void unregister(string key)
+		{
+			_oobSources.Remove(key);
+		}
+
+		public void processRequest(IDictionary<string, object> request)
+		{
+			foreach (KeyValuePair<string, OOBSource> pair in _oobSources)
+			{
+				object part = pair.Value.oobBuildRequest();
+				if (part != null)
+				{
+					request[pair.Key] = part;
+				}
+			}
+		}
+
+		public void processResponse(IDictionary<string, object> response)
+		{
+			foreach (KeyValuePair<string, OOBSource> pair in new List<KeyValuePair<string, OOBSource>>(_oobSources))
+			{
+				if (response != null && response.ContainsKey(pair.Key))
+				{
+					pair.Value.oobProcessResponse(response[pair.Key]);
+				}
+			}
+		}
+
+		// Information: the client record is kept by the server.
+
+		public void SetIdentifier<T>(string identifier, T value)
+		{
+			Send("client.set", Data.Obj("name", identifier, "value", value));
+		}
+
+		public T GetIdentifier<T>(string identifier)
+		{
+			return Data.Opt<IDictionary<string, object>>(Send("client.get", null), "r.identifiers").Opt<T>(identifier);
+		}
+
+		private void storageChanged(bool ok)
+		{
+			EventHandler handler = ok ? OnStorageAvailable : OnStorageFailure;
+			if (handler != null)
+			{
+				handler(this, EventArgs.Empty);
+			}
+		}
+	}
+}

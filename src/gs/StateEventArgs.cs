@@ -1,0 +1,9 @@
+using System;
+
+namespace gs
+{
+	public class StateEventArgs : EventArgs
+	{
+		public bool IsSocialConnected { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace gs.bootstrap
+{
+	public class BootstrapEventArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace gs.clan
+{
+	public class AlreadyConnectedError : APIError
+	{
+		public AlreadyConnectedError(string message) : base(message)
+		{
+		}
+	}
+}

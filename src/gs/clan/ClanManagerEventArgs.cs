@@ -1,0 +1,8 @@
+using System;
+
+namespace gs.clan
+{
+	public class ClanManagerEventArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace gs.data.msgpack
+{
+	/// <summary>
+	/// Only named in TemplateBuilder's signature.
+	/// </summary>
+	public class MemberList
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace gs.di
+{
+	public class ServiceCreatedEventArgs : EventArgs
+	{
+	}
+}

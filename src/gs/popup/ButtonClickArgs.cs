@@ -1,0 +1,14 @@
+using System;
+
+namespace gs.popup
+{
+	public class ButtonClickArgs : EventArgs
+	{
+		public readonly string id;
+
+		public ButtonClickArgs(string id)
+		{
+			this.id = id;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace gs.popup
+{
+	public class PopupEventArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace gs.rating
+{
+	/// <summary>
+	/// Only named in Rating's signature.
+	/// </summary>
+	public class RatingVote
+	{
+	}
+}
