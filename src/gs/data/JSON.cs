@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace gs.data
@@ -11,6 +12,8 @@ namespace gs.data
 	/// </summary>
 	public static class JSON
 	{
+		private static readonly JsonSerializerOptions _writeOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
 		public static T Parse<T>(string json)
 		{
 			object value = parse(json, new JsonDocumentOptions());
@@ -54,7 +57,7 @@ namespace gs.data
 
 		public static string Stringify(object value)
 		{
-			return JsonSerializer.Serialize<object>(value);
+			return JsonSerializer.Serialize<object>(value, _writeOptions);
 		}
 
 		private static object parse(string json, JsonDocumentOptions options)
