@@ -12,7 +12,7 @@ public class GsRuntimeTests
 		IDictionary<string, object> descriptor = JSON.LaxParse<IDictionary<string, object>>(
 			"{'gameId': 'safarismash', 'di': {'gs.quest.QuestManager': 'BulletproofQuestManager'}, 'deviceIdentifier': 'device1'}");
 		descriptor["config0"] = JSON.Parse<object>(config0);
-		descriptor["state0"] = JSON.Parse<object>(File.ReadAllText("Resources/GameServices/state0.json"));
+		descriptor["state0"] = JSON.Parse<object>(UnityEngine.Resources.Load<UnityEngine.TextAsset>("GameServices/state0").text);
 		return descriptor;
 	}
 
@@ -41,7 +41,7 @@ public class GsRuntimeTests
 		newDataFolder();
 		GS.Init(descriptor("{'quests': {'q1': {'completion': {'wins': {'eval': 'stats.global.wins', 'target': 3}}}}}".Replace('\'', '"')), null, null);
 		gs.quest.QuestManager quests = GS.Api.QuestManager;
-		Assert.IsType<BulletproofQuestManager>(quests);
+		Assert.Equal("BulletproofQuestManager", quests.GetType().Name);
 
 		Assert.True(quests.ActivateQuest("q1"));
 		Data.Set<object>(GS.Api.State, "stats.global.wins", 2);

@@ -93,6 +93,17 @@ namespace gs.data
 			return obj;
 		}
 
+		/// <summary>
+		/// Copies every entry of other into obj, replacing entries with the same key.
+		/// </summary>
+		public static void AddAll(this IDictionary<string, object> obj, IDictionary<string, object> other)
+		{
+			foreach (KeyValuePair<string, object> pair in other)
+			{
+				obj[pair.Key] = pair.Value;
+			}
+		}
+
 		public static List<object> Arr(params object[] items)
 		{
 			return new List<object>(items);
