@@ -1,5 +1,4 @@
 using UnityEngine;
-using Spin.GameSpecific;
 
 public class LoginResult
 {
