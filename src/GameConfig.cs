@@ -38,6 +38,9 @@ public partial class GameConfig
 		{
 			config = LoadJsonToObj();
 		}
+		// The config is first read before the launch object registers the bindings: the mapper
+		// must know the game's JSON attributes before it meets the sections.
+		UnityTypeBindings.Register();
 		_instance = JsonMapper.ToObject<GameConfig>(gs.data.JSON.Stringify(config));
 		Log.Info(typeof(GameConfig), "Game config created");
 	}
