@@ -33,11 +33,7 @@ public partial class GameConfig
 	/// </summary>
 	public static void CreateInstance()
 	{
-		IDictionary<string, object> config = ServiceManager.M3AClient.Config;
-		if (config == null)
-		{
-			config = LoadJsonToObj();
-		}
+		IDictionary<string, object> config = gs.GS.Api != null ? gs.GS.Api.Config : LoadJsonToObj();
 		// The config is first read before the launch object registers the bindings: the mapper
 		// must know the game's JSON attributes before it meets the sections.
 		UnityTypeBindings.Register();

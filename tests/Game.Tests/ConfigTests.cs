@@ -1,15 +1,25 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class ConfigTests
 {
+	private readonly string _folder;
+
+	// Starts GS as M3AClient does, with the shipped config as config0, in a fresh data folder.
+	public ConfigTests()
+	{
+		EngineHost.Reset();
+		_folder = Directory.CreateTempSubdirectory().FullName;
+		Application.persistentDataPath = _folder;
+		gs.GS.Init(new Dictionary<string, object> { { "config0", GameConfig.LoadJsonToObj() } }, null, null);
+		GameConfig.CreateInstance();
+	}
+
 	[Fact]
 	public void ShippedConfigSetsThePlayableLevels()
 	{
-		EngineHost.Reset();
-		GameConfig.CreateInstance();
-
 		// GameConfig.json: MaxAvailableLevel and MaxResidentLevel.
 		Assert.Equal(300, GameManager.MaxPlayableLevel);
 	}
@@ -17,21 +27,19 @@ public class ConfigTests
 	[Fact]
 	public void LivesAreKeptAndRechargeAsLifeManagerCountsThem()
 	{
-		EngineHost.Reset();
-		string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-		Application.persistentDataPath = folder;
 		int full = GameConfig.instance.DEFAULT_LIVES_COUNT;
+		int recharge = GameConfig.instance.LIVES_RECHARGE_TIME_SECONDS;
 		DeviceState.SetLives(full);
 		DeviceState.ConsumeLives(2);
 		DeviceState.SetLivesTimestamp(Util.GetUTCSeconds() - 600);
 
 		// Read back from the device's file.
-		Application.persistentDataPath = Path.Combine(folder, "other");
-		Application.persistentDataPath = folder;
+		Application.persistentDataPath = Path.Combine(_folder, "other");
+		Application.persistentDataPath = _folder;
 		LifeManager lives = new LifeManager();
 		Assert.Equal(full - 2, DeviceState.GetLives());
 		Assert.Equal(2, lives.GetLivesTillFull());
-		Assert.InRange(lives.TimeLeft().TotalSeconds, GameConfig.instance.LIVES_RECHARGE_TIME_SECONDS - 601, GameConfig.instance.LIVES_RECHARGE_TIME_SECONDS - 600);
+		Assert.InRange(lives.TimeLeft().TotalSeconds, recharge - 601, recharge - 600);
 
 		DeviceState.AddLives(full);
 		Assert.Equal(full, DeviceState.GetLives());
