@@ -1,25 +1,40 @@
 using System;
-using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// The sections typed by the classes of the live events, the platform services and the boosters.
+/// The sections typed by classes declared in the game's own service and action files.
 /// </summary>
 public partial class GameConfig
 {
-	public EventConfig Events = new EventConfig();
-	public List<BoosterDefinition> Boosters = new List<BoosterDefinition>();
-	public AdjustConfig Adjust = new AdjustConfig();
-	public GoogleAchievementsConfig GoogleAchievements = new GoogleAchievementsConfig();
+	public GachaConfig Gacha = new GachaConfig();
+	public AnimalFinishReactionConfig AnimalFinishReactionConfig = new AnimalFinishReactionConfig();
 
 	[Serializable]
-	public class AdjustConfig
+	public class FtueCard
 	{
-		public AdjustPlatformConfig Google;
+		public SerializedRedeemableItem Item;
+		public RarityType Rarity;
 	}
 
 	[Serializable]
-	public class GoogleAchievementsConfig
+	public class GachaConfig
 	{
-		public GoogleAchievement[] Achievements = new GoogleAchievement[0];
+		public int MaxCardTutorialStep;
+		public FtueCard[] FtueChestCards = new FtueCard[0];
+		public ChestConfig[] Chests = new ChestConfig[0];
+		public HatData[] Hats = new HatData[0];
+		public UniqueRarityConfig[] GachaAnimals = new UniqueRarityConfig[0];
+		public UniqueRarityConfig[] Powerups = new UniqueRarityConfig[0];
+		public CountableRarityConfig[] AnimalCardAmounts = new CountableRarityConfig[0];
+		public CountableRarityConfig[] CoinAmounts = new CountableRarityConfig[0];
+		public CountableRarityConfig[] UnlimitedLivesAmounts = new CountableRarityConfig[0];
+		public RandomChestConfig RandomChest = new RandomChestConfig();
+		public NodeChestConfig NodeChest = new NodeChestConfig();
+		public TimedChestConfig TimedChest = new TimedChestConfig();
+		public Color CommonColor;
+		public Color UncommonColor;
+		public Color RareColor;
+		public Color EpicColor;
+		public Color StoryColor;
 	}
 }

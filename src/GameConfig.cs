@@ -149,7 +149,6 @@ public partial class GameConfig
 	public ModeConfig Mode = new ModeConfig();
 	public AbTestsConfig AbTests = new AbTestsConfig();
 	public AnimalLevelConfig AnimalLevel = new AnimalLevelConfig();
-	public GachaConfig Gacha = new GachaConfig();
 	public ProductConfig Product = new ProductConfig();
 	public PiggyBankConfig PiggyBank = new PiggyBankConfig();
 	public StarChestConfig StarChest = new StarChestConfig();
@@ -157,7 +156,6 @@ public partial class GameConfig
 	public FastUpgradeConfig FastUpgrade = new FastUpgradeConfig();
 	public MatchMarathonConfig MatchMarathon = new MatchMarathonConfig();
 	public SkipConfig SkipConfig = new SkipConfig();
-	public AnimalFinishReactionConfig AnimalFinishReactionConfig = new AnimalFinishReactionConfig();
 	public AutoPopupTaskMenuConfig AutoPopupTaskMenuConfig = new AutoPopupTaskMenuConfig();
 	public DesperationTiersConfig DesperationTiers = new DesperationTiersConfig();
 	public AttributionConfig Attribution = new AttributionConfig();
@@ -182,35 +180,6 @@ public partial class GameConfig
 	{
 		public string AnimalName;
 		public int HungryCooldownSeconds;
-	}
-
-	[Serializable]
-	public class FtueCard
-	{
-		public SerializedRedeemableItem Item;
-		public RarityType Rarity;
-	}
-
-	[Serializable]
-	public class GachaConfig
-	{
-		public int MaxCardTutorialStep;
-		public FtueCard[] FtueChestCards = new FtueCard[0];
-		public ChestConfig[] Chests = new ChestConfig[0];
-		public HatData[] Hats = new HatData[0];
-		public UniqueRarityConfig[] GachaAnimals = new UniqueRarityConfig[0];
-		public UniqueRarityConfig[] Powerups = new UniqueRarityConfig[0];
-		public CountableRarityConfig[] AnimalCardAmounts = new CountableRarityConfig[0];
-		public CountableRarityConfig[] CoinAmounts = new CountableRarityConfig[0];
-		public CountableRarityConfig[] UnlimitedLivesAmounts = new CountableRarityConfig[0];
-		public RandomChestConfig RandomChest = new RandomChestConfig();
-		public NodeChestConfig NodeChest = new NodeChestConfig();
-		public TimedChestConfig TimedChest = new TimedChestConfig();
-		public Color CommonColor;
-		public Color UncommonColor;
-		public Color RareColor;
-		public Color EpicColor;
-		public Color StoryColor;
 	}
 
 	[Serializable]
