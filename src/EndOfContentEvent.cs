@@ -197,7 +197,7 @@ public class EndOfContentEvent : PVPEvent {
     // (StartGameBuffer seconds before the end).
     if (PlayerState.GetEventScore(EventId) == 0 && !IsStartTimeOver()) {
       base.ShowIntroDialog();
-      GameManager.ActionFSM.Chain(new ActionEndOfContentEventMenu(animateIcon: true, skipStart: false));
+      GameManager.ActionFSM.Chain(new ActionEndOfContentEventMenu(firstTime: true, replay: false));
     }
   }
 

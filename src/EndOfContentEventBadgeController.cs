@@ -23,7 +23,7 @@ public class EndOfContentEventBadgeController : EventBadgeController {
     // EventBadgePressed blocks repeat taps from pushing the event menu more than once.
     if (StatusMenu.instance != null && !StatusMenu.instance.EventBadgePressed) {
       StatusMenu.instance.EventBadgePressed = true;
-      GameManager.ActionFSM.PushState(new ActionEndOfContentEventMenu(animateIcon: false, skipStart: false), true);
+      GameManager.ActionFSM.PushState(new ActionEndOfContentEventMenu(firstTime: false, replay: false), true);
     }
   }
 

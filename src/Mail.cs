@@ -91,7 +91,7 @@ public class Mail
 	public void Accept()
 	{
 		// Only MailId is sent. AcceptCompletedEvent is raised later through OnAcceptCompleted.
-		ServiceManager.Mail.AcceptMail(this.MailId);
+		ServiceManager.Mail.AcceptMail(new[] { this.MailId });
 	}
 
 	/// <summary>

@@ -34,6 +34,14 @@ public abstract class RedeemableItem
         get { return 0; }
     }
 
+    /// <summary>
+    /// How analytics counts the item; most items are kept as a balance.
+    /// </summary>
+    public virtual AnalyticsItemType AnalyticsType()
+    {
+        return AnalyticsItemType.Storable;
+    }
+
     public virtual bool CanRedeem ()
     {
         return true;

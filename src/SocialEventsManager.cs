@@ -65,6 +65,25 @@ public class SocialEventsManager
         return result;
     }
 
+    public ProgressionEvent GetActiveProgressionEvent()
+    {
+        return GetActiveEvent<ProgressionEvent>();
+    }
+
+    public ContentEvent GetActiveContentEvent()
+    {
+        return GetActiveEvent<ContentEvent>();
+    }
+
+    /// <summary>
+    /// Queues every pending event dialog and runs the queue.
+    /// </summary>
+    public void DisplayDialog()
+    {
+        ChainEventDialogs();
+        GameManager.ActionFSM.PushChainLast();
+    }
+
     private void LoadEventData()
     {
         // This clear is required: initEventType uses Dictionary.Add, which throws on a reload if

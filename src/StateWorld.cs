@@ -184,7 +184,7 @@ public class StateWorld : FSMBase
 				GameManager.ActionFSM.PushChain();
 			}
 			
-			ServiceManager.Mail.UpdateMail();
+			ServiceManager.Mail.UpdateMail(null);
 		}
 	}
 }

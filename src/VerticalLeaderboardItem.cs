@@ -19,9 +19,9 @@ public class VerticalLeaderboardItem : BasicLeaderboardItem
         setBackground();
     }
 
-    protected override void setRank()
+    public override void SetRank()
     {
-        base.setRank();
+        base.SetRank();
 
         setPlacements();
     }

@@ -76,7 +76,7 @@ namespace LANVANIA.GameServices
 					{
 						// _clanModel is already set, so a listener that reads Clan gets the cached
 						// model instead of converting again.
-						ServiceManager.ClanService.MyClanUpdatedEvent();
+						ServiceManager.ClanService.MyClanUpdatedEvent.Invoke();
 
 						// Update the display data if the ids are different
 						_ids.UnionWith(_clanModel.ClanPlayers.Keys);
@@ -585,7 +585,7 @@ namespace LANVANIA.GameServices
 			// A connection can bring a different current clan, so drop the cache and watch the new
 			// clan's changes.
 			_clanModel = null;
-			ServiceManager.ClanService.MyClanUpdatedEvent();
+			ServiceManager.ClanService.MyClanUpdatedEvent.Invoke();
 			if (_clanManager.currentClan != null)
 			{
 				_clanManager.currentClan.OnChange += currentClanChangeDelegate;
@@ -599,7 +599,7 @@ namespace LANVANIA.GameServices
 		private void disconnectedDelegate(object sender, ClanManagerEventArgs args)
 		{
 			_clanModel = null;
-			ServiceManager.ClanService.MyClanUpdatedEvent();
+			ServiceManager.ClanService.MyClanUpdatedEvent.Invoke();
 		}
 
 		private void currentClanChangeDelegate(object sender, ClanEventArgs args)
@@ -607,7 +607,7 @@ namespace LANVANIA.GameServices
 			// Any change invalidates the cached model. The next Clan read rebuilds it and
 			// refreshes the tracked ids.
 			_clanModel = null;
-			ServiceManager.ClanService.MyClanUpdatedEvent();
+			ServiceManager.ClanService.MyClanUpdatedEvent.Invoke();
 		}
 
 		// Escapes a value for use inside a quoted query string literal.

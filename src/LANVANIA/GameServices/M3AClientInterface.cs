@@ -27,6 +27,7 @@ namespace LANVANIA.GameServices
 		string ClientId { get; }
 		IDictionary<string, object> State { get; }
 		string SocialId { get; set; }
+		SocialFriend Admin { get; }
 
 		void InitService(Action callback);
 		void SetIdentifier(ClientRecordType type, string value);

@@ -1,0 +1,23 @@
+// Stand-in for the Facebook SDK's sign-in (Facebook.Unity.FB): no one is ever signed in, and a sign-in reports failure.
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+    public static class FB
+    {
+        public static bool IsLoggedIn
+        {
+            get { return false; }
+        }
+
+        public static void LogIn(IEnumerable<string> permissions, Action<bool> callback)
+        {
+            callback(false);
+        }
+
+        public static void LogOut()
+        {
+        }
+    }
+}
