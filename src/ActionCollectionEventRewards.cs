@@ -54,7 +54,7 @@ public class ActionCollectionEventRewards : FSMBase
             if(!collEvent.IsComplete()) {
                 //Not complete - show next tier intro to continue event
                 GameManager.ActionFSM.Chain(new ActionLetterBox(false));
-                GameManager.ActionFSM.Chain(new ActionRewardsMenu(CollectionTier.GetChestForIndex(_tierIndex), _tier.Rewards));
+                GameManager.ActionFSM.Chain(new ActionRewardsMenu(_tier.Rewards));
                 GameManager.ActionFSM.Chain(new ActionLetterBox(true));
                 GameManager.ActionFSM.Chain(new ActionMenu("CollectionEventRewards-2", GameStateGroup.NONE));
                 GameManager.ActionFSM.Chain(new ActionCollectionEventIntro(collEvent.GetActiveTier()));

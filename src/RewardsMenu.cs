@@ -29,6 +29,9 @@ public class RewardsMenu : MonoBehaviour {
 
     GiftBoxType _giftBoxType;
 
+    // Raised when an upsell offered beside the rewards is bought; this menu offers none.
+    public LANVANIAEvent UpsellCompletedEvent = new LANVANIAEvent();
+
     protected virtual void Start() {
         Canvas canvas = GetComponentInChildren<Canvas>();
         if (canvas != null) {
