@@ -3,6 +3,10 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+namespace Game.Tests
+{
+using Assert = Xunit.Assert;
+
 public class ConfigTests
 {
 	private readonly string _folder;
@@ -18,10 +22,16 @@ public class ConfigTests
 	}
 
 	[Fact]
-	public void ShippedConfigSetsThePlayableLevels()
+	public void SkyCloudsTurnAtTheShippedSpeed()
 	{
-		// GameConfig.json: MaxAvailableLevel and MaxResidentLevel.
-		Assert.Equal(300, GameManager.MaxPlayableLevel);
+		SkyClouds sky = new GameObject("Sky").AddComponent<SkyClouds>();
+		sky.CurrentCamera = new GameObject("Camera").AddComponent<Camera>();
+		sky.Clouds1 = new GameObject("Clouds").transform;
+
+		EngineHost.RunFrames(30);
+
+		// GameConfig.json: Environment.Cloud1RotateSpeed, 2 degrees a second.
+		Assert.Equal(2f * Time.time, sky.Clouds1.eulerAngles.y, 2);
 	}
 
 	[Fact]
@@ -45,4 +55,5 @@ public class ConfigTests
 		Assert.Equal(full, DeviceState.GetLives());
 		Assert.Equal(0, lives.GetLivesTillFull());
 	}
+}
 }
