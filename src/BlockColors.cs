@@ -9,5 +9,6 @@ public enum BlockColors
 	GREEN,
 	ORANGE,
 	PURPLE,
-	YELLOW
+	YELLOW,
+	COUNT_NORMAL
 }

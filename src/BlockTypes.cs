@@ -66,5 +66,10 @@ public enum BlockTypes
 	VINE,
 	COVERCANNON,
 	ZOOMCLOUD,
-	STATIONARY_COLOR_BLOCK
+	STATIONARY_COLOR_BLOCK,
+	// Names other pieces use for a plain match piece
+	NONE = MATCH,
+	ANY = MATCH,
+	BLOCK = MATCH,
+	NORMAL_PIECE = MATCH
 }

@@ -49,7 +49,13 @@ public partial class BoardModel : MatchFinderBoardContext
         REDUCING,                   // The board is currently processing layer 1 block reductions.
         BALANCING_SWAP_LAYER,       // The board is auto rebalancing blocks on layer 2.
         SHIFTING,                   // The board is currently shifting all blocks from above.
-        USING_BOOSTER               // The board is currently using a post-game boost like bonus moves.
+        USING_BOOSTER,              // The board is currently using a post-game boost like bonus moves.
+        // Names other pieces use for the same states
+        NORMAL = AWAITING_MOVE,
+        ACTIVE = AWAITING_MOVE,
+        WAITING = AWAITING_MOVE,
+        IDLE = AWAITING_MOVE,
+        FALLING = BALANCING_SWAP_LAYER
     }
     public enum CompanionMode
     {
@@ -341,12 +347,12 @@ public partial class BoardModel : MatchFinderBoardContext
                 // Pools are looked up by the board's reward and penalty ids, and both draws are
                 // weighted by ColorRatios.
                 selectedPool = LootPools[this.RewardPoolId];
-                result = this.SelectRandomLoot(selectedPool, ColorRatios);
+                result = SelectRandomLoot(selectedPool, ColorRatios);
             }
             else
             {
                 selectedPool = LootPools[this.PenaltyPoolId];
-                result = this.SelectRandomLoot(selectedPool, ColorRatios);
+                result = SelectRandomLoot(selectedPool, ColorRatios);
             }
 
             //Null checking

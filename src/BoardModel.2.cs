@@ -58,10 +58,10 @@ public partial class BoardModel : MatchFinderBoardContext
         RivalStepAddedEvent = new LANVANIAEvent();
         RivalSwapsUntilMoveChangedEvent = new LANVANIAEvent<int, int>();
         RivalAddExtraMovesEvent = new LANVANIAEvent<int, int>();
-        _advanceCompanionEvent = delegate { };
-        _advanceRivalEvent = delegate { };
-        _companionAnimationEvent = delegate { };
-        _rivalAnimationEvent = delegate { };
+        _advanceCompanion = delegate { };
+        _advanceRival = delegate { };
+        _companionAnimation = delegate { };
+        _rivalAnimation = delegate { };
         CompanionPath = new List<Vector2Int>();
         CurrentPathForFocalPoint = new List<Vector2Int>();
         RivalPath = new List<Vector2Int>();
@@ -69,8 +69,8 @@ public partial class BoardModel : MatchFinderBoardContext
 
         VineSpreadEvent = new LANVANIAEvent<TileModel>();
 
-        _movingContainerJumpEvent = delegate { };
-        _conveyorShiftEvent = delegate { };
+        _containerMove = delegate { };
+        _conveyorShift = delegate { };
         ConveyorBelts = new List<ConveyorModel>();
         ConveyorCycles = new List<ConveyorCycleModel>();
         ConveyorLinks = new List<ConveyorLink>();
@@ -83,25 +83,25 @@ public partial class BoardModel : MatchFinderBoardContext
         _hintOverrideDelayTween = -1;
         _betweenHintsTween = -1;
         _hintInProgressTween = -1;
-        _hintDisabledEvent = delegate { };
+        _hintStateChangeEvent = delegate { };
 
-        _onSpawnLoots = delegate { };
+        _spawnLoots = delegate { };
 
         GoldCollectedEvent = new LANVANIAEvent();
 
         AllowTickCoverCannons = true;
 
-        _hatchSpreaderEvent = delegate { };
-        _moveSpreaderEvent = delegate { };
+        _obstacleSpreaderHatch = delegate { };
+        _obstacleSpreaderMove = delegate { };
 
-        _adjacentBuilderEvent = delegate { };
+        _adjacentBuildEvent = delegate { };
 
         ObstacleCarrierPath = new List<Vector2Int>();
 
         _popsicles = new List<PopsicleModel>();
-        _collectPopsicleEvent = delegate { };
+        _collectPopsicle = delegate { };
 
-        _fireRocketEvent = delegate { };
+        _breakRocketEvent = delegate { };
         LockedDestinations = new List<TileModel>();
         _rocketsToFire = new List<RocketAndDelay>();
 
@@ -136,11 +136,11 @@ public partial class BoardModel : MatchFinderBoardContext
         _balanceDoneEvent = delegate { };
         _shuffleBoardEvent = delegate { };
         _hintSwapEvent = delegate { };
-        _boardStateEvent = delegate { };
+        _boardStateChangeEvent = delegate { };
         _swapEvent = delegate { };
-        _swapResultEvent = delegate { };
-        _spawnBlockFromMatchEvent = delegate { };
-        _destroyLargeBlockEvent = delegate { };
+        _invalidSwapEvent = delegate { };
+        _spawnBlockEvent = delegate { };
+        _destroyLargeBlock = delegate { };
         _trophyMoveEvent = delegate { };
 
 
@@ -243,7 +243,7 @@ public partial class BoardModel : MatchFinderBoardContext
         _blockBreakEvent(bm.MyTileModel, bm, ignoreEffect, delay);
 
         ServiceManager.SocialEventsManager.Collect(bm.ToString());
-        ServiceManager.Achievement.Stats.IncrementBrokenPieceStat(bm.TypeString, bm.ColorString);
+        ServiceManager.Achievement.Stats.IncrementBrokenPieceStat(bm.TypeString, bm.ColorString, 1);
 
         // Check if block is the current balance goal and update the progress bar appropriately.
         if (_activeWeightBalance != null)
@@ -262,7 +262,7 @@ public partial class BoardModel : MatchFinderBoardContext
 
                 if (increaseCredit)
                 {
-                    float newBalance = _activeWeightBalance.UpdateProgress(blockWeighted);
+                    float newBalance = _activeWeightBalance.UpdateProgress(blockWeighted, true);
                     broadcastProgress(newBalance);
                 }
             }
@@ -390,7 +390,7 @@ public partial class BoardModel : MatchFinderBoardContext
                         mixType.BreakAsButterflyCombo(destination, this, mixBlockDelay);
                     }
 
-                    _fireRocketEvent(tileModel, destination, rocketType, initialDelay);
+                    _breakRocketEvent(tileModel, destination, rocketType, initialDelay);
                 }
                 else
                 {
@@ -852,7 +852,7 @@ public partial class BoardModel : MatchFinderBoardContext
                     float positionReachedDelay = blockBreakStart + tendrilExistAnim + tendrilRetractAnim + (amuletBlocksToBreak.Count * tendrilDelay);
                     delayResult = delayResult + positionReachedDelay;
                                         
-                    List<RainbowBlockBreakData> breakData = BreakRainbowBlocks(amuletBlocksToBreak, targetBlockType, null, positionReachedDelay, blockBreakStart, swapByStartTime:true);
+                    List<RainbowBlockBreakData> breakData = BreakRainbowBlocks(amuletBlocksToBreak, targetBlockType, null, positionReachedDelay, blockBreakStart, miniAmulet:true);
 
                     MiniAmuletActivateEvent.Invoke(tileModel, breakData, delay);
                     

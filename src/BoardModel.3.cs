@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using RalraVio;
 using System.Linq;
 
 public partial class BoardModel : MatchFinderBoardContext
@@ -619,7 +618,7 @@ public partial class BoardModel : MatchFinderBoardContext
 				if (type==BoosterType.CROSS)
 				{
 					BreakBoosterCross(t, null);
-					ReduceMatches();
+					ReduceMatches(null);
 				}
 				else if (type==BoosterType.RAINBOW)
 				{
@@ -646,7 +645,7 @@ public partial class BoardModel : MatchFinderBoardContext
 							// rainbow has finished.
 							detonateExplodeQueue(rainbowStart);
 						}
-						ReduceMatches();
+						ReduceMatches(null);
 					}
 				}
 				else if (type==BoosterType.CLEAR_SINGLE_BLOCK)
@@ -670,7 +669,7 @@ public partial class BoardModel : MatchFinderBoardContext
 						bool force = false;
 						BlockModel sourceBreaker = new BlockModel();
 						BreakBlock(x, y, breakDelay, force, false, null, null, sourceBreaker);
-						ReduceMatches();
+						ReduceMatches(null);
 					});
 				}
 			}

@@ -60,8 +60,8 @@ public partial class BoardModel : MatchFinderBoardContext
             {
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 BreakDoubleRainbow( tm1, tm2, GameConfig.instance.Board.DoubleRainbowExplodeDelay + GameConfig.instance.Board.DoubleRainbowBreakDelay, GameConfig.instance.Board.DoubleRainbowCascadeMultiplier, bm1);
             }
             else if (bm1.Type == BlockTypes.RAINBOW && bm2.Type != BlockTypes.RAINBOW)
@@ -74,10 +74,10 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 // The non-rainbow tile is passed first and the rainbow tile second.
                 SpecialComboFusionEvent.Invoke( tm2, tm1, 0);
-                bm2.Break( animationDelay, delay:true );
+                bm2.Break( animationDelay, true );
                 
                 delay = BreakRainbow( tm2, bm2, bm1, animationDelay );
-                bm1.Break( animationDelay + delay, delay:true );
+                bm1.Break( animationDelay + delay, true );
             }
             else
             {
@@ -86,10 +86,10 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 SpecialComboFusionEvent.Invoke( tm1, tm2, 0);
-                bm1.Break( animationDelay, delay:true );
+                bm1.Break( animationDelay, true );
                 
                 delay = BreakRainbow( tm1, bm1, bm2, animationDelay );
-                bm2.Break( animationDelay + delay, delay:true );
+                bm2.Break( animationDelay + delay, true );
             }
         }
         else // no rainbow here
@@ -102,8 +102,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 
                 float breakDelay = GameConfig.instance.Board.LineLineMatchBreakDelay;
                 float cascadeDelay = GameConfig.instance.Board.LineLineMatchCascadeDelay;
@@ -115,8 +115,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 
                 float breakDelay = GameConfig.instance.Board.LineXMatchBreakDelay;
                 BreakAsterisk(tm1, secondaryColors, breakDelay, bm1);
@@ -127,8 +127,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 
                 float explodeDelay = GameConfig.instance.Board.LineBombMatchExplosionDelay;
                 // The actual break comes after the delay plus the explosion duration. For example,
@@ -142,8 +142,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 
                 float breakDelay = GameConfig.instance.Board.XXMatchBreakDelay;
                 BreakAsterisk(tm1, secondaryColors, breakDelay, bm1);
@@ -154,8 +154,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 
                 float explodeDelay = GameConfig.instance.Board.LineBombMatchExplosionDelay;
                 float actualBreakDelay = GameConfig.instance.Board.LineBombMatchExplosionDuration + GameConfig.instance.Board.LineBombMatchExplosionDelay;
@@ -167,8 +167,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 ClearAdjacentBlocks( tm1.X, tm1.Y, null, color1, animationDelay );
                 ClearAdjacentBlocks( tm2.X, tm2.Y, null, color2, animationDelay );
                 
-                BreakBlock( tm1.X, tm1.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, 0, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, 0, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, 0, true, true, null, secondaryColors, null);
                 
                 float breakDelay = GameConfig.instance.Board.BombBombMatchFirstDelay;
                 float cascadeMultiplier = GameConfig.instance.Board.BombBombMatchCascadeMultiplier;
@@ -183,8 +183,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 
                 // Both tiles break after the fusion move plus the settle time.
                 animationDelay += GameConfig.instance.Board.BlockFusionSettleDuration;
-                BreakBlock( tm1.X, tm1.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, animationDelay, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, animationDelay, true, true, null, secondaryColors, null);
                 
                 
                 // The first and last arguments are the tile and block of the piece that is not the
@@ -206,8 +206,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 SpecialComboFusionEvent.Invoke( tm1, tm2, 0);
                 
                 animationDelay += GameConfig.instance.Board.BlockFusionSettleDuration;
-                BreakBlock( tm1.X, tm1.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, animationDelay, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, animationDelay, true, true, null, secondaryColors, null);
                 
                 
                 if (bm1.Type == BlockTypes.ROCKET)
@@ -227,8 +227,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 SpecialComboFusionEvent.Invoke( tm1, tm2, 0);
                 
                 animationDelay += GameConfig.instance.Board.BlockFusionSettleDuration;
-                BreakBlock( tm1.X, tm1.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, animationDelay, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, animationDelay, true, true, null, secondaryColors, null);
                 
                 
                 if (bm1.Type == BlockTypes.ROCKET)
@@ -248,8 +248,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 SpecialComboFusionEvent.Invoke( tm1, tm2, 0);
                 // Here both tiles break at the end of the fusion move. The settle time is added
                 // afterwards, so it delays only the rocket.
-                BreakBlock( tm1.X, tm1.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, animationDelay, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, animationDelay, true, true, null, secondaryColors, null);
                 
                 animationDelay += GameConfig.instance.Board.BlockFusionSettleDuration;
                 if (bm1.Type == BlockTypes.ROCKET)
@@ -269,8 +269,8 @@ public partial class BoardModel : MatchFinderBoardContext
                 SpecialComboFusionEvent.Invoke( tm1, tm2, 0);
                 
                 animationDelay += GameConfig.instance.Board.BlockFusionSettleDuration;
-                BreakBlock( tm1.X, tm1.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
-                BreakBlock( tm2.X, tm2.Y, animationDelay, delay: true, first: true, colourOverride:null, secondaryColors, null);
+                BreakBlock( tm1.X, tm1.Y, animationDelay, true, true, null, secondaryColors, null);
+                BreakBlock( tm2.X, tm2.Y, animationDelay, true, true, null, secondaryColors, null);
                 
                 // Two rockets give a single BreakRocket call from tm1, with no partner block and
                 // the final flag set.
@@ -356,7 +356,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 if ( BoardUtil.InGameView != null )
                 {
                     TopState = TopBoardState.GAMEOVER;
-                    _onCompShuffle.Invoke( null );
+                    _shuffleBoardEvent.Invoke( null );
                 }
             }
         }
@@ -365,7 +365,7 @@ public partial class BoardModel : MatchFinderBoardContext
         {
             // After a successful shuffle the board stays SHIFTING for 1 second before it accepts
             // moves again.
-            _onCompShuffle.Invoke( shuffleSlots );
+            _shuffleBoardEvent.Invoke( shuffleSlots );
             
             MyState = BoardState.SHIFTING;
             LeanTween.delayedCall( BoardUtil.BoardRoot, 1f, delegate ()
@@ -649,7 +649,6 @@ public partial class BoardModel : MatchFinderBoardContext
     
         // COMPANION STUFF
 
-    public delegate void AdvanceCompanionHandler();
     /// <summary>
     /// To unsubscribe, pass the same delegate instance that was registered, or the handler stays
     /// attached.
@@ -665,7 +664,6 @@ public partial class BoardModel : MatchFinderBoardContext
         _advanceCompanion -= handler;
     }
     
-    public delegate void AdvanceRivalHandler();
     private event AdvanceRivalHandler _advanceRival;
     public void RegisterForAdvanceRivalEvent( AdvanceRivalHandler handler )
     {
@@ -678,7 +676,6 @@ public partial class BoardModel : MatchFinderBoardContext
     }
     
     
-    public delegate void CompanionAnimationHandler();
     private event CompanionAnimationHandler _companionAnimation;
     public void RegisterForCompanionPlayAnimation( CompanionAnimationHandler handler )
     {
@@ -690,7 +687,6 @@ public partial class BoardModel : MatchFinderBoardContext
         _companionAnimation -= handler;
     }
     
-    public delegate void RivalAnimationHandler();
     private event RivalAnimationHandler _rivalAnimation;
     public void RegisterForRivalPlayAnimation( RivalAnimationHandler handler )
     {

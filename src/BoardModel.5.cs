@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using JsonIgnoreAttribute = LitJson.JsonIgnoreAttribute;
-using SimpleJSON;
 using System.Xml.Linq;
 using System.Diagnostics;
 
@@ -103,7 +102,7 @@ public partial class BoardModel : MatchFinderBoardContext
             if (ExtraMoveCount == 0)
             {
                 IsInExtraMovesMode = false;
-                RivalStepAddedEvent();
+                RivalStepAddedEvent.Invoke();
             }
         }
 
@@ -115,7 +114,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 // the index is 1, so this swap grants 0 steps.
                 int indexInPattern = SwapsMade % RivalStepPattern.Length;
                 RivalStepsLeft += RivalStepPattern[indexInPattern];
-                RivalStepAddedEvent();
+                RivalStepAddedEvent.Invoke();
             }
 
             // SwapsMade advances only outside extra-moves mode, so extra-move swaps never move the
@@ -124,7 +123,7 @@ public partial class BoardModel : MatchFinderBoardContext
         }
 
         int swapsUntilRivalMove = GetSwapsUntilRivalMove();
-        RivalSwapsUntilMoveChangedEvent(ExtraMoveCount, swapsUntilRivalMove);
+        RivalSwapsUntilMoveChangedEvent.Invoke(ExtraMoveCount, swapsUntilRivalMove);
     }
 
     //This function calculates the amount of steps left for the Rival to achieve its goal.
@@ -177,7 +176,7 @@ public partial class BoardModel : MatchFinderBoardContext
     {
         if (CompanionModeActive)
         {
-            CompanionAnimShouldPlayEvent(animName);
+            _companionAnimation(animName);
         }
     }
 
@@ -185,7 +184,7 @@ public partial class BoardModel : MatchFinderBoardContext
     {
         if (RivalModeActive)
         {
-            RivalAnimShouldPlayEvent(animName);
+            _rivalAnimation(animName);
         }
     }
 
@@ -228,7 +227,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 {
                     // Escaping a pitfall costs one step without moving. The rival still gets its
                     // turn in this same tick.
-                    PitfallEvent(false);
+                    PitfallEvent.Invoke(false);
                     StepsLeft--;
                     if (StepsLeft > 0)
                     {
@@ -243,7 +242,7 @@ public partial class BoardModel : MatchFinderBoardContext
                     // step, so any steps still left are not walked in this run.
                     StepsLeft--;
                     //Invokes this action.
-                    CompanionStepEvent(CurrentPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, 0, true);
+                    _advanceCompanion(CurrentPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, 0, true);
 
                     //If the next tile's block breaks from a race character, break it.
                     if (nextTile.HasBlockBreaksFromRaceChar())
@@ -293,7 +292,7 @@ public partial class BoardModel : MatchFinderBoardContext
                         {
                             //The companion goal is complete.
                             CompanionGoalComplete = true;
-                            CompanionGoalCompleteEvent(false);
+                            _trophyMoveEvent(false);
                         }
                     }
                     //If the companionSteps aren't 0...
@@ -304,7 +303,7 @@ public partial class BoardModel : MatchFinderBoardContext
                     }
 
                     //Invoke this action.
-                    CompanionStepEvent(CurrentPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, StepsLeft, false);
+                    _advanceCompanion(CurrentPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, StepsLeft, false);
                 }
             }
         }
@@ -334,7 +333,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 {
                     //The rival loses its remaining steps and bumps into the blocker.
                     RivalStepsLeft = 0;
-                    RivalStepEvent(CurrentRivalPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, 0, true);
+                    _advanceRival(CurrentRivalPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, 0, true);
 
                     //Breaks the next block if it breaks from a race character.
                     if (nextTile.HasBlockBreaksFromRaceChar())
@@ -348,7 +347,7 @@ public partial class BoardModel : MatchFinderBoardContext
                     //The Rival steps without the incrementing of the RivalIndex. As well as targets the Rival path.
                     RivalStepsLeft = 0;
                     RivalExitReached = true;
-                    RivalStepEvent(CurrentRivalPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, 0, true);
+                    _advanceRival(CurrentRivalPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, 0, true);
                 }
                 else
                 {
@@ -382,7 +381,7 @@ public partial class BoardModel : MatchFinderBoardContext
                         shouldStepAgain = true;
                     }
 
-                    RivalStepEvent(CurrentRivalPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, RivalStepsLeft, false);
+                    _advanceRival(CurrentRivalPathForFocalPoint, curTile.X, curTile.Y, nextTile.X, nextTile.Y, RivalStepsLeft, false);
                 }
             }
         }
@@ -417,7 +416,7 @@ public partial class BoardModel : MatchFinderBoardContext
             if (tileModel != null && tileModel.MyPitFall != null && tileModel.MyPitFall.MyState == PitfallModel.PitState.TRAPPED)
             {
                 //If they are in a pitfall, the pitfall state is open and they will get stuck.
-                PitfallEvent(true);
+                PitfallEvent.Invoke(true);
                 tileModel.MyPitFall.MyState = PitfallModel.PitState.OPEN;
                 _stuckInPitfall = true;
             }
@@ -439,8 +438,8 @@ public partial class BoardModel : MatchFinderBoardContext
 
                 //Notifies that the rival reached its goal, then steps the rival from its
                 //current tile onto the next one with no steps left.
-                CompanionGoalCompleteEvent(true);
-                RivalStepEvent(CurrentRivalPathForFocalPoint, country3.X, country3.Y, country4.X, country4.Y, 0, false);
+                _trophyMoveEvent(true);
+                _advanceRival(CurrentRivalPathForFocalPoint, country3.X, country3.Y, country4.X, country4.Y, 0, false);
             }
         }
     }
@@ -587,7 +586,7 @@ public partial class BoardModel : MatchFinderBoardContext
     private void notifySwapsUntilMoveChanged() //This invokes when the SetRivalMovePattern() void function is called.
     {
         int swapsUntilRivalMove = GetSwapsUntilRivalMove();
-        RivalSwapsUntilMoveChangedEvent(ExtraMoveCount, swapsUntilRivalMove);
+        RivalSwapsUntilMoveChangedEvent.Invoke(ExtraMoveCount, swapsUntilRivalMove);
     }
 
     //Handles events that are relating to boards that move in and out of place according to their
@@ -693,7 +692,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 // addBlock will layer vine on top without removing stationary blocks
                 targetTile.AddBlock (newVine, false, false);
                 _vinesOnBoard.Add (newVine);
-                VineSpreadEvent (targetTile);
+                VineSpreadEvent.Invoke(targetTile);
             }
         }
         return vinesSpread;

@@ -249,7 +249,7 @@ public partial class BoardModel : MatchFinderBoardContext
         {
             SoundManager.PlaySFX("match_hint");
 
-            _spawnCharacter(_activeHints[_activeHintIndex]);
+            _hintSwapEvent(_activeHints[_activeHintIndex]);
 
             _hintInProgressTween = LeanTween.delayedCall(BoardUtil.BoardRoot, 3f, ()=> {
                 CurrentHintState = HintState.BETWEEN_HINTS;
@@ -625,7 +625,7 @@ public partial class BoardModel : MatchFinderBoardContext
                     BoardUtil.InGameModel.MyScoreModel.AddPoints(4000);
                 }
 
-                GoldCollectedEvent();
+                GoldCollectedEvent.Invoke();
 
 				ServiceManager.SocialEventsManager.Collect("egg");
             }

@@ -539,7 +539,7 @@ public partial class BoardModel:  MatchFinderBoardContext
 
 	public void AddMoveForInfinitePathGoal()
 	{
-		TriggergreenPuzzlePieceChanged(1);
+		_addMovesEvent(1);
 
 		TileModel companionPathEndTile = null;
 		//retrieve the last tile on the companion path
@@ -547,7 +547,7 @@ public partial class BoardModel:  MatchFinderBoardContext
 			// The end tile of the companion path is its last entry.
 			int lastPath = CompanionPath.Count - 1;
 			companionPathEndTile = GetTile (CompanionPath [lastPath].x, CompanionPath [lastPath].y);
-			PlusMovesBreakEvent (companionPathEndTile, 0f, 1);
+			PlusMovesBreakEvent.Invoke(companionPathEndTile, 0f, 1);
 		}
 
 

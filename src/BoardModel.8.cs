@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using UA.Common.ExTween;
-using DALTETEC.Core;
 
 public partial class BoardModel : MatchFinderBoardContext
 {
@@ -581,7 +579,7 @@ public partial class BoardModel : MatchFinderBoardContext
         }
 
         // Do this even if delay is 0, be consistent.
-        OnRemoveLargeObstacle(obstacle, delay);
+        _destroyLargeBlock(obstacle, delay);
     }
 
     public bool IsValidSwap(int x1, int y1, int x2, int y2)
@@ -703,7 +701,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 {
                     NotifyRivalOfSwap();
 
-                    onSwapComplete.Invoke(x1, y1, x2, y2);
+                    _swapEvent.Invoke(x1, y1, x2, y2);
 
                     IncrementMovesSinceLastCollected();
 
@@ -734,7 +732,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 {
                     // The blocks stay swapped, but no reduce is scheduled, the state does not
                     // change and the result stays false.
-                    onSwapComplete.Invoke(x1, y1, x2, y2); // Just to bypass, even if it is not valid
+                    _swapEvent.Invoke(x1, y1, x2, y2); // Just to bypass, even if it is not valid
                     IncrementMovesSinceLastCollected();
                 }
                 else
@@ -742,7 +740,7 @@ public partial class BoardModel : MatchFinderBoardContext
                     tile2.SetSwappableBlock(block1);
                     tile1.SetSwappableBlock(block2);
 
-                    onInvalidSwap.Invoke(x1, y1, x2, y2);
+                    _invalidSwapEvent.Invoke(x1, y1, x2, y2);
 
                     // The state stays SWAPPING until InvalidSwapDone sets AWAITING_MOVE after this
                     // delay.
@@ -828,7 +826,7 @@ public partial class BoardModel : MatchFinderBoardContext
             // active range. The event lets the view create the block.
             TileModel tile = GetActiveTile(bm.X, bm.Y);
             tile.AddBlock(bm);
-            onCreateTileBlock.Invoke(bm);
+            _spawnBlockEvent.Invoke(bm);
         }
     }
 
@@ -890,7 +888,7 @@ public partial class BoardModel : MatchFinderBoardContext
             for (int m = 0; m < matches.Count; m++)
             {
                 ServiceManager.Analytics.ComboMatch(matches[m]);
-                onSingleMatchComplete.Invoke(matches[m]);
+                _matchComboEvent.Invoke(matches[m]);
 
                 if (matches[m].type != MatchCombo.MatchTypes.DROPDOWN)
                 {
@@ -916,15 +914,15 @@ public partial class BoardModel : MatchFinderBoardContext
                         matches[m].type == MatchCombo.MatchTypes.MATCH_T)
                     {
                         SoundManager.PlaySFX("button_press");
-                        onTimedModeBonusMovesEarned.Invoke(2);
-                        PlusMovesBreakEvent(matches[m].matchPiece.MyTileModel, 0.0f, 2);
+                        _addMovesEvent.Invoke(2);
+                        PlusMovesBreakEvent.Invoke(matches[m].matchPiece.MyTileModel, 0.0f, 2);
                     }
                     else if (matches[m].type == MatchCombo.MatchTypes.MATCH_4_COLUMN ||
                                 matches[m].type == MatchCombo.MatchTypes.MATCH_4_ROW)
                     {
                         SoundManager.PlaySFX("button_press");
-                        onTimedModeBonusMovesEarned.Invoke(1);
-                        PlusMovesBreakEvent(matches[m].matchPiece.MyTileModel, 0.0f, 1);
+                        _addMovesEvent.Invoke(1);
+                        PlusMovesBreakEvent.Invoke(matches[m].matchPiece.MyTileModel, 0.0f, 1);
                     }
                 }
 
@@ -1339,9 +1337,9 @@ public partial class BoardModel : MatchFinderBoardContext
 
         // If a post-swap handler is set, it owns completion. Otherwise balancing finishes here and
         // every spawner's moves-since-collect counter is reset.
-        if (onPostSwapComplete != null)
+        if (_animateBlocksFallingEvent != null)
         {
-            onPostSwapComplete();
+            _animateBlocksFallingEvent();
         }
         else
         {

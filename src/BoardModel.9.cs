@@ -17,7 +17,7 @@ public partial class BoardModel : MatchFinderBoardContext
         if (MatchExists() || ExplodeQueue.Count > 0)
         {
             // we have a match
-            ReduceMatches();
+            ReduceMatches(null);
         }
         else
         {
@@ -34,7 +34,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 bool warped = TriggerGatewayWarps();
                 if (warped)
                 {
-                    LeanTween.delayedCall(BoardUtil.BoardRoot, maxDelay, () => ReduceMatches());
+                    LeanTween.delayedCall(BoardUtil.BoardRoot, maxDelay, () => ReduceMatches(null));
                 }
                 else
                 {
@@ -55,12 +55,12 @@ public partial class BoardModel : MatchFinderBoardContext
                     else if (largeAmuletActions())
                     {
                         NeedPostSwapActions = false;
-                        ReduceMatches();
+                        ReduceMatches(null);
                     }
                     else if (MiniAmuletAction())
                     {
                         NeedPostSwapActions = false;
-                        ReduceMatches();
+                        ReduceMatches(null);
                     }
                     else if (SpreadLootFromGenerators())
                     {
@@ -89,9 +89,9 @@ public partial class BoardModel : MatchFinderBoardContext
 
         // The cascade count is passed on before it is reset to zero, so these two lines must stay
         // in this order.
-        cir(CascadeCounter);
+        _cascadeFinishedEvent(CascadeCounter);
         CascadeCounter = 0;
-        cis();
+        _balanceDoneEvent();
 
         // Turn the auto device orientation back on
         if (DeviceManager.instance != null)
@@ -138,7 +138,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 coverCannonsAction();
                 break;
             default:
-                ReduceMatches();
+                ReduceMatches(null);
                 break;
         }
     }

@@ -6,5 +6,8 @@ public enum BoosterType
 	ROCKET,
 	CROSS,
 	RAINBOW,
-	NONE
+	NONE,
+	// The single block booster, named by other pieces
+	CLEAR_SINGLE_BLOCK = ROCKET,
+	HAMMER = ROCKET
 }

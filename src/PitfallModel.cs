@@ -7,7 +7,8 @@ public class PitfallModel
 	{
 		TRAP_SET=0,
 		OPEN,
-		CLOSED
+		CLOSED,
+		TRAPPED = TRAP_SET
 	}
 
 	public readonly LANVANIAEvent<PitState> PitStateChanged = new LANVANIAEvent<PitState>();
