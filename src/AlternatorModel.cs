@@ -9,6 +9,7 @@ using UnityEngine;
 [Serializable]
 abstract public class AlternatorModel : BlockModel
 {
+    public const string JSON_BLOCK_NAME = "name";
     public const string JSON_INITIAL_STATE = "i_s";
     public enum AlternateTrigger
     {
@@ -28,6 +29,8 @@ abstract public class AlternatorModel : BlockModel
     
     protected AlternatorState _currentState;
     protected AlternatorState _initialState;
+    protected LootType _lootable;
+    protected int _lootCount;
     
     public AlternatorModel()
     {
@@ -63,6 +66,12 @@ abstract public class AlternatorModel : BlockModel
             _active = value;
             CurrentState = InitialState;
         }
+    }
+
+    public LootType Lootable
+    {
+        get { return _lootable; }
+        set { _lootable = value; }
     }
 
     public virtual AlternateTrigger SCTrigger

@@ -427,6 +427,23 @@ public partial class BoardModel : MatchFinderBoardContext
     }
 
     #endregion
+
+    #region Alternators
+    public List<AlternatorModel> ActiveAlternators;
+
+    /// <summary>
+    /// Switches the alternator on; it stays listed until it breaks.
+    /// </summary>
+    public void ActivateAlternator(AlternatorModel alternator)
+    {
+        if (ActiveAlternators == null) ActiveAlternators = new List<AlternatorModel>();
+        if (!ActiveAlternators.Contains(alternator))
+        {
+            ActiveAlternators.Add(alternator);
+            alternator.Active = true;
+        }
+    }
+    #endregion
     public struct PregameActionData
     {
         public IPregameStrategy action;

@@ -34,6 +34,8 @@ public abstract class LargeObstacleModel : LayeredBlockModel {
     int _bubbleCounter = 0;
 
     protected List<Vector2Int> _locations;
+    protected LootType _lootable;
+    protected int _lootCount;
 
     public LargeObstacleModel() : base() {
         Color = BlockColors.NONE;
@@ -65,6 +67,10 @@ public abstract class LargeObstacleModel : LayeredBlockModel {
             _direction = value;
             InitLocations();
         }
+    }
+    public LootType Lootable {
+        get { return _lootable; }
+        set { _lootable = value; }
     }
     public List<Vector2Int> Locations { 
         get { return _locations; } 
