@@ -1,4 +1,3 @@
-using Match3.Data.Model;
 using UnityEngine;
 
 namespace Match3
