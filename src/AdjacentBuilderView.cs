@@ -1,4 +1,5 @@
 using UnityEngine;
+using Match3;
 
 /// <summary>
 /// Cloud sprites, effects and scale step from light to medium to dark as Ticks fall from 3 to 1.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Match3;
 using System.Collections;
 using System.Collections.Generic;
 using System;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Match3;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 

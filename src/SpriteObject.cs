@@ -98,7 +98,7 @@ public class SpriteObject : PoolObject
         return _childTransform;
     }
 
-    public void SetChildScale(Vector3 scale)
+    public virtual void SetChildScale(Vector3 scale)
     {
         if (_childTransform != null)
         {
@@ -155,10 +155,23 @@ public class SpriteObject : PoolObject
     /// <summary>
     /// Places the sprite's depth by its sorting order.
     /// </summary>
-    protected void sortSpriteZDepth(SpriteRenderer sprite)
+    protected static void sortSpriteZDepth(SpriteRenderer sprite)
     {
         Vector3 position = sprite.transform.localPosition;
         position.z = -sprite.sortingOrder * Z_PER_ORDER;
         sprite.transform.localPosition = position;
+    }
+
+    /// <summary>
+    /// Puts an effect just in front of the piece's sprite.
+    /// </summary>
+    protected void SortEffectZDepth(GameObject effect)
+    {
+        if (_childSprite != null)
+        {
+            Vector3 position = effect.transform.localPosition;
+            position.z = _childSprite.transform.localPosition.z - Z_PER_ORDER;
+            effect.transform.localPosition = position;
+        }
     }
 }

@@ -1,5 +1,3 @@
-using Match3.Data.Model;
-using Match3.Debugging;
 using UnityEngine;
 
 namespace Match3
