@@ -93,7 +93,7 @@ public class AdjacentBuilderModel : ObstacleCarrierModel {
                             tiles[i].AddBlock(adjBlock, false, false);
 							
 							if(_activeWeightBalance != null)
-                            	progress = _activeWeightBalance.UpdateProgress(adjBlock);
+                            	progress = _activeWeightBalance.UpdateProgress(adjBlock, false);
                         } else // it is, so just increment it's level instead of adding a new block
                         {
                             model.AddLayer(GameConfig.instance.Board.AdjacentBuilderBuildupDuration);

@@ -774,7 +774,7 @@ public class BoardView : MonoBehaviour
                             ParticleManager.instance.CreateEffect(ParticleManager.instance.GeneratorLootImpactEffect, bv.GetChildTransform().position);
 
                             // Each loot arrival is reported as a received shoe.
-                            MyBoardModel.ShoeReceivedEvent();
+                            MyBoardModel.ShoeReceivedEvent.Invoke();
                         }
                         ).setEase(LeanTweenType.linear).setDelay(delay);
                 }
@@ -1053,7 +1053,7 @@ public class BoardView : MonoBehaviour
 
                                                 ParticleManager.instance.CreateEffect(ParticleManager.instance.ShoeImpactEffect, bv.GetChildTransform().position + FlyingBlockImpactEffectOffset);
                                             }
-                                            MyBoardModel.ShoeReceivedEvent();
+                                            MyBoardModel.ShoeReceivedEvent.Invoke();
                                             // The trail and block are cleaned up half a second
                                             // after impact, giving the trail time to fade after
                                             // StopEffect.
@@ -1581,7 +1581,7 @@ public class BoardView : MonoBehaviour
             LeanTween.delayedCall(gameObject, timePunching, () => {
                 // Closing the warning ends the game through CompleteGame(false, true). This branch
                 // never rearranges any block.
-                MenuManager.ShowWarning("Oops!", "You have reached the max number of shuffles", WarningController.ButtonCategories.Center, () => 
+                MenuManager.ShowWarning("Oops!", "You have reached the max number of shuffles", WarningController.ButtonCategories.Okay, () => 
                 {
                     BoardUtil.InGameView.CompleteGame(false, true);
                 });
@@ -2379,7 +2379,7 @@ public class BoardView : MonoBehaviour
                 }
                 if (tile != null && tile.HasSwappableBlock())
                 {
-                    tile.GetSwappableBlock().UpdateMaterial();
+                    tile.GetSwappableBlock().UpdateMaterial(tile.MyTileModel.HasSpreadable());
                 }
             }
         }
@@ -3828,7 +3828,7 @@ public class BoardView : MonoBehaviour
             EffectController secondaryEffect = ParticleManager.instance.CreateEffect(ParticleManager.instance.BoosterDoubleRainbowBuildUpEffect, centerPos);
             if(secondaryEffect != null)
             {
-                secondaryEffect.ForceSorting("Booster");
+                secondaryEffect.ForceSorting("Booster", false);
             }
         });
 
@@ -3842,7 +3842,7 @@ public class BoardView : MonoBehaviour
             EffectController explosionEffect = ParticleManager.instance.CreateEffect(ParticleManager.instance.BoosterDoubleRainbowExplodeEffect, centerPos);
             if (explosionEffect != null)
             {
-                explosionEffect.ForceSorting("Booster");
+                explosionEffect.ForceSorting("Booster", false);
             }
         });
     }
@@ -3960,7 +3960,7 @@ public class BoardView : MonoBehaviour
     {
         // Only special combos get creation effects. Combo sound and score text play for every
         // combo.
-        if(combo.type != MatchCombo.SpecialCombos.NONE)
+        if(combo.type != MatchCombo.MatchTypes.NONE)
         {
             foreach (BlockModel bm in combo.matches)
             {

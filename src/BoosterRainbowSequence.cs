@@ -546,7 +546,7 @@ public class BoosterRainbowSequence : BoosterSequence
             }
 
             // The cage goes one unit past the piece it holds.
-            BlockView cageBlockView = tileView.GetBlockForLayer((int)BlockModel.BlockLayer.CAGE);
+            BlockView cageBlockView = tileView.GetBlockForLayer(TileModel.CONTAINER_LAYER);
             if(cageBlockView != null)
             {
                 cageBlockView.SetSpriteSortingLayer("Booster");

@@ -1033,7 +1033,7 @@ public class InGameView : MonoBehaviour
 
 									LeanTween.delayedCall(BoardUtil.BoardRoot, HippoModeManager.HippoEmergeDelay(), () =>
 									{
-										boardModel.ReduceMatches();
+										boardModel.ReduceMatches(null);
 									});
 							 	}
 							 	else if (_boardView.HasActiveClouds())
@@ -1042,12 +1042,12 @@ public class InGameView : MonoBehaviour
 
 									LeanTween.delayedCall(BoardUtil.BoardRoot, waitTime, () =>
 									{
-										boardModel.ReduceMatches();
+										boardModel.ReduceMatches(null);
 									});
 								}
 								else
 								{
-									boardModel.ReduceMatches();
+									boardModel.ReduceMatches(null);
 								}
 							 }
 
@@ -1064,7 +1064,7 @@ public class InGameView : MonoBehaviour
 	{
 		if (BoardUtil.BoardView != null)
 		{
-			BoardUtil.BoardView.ShowBlocksAndTiles(true);
+			BoardUtil.BoardView.ShowBlocksAndTiles(true, true, 0f);
 		}
 	}
 
@@ -1072,7 +1072,7 @@ public class InGameView : MonoBehaviour
 	{
 		if (BoardUtil.BoardView != null)
 		{
-			BoardUtil.BoardView.ShowBlocksAndTiles(false);
+			BoardUtil.BoardView.ShowBlocksAndTiles(false, false, 1f);
 		}
 	}
 	#region InGameModel Callbacks

@@ -45,7 +45,7 @@ public class RowBreakerModel : BlockModel
                     new List<BlockColors>() { Color }, 0, false, breakDelay, cascadeDelay, true, this);
             }
             
-			BreakEvent(delay);
+			BreakEvent.Invoke(delay);
 		}
 		return Broken;
 	}

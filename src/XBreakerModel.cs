@@ -41,7 +41,7 @@ public class XBreakerModel : BlockModel
                 EffectDistances = MyBoardModel.BreakX(MyTileModel,
                     new List<BlockColors>() { Color }, false, breakDelay, cascadeDelay, true, this);
             }
-			BreakEvent(delay);
+			BreakEvent.Invoke(delay);
 		}
 		return Broken;
 	}
