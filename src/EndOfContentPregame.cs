@@ -112,7 +112,7 @@ public class EndOfContentPregame : MonoBehaviour {
 	public void InitPregame() {
 		_evt = EndOfContentEvent.Get();
 		if ( _evt != null ) {
-			_evt.FetchGroup();
+			_evt.FetchGroup(null);
 			_evt.LeaderboardUpdated.Register(updateLeaderboard);
 		}
 		if ( _evt != null && _evt.IsStartTimeOver() ) {
@@ -153,7 +153,7 @@ public class EndOfContentPregame : MonoBehaviour {
 	public void InitInfo() {
 		_evt = EndOfContentEvent.Get();
 		if ( _evt != null ) {
-			_evt.FetchGroup();
+			_evt.FetchGroup(null);
 			_evt.LeaderboardUpdated.Register(updateLeaderboard);
 		}
 		SpeechBubbleText.text = Localizer.Key ( "turtle_tracks_info_bubble" );

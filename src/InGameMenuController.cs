@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Match3;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 
 using UnityEngine.UI;
 

@@ -125,7 +125,7 @@ public class WinStreakBoosterSequence : BoosterSequence {
     protected override void main() {
         SoundManager.PlaySFX("parakeet_land");
         SoundManager.PlaySFX("rainbow_booster_land1");
-        CreateLandingImpactEffect(ParticleManager.instance.BoosterSingleLandEffect, _targetPosition, animationDelay: 0.5f);
+        CreateLandingImpactEffect(ParticleManager.instance.BoosterSingleLandEffect, _targetPosition);
 
         _jumpCount = 0;
         var jumpTime = PlayJumping();
@@ -311,7 +311,7 @@ public class WinStreakBoosterSequence : BoosterSequence {
                     if (stun) {
                         impactEffect = ParticleManager.instance.IceChamberStompEffect;
                     }
-                    CreateLandingImpactEffect(impactEffect, destination, animationDelay: 0.5f);
+                    CreateLandingImpactEffect(impactEffect, destination);
                     if (trailEffect != null) {
                         trailEffect.transform.SetParent(gameObject.transform);
                     }
