@@ -1,0 +1,203 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System.Collections.Generic;
+	using UnityEngine;
+	using Xunit;
+
+	/// <summary>
+	/// A shipped level played as the game plays it: the level file read into a LevelDefinition,
+	/// its board joined to an InGameModel, swaps made on the board and frames run until it settles.
+	/// </summary>
+	public class BoardTests
+	{
+		private static readonly BlockColors[] Palette = { BlockColors.RED, BlockColors.GREEN, BlockColors.ORANGE, BlockColors.PURPLE, BlockColors.YELLOW };
+
+		[Fact]
+		public void LevelLoadsFromItsFile()
+		{
+			InGameModel game = startLevel(1, 20, 12);
+			BoardModel board = game.MyBoardModel;
+
+			Assert.Equal(7, board.TileWidth);
+			Assert.Equal(7, board.TileHeight);
+			Assert.Equal(BlockColors.RED, game.MyLevelDefinition.Goals[0].Color);
+			Assert.Equal(12, game.GoalTrackers[0].MyGoal.Value);
+			Assert.Equal(20, game.MyMovesModel.MovesLeft);
+			Assert.Equal("order", game.MyLevelDefinition.GetLevelType());
+			// The "any" pieces were given colours that make no match.
+			for (int x = 0; x < 7; x++)
+			{
+				for (int y = 0; y < 7; y++)
+				{
+					Assert.NotEqual(BlockColors.NONE, board.GetSwappableBlock(x, y).Color);
+				}
+			}
+			Assert.False(board.MatchExists());
+		}
+
+		[Fact]
+		public void ValidSwapMatchesBreaksRefillsAndMovesTheGoal()
+		{
+			InGameModel game = startLevel(1, 20, 12);
+			BoardModel board = game.MyBoardModel;
+			// Row 0 reads R R O ..., and (2,1) is red: swapping it down makes three reds.
+			setColor(board, 1, 0, BlockColors.RED);
+			setColor(board, 2, 1, BlockColors.RED);
+			List<int> breaks = new List<int>();
+			board.RegisterForBlockBreakEvent((tm, bm, ignore, delay) => breaks.Add(tm.X));
+
+			Assert.True(board.Swap(2, 0, 2, 1));
+			Assert.True(EngineHost.RunUntil(() => board.MyState == BoardModel.BoardState.AWAITING_MOVE, 600));
+
+			Assert.True(breaks.Count >= 3);
+			Assert.True(game.GoalTrackers[0].Progress >= 3);
+			Assert.Equal(19, game.MyMovesModel.MovesLeft);
+			// Everything fell and the spawners filled the board again.
+			for (int x = 0; x < 7; x++)
+			{
+				for (int y = 0; y < 7; y++)
+				{
+					Assert.NotNull(board.GetSwappableBlock(x, y));
+				}
+			}
+		}
+
+		[Fact]
+		public void InvalidSwapIsRefusedAndSwapsBack()
+		{
+			InGameModel game = startLevel(1, 20, 12);
+			BoardModel board = game.MyBoardModel;
+			BlockModel left = board.GetSwappableBlock(5, 5);
+			BlockModel right = board.GetSwappableBlock(6, 5);
+			int refused = 0;
+			board.RegisterForInvalidSwapEvent((x1, y1, x2, y2) => refused++);
+
+			Assert.False(board.Swap(5, 5, 6, 5));
+			Assert.True(EngineHost.RunUntil(() => board.MyState == BoardModel.BoardState.AWAITING_MOVE, 100));
+
+			Assert.Equal(1, refused);
+			Assert.Same(left, board.GetSwappableBlock(5, 5));
+			Assert.Same(right, board.GetSwappableBlock(6, 5));
+			Assert.Equal(20, game.MyMovesModel.MovesLeft);
+		}
+
+		[Fact]
+		public void SpecialMatchMakesItsSpecialBlock()
+		{
+			InGameModel game = startLevel(1, 20, 12);
+			BoardModel board = game.MyBoardModel;
+			// Row 0 reads R R O R, and (2,1) is red: swapping it down makes four in a row.
+			setColor(board, 1, 0, BlockColors.RED);
+			setColor(board, 3, 0, BlockColors.RED);
+			setColor(board, 2, 1, BlockColors.RED);
+			List<BlockModel> made = new List<BlockModel>();
+			board.RegisterForSpawnBlockFromMatchEvent(bm => made.Add(bm));
+
+			Assert.True(board.Swap(2, 0, 2, 1));
+			Assert.True(EngineHost.RunUntil(() => board.MyState == BoardModel.BoardState.AWAITING_MOVE, 600));
+
+			Assert.NotEmpty(made);
+			Assert.Equal(BlockTypes.ROW_BREAKER, made[0].Type);
+			Assert.Equal(BlockColors.RED, made[0].Color);
+			Assert.Equal(new Vector2Int(2, 0), new Vector2Int(made[0].X, made[0].Y));
+		}
+
+		[Fact]
+		public void RunningOutOfMovesLosesTheLevel()
+		{
+			InGameModel game = startLevel(1, 1, 40);
+			BoardModel board = game.MyBoardModel;
+			setColor(board, 1, 0, BlockColors.RED);
+			setColor(board, 2, 1, BlockColors.RED);
+			bool outOfMoves = false;
+			game.MyMovesModel.OutOfMovesEvent.Register(() => outOfMoves = true);
+
+			Assert.True(board.Swap(2, 0, 2, 1));
+			Assert.True(EngineHost.RunUntil(() => outOfMoves, 600));
+
+			Assert.Equal(BoardModel.TopBoardState.GAMEOVER, board.TopState);
+			Assert.False(game.AreAllGoalsComplete());
+		}
+
+		[Fact]
+		public void MeetingTheGoalsWinsTheLevel()
+		{
+			InGameModel game = startLevel(1, 20, 3);
+			BoardModel board = game.MyBoardModel;
+			setColor(board, 1, 0, BlockColors.RED);
+			setColor(board, 2, 1, BlockColors.RED);
+			bool won = false;
+			game.GoalCompletedEvent.Register(() => won = true);
+
+			Assert.True(board.Swap(2, 0, 2, 1));
+			Assert.True(EngineHost.RunUntil(() => won, 600));
+
+			Assert.Equal(BoardModel.TopBoardState.GAMEOVER, board.TopState);
+			Assert.True(game.AreAllGoalsComplete());
+		}
+
+		/// <summary>
+		/// Reads the level file, joins its board to a new InGameModel and lets the board settle,
+		/// with the pieces recoloured to a pattern that has no match: (x + 2y) mod 5 over five
+		/// colours, so row 0 reads R G O P Y R G and row 1 O P Y R G O P.
+		/// </summary>
+		private static InGameModel startLevel(int number, int moves, int goal)
+		{
+			EngineHost.Reset();
+			addPieces();
+			LevelDefinition level = JsonLoadingUtil.LoadLevelFromJson(new ResourceLevel(LevelConfig.GetLevelName(number), false).GetJson());
+			level.Moves = moves;
+			level.Goals[0].Value = goal;
+
+			InGameModel game = new InGameModel();
+			game.InitFromBoardModel(level.BoardModel, level);
+			BoardModel board = game.MyBoardModel;
+			for (int x = 0; x < board.TileWidth; x++)
+			{
+				for (int y = 0; y < board.TileHeight; y++)
+				{
+					setColor(board, x, y, Palette[(x + 2 * y) % Palette.Length]);
+				}
+			}
+			board.StartBoard();
+			Assert.True(EngineHost.RunUntil(() => board.MyState == BoardModel.BoardState.AWAITING_MOVE, 300));
+			// One more frame, so the swapped pieces are the ones moved last.
+			EngineHost.RunFrames(1);
+			return game;
+		}
+
+		private static void setColor(BoardModel board, int x, int y, BlockColors color)
+		{
+			board.GetSwappableBlock(x, y).Color = color;
+		}
+
+		/// <summary>
+		/// The pieces the level and its matches are made of, as the board root's resource manager
+		/// holds them: a view per piece name with its model.
+		/// </summary>
+		private static void addPieces()
+		{
+			GameResourceManager resources = new GameObject("GameResourceManager").AddComponent<GameResourceManager>();
+			addPiece(resources, "any", new BlockModel());
+			addPiece(resources, "rainbow", new BlockModel(BlockColors.NONE, BlockTypes.RAINBOW));
+			foreach (BlockColors color in Palette)
+			{
+				string name = color.ToString().ToLower();
+				addPiece(resources, name, new BlockModel(color, BlockTypes.MATCH));
+				addPiece(resources, name + "_row_breaker", new RowBreakerModel { Color = color });
+				addPiece(resources, name + "_column_breaker", new ColumnBreakerModel { Color = color });
+				addPiece(resources, name + "_bomb_breaker", new BombBreakerModel { Color = color });
+				addPiece(resources, name + "_x_breaker", new XBreakerModel { Color = color });
+				addPiece(resources, name + "_rocket", new RocketBreakerModel { Color = color });
+			}
+		}
+
+		private static void addPiece(GameResourceManager resources, string name, BlockModel model)
+		{
+			BlockView view = new GameObject(name).AddComponent<BlockView>();
+			view.Model = model;
+			resources.BlockTable[name] = view;
+		}
+	}
+}
