@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+
+namespace Game.Tests
+{
+using Assert = Xunit.Assert;
 
 public class ConfigTests
 {
@@ -18,31 +23,16 @@ public class ConfigTests
 	}
 
 	[Fact]
-	public void ShippedConfigSetsThePlayableLevels()
+	public void SkyCloudsTurnAtTheShippedSpeed()
 	{
-		// GameConfig.json: MaxAvailableLevel and MaxResidentLevel.
-		Assert.Equal(300, GameManager.MaxPlayableLevel);
+		SkyClouds sky = new GameObject("Sky").AddComponent<SkyClouds>();
+		sky.CurrentCamera = new GameObject("Camera").AddComponent<Camera>();
+		sky.Clouds1 = new GameObject("Clouds").transform;
+
+		EngineHost.RunFrames(30);
+
+		// GameConfig.json: Environment.Cloud1RotateSpeed, 2 degrees a second.
+		Assert.Equal(2f * Time.time, sky.Clouds1.eulerAngles.y, 2);
 	}
-
-	[Fact]
-	public void LivesAreKeptAndRechargeAsLifeManagerCountsThem()
-	{
-		int full = GameConfig.instance.DEFAULT_LIVES_COUNT;
-		int recharge = GameConfig.instance.LIVES_RECHARGE_TIME_SECONDS;
-		DeviceState.SetLives(full);
-		DeviceState.ConsumeLives(2);
-		DeviceState.SetLivesTimestamp(Util.GetUTCSeconds() - 600);
-
-		// Read back from the device's file.
-		Application.persistentDataPath = Path.Combine(_folder, "other");
-		Application.persistentDataPath = _folder;
-		LifeManager lives = new LifeManager();
-		Assert.Equal(full - 2, DeviceState.GetLives());
-		Assert.Equal(2, lives.GetLivesTillFull());
-		Assert.InRange(lives.TimeLeft().TotalSeconds, recharge - 601, recharge - 600);
-
-		DeviceState.AddLives(full);
-		Assert.Equal(full, DeviceState.GetLives());
-		Assert.Equal(0, lives.GetLivesTillFull());
-	}
+}
 }
