@@ -2,30 +2,77 @@ namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
 	using System;
+	using System.Collections;
 	using System.Collections.Generic;
 	using System.IO;
 	using System.Linq;
+	using System.Linq.Expressions;
+	using System.Reflection;
 	using gs.data;
-	using LANVANIA.GameServices;
 	using UnityEngine;
 	using Xunit;
 
+	/// <summary>
+	/// Clans and chat, mail and the live events, through the game's services over the gs runtime
+	/// and its server stand-in. The game's types are reached by name, so the tests build before
+	/// the services do.
+	/// </summary>
 	public class SocialTests
 	{
 		private static bool _started;
 
-		// The game's services over the gs runtime and its server stand-in, started once as the
-		// launch does, with clans switched on.
+		// Started once as the launch does, with clans switched on. The services runtime is this
+		// class's own: another class may have left GS started over a runtime of its own.
 		public SocialTests()
 		{
 			if (!_started)
 			{
 				_started = true;
 				Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-				ServiceManager.M3AClient.InitService(null);
-				GameConfig.instance.Mode.ClansEnabled = true;
-				((M3AClient)ServiceManager.M3AClient).CheckClanFlag();
+				type("ServiceManager").GetField("_m3aClient", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				service("M3AClient").InitService(null);
+				dynamic config = call("GameConfig", "get_instance");
+				config.Mode.ClansEnabled = true;
+				service("M3AClient").CheckClanFlag();
 			}
+		}
+
+		private static Type type(string name)
+		{
+			return typeof(FSM).Assembly.GetType(name, true);
+		}
+
+		private static dynamic call(string typeName, string method, params object[] args)
+		{
+			return type(typeName).GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
+		}
+
+		private static dynamic service(string name)
+		{
+			return call("ServiceManager", "get_" + name);
+		}
+
+		private static dynamic create(string typeName, params object[] args)
+		{
+			return Activator.CreateInstance(type(typeName), args);
+		}
+
+		private static dynamic listOf(Type item)
+		{
+			return Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+		}
+
+		// A callback of type Action<T> that keeps what it is given.
+		private static dynamic keep(string typeName, List<object> into)
+		{
+			ParameterExpression p = Expression.Parameter(type(typeName));
+			return Expression.Lambda(typeof(Action<>).MakeGenericType(p.Type),
+				Expression.Call(Expression.Constant(into), typeof(List<object>).GetMethod("Add"), Expression.Convert(p, typeof(object))), p).Compile();
+		}
+
+		private static IEnumerable<dynamic> items(object list)
+		{
+			return ((IEnumerable)list).Cast<dynamic>();
 		}
 
 		private static string unique(string name)
@@ -33,118 +80,139 @@ namespace Game.Tests
 			return name + Guid.NewGuid().ToString("N").Substring(0, 8);
 		}
 
+		private static int leaves()
+		{
+			return call("PlayerState", "GetLeavesBalance");
+		}
+
 		[Fact]
 		public void ClanIsCreatedFoundAndJoinedAndItsChatKeepsAPost()
 		{
+			dynamic clans = service("ClanService");
+			string me = service("M3AClient").ClientId;
 			string name = unique("Pack");
-			string me = ServiceManager.M3AClient.ClientId;
-			ClanModel model = new ClanModel(null);
+			dynamic model = create("ClanModel", new object[] { null });
 			model.ClanName = name;
-			ClanUpdateResult created = null;
-			ServiceManager.ClanService.Create(model, r => created = r);
-			Assert.Null(created.error);
-			string clanId = ServiceManager.ClanService.MyClan.UniqueID;
-			Assert.Equal(ClanRank.Leader, ServiceManager.ClanService.MyClanPlayer.Rank);
+			List<object> results = new List<object>();
+			clans.Create(model, keep("ClanUpdateResult", results));
+			Assert.Null(((dynamic)results[0]).error);
+			string clanId = clans.MyClan.UniqueID;
+			Assert.Equal("Leader", clans.MyClanPlayer.Rank.ToString());
 
 			// Another player joins from their own device; then the player leaves, finds the clan
 			// and joins it again.
 			string friend = unique("friend");
 			GameServer.Server.Call(friend, "clan.join", Data.Obj("id", clanId));
-			ClanPlayerResult left = null;
-			ServiceManager.ClanService.Leave(r => left = r);
-			Assert.Null(left.error);
-			Assert.Null(ServiceManager.ClanService.MyClan);
+			results.Clear();
+			clans.Leave(keep("ClanPlayerResult", results));
+			Assert.Null(((dynamic)results[0]).error);
+			Assert.Null(clans.MyClan);
 
-			ClanSearchResult found = null;
-			ServiceManager.ClanService.Search(name, null, false, r => found = r);
-			ClanModel clan = Assert.Single(found.clans);
-			Assert.Equal(clanId, clan.UniqueID);
-			ClanPlayerResult joined = null;
-			ServiceManager.ClanService.Join(clan, r => joined = r);
-			Assert.Null(joined.error);
-			Assert.Equal(new[] { friend, me }.OrderBy(id => id), ServiceManager.ClanService.MyClan.ClanPlayers.Keys.OrderBy(id => id));
+			results.Clear();
+			clans.Search(name, null, false, keep("ClanSearchResult", results));
+			dynamic found = Assert.Single(items((object)((dynamic)results[0]).clans));
+			Assert.Equal(clanId, (string)found.UniqueID);
+			results.Clear();
+			clans.Join(found, keep("ClanPlayerResult", results));
+			Assert.Null(((dynamic)results[0]).error);
+			Assert.Equal(new[] { friend, me }.OrderBy(id => id), items((object)clans.MyClan.ClanPlayers.Keys).Select(id => (string)id).OrderBy(id => id));
 
 			// A post leaves with the chat's next send and comes back into the history.
-			ServiceManager.ChatService.Send("hello " + name);
-			ServiceManager.M3AClient.ChatAccess.TrySend();
-			Assert.Contains(ServiceManager.ChatService.History, m => m.Body == "hello " + name && m.SenderId == me && m.Type == ChatType.Text);
+			service("ChatService").Send("hello " + name);
+			service("M3AClient").ChatAccess.TrySend();
+			Assert.Contains(items((object)service("ChatService").History), m => m.Body == "hello " + name && m.SenderId == me && m.Type.ToString() == "Text");
 		}
 
 		[Fact]
 		public void GiftMailArrivesInTheInboxAndGivesItsItemOnce()
 		{
-			string me = ServiceManager.M3AClient.ClientId;
+			dynamic mail = service("Mail");
+			string me = service("M3AClient").ClientId;
 			string friend = unique("friend");
-			ResponseCode sent = ResponseCode.Failed;
-			ServiceManager.Mail.SendGift(new[] { new SocialFriend(friend, "Friend") }, RedeemableItem.Create("Leaves", 2), r => sent = r);
-			Assert.Equal(ResponseCode.Ok, sent);
+			dynamic to = Array.CreateInstance(type("SocialFriend"), 1);
+			to[0] = create("SocialFriend", friend, "Friend", null, false);
+			List<object> sent = new List<object>();
+			mail.SendGift(to, call("RedeemableItem", "Create", "Leaves", 2), keep("ResponseCode", sent));
+			Assert.Equal("Ok", sent[0].ToString());
 			IList<object> friendInbox = Data.Get<IList<object>>(GameServer.Server.Call(friend, "RetrieveInboxMessagesOp", null), "r.messages");
 			Assert.Equal(me, Data.Get<string>(Assert.Single(friendInbox), "fromId"));
 
-			// The friend's device sends a gift back.
-			GameServer.Server.Call(friend, "SendMessageToFriendsOp", new SendMessageToFriendsOp(new[] { me }, MailCategory.Gift, string.Empty, Data.Obj("type", "Leaves", "num", 5)).Params);
-			ServiceManager.Mail.UpdateMail(null);
-			Mail mail = Assert.Single(ServiceManager.Mail.Mailbox, m => m.FromId == friend);
-			int leaves = PlayerState.GetLeavesBalance();
-			mail.Accept();
-			mail.Accept();
-			Assert.Equal(leaves + 5, PlayerState.GetLeavesBalance());
-			ServiceManager.Mail.UpdateMail(null);
-			Assert.DoesNotContain(ServiceManager.Mail.Mailbox, m => m.FromId == friend);
+			// The friend's device sends a gift back, as the game sends one.
+			object category = Enum.Parse(type("MailCategory"), "Gift");
+			dynamic op = create("LANVANIA.GameServices.SendMessageToFriendsOp", new[] { me }, category, string.Empty, Data.Obj("type", "Leaves", "num", 5));
+			GameServer.Server.Call(friend, "SendMessageToFriendsOp", op.Params);
+			mail.UpdateMail(null);
+			dynamic gift = Assert.Single(items((object)mail.Mailbox), m => m.FromId == friend);
+			int before = leaves();
+			gift.Accept();
+			gift.Accept();
+			Assert.Equal(before + 5, leaves());
+			mail.UpdateMail(null);
+			Assert.DoesNotContain(items((object)mail.Mailbox), m => m.FromId == friend);
 		}
 
 		[Fact]
 		public void CollectionEventRunsBetweenItsTimesAndGivesATiersRewardOnce()
 		{
+			dynamic events = service("SocialEventsManager");
 			long now = Util.GetUTCSeconds();
-			string id = unique("collect");
 			// As the game config gives them: one event running, one still to come.
-			CollectionEvent running = LitJson.JsonMapper.ToObject<CollectionEvent>(string.Format(
+			Type eventType = type("CollectionEvent");
+			dynamic running = LitJson.JsonMapper.ToObject(string.Format(
 				"{{'EventId': '{0}', '_startTime': {1}, '_endTime': {2}, 'Tiers': [{{'Goal': {{'Name': 'red', 'Amount': 3}}, '_rewards': [{{'Id': 'Leaves', 'Count': 7}}]}}]}}",
-				id, now - 60, now + 3600).Replace('\'', '"'));
-			CollectionEvent later = LitJson.JsonMapper.ToObject<CollectionEvent>(string.Format(
-				"{{'EventId': 'later', '_startTime': {0}, '_endTime': {1}}}", now + 3600, now + 7200).Replace('\'', '"'));
-			GameConfig.instance.Events.Collection.Events = new List<CollectionEvent> { later, running };
-			ServiceManager.SocialEventsManager.LoadData();
-			Assert.False(later.IsActive());
-			Assert.Same(running, ServiceManager.SocialEventsManager.GetActiveEvent<CollectionEvent>());
+				unique("collect"), now - 60, now + 3600).Replace('\'', '"'), eventType);
+			dynamic later = LitJson.JsonMapper.ToObject(string.Format("{{'EventId': 'later', '_startTime': {0}, '_endTime': {1}}}", now + 3600, now + 7200).Replace('\'', '"'), eventType);
+			dynamic list = listOf(eventType);
+			list.Add(later);
+			list.Add(running);
+			call("GameConfig", "get_instance").Events.Collection.Events = list;
+			events.LoadData();
+			Func<object> active = () => type("SocialEventsManager").GetMethod("GetActiveEvent").MakeGenericMethod(eventType).Invoke(events, null);
+			Assert.False((bool)later.IsActive());
+			Assert.Same((object)running, active());
 
-			int leaves = PlayerState.GetLeavesBalance();
-			ServiceManager.SocialEventsManager.Collect("red_rocket");
-			ServiceManager.SocialEventsManager.Collect("blue");
-			ServiceManager.SocialEventsManager.CompleteLevel(true, 1, false);
-			Assert.Equal(1, running.GetActiveGoal().Progress);
+			int before = leaves();
+			events.Collect("red_rocket");
+			events.Collect("blue");
+			events.CompleteLevel(true, 1, false);
+			Assert.Equal(1, (int)running.GetActiveGoal().Progress);
 			for (int level = 2; level <= 4; level++)
 			{
-				ServiceManager.SocialEventsManager.Collect("red");
-				ServiceManager.SocialEventsManager.Collect("red");
-				ServiceManager.SocialEventsManager.CompleteLevel(true, level, false);
+				events.Collect("red");
+				events.Collect("red");
+				events.CompleteLevel(true, level, false);
 			}
-			Assert.True(running.IsComplete());
-			Assert.Equal(leaves + 7, PlayerState.GetLeavesBalance());
+			Assert.True((bool)running.IsComplete());
+			Assert.Equal(before + 7, leaves());
 
 			running.SetEndTime(now - 1);
-			Assert.Null(ServiceManager.SocialEventsManager.GetActiveEvent<CollectionEvent>());
+			Assert.Null(active());
 		}
 
 		[Fact]
 		public void CalendarGivesOneDaysRewardADay()
 		{
-			CalendarDayReward day1 = new CalendarDayReward { Name = "calendar_day_1", Rewards = { new SerializedRedeemableItem("Leaves", 1) } };
-			CalendarDayReward day2 = new CalendarDayReward { Name = "calendar_day_2", Rewards = { new SerializedRedeemableItem("Leaves", 2) } };
-			GameConfig.instance.Events.Calendar = new List<CalendarDayReward> { day1, day2 };
-			int leaves = PlayerState.GetLeavesBalance();
+			dynamic days = listOf(type("CalendarDayReward"));
+			for (int day = 1; day <= 2; day++)
+			{
+				dynamic reward = create("CalendarDayReward");
+				reward.Name = "calendar_day_" + day;
+				reward.Rewards.Add(create("SerializedRedeemableItem", "Leaves", day));
+				days.Add(reward);
+			}
+			call("GameConfig", "get_instance").Events.Calendar = days;
+			int before = leaves();
 
-			Assert.True(CalendarDayReward.CanCollect());
-			Assert.Same(day1, CalendarDayReward.Collect());
-			Assert.False(CalendarDayReward.CanCollect());
-			Assert.Null(CalendarDayReward.Collect());
-			Assert.Equal(leaves + 1, PlayerState.GetLeavesBalance());
+			Assert.True((bool)call("CalendarDayReward", "CanCollect"));
+			Assert.Same((object)days[0], (object)call("CalendarDayReward", "Collect"));
+			Assert.False((bool)call("CalendarDayReward", "CanCollect"));
+			Assert.Null((object)call("CalendarDayReward", "Collect"));
+			Assert.Equal(before + 1, leaves());
 
 			// The next day.
-			PlayerState.SetValue(CalendarDayReward.LAST_DAY_KEY, Util.GetUTCSeconds() / 86400 - 1);
-			Assert.Same(day2, CalendarDayReward.Collect());
-			Assert.Equal(leaves + 3, PlayerState.GetLeavesBalance());
+			call("PlayerState", "SetValue", "calendar_last_day", Util.GetUTCSeconds() / 86400 - 1);
+			Assert.Same((object)days[1], (object)call("CalendarDayReward", "Collect"));
+			Assert.Equal(before + 3, leaves());
 		}
 	}
 }
