@@ -198,7 +198,7 @@ public static class AdcolonyService
 
 			var outOfMovesFeatureEnabled = GameConfig.instance.Adcolony.OutOfMovesFeatureEnabled;
 			// Requires PlayTries to be zero or less.
-			var hasNotPlayerdGameBefore = PlayerState.PlayTries <= 0;
+			var hasNotPlayerdGameBefore = ServiceManager.AdService.PlayTries <= 0;
 			var reachedLevelRequirement = PlayerState.MaxLevelCompleted >= GameConfig.instance.Adcolony.MovesVideoUnlockLevel;
 			var enoughGoalObjectsForLevelToBeHarder = totalGoalsCount >= GameConfig.instance.Adcolony.MovesLevelMinObjectCount;
 			// For example, with 40 goal objects and a factor of 0.25, at least 10 must remain for

@@ -485,7 +485,7 @@ public class AnimalController : MonoBehaviour
 		return result;
 	}
 
-	private void loadHat(string hatName = null)
+	public void LoadHat(string hatName = null)
 	{
 		// Null or empty becomes "hatNone", which only removes the current hat.
 		if (string.IsNullOrEmpty(hatName))

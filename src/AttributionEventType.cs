@@ -6,5 +6,8 @@ public enum AttributionEventType
 	Signup,
 	Signup_2,
 	Social,
-	Sale
+	Sale,
+	Entrance,
+	Sale_Value,
+	Tutorial_Complete
 }

@@ -287,7 +287,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 
 		// The leaf and its effects load independently of the animals. SceneLoaded can fire before
 		// they appear.
-		AssetLoader.Spawn(gameObject, "magicLeaf.prefab", delegate(GameObject go) {						// magic leaf animation scene
+		AssetLoader.Spawn<AssetLoader>(gameObject, "magicLeaf.prefab", delegate(GameObject go) {						// magic leaf animation scene
 			if(go!=null) 
 			{
 				go.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
@@ -297,7 +297,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 			}
 		});
 
-		AssetLoader.Spawn(gameObject, "magicLeafEffects.prefab", delegate(GameObject go) {				// effects for magic leaf
+		AssetLoader.Spawn<AssetLoader>(gameObject, "magicLeafEffects.prefab", delegate(GameObject go) {				// effects for magic leaf
 			if(go!=null) 
 			{
 				go.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
@@ -382,7 +382,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 					{
 						if (!string.IsNullOrEmpty(animalData.PrefabName))
 						{
-							AssetLoader.Spawn(gameObject, animalData.PrefabName, delegate(GameObject animObj)
+							AssetLoader.Spawn<AssetLoader>(gameObject, animalData.PrefabName, delegate(GameObject animObj)
 							{
 								// A destroyed Unity object compares equal to null, so spawns that
 								// finish after this controller is gone are dropped.
@@ -454,7 +454,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 				{
 					if (!string.IsNullOrEmpty(animalData.PrefabName))
 					{
-						AssetLoader.Spawn(gameObject, animalData.PrefabName,delegate(GameObject animObj)
+						AssetLoader.Spawn<AssetLoader>(gameObject, animalData.PrefabName,delegate(GameObject animObj)
 						{
 							if (animObj != null && this != null)		// check for destroyed during loading case (busted!)
 							{

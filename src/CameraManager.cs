@@ -619,6 +619,14 @@ public static class CameraManager
 		return fov;
 	}
 
+	/// <summary>
+	/// Stops or restarts drawing the world while a screen covers it; the requests nest.
+	/// </summary>
+	public static void EnableWorldRendering(bool enable)
+	{
+		CameraEffects.ShowWorld(enable);
+	}
+
 	public static Camera GetCamera()
 	{
 		return _camera;
@@ -769,14 +777,14 @@ public static class CameraManager
 		}
 	}
 
-	public static PRTransform GetAndSetStartPos()
+	public static PRTransform GetAndSetStartPos(float splineT = 0f)
 	{
 		PRTransform t = PRTransform.identity;
 
 		if (_spline != null)
 		{
-			// Side effect: the spline position is reset to 0.
-			_spline.SetSplinePosition(0);
+			// Side effect: the spline position is set to splineT, 0 by default.
+			_spline.SetSplinePosition(splineT);
 			t = _spline.Current;
 		}
 

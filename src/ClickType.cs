@@ -11,5 +11,8 @@ public enum ClickType
 	buy,
 	weibo,
 	open,
-	next
+	next,
+	cancel,
+	taskmenu,
+	unlock
 }

@@ -280,7 +280,7 @@ public class DialogSceneController : MonoBehaviour
 							switch (DialogType)
 							{
 								case "pregame":
-									ac.PregameIdle();
+									ac.PregameIntro();
 									break;
 							}
 

@@ -16,7 +16,7 @@ public class LoadingScreenController : BaseMenuController
 
 	void CheckIdle()
 	{
-		if (!ServiceManager.GameAssetService.IsBusy())
+		if (!ServiceManager.AssetManager.IsBusy())
 		{
 			if (LoadLabel != null)
 			{

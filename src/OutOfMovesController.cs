@@ -619,7 +619,7 @@ public class OutOfMovesController : MonoBehaviour
             CloseOutOfMoves();
         }
         else if(GameConfig.instance.Mode.CardsEnabled && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameMenu != null && 
-            BoardUtil.InGameView.InGameMenu.GetRandomChestReward() != CardReward.NONE)
+            BoardUtil.InGameView.InGameMenu.GetRandomChestReward() != ChestType.None)
         {
             GameObject popup = MenuManager.PushMenu("WarnChestInProgressPopup");
 

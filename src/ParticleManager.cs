@@ -1524,6 +1524,53 @@ public class ParticleManager : MonoBehaviour
 
     #endregion
 
+    #region Park and scene effects
+
+    public GameObject CreateSafariParkUnlockEffect(Vector3 position)
+    {
+        return effectObject(CreateEffect(SafariParkUnlockEffect, position));
+    }
+
+    public GameObject CreateSafariParkUpgradeCurrencyEffect(Vector3 position)
+    {
+        return effectObject(CreateEffect(SafariParkUpgradeCurrencyEffect, position));
+    }
+
+    public void CreateSafariParkRewardDismissEffect(Vector3 position)
+    {
+        CreateEffect(SafariParkRewardDismissEffect, position);
+    }
+
+    public void CreateSafariParkSignExplosionEffect(Vector3 position)
+    {
+        CreateEffect(SafariParkSignExplosionEffect, position);
+    }
+
+    /// <summary>
+    /// The dust of something landing on the park's ground.
+    /// </summary>
+    public void PlaceGroundSmokeEffect(Vector3 position)
+    {
+        CreateEffect(SafariWorldDustEffect, position);
+    }
+
+    public void PlaceBirdRevealEffect(Vector3 position)
+    {
+        CreateEffect(BirdRevealEffect, position);
+    }
+
+    public void CreatePandaWaffleLandEffect(Vector3 position)
+    {
+        CreateEffect(PandaWaffleLandEffect, position);
+    }
+
+    private static GameObject effectObject(EffectController effect)
+    {
+        return effect != null ? effect.gameObject : null;
+    }
+
+    #endregion
+
     /// <summary>
     /// This zeroes both intensities and clears both flags so the next request is accepted, and it
     /// moves _LightPos to x = -100. It does not stop running tweens, which would write the globals

@@ -6,6 +6,17 @@ public static class PiggyBankManager
 	public const string PLAYER_PIGGY_BANK_NOTED_FULL = "piggyBankFull"; //  player has been notified and is still full
 	public const string PLAYER_PIGGY_BANK_NOTED_GOLD = "piggyBankGold"; //  player has been notified and crossed gold level
 
+	/// <summary>
+	/// The bank's look by how full it is.
+	/// </summary>
+	public enum PigBankSize
+	{
+		SMALL,
+		MEDIUM,
+		LARGE,
+		FULL
+	}
+
 	private static bool _forceNotify = false;
 
 	public static int LastRedeemedAmount = 0;

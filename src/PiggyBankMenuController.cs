@@ -140,7 +140,7 @@ public class PiggyBankMenuController : BaseMenuController
 
 		if (animalData != null && !string.IsNullOrEmpty(animalData.PrefabName))
 		{
-			AssetLoader.Spawn(gameObject, animalData.PrefabName, (animObj) =>
+			AssetLoader.Spawn<AssetLoader>(gameObject, animalData.PrefabName, (animObj) =>
 			{
 				// The spawn completes later, so the menu may already be destroyed; "this != null"
 				// uses Unity's destroyed-object check.
@@ -192,7 +192,7 @@ public class PiggyBankMenuController : BaseMenuController
 			bankPrefab = "PfPiggyBank_medium.prefab";
 		}
 
-		AssetLoader.Spawn(gameObject, bankPrefab, (chestObj) =>
+		AssetLoader.Spawn<AssetLoader>(gameObject, bankPrefab, (chestObj) =>
 		{
 			if (chestObj != null && this != null && BankParent != null)
 			{

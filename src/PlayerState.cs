@@ -294,6 +294,22 @@ public static class PlayerState
 	}
 
 	/// <summary>
+	/// Start (UTC seconds) and length of the current run of rewarded lives videos: the lives ad
+	/// placement's timestamp and play count.
+	/// </summary>
+	public static long AdcolonyVideoSequenceTimestamp
+	{
+		get { return GetAdTimestamp(AdPlacement.Lives); }
+		set { SetAdTimestamp(AdPlacement.Lives, value); }
+	}
+
+	public static int AdcolonyVideoSequencePlayCount
+	{
+		get { return GetAdPlayCount(AdPlacement.Lives); }
+		set { SetAdPlayCount(AdPlacement.Lives, value); }
+	}
+
+	/// <summary>
 	/// Counts # of levels completed which will determine when to show a reminder for 
 	/// player to revisit parks within Safari Live.
 	/// </summary>
@@ -1406,6 +1422,25 @@ public static class PlayerState
 			isComplete = GetBool (stageKey);
 		}
 		return isComplete;
+	}
+
+	/// <summary>
+	/// The stage a park node has reached: how many of its stages are complete.
+	/// </summary>
+	public static int GetSafariNodeStage(string nodeId)
+	{
+		int stage = 0;
+		SafariNodeData node = null;
+		foreach (SafariData park in SafariConfig.instance.WorldList)
+		{
+			node = park.UnlockNodes.Find(n => n.UniqueID == nodeId);
+			if (node != null)
+			{
+				stage = node.Stages.FindAll(s => IsParkStepComplete(s.StageId)).Count;
+				break;
+			}
+		}
+		return stage;
 	}
 
 	/// <summary>
@@ -2908,7 +2943,7 @@ public static class PlayerState
 	public static void ForceCompleteAchievement(string id)
 	{
 		string achieveEntryKey = "quests." + id + ".state";
-		SetValue(achieveEntryKey, (int)AchievementState.Collected);
+		SetValue(achieveEntryKey, (int)AchievementState.RewardsGranted);
 	}
 
 	public static void ForceIncompleteAchievement(string id, AchievementState state = AchievementState.Available)

@@ -47,7 +47,7 @@ public class PostPiggyBankController : MonoBehaviour
 
     // Coin playback starts from pigLoaded. If the pig fails to load, the screen exits without
     // playing any coins.
-    AssetLoader.Spawn(this.gameObject, "PfBankPig.prefab", pigLoaded);  
+    AssetLoader.Spawn<AssetLoader>(this.gameObject, "PfBankPig.prefab", pigLoaded);  
     LoadBank();
 
   }
@@ -72,7 +72,7 @@ public class PostPiggyBankController : MonoBehaviour
         bankAsset = "PfPiggyBank_medium.prefab";
       }
 
-      AssetLoader.Spawn(this.gameObject, bankAsset, delegate (GameObject chestObj)
+      AssetLoader.Spawn<AssetLoader>(this.gameObject, bankAsset, delegate (GameObject chestObj)
       {
         // Spawning is asynchronous. `this != null` uses Unity's destroyed-object check, so a
         // screen that closed before the asset arrived does nothing.

@@ -69,7 +69,7 @@ public class ReplayMenuController : MonoBehaviour
             _videoPlayReward = ServiceManager.AdService.GetRandomPregameBoosterForLevel();
 
             bool gameModeRace = LevelConfig.GetLevelType(_level) == "race";
-            if (VideoRewardIcon != null && _videoPlayReward != PregameItemType.NONE)
+            if (VideoRewardIcon != null && _videoPlayReward != PregameItemType.None)
             {
                 string spriteName = PregameItemUtils.ToSpriteName(_videoPlayReward, 1, gameModeRace);
                 if (spriteName != null)
@@ -111,7 +111,7 @@ public class ReplayMenuController : MonoBehaviour
             else
             {
                 // We are going to start a turn
-                if (_didWatchVideo && _videoPlayReward != PregameItemType.NONE)
+                if (_didWatchVideo && _videoPlayReward != PregameItemType.None)
                 {
                     RedeemableItem reward = RedeemableItem.Create(_videoPlayReward.ToString(), 1);
                     PlayerState.AddGameBonus(reward, ServiceManager.Analytics.GetIdForAdSource(AdSource.PREGAME));

@@ -181,7 +181,7 @@ public class SafariChestController : MonoBehaviour
                 case ParkReward.Validation.Valid:
                     // Redeeming while the player still has lives asks first; the warning's accept
                     // runs redeemChestReward.
-                    if (_parkReward.HasHearts() && PlayerState.GetLives() > 0)
+                    if (_parkReward.HasHearts() && DeviceState.GetLives() > 0)
                     {
                         MenuManager.ShowWarning(Localizer.Key("park_reward_lives_title"), Localizer.Key("park_reward_lives_warning"), WarningController.ButtonCategories.AcceptDecline, redeemChestReward);
                     }
@@ -223,7 +223,7 @@ public class SafariChestController : MonoBehaviour
     public void OnTouchDown_NonInteractive()
     {
         // Skips the tap while the asset service is busy.
-        if (!ServiceManager.GameAssetService.IsBusy())
+        if (!ServiceManager.AssetManager.IsBusy())
         {
             OnTouchDown();
         }

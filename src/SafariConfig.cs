@@ -123,6 +123,22 @@ public class SafariData
 	public int LastLevel;
 	[JsonInclude]
 	public bool IsSpecialPark;
+	// Parks with a chest fill it as tasks are done; RewardName is its entry in GameConfig.NamedRewards.
+	[JsonInclude]
+	public bool HasChest;
+	[JsonInclude]
+	public string RewardName;
+	// Where the map's camera spline stands at this park.
+	[JsonInclude]
+	public float SplineOffset;
+
+	/// <summary>
+	/// The park opens once this level is completed.
+	/// </summary>
+	public int LevelToUnlock
+	{
+		get { return FirstLevel - 1; }
+	}
 
 	[JsonInclude]
 	public Vector3 ParkOffset = Vector3.zero;
@@ -658,6 +674,42 @@ public class SafariConfig : JamConfig
 		}
 
 		return iconName;
+	}
+
+	/// <summary>
+	/// The first node of any park whose animal is animalName, or null.
+	/// </summary>
+	public static SafariNodeData GetSafariNodeDataFromAnimal(string animalName)
+	{
+		foreach(SafariData park in instance.WorldList)
+		{
+			foreach(SafariNodeData node in park.UnlockNodes)
+			{
+				if(node.AnimalName == animalName)
+				{
+					return node;
+				}
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The scenery of the loaded park built from nodeData, or null when it isn't loaded.
+	/// </summary>
+	public static SafariSceneryController GetSceneryFromNodeData(SafariNodeData nodeData)
+	{
+		if(SafariManager._parkProps != null)
+		{
+			foreach(SafariSceneryController scenery in SafariManager._parkProps)
+			{
+				if(scenery != null && scenery.SceneryNode == nodeData)
+				{
+					return scenery;
+				}
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

@@ -4,5 +4,6 @@ public enum SafariDialogAnimalType
 	/// StageAnimal is 0 and the default.
 	/// </summary>
 	StageAnimal,
-	TutorialAnimal
+	TutorialAnimal,
+	CurrentPark
 }

@@ -4,5 +4,6 @@ public enum SafariDialogSetupType
     /// Basic is 0 and the default.
     /// </summary>
     Basic,
-    Custom
+    Custom,
+    Scenery
 }

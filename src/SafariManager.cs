@@ -255,6 +255,23 @@ public static class SafariManager
 		return (CurrentData != null && CurrentData.Name == refName);
 	}
 
+    /// <summary>
+    /// Makes the park of the player's world the current one; false when there is none.
+    /// </summary>
+    public static bool SetCurrentParkData()
+    {
+        CurrentData = SafariConfig.GetSafariDataByIndex(GameManager.GetPlayerWorldIndex());
+        return CurrentData != null;
+    }
+
+    /// <summary>
+    /// Where the map's camera spline stands at the current park.
+    /// </summary>
+    public static float GetStartSplineT()
+    {
+        return CurrentData != null ? CurrentData.SplineOffset : 0f;
+    }
+
     public static int GetCurrentWorldIndex()
     {
         return TrackManager.WorldIndex;

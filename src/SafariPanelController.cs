@@ -112,7 +112,7 @@ public class SafariPanelController : MonoBehaviour
 
 					if (pageItem.GetComponent<SafariPageItemController>() != null)
 					{
-						bool selected = SafariConfig.instance.WorldList[i].ParkName == lastPark;
+						bool selected = SafariConfig.instance.WorldList[i].Name == lastPark;
 
 						if (selected)
 						{
@@ -222,7 +222,7 @@ public class SafariPanelController : MonoBehaviour
 					if (actionMoveDist / Screen.width > _minSwipeDistXRatio &&
 						_startPos.y >= 200 &&
                         Mathf.Abs(actionMoveDistY) / Screen.height < _maxSwipeYRatio &&
-                        !ServiceManager.GameAssetService.IsBusy() &&
+                        !ServiceManager.AssetManager.IsBusy() &&
 						MainCanvas.activeInHierarchy &&
 						!TutorialManager.IsPlayingTutorial() &&
 						GameManager.State == GameState.SAFARI && 
@@ -288,7 +288,7 @@ public class SafariPanelController : MonoBehaviour
 	{
 		if (CurrencyLabel != null)
 		{
-			CurrencyLabel.text = PlayerState.GetSoftCurrency().ToString();
+			CurrencyLabel.text = PlayerState.GetLeavesBalance().ToString();
 		}
 	}
 
@@ -443,15 +443,15 @@ public class SafariPanelController : MonoBehaviour
 				LeanTween.delayedCall(gameObject, transitionOutAnimationDuration + 0.05f, () =>
 				{
 					// since camera node depends on park, map node data will be available from SafariManager
-					RenderCam.transform.position = SafariManager.GetCameraNode(entry.ParkName).pos;
-					RenderCam.transform.rotation = SafariManager.GetCameraNode(entry.ParkName).rot;
+					RenderCam.transform.position = SafariManager.GetCameraNode(entry.Name).pos;
+					RenderCam.transform.rotation = SafariManager.GetCameraNode(entry.Name).rot;
 
 					SafariManager.UnloadPark(SafariParkLoadType.SAFARI_PARK);
 
 					LoadParkData();
 
 					SafariManager.LoadPark(entry, SafariParkLoadType.SAFARI_PARK);
-					PlayerState.SetLastSafariParkLoaded(entry.ParkName);
+					PlayerState.SetLastSafariParkLoaded(entry.Name);
 
 					SoundManager.StopSFX("discover_animal");
 				});
@@ -1173,7 +1173,7 @@ public class SafariPanelController : MonoBehaviour
 					// second.
 					Vector3 controlStart = new Vector3(-400, 0, 10);
 
-					Vector3 endPoint = SafariManager.GetChestNode(_parkEntry.ParkName).pos;
+					Vector3 endPoint = SafariManager.GetChestNode(_parkEntry.Name).pos;
 
 					Vector3 controlEnd = Vector3.Lerp(controlStart, endPoint, 0.5f);
 
@@ -1184,7 +1184,7 @@ public class SafariPanelController : MonoBehaviour
 					_chestObject.Init(_parkEntry, true);
 					_chestObject.transform.localScale = Vector3.zero;
 
-					_chestObject.transform.rotation = SafariManager.GetChestNode(_parkEntry.ParkName).rot;
+					_chestObject.transform.rotation = SafariManager.GetChestNode(_parkEntry.Name).rot;
 
 					_chestObject.gameObject.SetActive(true);
 
@@ -1207,8 +1207,8 @@ public class SafariPanelController : MonoBehaviour
 					_chestObject.Init(_parkEntry);
 					_chestObject.transform.localScale = Vector3.one * _chestScale;
 
-					_chestObject.transform.position = SafariManager.GetChestNode(_parkEntry.ParkName).pos;
-                    _chestObject.transform.rotation = SafariManager.GetChestNode(_parkEntry.ParkName).rot;
+					_chestObject.transform.position = SafariManager.GetChestNode(_parkEntry.Name).pos;
+                    _chestObject.transform.rotation = SafariManager.GetChestNode(_parkEntry.Name).rot;
 
 					_chestObject.gameObject.SetActive(true);
 				}
@@ -1297,7 +1297,7 @@ public class SafariPanelController : MonoBehaviour
 	{
 		// With no soft currency, the screen offers the complete-more menu instead of the info
 		// panel. It does not do this during a transition or favouriting.
-		if (PlayerState.GetSoftCurrency() <= 0)
+		if (PlayerState.GetLeavesBalance() <= 0)
 		{
 			if (!_isTransitioning && !_isFavoriting)
 			{

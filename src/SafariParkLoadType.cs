@@ -4,5 +4,6 @@ public enum SafariParkLoadType
 	/// SAFARI_PARK is 0 and the default.
 	/// </summary>
 	SAFARI_PARK,
-	CONTENT_EVENT
+	CONTENT_EVENT,
+	DIALOG_SCENE
 }

@@ -30,6 +30,7 @@ public enum SocialReferenceType
     SafariParkSign,             // Safari park sign
     Crm,                        // Global CRM Trigger
 	Share,						// Sharing button to share score or achieving product launches
+	Reconnect,						// From the reconnect popup
 };
 
 public enum SocialShareType

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class SoftCurrencyItem : RedeemableItem
 {
-	public override string Type => ResourceType.SoftCurrency.ToString();
+	public override string Type => ResourceType.Leaves.ToString();
 
-	public override int Balance => PlayerState.GetSoftCurrency();
+	public override int Balance => PlayerState.GetLeavesBalance();
 
 	public SoftCurrencyItem(int amount)
 		: base(amount)
@@ -16,7 +16,7 @@ public class SoftCurrencyItem : RedeemableItem
 	/// </summary>
 	public override bool Redeem(bool isPurchased)
 	{
-		PlayerState.AddSoftCurrency(Amount);
+		PlayerState.AddLeaves(Amount);
 		return true;
 	}
 

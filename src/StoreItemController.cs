@@ -377,7 +377,7 @@ public class StoreItemController : MonoBehaviour
             SoundManager.PlaySFX("coins_bought");
             SoundManager.PlaySFX("sparkle");
         }
-        else if (ServiceManager.PurchaseService.IsSupressingErrorMessaging == false && result.Type == PurchaseResultType.Error)
+        else if (ServiceManager.PurchaseService.IsSupressingErrorMessaging == false && result.Type == PurchaseResultType.Failed)
         {
             // render error dialog unless supressing error messaging
             if (DeviceManager.instance == null || DeviceManager.instance.IsConnectedToNetwork == false)

@@ -81,7 +81,7 @@ public class StoryIntroMenuController : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		if (_startOutAnim && !ServiceManager.GameAssetService.IsBusy())
+		if (_startOutAnim && !ServiceManager.AssetManager.IsBusy())
 		{
 			_startOutAnim = false;
 			if (Leaves != null)

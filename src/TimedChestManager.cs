@@ -12,7 +12,7 @@ public class TimedChestManager
     /// </summary>
     public TimeSpan TimeLeft()
     {
-        long readyAt = PlayerState.GetTimedChestTimestamp() + GameConfig.instance.TimedChest.RechargeTimeSeconds;
+        long readyAt = PlayerState.GetTimedChestTimestamp() + GameConfig.instance.Gacha.TimedChest.RechargeTimeSeconds;
         long secondsLeft = readyAt - Util.GetUTCSeconds();
         if (secondsLeft <= 0 && !PlayerState.GetTimedChestReady())
         {

@@ -44,7 +44,7 @@ public static class TrackManager
             LoaderWorldGate.AddComponent<AssetLoader>();
         }
 
-        LevelNodePool = new PrefabPoolManager(poolMin: 0, poolMax: 120);
+        LevelNodePool = new PrefabPoolManager(initialSize: 0, cullSize: 120);
         MapNodes.Clear();
         Tracks.Clear();
 

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class UnlimitedLivesItem : RedeemableItem
 {
+    public const int SECONDS_IN_MINUTE = 60;
+
     public UnlimitedLivesItem(int amount) : base(amount)
     {
     }

@@ -436,7 +436,7 @@ namespace LANVANIA.GameServices
                 // RoundInfo.
                 var roundDurationSeconds = (DateTime.Now - round.StartTime).TotalSeconds;
                 // bonus time moves left
-                var displayMovesLeft = (result == RoundResultType.COMPLETE) ? round.BonusTimeMovesLeft : movesLeft;
+                var displayMovesLeft = (result == RoundResultType.win) ? round.BonusTimeMovesLeft : movesLeft;
                 var hippoInfo = round.getHeatmapInfo();
                 trackEventInternal(Event.ROUND_END, Param.ROOM_ID, levelNumber.ToString(), Param.ROUND_ID, levelRecord.Attempts, Param.ROOM_VERSION, levelVersion, Param.PREMIUM_CURRENCY, getPremiumCurrency(), Param.LEVEL_CD, getLevelCd(),
                                    Param.STARS_WON, levelRecord.Stars, Param.SCORE, score,
@@ -862,7 +862,7 @@ namespace LANVANIA.GameServices
             string credit;
             // Soft currency is reported as "coins"; any other resource type is reported by its
             // enum name.
-            if (currency == ResourceType.SoftCurrency)
+            if (currency == ResourceType.Leaves)
             {
                 credit = COINS;
             }

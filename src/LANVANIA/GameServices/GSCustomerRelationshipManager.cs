@@ -287,7 +287,7 @@ namespace LANVANIA.GameServices {
 										var item = RedeemableItem.Create(subType, amount);
 										// With a price of 0 or no price, no gems are exchanged.
 										if (price > 0) {
-											PlayerState.Exchange(CRM_POWERUP_EXCHANGE_ID, ResourceType.GEM, price, new List<RedeemableItem> { item });
+											PlayerState.Exchange(CRM_POWERUP_EXCHANGE_ID, ResourceType.HardCurrency, price, new List<RedeemableItem> { item });
 										}
 									}
 									Util.SafeInvoke(callback);
