@@ -118,7 +118,7 @@ public class AnimalHungerController : MonoBehaviour
 					
 					WorldEventManager.TriggerEvent(WorldEventType.GAME_LOOP_POPUP_OPEN);
 					
-					UnityEngine.GameObject menu = MenuManager.PushMenu("AnimalLevelTutorialArrow", overrideExisting: true);
+					UnityEngine.GameObject menu = MenuManager.PushMenu("AnimalLevelTutorialArrow", singleton: true);
 					if(menu != null)
 					{
 						menu.transform.SetParent( this.transform );

@@ -242,7 +242,7 @@ public class DialogSceneController : MonoBehaviour
 	public void LoadPlayerAnimal(PRSTransform trans)
 	{
 		string animalName = PlayerState.GetFavoriteCreature();
-		string hatName = PlayerState.GetFavoriteHat();
+		string hatName = PlayerState.GetFavoriteHat(animalName);
 		
 		// Only one player animal is spawned per controller, so later calls are skipped once
 		// _mapAnimal is set.

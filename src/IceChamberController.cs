@@ -59,11 +59,11 @@ public class IceChamberController : BoosterSequence
 		float fieldLightIntensity = GameConfig.instance.Board.LineBreakerLightIntensity;
 		float fieldLightRange = GameConfig.instance.Board.LineBreakerLightRange;
 		float fieldLightDuration = GameConfig.instance.Board.LineBreakerLightDuration;
-		ParticleManager.instance.SetUpLightFX(_targetPosition, fieldLightIntensity, fieldLightRange, fieldLightDuration);
+		ParticleManager.instance.SetUpLightFX(_targetPosition, fieldLightIntensity, fieldLightRange, fieldLightDuration, 0f);
 		float lineBreakerWarpIntensity = GameConfig.instance.Board.LineBreakerWarpIntensity;
 		float lineBreakerWarpRange = GameConfig.instance.Board.LineBreakerWarpRange;
 		float lineBreakerWarpDuration = GameConfig.instance.Board.LineBreakerWarpDuration;
-		ParticleManager.instance.SetUpWarpFX(_targetPosition, lineBreakerWarpIntensity, lineBreakerWarpRange, lineBreakerWarpDuration);
+		ParticleManager.instance.SetUpWarpFX(_targetPosition, lineBreakerWarpIntensity, lineBreakerWarpRange, lineBreakerWarpDuration, 0f);
 	}
 
 	protected override void jumpAway()

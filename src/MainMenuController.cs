@@ -100,7 +100,7 @@ public class MainMenuController : BaseMenuController
         if(_crmAttempts < MAX_CRM_ATTEMPTS)
         {
             _crmAttempts++;
-            if (ServiceManager.CRM.CheckTrigger("play_screen"))
+            if (ServiceManager.CRM.CheckTrigger("play_screen", null))
             {
                 ServiceManager.M3AClient.FireEvent(GSEvent.PLAY_SCREEN);
             }

@@ -84,7 +84,7 @@ public class OutOfMovesDialogSceneController : BaseDialogSceneController
                     rivalMat.AssignFrozenMaterial();
             }
 
-            SceneLoaded();
+            SceneLoaded.Invoke();
         });
     }
 

@@ -290,7 +290,7 @@ public class PiggyBankMenuController : BaseMenuController
 				// Shows a waiting overlay with 30 passed to it; OnPurchaseCompleted hides it for
 				// every result.
 				MenuManager.ShowWaitingMenu(30);
-				ServiceManager.PurchaseService.Purchase(_product.StoreProduct, OnPurchaseCompleted);
+				ServiceManager.PurchaseService.Purchase(_product.StoreProduct, OnPurchaseCompleted, false);
 			}
 		}
 	}

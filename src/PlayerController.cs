@@ -571,7 +571,7 @@ public class PlayerController : MonoBehaviour
             PlayerState.MaxLevelCompleted >= 1 && PlayerState.MaxLevelCompleted < GameConfig.instance.LevelToShowSafariTutorial)
         {
             var levelTransform = TrackManager.GetLevelTransform(GameConfig.instance.LevelToShowSafariTutorial);
-            MenuManager.PushMenu("NodeTutorialArrow", levelTransform.pos);
+            MenuManager.PushMenu("NodeTutorialArrow", levelTransform.pos, Quaternion.identity, 0.1f);
         }
         else
         {

@@ -1182,7 +1182,7 @@ public class PostgameMenuController : BaseMenuController
 					if (WinStreakUtils.IsRecordingWinStreak && previousRewards != null && previousRewards.Length > 0)
 					{
 						prevRewardCount = previousRewards.Length;
-						StreakCloud.Init(previousRewards);
+						StreakCloud.Init(previousRewards, null);
 					}
 
 					// "win_streak_win" is the singular key and "win_streak_wins" is used above one
@@ -1205,7 +1205,7 @@ public class PostgameMenuController : BaseMenuController
 					// is available, then record the new streak cloud to show in place of the maximum streak cloud
 					if (!isExceedMaxStreak && WinStreakUtils.IsRecordingWinStreak && newAnimals != null && newAnimals.Length > 0 && prevRewardCount < newAnimals.Length)
 					{
-						NewStreakCloud.Init(newAnimals);
+						NewStreakCloud.Init(newAnimals, null);
 						
 						if (CanvasAnimator != null)
 						{
@@ -1317,7 +1317,7 @@ public class PostgameMenuController : BaseMenuController
 
 					if (WinStreakUtils.IsRecordingWinStreak && streakReward.Length > 0)
 					{
-						StreakCloud.Init(streakReward);
+						StreakCloud.Init(streakReward, null);
 					}
 					
 					streakText = Localizer.Key("win_streak_win",  streak.ToString());

@@ -298,7 +298,7 @@ public class RainbowPowerUpBannerController : PowerUpBannerController
             {
                 if (data.gamePiece != null)
                 {
-                    data.gamePiece.SpawnGamePiece();
+                    data.gamePiece.SpawnGamePiece(0f);
                 }
             }
         }

@@ -47,7 +47,7 @@ public class RewardChestOpenController : MonoBehaviour
 			MenuManager.PopMenu("PiggyBankMenu", 0.25f);
 		}
 		// The camera stays locked until the delayed close in DismissPanel unlocks it.
-		CameraManager.Lock(lockCamera: true);
+		CameraManager.Lock(locked: true);
 		if ((bool)MainCanvas)
 		{
 			MainCanvas.worldCamera = CameraManager.GetUICamera();
@@ -332,7 +332,7 @@ public class RewardChestOpenController : MonoBehaviour
 				AnimController.Play("Outro");
 			}
 			DismissRewards();
-			CameraManager.Lock(lockCamera: false);
+			CameraManager.Lock(locked: false);
 			if (GameManager.ActionFSM != null)
 			{
 				GameManager.ActionFSM.PopState(typeof(ActionRewardChestOpen).Name);

@@ -48,7 +48,7 @@ public class SafariChestController : MonoBehaviour
                 SoundManager.PlaySFX("upgrade_appears_02");
             }
 
-            _parkReward = new ParkReward(_thisData);
+            _parkReward = new ParkReward(_thisData.RewardName);
 
             if (AnimController != null)
             {

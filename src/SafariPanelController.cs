@@ -177,7 +177,7 @@ public class SafariPanelController : MonoBehaviour
 
 		if (StatusMenu.instance != null)
 		{
-			StatusMenu.instance.ShowSafariNotice(false);
+			StatusMenu.instance.ShowSafariNotice();
 		}
 
 		// During the level 1 and 2 intro tutorials, the back button stays disabled.
@@ -1456,7 +1456,7 @@ public class SafariPanelController : MonoBehaviour
 		}	
 
 		// The hat menu opens from the render camera's current position and rotation.
-		MenuManager.PushMenu("HatSelectionMenuNew", gameObject, RenderCam.transform.position, RenderCam.transform.localRotation, 0.1f, true);
+		MenuManager.PushMenu("HatSelectionMenuNew", RenderCam.transform.position, RenderCam.transform.localRotation, 0.1f, true);
 	}
 
 	private void OnOrientationChange(bool portrait)

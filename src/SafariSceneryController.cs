@@ -512,7 +512,7 @@ public class SafariSceneryController : MonoBehaviour
 			{
 				if (ParkController.instance != null)
 				{
-					ParkController.instance.MoveCameraPosition(_propCameraLocation.pos + _parkOffset, _propCameraLocation.rot, _cameraTransitionDuration);
+					ParkController.instance.MoveCameraPosition(_propCameraLocation.pos + _parkOffset, _propCameraLocation.rot, _cameraTransitionDuration, 0f);
 				}
 				HideSignLoadAnimal();
 			}

@@ -451,7 +451,7 @@ public class StatusMenu : MonoBehaviour
 		if(PlayerState.GetStarCurrency() >= GameConfig.instance.StarChest.StarsRequired)
 		{
 			List<RedeemableItem> rewards = PlayerState.GenerateStarChestRewards(GameConfig.instance.StarChest.StarsRequired);
-			GameManager.ActionFSM.PushNext(new ActionRewardChestOpen(rewards, ChestType.ChestStar));
+			GameManager.ActionFSM.PushNext(new ActionRewardChestOpen(rewards, ChestType.ChestStar, true));
 		}
 	}
 

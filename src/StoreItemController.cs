@@ -339,7 +339,7 @@ public class StoreItemController : MonoBehaviour
                     ServiceManager.Analytics.AppPopupClicked("StoreMenu", _product.StoreProduct.Sku, GA.SocialNetwork.ClickType.buy);
                 }
 
-                ServiceManager.PurchaseService.Purchase(_product.StoreProduct, OnPurchaseCompleted);
+                ServiceManager.PurchaseService.Purchase(_product.StoreProduct, OnPurchaseCompleted, false);
             }
         }
     }
