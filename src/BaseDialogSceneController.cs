@@ -290,7 +290,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 		AssetLoader.Spawn<AssetLoader>(gameObject, "magicLeaf.prefab", delegate(GameObject go) {						// magic leaf animation scene
 			if(go!=null) 
 			{
-				go.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+				Util.SetLayerAll(go, LayerMask.NameToLayer("DialogScene"));
 				go.transform.SetParent(transform);
 				go.transform.transform.localPosition	= new Vector3(-200,0,0);
 				go.transform.transform.rotation			= Quaternion.Euler(new Vector3(0,180,0));
@@ -300,7 +300,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 		AssetLoader.Spawn<AssetLoader>(gameObject, "magicLeafEffects.prefab", delegate(GameObject go) {				// effects for magic leaf
 			if(go!=null) 
 			{
-				go.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+				Util.SetLayerAll(go, LayerMask.NameToLayer("DialogScene"));
 				go.transform.SetParent(transform);
 				go.transform.transform.localPosition	= new Vector3(-200,0,0);
 				go.transform.transform.rotation			= Quaternion.Euler(new Vector3(0,0,0));
@@ -389,7 +389,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 								if (animObj != null && this != null)		// check for destroyed during loading case (busted!)
 								{
 									var animCtl = animObj.GetComponent<AnimalController>();
-									animObj.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+									Util.SetLayerAll(animObj, LayerMask.NameToLayer("DialogScene"));
 
 									if (animCtl != null)
 									{
@@ -458,7 +458,7 @@ public class BaseDialogSceneController : MonoBehaviour {
 						{
 							if (animObj != null && this != null)		// check for destroyed during loading case (busted!)
 							{
-								animObj.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+								Util.SetLayerAll(animObj, LayerMask.NameToLayer("DialogScene"));
 
 								animObj.transform.SetParent(transform);
 								animObj.transform.localPosition = trans.pos;

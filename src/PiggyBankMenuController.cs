@@ -148,10 +148,10 @@ public class PiggyBankMenuController : BaseMenuController
 				{
 					_pigObj = animObj;
 					_pigObj.transform.SetParent(PigParent);
-					_pigObj.ResetTransformLocal();
+					Util.ResetTransformLocal(_pigObj);
 
 					AnimalController animCtr = animObj.GetComponent<AnimalController>();
-					_pigObj.SetLayerAll(LayerMask.NameToLayer("AnimalUI"));
+					Util.SetLayerAll(_pigObj, LayerMask.NameToLayer("AnimalUI"));
 
 					if (animCtr != null)
 					{
@@ -203,7 +203,7 @@ public class PiggyBankMenuController : BaseMenuController
 				_bankObj.transform.localScale = Vector3.one;
 				_bankObj.transform.localPosition = Vector3.zero;
 				_bankObj.transform.localRotation = Quaternion.identity;
-				_bankObj.SetLayerAll(LayerMask.NameToLayer("AnimalUI"));
+				Util.SetLayerAll(_bankObj, LayerMask.NameToLayer("AnimalUI"));
 
 				if(_bankAnim != null)
 					_bankAnim.Play("Idle");

@@ -142,8 +142,8 @@ public class PregameMenuController : BaseMenuController {
 
                     if (WinStreakCloud != null) {
                         WinStreakCloud.Init(rewards, null, false);
-                        WinStreakCloud.gameObject.SetLayerAll(LayerMask.NameToLayer("UI"));
-                        WinStreakCloud.gameObject.SetRenderOrderAll("AboveFTUE");
+                        Util.SetLayerAll(WinStreakCloud.gameObject, LayerMask.NameToLayer("UI"));
+                        Util.SetRenderOrderAll(WinStreakCloud.gameObject, "AboveFTUE");
 
                         if (WinStreakLocator != null) {
                             WinStreakCloud.transform.SetParent(WinStreakLocator);
