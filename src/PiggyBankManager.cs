@@ -241,7 +241,7 @@ public static class PiggyBankManager
 		{
 			// Stored before the reset so the follow-up menu can show the amount redeemed.
 			LastRedeemedAmount = GetCoins();
-			PlayerState.AddHardCurrency(LastRedeemedAmount);
+			PlayerState.AddHardCurrency(LastRedeemedAmount, false);
 			ResetBank();
 
 			// On the board the menu goes to the front of the queue; elsewhere the HUD is hidden

@@ -729,7 +729,7 @@ public static class PlayerState
 			}
 		}
 		LevelRecord newRecord
-			= new LevelRecord(score:newScore, stars: newStars, attempts: attempts, lastTimePlayed: Util.GetUTCSeconds());
+			= new LevelRecord(score:newScore, stars: newStars, attempts: attempts, timestamp: Util.GetUTCSeconds());
 		
 		SetValue(levelKey, newRecord.ToObject());
 
@@ -940,7 +940,7 @@ public static class PlayerState
 		for (int levelNum = 0; levelNum <= maxLevel; ++levelNum)
 		{
 			var levelKey = "levels." + levelNum.ToString();
-			LevelRecord level = new LevelRecord(score:0, stars: 0, attempts: 0, lastTimePlayed: 0);
+			LevelRecord level = new LevelRecord(score:0, stars: 0, attempts: 0, timestamp: 0);
 			SetValue(levelKey, level.ToObject());
 		}
 
@@ -1058,7 +1058,7 @@ public static class PlayerState
 			string favCreatureKey = "favoriteCreature";
 			SetValue(favCreatureKey, creatureName);
 
-			ServiceManager.Analytics.AnimalFavorited (newAnimalName: creatureName, oldAnimalName: oldFaveCreature);
+			ServiceManager.Analytics.AnimalFavorited (animalId: creatureName, animalFrom: oldFaveCreature);
 			WorldEventManager.TriggerEvent(WorldEventType.ANIMAL_FAVORITED, creatureName);
 		}
 	}
@@ -1947,7 +1947,7 @@ public static class PlayerState
 			SetValue(key, curValue + 1);	
 			SpendAnimalCards(animalName, cardCost);			
 			IncrementPlayerOverallRank();
-			ServiceManager.Analytics.AnimalRankAchievement (animalName, rank: curValue + 1);
+			ServiceManager.Analytics.AnimalRankAchievement (animalName, rankNumber: curValue + 1);
 			WorldEventManager.TriggerEvent(WorldEventType.ANIMAL_RANKED_UP, animalName);
 		}
 	}
@@ -2755,11 +2755,11 @@ public static class PlayerState
 				{
 					//If this was a repayment gift (i.e. a compensation gift that said "you should have gotten x reward for yesterday"
 					//then we don't want to log a false first time paid currency gift, so log the repayment differently
-					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, bonusType: "delayed_paid_coins", quantity: itemToGift.Amount);
+					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, itemId: "delayed_paid_coins", amount: itemToGift.Amount);
 				}
 				else
 				{
-					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, bonusType: itemToGift.Type, quantity: itemToGift.Amount);
+					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, itemId: itemToGift.Type, amount: itemToGift.Amount);
 				}
 				ServiceManager.AuditLogger.AuditGiftFulfilled(itemToGift.Type, senderId ,prevBalance, postBalance);
 				
@@ -2788,16 +2788,16 @@ public static class PlayerState
 				}
 				else if(item is LeavesCurrencyItem)
 				{
-					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, bonusItem: ResourceType.Leaves.ToString(), amount: item.Amount);
+					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, itemId: ResourceType.Leaves.ToString(), itemAmount: item.Amount);
 				}
 				else
 				{
-					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, bonusItem: item.Type, amount: item.Amount);
+					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, itemId: item.Type, itemAmount: item.Amount);
 				}
 			}
 			if(amount > 0)
 			{
-				ServiceManager.Analytics.GameBonusWithCurrency (bundleId: bundleId, currencyId: ResourceType.HardCurrency, amount: amount);
+				ServiceManager.Analytics.GameBonusWithCurrency (addReason: bundleId, currency: ResourceType.HardCurrency, amount: amount);
 			}
 		}
 	}
@@ -2880,13 +2880,13 @@ public static class PlayerState
 		}
 
 		ServiceManager.Analytics.GameStoreBuy (
-			sku: sku, 
-			hardCurrency: hcDonation, 
-			receiptId: receipt ?? string.Empty, 
+			itemSku: sku, 
+			hardCurrencyAmount: hcDonation, 
+			receipt: receipt ?? string.Empty, 
 			transactionId: transactionId ?? string.Empty, 
 			transactionDetails: transactionDetails ?? string.Empty, 
 			localizedPrice: localizedPrice ?? string.Empty,
-			items: purchasedItems
+			purchasedItems: purchasedItems
 		);	
 		ServiceManager.AttributionService.ReportPurchase ();
 	}
