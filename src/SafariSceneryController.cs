@@ -520,6 +520,32 @@ public class SafariSceneryController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Completes every stage the node has left: all at once when instant, otherwise the last one
+	/// plays its upgrade, which ends in SAFARI_UPGRADE_COMPLETE.
+	/// </summary>
+	public void InitFastUpgrade(bool instant)
+	{
+		SafariNodeStageData last = null;
+		foreach(SafariNodeStageData stage in SceneryNode.Stages)
+		{
+			if(!PlayerState.IsParkStepComplete(stage.StageId))
+			{
+				PlayerState.CompleteParkStep(stage.StageId);
+				last = stage;
+			}
+		}
+
+		if(!instant && last != null)
+		{
+			CompleteStage(last);
+		}
+		else
+		{
+			WorldEventManager.TriggerEvent(WorldEventType.ACHIEVEMENT_CHECK);
+		}
+	}
+
+	/// <summary>
 	/// Records the step before triggering ACHIEVEMENT_CHECK so nodeRefresh sees it. A null stage
 	/// only clears _animatingStage.
 	/// </summary>

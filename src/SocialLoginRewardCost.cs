@@ -5,7 +5,7 @@ using System;
 /// </summary>
 public static class SocialLoginRewardCost
 {
-    public static int Cost()
+    public static string Cost()
     {
         int coins = 0;
         if (GameConfig.instance.SocialLoginGifts != null)
@@ -18,6 +18,6 @@ public static class SocialLoginRewardCost
                 }
             }
         }
-        return coins;
+        return coins.ToString();
     }
 }
