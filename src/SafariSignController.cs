@@ -79,7 +79,7 @@ public class SafariSignController : MonoBehaviour {
 				if(PlayerState.IsTutorialCompleted("GameIntro-17") 
 					&& !PlayerState.IsTutorialCompleted("GameIntro-20")
 					&& _currentCost > 0
-					&& PlayerState.GetLeavesBalance() >= _currentCost)
+					&& PlayerState.GetSoftCurrency() >= _currentCost)
 				{
 					Util.Invoke(this, ShowTimeoutArrow, _timeUntilArrow);
 				}

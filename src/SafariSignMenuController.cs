@@ -65,7 +65,7 @@ public class SafariSignMenuController : BaseMenuController
         // UI
         if(CurrencyLabel != null)
         {
-            CurrencyLabel.text = PlayerState.GetLeavesBalance().ToString();
+            CurrencyLabel.text = PlayerState.GetSoftCurrency().ToString();
         }
 
         if(!PlayerState.IsTutorialCompleted("GameIntro-14"))
@@ -373,7 +373,7 @@ public class SafariSignMenuController : BaseMenuController
         {
             // The balance is read before the exchange so the label can count down from the old
             // value.
-            int softCurrencyStart = PlayerState.GetLeavesBalance();
+            int softCurrencyStart = PlayerState.GetSoftCurrency();
             bool exchangeSucceded = PlayerState.Exchange(_currentExchange.Id, _currentExchange.Resource, _currentExchange.Cost, RedeemableItem.Create(_currentExchange.Items));
 
             if(exchangeSucceded)
@@ -648,7 +648,7 @@ public class SafariSignMenuController : BaseMenuController
     /// </summary>
     public void SoftCurrencyInfo()
     {
-        if(PlayerState.GetLeavesBalance() <= 0)
+        if(PlayerState.GetSoftCurrency() <= 0)
         {
             if(!_upgradeShowing)
             {
