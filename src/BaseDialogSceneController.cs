@@ -287,20 +287,20 @@ public class BaseDialogSceneController : MonoBehaviour {
 
 		// The leaf and its effects load independently of the animals. SceneLoaded can fire before
 		// they appear.
-		AssetLoader.Spawn(gameObject, "magicLeaf.prefab", delegate(GameObject go) {						// magic leaf animation scene
+		AssetLoader.Spawn<AssetLoader>(gameObject, "magicLeaf.prefab", delegate(GameObject go) {						// magic leaf animation scene
 			if(go!=null) 
 			{
-				go.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+				Util.SetLayerAll(go, LayerMask.NameToLayer("DialogScene"));
 				go.transform.SetParent(transform);
 				go.transform.transform.localPosition	= new Vector3(-200,0,0);
 				go.transform.transform.rotation			= Quaternion.Euler(new Vector3(0,180,0));
 			}
 		});
 
-		AssetLoader.Spawn(gameObject, "magicLeafEffects.prefab", delegate(GameObject go) {				// effects for magic leaf
+		AssetLoader.Spawn<AssetLoader>(gameObject, "magicLeafEffects.prefab", delegate(GameObject go) {				// effects for magic leaf
 			if(go!=null) 
 			{
-				go.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+				Util.SetLayerAll(go, LayerMask.NameToLayer("DialogScene"));
 				go.transform.SetParent(transform);
 				go.transform.transform.localPosition	= new Vector3(-200,0,0);
 				go.transform.transform.rotation			= Quaternion.Euler(new Vector3(0,0,0));
@@ -382,14 +382,14 @@ public class BaseDialogSceneController : MonoBehaviour {
 					{
 						if (!string.IsNullOrEmpty(animalData.PrefabName))
 						{
-							AssetLoader.Spawn(gameObject, animalData.PrefabName, delegate(GameObject animObj)
+							AssetLoader.Spawn<AssetLoader>(gameObject, animalData.PrefabName, delegate(GameObject animObj)
 							{
 								// A destroyed Unity object compares equal to null, so spawns that
 								// finish after this controller is gone are dropped.
 								if (animObj != null && this != null)		// check for destroyed during loading case (busted!)
 								{
 									var animCtl = animObj.GetComponent<AnimalController>();
-									animObj.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+									Util.SetLayerAll(animObj, LayerMask.NameToLayer("DialogScene"));
 
 									if (animCtl != null)
 									{
@@ -454,11 +454,11 @@ public class BaseDialogSceneController : MonoBehaviour {
 				{
 					if (!string.IsNullOrEmpty(animalData.PrefabName))
 					{
-						AssetLoader.Spawn(gameObject, animalData.PrefabName,delegate(GameObject animObj)
+						AssetLoader.Spawn<AssetLoader>(gameObject, animalData.PrefabName,delegate(GameObject animObj)
 						{
 							if (animObj != null && this != null)		// check for destroyed during loading case (busted!)
 							{
-								animObj.SetLayerAll(LayerMask.NameToLayer("DialogScene"));
+								Util.SetLayerAll(animObj, LayerMask.NameToLayer("DialogScene"));
 
 								animObj.transform.SetParent(transform);
 								animObj.transform.localPosition = trans.pos;

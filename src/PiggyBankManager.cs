@@ -6,6 +6,17 @@ public static class PiggyBankManager
 	public const string PLAYER_PIGGY_BANK_NOTED_FULL = "piggyBankFull"; //  player has been notified and is still full
 	public const string PLAYER_PIGGY_BANK_NOTED_GOLD = "piggyBankGold"; //  player has been notified and crossed gold level
 
+	/// <summary>
+	/// The bank's look by how full it is.
+	/// </summary>
+	public enum PigBankSize
+	{
+		SMALL,
+		MEDIUM,
+		LARGE,
+		FULL
+	}
+
 	private static bool _forceNotify = false;
 
 	public static int LastRedeemedAmount = 0;
@@ -230,7 +241,7 @@ public static class PiggyBankManager
 		{
 			// Stored before the reset so the follow-up menu can show the amount redeemed.
 			LastRedeemedAmount = GetCoins();
-			PlayerState.AddHardCurrency(LastRedeemedAmount);
+			PlayerState.AddHardCurrency(LastRedeemedAmount, false);
 			ResetBank();
 
 			// On the board the menu goes to the front of the queue; elsewhere the HUD is hidden

@@ -512,10 +512,36 @@ public class SafariSceneryController : MonoBehaviour
 			{
 				if (ParkController.instance != null)
 				{
-					ParkController.instance.MoveCameraPosition(_propCameraLocation.pos + _parkOffset, _propCameraLocation.rot, _cameraTransitionDuration);
+					ParkController.instance.MoveCameraPosition(_propCameraLocation.pos + _parkOffset, _propCameraLocation.rot, _cameraTransitionDuration, 0f);
 				}
 				HideSignLoadAnimal();
 			}
+		}
+	}
+
+	/// <summary>
+	/// Completes every stage the node has left: all at once when instant, otherwise the last one
+	/// plays its upgrade, which ends in SAFARI_UPGRADE_COMPLETE.
+	/// </summary>
+	public void InitFastUpgrade(bool instant)
+	{
+		SafariNodeStageData last = null;
+		foreach(SafariNodeStageData stage in SceneryNode.Stages)
+		{
+			if(!PlayerState.IsParkStepComplete(stage.StageId))
+			{
+				PlayerState.CompleteParkStep(stage.StageId);
+				last = stage;
+			}
+		}
+
+		if(!instant && last != null)
+		{
+			CompleteStage(last);
+		}
+		else
+		{
+			WorldEventManager.TriggerEvent(WorldEventType.ACHIEVEMENT_CHECK);
 		}
 	}
 
