@@ -294,6 +294,22 @@ public static class PlayerState
 	}
 
 	/// <summary>
+	/// Start (UTC seconds) and length of the current run of rewarded lives videos: the lives ad
+	/// placement's timestamp and play count.
+	/// </summary>
+	public static long AdcolonyVideoSequenceTimestamp
+	{
+		get { return GetAdTimestamp(AdPlacement.Lives); }
+		set { SetAdTimestamp(AdPlacement.Lives, value); }
+	}
+
+	public static int AdcolonyVideoSequencePlayCount
+	{
+		get { return GetAdPlayCount(AdPlacement.Lives); }
+		set { SetAdPlayCount(AdPlacement.Lives, value); }
+	}
+
+	/// <summary>
 	/// Counts # of levels completed which will determine when to show a reminder for 
 	/// player to revisit parks within Safari Live.
 	/// </summary>
@@ -713,7 +729,7 @@ public static class PlayerState
 			}
 		}
 		LevelRecord newRecord
-			= new LevelRecord(score:newScore, stars: newStars, attempts: attempts, lastTimePlayed: Util.GetUTCSeconds());
+			= new LevelRecord(score:newScore, stars: newStars, attempts: attempts, timestamp: Util.GetUTCSeconds());
 		
 		SetValue(levelKey, newRecord.ToObject());
 
@@ -924,7 +940,7 @@ public static class PlayerState
 		for (int levelNum = 0; levelNum <= maxLevel; ++levelNum)
 		{
 			var levelKey = "levels." + levelNum.ToString();
-			LevelRecord level = new LevelRecord(score:0, stars: 0, attempts: 0, lastTimePlayed: 0);
+			LevelRecord level = new LevelRecord(score:0, stars: 0, attempts: 0, timestamp: 0);
 			SetValue(levelKey, level.ToObject());
 		}
 
@@ -1042,7 +1058,7 @@ public static class PlayerState
 			string favCreatureKey = "favoriteCreature";
 			SetValue(favCreatureKey, creatureName);
 
-			ServiceManager.Analytics.AnimalFavorited (newAnimalName: creatureName, oldAnimalName: oldFaveCreature);
+			ServiceManager.Analytics.AnimalFavorited (animalId: creatureName, animalFrom: oldFaveCreature);
 			WorldEventManager.TriggerEvent(WorldEventType.ANIMAL_FAVORITED, creatureName);
 		}
 	}
@@ -1406,6 +1422,25 @@ public static class PlayerState
 			isComplete = GetBool (stageKey);
 		}
 		return isComplete;
+	}
+
+	/// <summary>
+	/// The stage a park node has reached: how many of its stages are complete.
+	/// </summary>
+	public static int GetSafariNodeStage(string nodeId)
+	{
+		int stage = 0;
+		SafariNodeData node = null;
+		foreach (SafariData park in SafariConfig.instance.WorldList)
+		{
+			node = park.UnlockNodes.Find(n => n.UniqueID == nodeId);
+			if (node != null)
+			{
+				stage = node.Stages.FindAll(s => IsParkStepComplete(s.StageId)).Count;
+				break;
+			}
+		}
+		return stage;
 	}
 
 	/// <summary>
@@ -1912,7 +1947,7 @@ public static class PlayerState
 			SetValue(key, curValue + 1);	
 			SpendAnimalCards(animalName, cardCost);			
 			IncrementPlayerOverallRank();
-			ServiceManager.Analytics.AnimalRankAchievement (animalName, rank: curValue + 1);
+			ServiceManager.Analytics.AnimalRankAchievement (animalName, rankNumber: curValue + 1);
 			WorldEventManager.TriggerEvent(WorldEventType.ANIMAL_RANKED_UP, animalName);
 		}
 	}
@@ -2720,11 +2755,11 @@ public static class PlayerState
 				{
 					//If this was a repayment gift (i.e. a compensation gift that said "you should have gotten x reward for yesterday"
 					//then we don't want to log a false first time paid currency gift, so log the repayment differently
-					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, bonusType: "delayed_paid_coins", quantity: itemToGift.Amount);
+					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, itemId: "delayed_paid_coins", amount: itemToGift.Amount);
 				}
 				else
 				{
-					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, bonusType: itemToGift.Type, quantity: itemToGift.Amount);
+					ServiceManager.Analytics.SocialReceiveGift(senderId: senderId, itemId: itemToGift.Type, amount: itemToGift.Amount);
 				}
 				ServiceManager.AuditLogger.AuditGiftFulfilled(itemToGift.Type, senderId ,prevBalance, postBalance);
 				
@@ -2753,16 +2788,16 @@ public static class PlayerState
 				}
 				else if(item is LeavesCurrencyItem)
 				{
-					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, bonusItem: ResourceType.Leaves.ToString(), amount: item.Amount);
+					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, itemId: ResourceType.Leaves.ToString(), itemAmount: item.Amount);
 				}
 				else
 				{
-					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, bonusItem: item.Type, amount: item.Amount);
+					ServiceManager.Analytics.GameBonusWithoutCurrency (bundleId: bundleId, itemId: item.Type, itemAmount: item.Amount);
 				}
 			}
 			if(amount > 0)
 			{
-				ServiceManager.Analytics.GameBonusWithCurrency (bundleId: bundleId, currencyId: ResourceType.HardCurrency, amount: amount);
+				ServiceManager.Analytics.GameBonusWithCurrency (addReason: bundleId, currency: ResourceType.HardCurrency, amount: amount);
 			}
 		}
 	}
@@ -2845,13 +2880,13 @@ public static class PlayerState
 		}
 
 		ServiceManager.Analytics.GameStoreBuy (
-			sku: sku, 
-			hardCurrency: hcDonation, 
-			receiptId: receipt ?? string.Empty, 
+			itemSku: sku, 
+			hardCurrencyAmount: hcDonation, 
+			receipt: receipt ?? string.Empty, 
 			transactionId: transactionId ?? string.Empty, 
 			transactionDetails: transactionDetails ?? string.Empty, 
 			localizedPrice: localizedPrice ?? string.Empty,
-			items: purchasedItems
+			purchasedItems: purchasedItems
 		);	
 		ServiceManager.AttributionService.ReportPurchase ();
 	}
@@ -2908,7 +2943,7 @@ public static class PlayerState
 	public static void ForceCompleteAchievement(string id)
 	{
 		string achieveEntryKey = "quests." + id + ".state";
-		SetValue(achieveEntryKey, (int)AchievementState.Collected);
+		SetValue(achieveEntryKey, (int)AchievementState.RewardsGranted);
 	}
 
 	public static void ForceIncompleteAchievement(string id, AchievementState state = AchievementState.Available)
