@@ -60,7 +60,7 @@ namespace LANVANIA.Purchasing
 			}
 		}
 
-		public bool IsSupressingErrorMessaging
+		public bool IsSuppressingErrorMessaging
 		{
 			get { return false; }
 		}
@@ -109,8 +109,6 @@ namespace LANVANIA.Purchasing
 				callback(new ProductListResult("Product list request already in progress"));
 			}
 		}
-
-		public void RequestUserData() {}
 
 		public string Purchase(StoreProduct item)
 		{
