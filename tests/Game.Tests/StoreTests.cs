@@ -17,12 +17,17 @@ namespace Game.Tests
 	{
 		private static readonly Assembly Game = typeof(Localizer).Assembly;
 
-		// Starts GS with the shipped config, in a fresh data folder.
+		// Fresh services, started as SplashController starts them (GS with the shipped config), in
+		// a fresh data folder. Services another class left behind were destroyed with its scene.
 		public StoreTests()
 		{
+			EngineHost.Reset();
 			Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-			object config = gameType("GameConfig").GetMethod("LoadJsonToObj").Invoke(null, null);
-			gameType("gs.GS").GetMethod("Init").Invoke(null, new object[] { new Dictionary<string, object> { { "config0", config } }, null, null });
+			foreach (FieldInfo service in gameType("ServiceManager").GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+			{
+				service.SetValue(null, null);
+			}
+			getStatic("ServiceManager", "M3AClient").InitService(null);
 			gameType("GameConfig").GetMethod("CreateInstance").Invoke(null, null);
 		}
 
