@@ -89,6 +89,20 @@ public static class LeanTween
         return add(gameObject, time, r => tr.position = Vector3.LerpUnclamped(from, to, r), () => from = tr.position);
     }
 
+    // Along a curve: each run of four points is one cubic Bezier segment (start, two control points, end).
+    public static LTDescr move(GameObject gameObject, Vector3[] path, float time)
+    {
+        Transform tr = gameObject.transform;
+        int segments = path.Length / 4;
+        return add(gameObject, time, r =>
+        {
+            float f = Mathf.Clamp01(r) * segments;
+            int i = Mathf.Min((int)f, segments - 1) * 4;
+            float t = f - i / 4, u = 1f - t;
+            tr.position = u * u * u * path[i] + 3f * u * u * t * path[i + 1] + 3f * u * t * t * path[i + 2] + t * t * t * path[i + 3];
+        });
+    }
+
     public static LTDescr move(RectTransform rectTransform, Vector3 to, float time)
     {
         Vector3 from = default;
