@@ -20,7 +20,7 @@ public class ActionIntroCamera : FSMBase
 			LeanTween.delayedCall_NoObject( delay, () =>
 			{
 				CameraManager.AnimateFOV( endFOV, duration );
-				CameraManager.MoveToLevel( 1, false, duration );
+				CameraManager.MoveToLevel( 1, CameraManager.MovementType.OFF_SPLINE, duration );
 			} );
 		}
 		else

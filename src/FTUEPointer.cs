@@ -125,7 +125,7 @@ public class FTUEPointer : MonoBehaviour
         {
             // A foreground item overrides MyPointerSetting; the coordinates and the hint are then
             // ignored.
-            if (ForegroundItem != ForegroundManipulator.MoveableTutorialItem.NONE)
+            if (ForegroundItem != ForegroundManipulator.MoveableTutorialItem.Invalid)
             {
                 AnimatePointerToForegroundElement(ForegroundItem);
                 return;

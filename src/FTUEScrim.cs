@@ -52,7 +52,7 @@ public class FTUEScrim : MonoBehaviour
 			else
 			{
 				SetScrimToCustomCoordinates();
-				if (ForegroundItem != ForegroundManipulator.MoveableTutorialItem.NONE)
+				if (ForegroundItem != ForegroundManipulator.MoveableTutorialItem.Invalid)
 				{
 					// Only the custom-mask setting brings ForegroundItem forward, and it does so
 					// after the mask is shown.

@@ -686,6 +686,7 @@ public class UniqueRarityConfig
 public class HatData : UniqueRarityConfig
 {
 	[LitJson.JsonInclude] public string PrefabName;
+	[LitJson.JsonInclude] public string IconPath;
 	[LitJson.JsonInclude] public bool Enabled;
 
 	/// <summary>

@@ -1791,6 +1791,16 @@ public static class PlayerState
 		return rVal;
 	}
 
+	/// <summary>
+	/// The card tutorial's steps as GetCardTutorialStep counts them: the story photo, the first rank-up, then
+	/// following the footprints to a level chest (step 2); unlocking the card chests moves it on by one.
+	/// </summary>
+	public static class Tutorial
+	{
+		public const int FOLLOW_FOOTPRINTS = 2;
+		public const int UNLOCKED_CARD_CHESTS = 1;
+	}
+
 	public static int GetCardTutorialStep()
 	{
 		int rVal = 0;

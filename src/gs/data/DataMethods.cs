@@ -54,8 +54,9 @@ namespace gs.data
 		/// <summary>
 		/// Missing or non-dictionary steps of the path are replaced by new dictionaries.
 		/// </summary>
-		public static void Set<T>(IDictionary<string, object> obj, string path, T value)
+		public static void Set<T>(object root, string path, T value)
 		{
+			IDictionary<string, object> obj = (IDictionary<string, object>)root;
 			string[] keys = path.Split('.');
 			for (int i = 0; i < keys.Length - 1; i++)
 			{
