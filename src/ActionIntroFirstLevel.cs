@@ -21,7 +21,7 @@ public class ActionIntroFirstLevel : FSMBase
 				TrackManager.ShowMapNodeUI( false );
 				CameraManager.Lock( true );
 				
-				mo.GetComponent<PregameMenuController>().Init( node );	
+				mo.GetComponent<PregameMenuController>().Init( node.LevelNumber );	
 			}
 			ServiceManager.Analytics.TutorialStep( TutorialStep.FirstLevelStarted, "LevelStart" );	
 		}

@@ -627,6 +627,21 @@ public static class CameraManager
 		CameraEffects.ShowWorld(enable);
 	}
 
+	/// <summary>
+	/// The board's camera effect: the world blurred behind the board.
+	/// </summary>
+	public static void EnableFX(bool enable)
+	{
+		CameraEffects.ShowBlur(enable);
+	}
+
+	/// <summary>
+	/// Camera effects change through CameraEffects' requests; nothing is updated per frame.
+	/// </summary>
+	public static void UpdateFX()
+	{
+	}
+
 	public static Camera GetCamera()
 	{
 		return _camera;

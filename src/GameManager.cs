@@ -74,7 +74,7 @@ public class GameManager : MonoBehaviour
 	private static bool _requestIdleEvent = false;
 	private static bool _requestReload = false;
 
-	private static MapNode SelectedNode { get; set; }
+	public static MapNode SelectedNode { get; set; }
 
 	public static FSM WorldFSM = null;
 	public static FSM ActionFSM = null;
@@ -237,6 +237,14 @@ public class GameManager : MonoBehaviour
 			canInteract = false;
 
 		return canInteract;
+	}
+
+	/// <summary>
+	/// Idle while no action runs.
+	/// </summary>
+	public static bool IsIdle()
+	{
+		return !HasAction();
 	}
 
 	public static bool HasAction()

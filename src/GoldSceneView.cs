@@ -72,7 +72,7 @@ public class GoldSceneView : MonoBehaviour {
         }
     }
 
-    private void onVictoryPenguinTriggered(GameObject penguinObj, Transform destination) {
+    private void onVictoryPenguinTriggered(GameObject penguinObj, Transform destination, float delay) {
         if (penguinObj != null && destination != null) {
             penguinObj.transform.rotation = Quaternion.Euler(0, 180, 0);
             // Multiplies the current scale, so triggering the same penguin twice compounds the

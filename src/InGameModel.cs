@@ -66,6 +66,14 @@ public class InGameModel
     #region Events
     public LANVANIAEvent GoalCompletedEvent = new LANVANIAEvent();
     public LANVANIAEvent InfinitePathGoalCompletedEvent = new LANVANIAEvent();
+    public void RegisterForGoalsCompletedEvent(LANVANIAEvent.EventHandler handler)
+    {
+        GoalCompletedEvent.Register(handler);
+    }
+    public void UnregisterForGoalsCompletedEvent(LANVANIAEvent.EventHandler handler)
+    {
+        GoalCompletedEvent.UnRegister(handler);
+    }
 
     public delegate void rivalFinishedEventHandler();
     private event rivalFinishedEventHandler _rivalFinishedEvent = delegate { };

@@ -75,7 +75,7 @@ public class LineBreaker : MonoBehaviour
 	/// <summary>
 	/// Same setup as the BlockModel overload but taking the color directly.
 	/// </summary>
-	public void SetUpVars( BlockModel.BlockColors color, float zRot )
+	public void SetUpVars( BlockColors color, float zRot )
 	{
 		// Set the object's scale to zero for smooth startup
 		Sparkle.transform.localScale = new Vector3( 0.0f, 0.0f, 0.0f );

@@ -201,6 +201,14 @@ public static class MenuManager
     }
   }
 
+  /// <summary>
+  /// The social login incentive: the benefits popup, which shows itself only to a player it suits.
+  /// </summary>
+  public static void CheckLoginIncentive()
+  {
+    PushMenuState(new ActionConnectBenefitsMenu());
+  }
+
   public static void ChainMenuState(ActionMenu actionMenu)
   {
     if (GameManager.ActionFSM != null)

@@ -111,6 +111,16 @@ public class MovesModel
         return isOutOfMoves;
     }
 
+    public void RegisterForOutOfMovesEvent(LANVANIAEvent.EventHandler handler)
+    {
+        OutOfMovesEvent.Register(handler);
+    }
+
+    public void UnregisterForOutOfMovesEvent(LANVANIAEvent.EventHandler handler)
+    {
+        OutOfMovesEvent.UnRegister(handler);
+    }
+
     public void TriggerOutOfMovesEvent()
     {
         OutOfMovesEvent.Invoke();

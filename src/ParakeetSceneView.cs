@@ -9,7 +9,7 @@ public class NestSceneInfo
 	/// <summary>
 	/// Parakeet that belongs to this nest.
 	/// </summary>
-	public ParakeetCreature Creature;
+	public SortedModel Creature;
 
 	/// <summary>
 	/// Resting place for a bird.
@@ -21,7 +21,7 @@ public class NestSceneInfo
 	/// </summary>
 	public bool IsClaimed;
 
-	public NestSceneInfo(ParakeetCreature creature, GameObject nest)
+	public NestSceneInfo(SortedModel creature, GameObject nest)
 	{
 		IsClaimed = false;
 		Creature = creature;
@@ -309,7 +309,7 @@ public class ParakeetSceneView : MonoBehaviour
 		int num = 0;
 		foreach (KeyValuePair<int, NestSceneInfo> entry in NestInfos)
 		{
-			ParakeetCreature c = entry.Value.Creature;
+			ParakeetCreature c = (ParakeetCreature)entry.Value.Creature;
 
 			if (entry.Key != creature.Id && // don't calculate force with our own transformation
 				c.IsFreeFromBoard &&

@@ -98,7 +98,7 @@ public class PopsicleCreature : SortedModel {
             float totalAnimDuration = RouteToDestination(path);
 
             // Start in the foreground during intro.
-            SetSortingLayer("Foreground");
+            SetSortingLayer("Foreground", 0);
 
             startInitialScaling();
 
@@ -233,7 +233,7 @@ public class PopsicleCreature : SortedModel {
             // the object is left inactive until reveal.
             int scalar = Mathf.Max(width, height);
             transform.localScale = new Vector3(scalar, scalar, scalar);
-            SetSortingLayer("GamePieceLast");
+            SetSortingLayer("GamePieceLast", 0);
             gameObject.SetActive(false);
         }
     }

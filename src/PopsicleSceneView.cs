@@ -223,7 +223,7 @@ public class PopsicleSceneView : MonoBehaviour {
         Vector3 offset = Vector3.zero;
         int numDisjoint = 0;
         foreach(KeyValuePair<int, NestSceneInfo> entry in NestInfos){
-            PopsicleCreature otherCreature = entry.Value.Creature;
+            PopsicleCreature otherCreature = (PopsicleCreature)entry.Value.Creature;
             if (entry.Key != creature.Id && otherCreature.IsFreeFromBoard && otherCreature.IsLanded == false) {
                 Transform otherTransform = entry.Value.Creature.transform;
                 Vector3 target = otherTransform.position - transform.position;

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class StateGameWorld : FSMBase
 {
-	public override void OnEnter( FSM inFSM )
+	public override void OnEnter()
 	{
-		base.OnEnter( inFSM );
+		base.OnEnter();
 
 		// Frees assets left over from the previous state before the map is built.
 		Resources.UnloadUnusedAssets();
@@ -22,7 +22,7 @@ public class StateGameWorld : FSMBase
 		// The menu-state handler is registered here but never unregistered in OnExit or OnSuspend.
 		WorldEventManager.RegisterForEvent( WorldEventType.MENU_STATE_CHANGED, onWorldStateChanged );
 		ServiceManager.CRM.GuiEvent.Register( OnCrmGuiEvent );
-		ServiceManager.CRM.CheckTrigger( "back_to_map" );
+		ServiceManager.CRM.CheckTrigger( "back_to_map", null );
 
 		// Registered only when a DeviceManager exists; OnExit has the same check for removal.
 		if (DeviceManager.instance != null)
@@ -59,9 +59,9 @@ public class StateGameWorld : FSMBase
 		TrackManager.ShowMapNodeUI( false );
 	}
 
-	public override void OnResume( string fromState )
+	public override void OnResume()
 	{
-		base.OnResume( fromState );
+		base.OnResume();
 
 		Resources.UnloadUnusedAssets();
 
@@ -133,7 +133,7 @@ public class StateGameWorld : FSMBase
 	{
 		if ( arg == CrmEventArgs.PopupDismissed )
 		{
-			ServiceManager.CRM.CheckTrigger( "back_to_map" );
+			ServiceManager.CRM.CheckTrigger( "back_to_map", null );
 		}
 	}
 
@@ -148,7 +148,7 @@ public class StateGameWorld : FSMBase
 		}
 		else if (curState == GameState.WORLD)
 		{
-			ServiceManager.CRM.CheckTrigger( "back_to_map" );
+			ServiceManager.CRM.CheckTrigger( "back_to_map", null );
 			// Asks for a name first; the clan tutorial or social dialog only runs when no name
 			// prompt is needed.
 			if (!PlayerState.IsPlayersNameSet() 

@@ -448,6 +448,29 @@ public static class TrackManager
     }
 
     /// <summary>
+    /// The map's tracks and level nodes are laid out when a world loads; nothing moves per frame.
+    /// </summary>
+    public static void UpdateTracks()
+    {
+    }
+
+    /// <summary>
+    /// This map has no cloud cover over its nodes: there is nothing to reveal, so the reveal is
+    /// done at once.
+    /// </summary>
+    public static void UpdateCloudReveal(System.Action onComplete)
+    {
+        onComplete();
+    }
+
+    /// <summary>
+    /// This map has no cloud cover over its parks: there is nothing to remove.
+    /// </summary>
+    public static void CullClouds(int worldIndex)
+    {
+    }
+
+    /// <summary>
     /// WorldIndex must already point to a valid world. Camera and cloud settings are applied only
     /// if a camera exists when the prefab arrives.
     /// </summary>

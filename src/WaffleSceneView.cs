@@ -202,10 +202,10 @@ public class WaffleSceneView : MonoBehaviour
 	private void onBreak( TileModel tm, BlockModel bm, bool ignoreEffect, float delay)
 	{
 		// Only waffle blocks feed the barrel; other block types are ignored here.
-		if( bm.Type == BlockModel.BlockTypes.WAFFLE )
+		if( bm.Type == BlockTypes.WAFFLE )
 		{
 			// setup the tile's waffle for post break
-			TileView tv = BoardUtil.BoardView.GetTile(tm.X, tm.Y, isGhost: false);
+			TileView tv = BoardUtil.BoardView.GetTile(tm.X, tm.Y, isValid: false);
 			if( tv != null )
 			{
 				BlockView block = tv.GetSwappableBlock();
@@ -241,7 +241,7 @@ public class WaffleSceneView : MonoBehaviour
 				// If several trackers target waffles, the last one in the list wins.
 				foreach( GoalTrackerModel m in model.GoalTrackers )
 				{
-					if( m.MyGoal != null && m.MyGoal.BlockType == BlockModel.BlockTypes.WAFFLE)
+					if( m.MyGoal != null && m.MyGoal.BlockType == BlockTypes.WAFFLE)
 					{
 						goalModel = m;
 					}
