@@ -44,6 +44,14 @@ public class AttributionService : MonoBehaviour
         _attributionEventTrackers = new Dictionary<AttributionEventType, OneTimeAttributionEventTracker>();
     }
 
+    /// <summary>
+    /// The start-up object's early hand-over. Attribution here goes through the provider, which
+    /// needs nothing before Init.
+    /// </summary>
+    public void EarlyInit(AttributionStartUp attributionStartUp)
+    {
+    }
+
     public void Init()
     {
         ServiceManager.AttributionProvider.Init();

@@ -131,6 +131,14 @@ public class SafariData
 	// Where the map's camera spline stands at this park.
 	[JsonInclude]
 	public float SplineOffset;
+	// Level offsets from FirstLevel where the park's clouds lift, one per node of UnlockNodes.
+	[JsonInclude]
+	public List<int> CloudOffsets = new List<int>();
+
+	public int GetCloudOffsetForIndex(int index)
+	{
+		return index < CloudOffsets.Count ? CloudOffsets[index] : 0;
+	}
 
 	/// <summary>
 	/// The park opens once this level is completed.
@@ -674,6 +682,25 @@ public class SafariConfig : JamConfig
 		}
 
 		return iconName;
+	}
+
+	/// <summary>
+	/// The node of the park section that holds level: node i's section ends just before the park's
+	/// i-th cloud offset. Null outside every section.
+	/// </summary>
+	public static SafariNodeData GetNodeForLevel(int level)
+	{
+		foreach(SafariData park in instance.WorldList)
+		{
+			for(int i = 0; i < park.CloudOffsets.Count && i < park.UnlockNodes.Count; i++)
+			{
+				if(level >= park.FirstLevel && level < park.FirstLevel + park.CloudOffsets[i])
+				{
+					return park.UnlockNodes[i];
+				}
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

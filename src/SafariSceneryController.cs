@@ -288,7 +288,7 @@ public class SafariSceneryController : MonoBehaviour
 			Util.Invoke(this, HideAnimatedMesh, introAnimTime);
 		}
 	}
-	private void playUpgradeAnimation()
+	public void playUpgradeAnimation()
 	{
 		if(_sceneryEffects != null)
 		{
@@ -565,6 +565,25 @@ public class SafariSceneryController : MonoBehaviour
 				WorldEventManager.TriggerEvent(WorldEventType.ACHIEVEMENT_CHECK);
 			}
 		}
+	}
+
+	/// <summary>
+	/// Completes the node's next stage and plays its upgrade.
+	/// </summary>
+	public void AdvanceStage()
+	{
+		int stage = PlayerState.GetSafariNodeStage(SceneryNode.UniqueID);
+		if(stage < SceneryNode.Stages.Count)
+		{
+			CompleteStage(SceneryNode.Stages[stage]);
+		}
+	}
+
+	/// <summary>
+	/// The scenery of this park keeps no sign (Init ignores its sign location): there is none to show.
+	/// </summary>
+	public void ShowSign()
+	{
 	}
 
 	private void HideSignLoadAnimal(float delay=0)

@@ -79,7 +79,7 @@ public class SafariSignController : MonoBehaviour {
 				if(PlayerState.IsTutorialCompleted("GameIntro-17") 
 					&& !PlayerState.IsTutorialCompleted("GameIntro-20")
 					&& _currentCost > 0
-					&& PlayerState.GetSoftCurrency() >= _currentCost)
+					&& PlayerState.GetLeavesBalance() >= _currentCost)
 				{
 					Util.Invoke(this, ShowTimeoutArrow, _timeUntilArrow);
 				}
@@ -313,7 +313,7 @@ public class SafariSignController : MonoBehaviour {
 					
 					// A stage past the last entry means the node is finished, so the cost and bars
 					// keep their previous values.
-					if (stage < _sceneryRef.SceneryNode.Stages.Length)
+					if (stage < _sceneryRef.SceneryNode.Stages.Count)
 					{
 						InventoryExchange exchange = SafariManager.GetExchangeForStage(_sceneryRef.SceneryNode.Stages[stage]);
 						
@@ -348,13 +348,13 @@ public class SafariSignController : MonoBehaviour {
 							float next = 0;
 
 							// With one stage the divisor would be zero, so both bars stay empty.
-							if (_sceneryRef.SceneryNode.Stages.Length > 1)
+							if (_sceneryRef.SceneryNode.Stages.Count > 1)
 							{
 								// Front bar shows stages done, back bar the next step: with 5
 								// stages at stage 1, cur = 0.25 and next = 0.5. On the last stage
 								// next exceeds 1.
-								cur = ((float) stage) / (_sceneryRef.SceneryNode.Stages.Length - 1);
-								next = ((float) stage + 1) / (_sceneryRef.SceneryNode.Stages.Length - 1);
+								cur = ((float) stage) / (_sceneryRef.SceneryNode.Stages.Count - 1);
+								next = ((float) stage + 1) / (_sceneryRef.SceneryNode.Stages.Count - 1);
 							}
 
 							ProgressBar.fillAmount = cur;
@@ -373,7 +373,7 @@ public class SafariSignController : MonoBehaviour {
 	{
 		if (_sceneryRef != null)
 		{
-			_sceneryRef.AnimateClick();
+			_sceneryRef.Poke();
 		}
 		
 		Hide();

@@ -65,7 +65,7 @@ public class SafariSignMenuController : BaseMenuController
         // UI
         if(CurrencyLabel != null)
         {
-            CurrencyLabel.text = PlayerState.GetSoftCurrency().ToString();
+            CurrencyLabel.text = PlayerState.GetLeavesBalance().ToString();
         }
 
         if(!PlayerState.IsTutorialCompleted("GameIntro-14"))
@@ -122,14 +122,14 @@ public class SafariSignMenuController : BaseMenuController
     {
         if(_sceneryData != null && _sceneryData.SceneryNode != null)
         {
-            if(_sceneryData.SceneryNode.Stages != null && _sceneryData.SceneryNode.Stages.Length > 0)
+            if(_sceneryData.SceneryNode.Stages != null && _sceneryData.SceneryNode.Stages.Count > 0)
             {
                 if(string.IsNullOrEmpty(_sceneryData.SceneryNode.AchievementOverride))
                 {
-                    _maxStage = _sceneryData.SceneryNode.Stages.Length - 1;
+                    _maxStage = _sceneryData.SceneryNode.Stages.Count - 1;
                     // A stored stage past the last entry, e.g. stage 4 with 4 stages, is clamped
                     // to index 3 so the exchange lookup stays in range.
-                    int stageClamped = Mathf.Clamp(_currentStage, 0, _sceneryData.SceneryNode.Stages.Length - 1);
+                    int stageClamped = Mathf.Clamp(_currentStage, 0, _sceneryData.SceneryNode.Stages.Count - 1);
                     
                     _currentExchange = SafariManager.GetExchangeForStage(_sceneryData.SceneryNode.Stages[stageClamped]);
                     SetProgress();
@@ -285,7 +285,7 @@ public class SafariSignMenuController : BaseMenuController
     private void SetCurrentStage(int index)
     {
         if(_sceneryData != null && _sceneryData.SceneryNode != null &&
-           _sceneryData.SceneryNode.Stages != null && index < _sceneryData.SceneryNode.Stages.Length)
+           _sceneryData.SceneryNode.Stages != null && index < _sceneryData.SceneryNode.Stages.Count)
         {
             bool isAchievementOverride = !string.IsNullOrEmpty(_sceneryData.SceneryNode.AchievementOverride);
 
@@ -324,7 +324,7 @@ public class SafariSignMenuController : BaseMenuController
     {
         if (!_showPreviousTasks) return;
         if(_sceneryData != null && _sceneryData.SceneryNode != null &&
-           _sceneryData.SceneryNode.Stages != null && index < _sceneryData.SceneryNode.Stages.Length)
+           _sceneryData.SceneryNode.Stages != null && index < _sceneryData.SceneryNode.Stages.Count)
         {
             // This delayed call is not tied to gameObject, so OnDestroy's cancel does not stop it.
             // It can still run after the menu is gone.
@@ -342,9 +342,9 @@ public class SafariSignMenuController : BaseMenuController
                     SafariSignCheckElement element = newStage.GetComponent<SafariSignCheckElement>();
                     if(element != null)
                     {
-                        // Rows are labelled 1-based, so index 0 shows as stage 1 of Stages.Length
+                        // Rows are labelled 1-based, so index 0 shows as stage 1 of Stages.Count
                         // - 1.
-                        element.Init(_sceneryData.SceneryNode.Stages[index], index + 1, _sceneryData.SceneryNode.Stages.Length - 1);
+                        element.Init(_sceneryData.SceneryNode.Stages[index], index + 1, _sceneryData.SceneryNode.Stages.Count - 1);
                     }
 
                     // Each row grows the scroll content by 44 units so the new row fits.
@@ -373,7 +373,7 @@ public class SafariSignMenuController : BaseMenuController
         {
             // The balance is read before the exchange so the label can count down from the old
             // value.
-            int softCurrencyStart = PlayerState.GetSoftCurrency();
+            int softCurrencyStart = PlayerState.GetLeavesBalance();
             bool exchangeSucceded = PlayerState.Exchange(_currentExchange.Id, _currentExchange.Resource, _currentExchange.Cost, RedeemableItem.Create(_currentExchange.Items));
 
             if(exchangeSucceded)
@@ -455,7 +455,7 @@ public class SafariSignMenuController : BaseMenuController
                                         SafariSignCheckElement objElement = tempStageObj.GetComponent<SafariSignCheckElement>();
                                         if (objElement != null)
                                         {
-                                            objElement.Init(_sceneryData.SceneryNode.Stages[_currentStage], _currentStage + 1, _sceneryData.SceneryNode.Stages.Length - 1);
+                                            objElement.Init(_sceneryData.SceneryNode.Stages[_currentStage], _currentStage + 1, _sceneryData.SceneryNode.Stages.Count - 1);
                                         }
 
                                         StageScrollView.sizeDelta = new Vector2(StageScrollView.sizeDelta.x, StageScrollView.sizeDelta.y + 44);
@@ -614,7 +614,7 @@ public class SafariSignMenuController : BaseMenuController
 
                 if (_sceneryData != null)
                 {
-                    _sceneryData.PlayUpgradeAnimation();
+                    _sceneryData.playUpgradeAnimation();
                 }
             }
             else
@@ -648,7 +648,7 @@ public class SafariSignMenuController : BaseMenuController
     /// </summary>
     public void SoftCurrencyInfo()
     {
-        if(PlayerState.GetSoftCurrency() <= 0)
+        if(PlayerState.GetLeavesBalance() <= 0)
         {
             if(!_upgradeShowing)
             {
