@@ -140,7 +140,7 @@ public class PiggyBankMenuController : BaseMenuController
 
 		if (animalData != null && !string.IsNullOrEmpty(animalData.PrefabName))
 		{
-			AssetLoader.Spawn(gameObject, animalData.PrefabName, (animObj) =>
+			AssetLoader.Spawn<AssetLoader>(gameObject, animalData.PrefabName, (animObj) =>
 			{
 				// The spawn completes later, so the menu may already be destroyed; "this != null"
 				// uses Unity's destroyed-object check.
@@ -148,10 +148,10 @@ public class PiggyBankMenuController : BaseMenuController
 				{
 					_pigObj = animObj;
 					_pigObj.transform.SetParent(PigParent);
-					_pigObj.ResetTransformLocal();
+					Util.ResetTransformLocal(_pigObj);
 
 					AnimalController animCtr = animObj.GetComponent<AnimalController>();
-					_pigObj.SetLayerAll(LayerMask.NameToLayer("AnimalUI"));
+					Util.SetLayerAll(_pigObj, LayerMask.NameToLayer("AnimalUI"));
 
 					if (animCtr != null)
 					{
@@ -192,7 +192,7 @@ public class PiggyBankMenuController : BaseMenuController
 			bankPrefab = "PfPiggyBank_medium.prefab";
 		}
 
-		AssetLoader.Spawn(gameObject, bankPrefab, (chestObj) =>
+		AssetLoader.Spawn<AssetLoader>(gameObject, bankPrefab, (chestObj) =>
 		{
 			if (chestObj != null && this != null && BankParent != null)
 			{
@@ -203,7 +203,7 @@ public class PiggyBankMenuController : BaseMenuController
 				_bankObj.transform.localScale = Vector3.one;
 				_bankObj.transform.localPosition = Vector3.zero;
 				_bankObj.transform.localRotation = Quaternion.identity;
-				_bankObj.SetLayerAll(LayerMask.NameToLayer("AnimalUI"));
+				Util.SetLayerAll(_bankObj, LayerMask.NameToLayer("AnimalUI"));
 
 				if(_bankAnim != null)
 					_bankAnim.Play("Idle");
