@@ -1,7 +1,6 @@
 // One run of the game in the engine stand-in: scene "GameMain" built as the engine would, then commands, one a line.
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -56,27 +55,16 @@ namespace Host
             return true;
         }
 
-        // What scene "GameMain" holds: the splash (SplashController) whose launch object carries CommonStartup.
+        // What scene "GameMain" holds: the splash (SplashController) with the startup objects and the launch object (CommonStartup).
         private static void BuildScene(string scene)
         {
-            Type splashType = GameType("SplashController");
-            if (scene != "GameMain" || splashType == null) return;
+            if (scene != "GameMain") return;
             var splash = new GameObject("Splash");
             splash.SetActive(false);
-            Component controller = splash.AddComponent(splashType);
-            splashType.GetField("_gameLaunchPrefab").SetValue(controller, Resources.Load<GameObject>("GameLaunch"));
-            splashType.GetField("_startupPrefabs").SetValue(controller, new GameObject[0]);
+            SplashController controller = splash.AddComponent<SplashController>();
+            controller._startupPrefabs = new[] { Resources.Load<GameObject>("Startup") };
+            controller._gameLaunchPrefab = Resources.Load<GameObject>("GameLaunch");
             splash.SetActive(true);
-        }
-
-        private static Type GameType(string name)
-        {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type type = assembly.GetType(name);
-                if (type != null) return type;
-            }
-            return Assembly.Load("Game").GetType(name);
         }
     }
 }

@@ -19,6 +19,8 @@
 //   res:Prefabs/Coin                   another resource (prefab, .asset, data file), loaded as the field's type
 //   blank                              a blank placeholder of the field's type (Sprite, Texture2D, AudioClip, Material...)
 //   null
+//   @Panel Menu.OnPlay   @ Menu.OnClose(@)   a UnityEvent's call set in the prefab: the component of that type on the object
+//                                      by path, its method, and an argument or none ([a, b] for several calls)
 // Example, Resources/Menus/Hello.prefab:
 //   object Hello
 //     component RectTransform
@@ -180,6 +182,24 @@ namespace UnityEngine
                 Transform tr = s.Length == 1 ? root.transform : root.transform.Find(s.Substring(1));
                 if (tr == null) throw new FormatException("no object at " + s);
                 return t == typeof(GameObject) ? tr.gameObject : (object)tr.gameObject.GetComponent(t) ?? throw new FormatException("no " + t.Name + " at " + s);
+            }
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(t))
+            {
+                var ev = (Events.UnityEventBase)Cloner.New(t);
+                foreach (string item in Split(s.StartsWith("[") ? s.Substring(1, s.Length - 2) : s))
+                {
+                    Match m = Regex.Match(item, @"^(@\S*)\s+(\S+)\.(\w+)(?:\((.*)\))?$");
+                    if (!m.Success) throw new FormatException("a call is written @path Type.Method(argument): " + item);
+                    string arg = m.Groups[4].Success ? m.Groups[4].Value.Trim() : null;
+                    ev.persistentCalls.Add(new Events.PersistentCall
+                    {
+                        target = (Object)Parse(m.Groups[1].Value, FindType(m.Groups[2].Value, item), root),
+                        methodName = m.Groups[3].Value,
+                        objectArgument = arg != null && arg.StartsWith("@") ? (Object)Parse(arg, typeof(GameObject), root) : null,
+                        argument = arg != null && !arg.StartsWith("@") ? (string)Parse(arg, typeof(string), root) : null,
+                    });
+                }
+                return ev;
             }
             if (t == typeof(string)) return s.StartsWith("\"") ? Regex.Unescape(s.Substring(1, s.Length - 2)) : s;
             if (t.IsEnum) return Enum.Parse(t, s, true);
