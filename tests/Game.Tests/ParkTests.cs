@@ -38,7 +38,7 @@ namespace Game.Tests
 		[Fact]
 		public void ParkTaskSpendsItsLeavesCompletesAndTheAnimalsRewardIsGiven()
 		{
-			SafariNodeData node = SafariConfig.instance.WorldList[0].UnlockNodes[0];
+			SafariNodeData node = SafariConfig.instance.WorldList[1].UnlockNodes[0];
 			SafariNodeStageData stage = node.Stages[0];
 			InventoryExchange exchange = SafariManager.GetExchangeForStage(stage);
 			PlayerState.AddLeaves(exchange.Cost);
@@ -75,7 +75,7 @@ namespace Game.Tests
 			launch.gameObject.SetActive(false);
 			launch.LevelNodePrefab = Resources.Load<GameObject>("Prefabs/LevelNode");
 
-			Assert.True(TrackManager.LoadWorld(0));
+			Assert.True(TrackManager.LoadWorld(1));
 			Assert.Equal(1, TrackManager.FirstLevel);
 			Assert.Equal(20, TrackManager.LastLevel);
 			// What TrackManager does once the track's piece has arrived.

@@ -56,7 +56,7 @@ namespace UnityEngine
             return asset is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
 
-        static Object LoadFile(string file)
+        internal static Object LoadFile(string file)
         {
             if (_cache.TryGetValue(file, out Object asset)) return asset;
             string ext = Path.GetExtension(file).ToLowerInvariant();

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine: AssetBundle and its requests, Caching): no bundle ships, so a bundle opens empty at once and holds no asset.
+// Stand-in for the Unity engine (UnityEngine: AssetBundle and its requests, Caching): a bundle is a folder of asset files (prefabs in the
+// text format of Resources), opened at once; a bundle that isn't there is null.
 using System;
 using System.IO;
 
@@ -6,11 +7,14 @@ namespace UnityEngine
 {
     public class AssetBundle : Object
     {
-        public static AssetBundle LoadFromFile(string path) { return new AssetBundle { name = Path.GetFileName(path) }; }
+        string _folder;
+
+        public static AssetBundle LoadFromFile(string path) { return Directory.Exists(path) ? new AssetBundle { name = Path.GetFileName(path), _folder = path } : null; }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest(LoadFromFile(path)); }
 
-        public Object LoadAsset(string name) { return null; }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(); }
+        /// <summary>name is the asset's file name (with its extension) in the bundle; null when it isn't there.</summary>
+        public Object LoadAsset(string name) { return File.Exists(Path.Combine(_folder, name)) ? Resources.LoadFile(Path.Combine(_folder, name)) : null; }
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name) }; }
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
@@ -23,7 +27,7 @@ namespace UnityEngine
 
     public class AssetBundleRequest : AsyncOperation
     {
-        public Object asset { get { return null; } }
+        public Object asset { get; internal set; }
     }
 
     // Nothing is ever downloaded, so nothing is cached.
