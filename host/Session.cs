@@ -1,17 +1,26 @@
 // One run of the game in the engine stand-in: scene "GameMain" built as the engine would, then commands, one a line.
 using System;
 using System.IO;
+using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
     public class Session
     {
-        public const string Help = "commands: tap NAME | frames N | show | quit";
+        public const string Help = "commands: tap NAME | swap X1 Y1 X2 Y2 | frames N | show | quit";
+
+        /// <summary>The engine's random seed, so that a run given the same input plays the same.</summary>
+        public int Seed = 1;
 
         /// <summary>Frames run after the start, enough for the splash to hand over to the game.</summary>
         public int StartFrames = 300;
+
+        /// <summary>Frames run after a tap, and at most after a swap while the board settles.</summary>
+        public int TapFrames = 90;
+        public int SwapFrames = 900;
 
         private readonly TextWriter _out;
 
@@ -22,6 +31,7 @@ namespace Host
 
         public void Start()
         {
+            UnityEngine.Random.InitState(Seed);
             EngineHost.SceneBuilder = BuildScene;
             SceneManager.LoadScene("GameMain");
             EngineHost.RunFrames(StartFrames);
@@ -43,16 +53,101 @@ namespace Host
                 case "tap":
                     string name = line.Trim().Substring(4).Trim();
                     if (!EngineHost.Tap(name)) _out.WriteLine("no button to tap: " + name);
-                    EngineHost.RunFrames(30);
+                    EngineHost.RunFrames(TapFrames);
+                    break;
+                case "swap":
+                    if (words.Length != 5 || !Swap(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]), int.Parse(words[4])))
+                        _out.WriteLine("no board to swap on");
                     break;
                 case "show":
-                    _out.Write(EngineHost.DescribeScene());
+                    _out.Write(Show());
                     break;
                 default:
                     _out.WriteLine(Help);
                     break;
             }
             return true;
+        }
+
+        /// <summary>
+        /// A finger put down on the first tile and moved to the second, at their screen positions, then lifted; frames
+        /// run until the board awaits a move again.
+        /// </summary>
+        public bool Swap(int x1, int y1, int x2, int y2)
+        {
+            BoardModel board = BoardUtil.BoardModel;
+            if (board == null || BoardUtil.BoardCamera == null) return false;
+            Vector3 from = BoardUtil.TileCoordToScreenCoord(x1, y1), to = BoardUtil.TileCoordToScreenCoord(x2, y2);
+            EngineHost.Touch(TouchPhase.Began, from);
+            EngineHost.RunFrames(1);
+            EngineHost.Touch(TouchPhase.Moved, to);
+            EngineHost.RunFrames(1);
+            EngineHost.Touch(TouchPhase.Ended, to);
+            EngineHost.RunFrames(2);
+            EngineHost.RunUntil(() => BoardUtil.BoardModel != board || board.MyState == BoardModel.BoardState.AWAITING_MOVE, SwapFrames);
+            return true;
+        }
+
+        /// <summary>The active screen: the open menus with their labels and buttons, the level's HUD and its board as a grid.</summary>
+        public string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (MenuManager.MenuEntry entry in MenuManager.GetMenuStack())
+                if (entry.MenuGameObject != null && entry.MenuGameObject.activeInHierarchy) Describe(entry.MenuGameObject, sb);
+            BoardModel board = BoardUtil.BoardModel;
+            if (board != null && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameUI != null)
+            {
+                Describe(BoardUtil.InGameView.InGameUI, sb);
+                sb.Append("board ").Append(board.TileWidth).Append('x').Append(board.TileHeight).Append(", ").Append(board.MyState).AppendLine();
+                for (int y = board.TileHeight - 1; y >= 0; y--)
+                {
+                    sb.Append(y.ToString().PadLeft(3)).Append(' ');
+                    for (int x = 0; x < board.TileWidth; x++) sb.Append(' ').Append(Piece(board.GetTile(x, y)));
+                    sb.AppendLine();
+                }
+                sb.Append("    ");
+                for (int x = 0; x < board.TileWidth; x++) sb.Append(x.ToString().PadLeft(3));
+                sb.AppendLine();
+            }
+            return sb.ToString();
+        }
+
+        // A menu's name, then its buttons (by object name, to tap) and its other labels.
+        private static void Describe(GameObject menu, StringBuilder sb)
+        {
+            sb.Append('[').Append(menu.name).AppendLine("]");
+            foreach (Transform t in menu.GetComponentsInChildren<Transform>())
+            {
+                if (t.GetComponent<Button>() != null)
+                {
+                    Text label = t.GetComponentInChildren<Text>();
+                    sb.Append("  (").Append(t.name).Append(')').Append(label != null ? " " + label.text : "").AppendLine();
+                }
+                else if (t.GetComponent<Text>() is Text text && t.GetComponentInParent<Button>() == null)
+                    sb.Append("  ").Append(Path(t, menu.transform)).Append(": ").Append(text.text).AppendLine();
+            }
+        }
+
+        private static string Path(Transform t, Transform root) => t.parent == root || t.parent == null ? t.name : Path(t.parent, root) + "/" + t.name;
+
+        // Two letters a tile: its piece's colour and kind ("R " a red piece, "R-" a row breaker, "**" a rainbow), ". " none.
+        private static string Piece(TileModel tile)
+        {
+            if (tile == null || !tile.Active) return "  ";
+            BlockModel block = tile.SwappableBlock();
+            if (block == null) return ". ";
+            string color = block.Color == BlockColors.NONE ? "?" : block.Color.ToString().Substring(0, 1);
+            switch (block.Type)
+            {
+                case BlockTypes.MATCH: return color + " ";
+                case BlockTypes.ROW_BREAKER: return color + "-";
+                case BlockTypes.COLUMN_BREAKER: return color + "|";
+                case BlockTypes.X_BREAKER: return color + "x";
+                case BlockTypes.BOMB_BREAKER: return color + "o";
+                case BlockTypes.ROCKET: return color + "^";
+                case BlockTypes.RAINBOW: return "**";
+                default: return color + "#";
+            }
         }
 
         // What scene "GameMain" holds: the splash (SplashController) with the startup objects and the launch object (CommonStartup).

@@ -43,6 +43,7 @@ public class TileView : MonoBehaviour
         Blocks = new BlockView[tile.Blocks.Length];
         gameObject.name = "Tile_" + tile.X + "_" + tile.Y;
         gameObject.tag = "tile";
+        gameObject.AddComponent<BoxCollider2D>();
         transform.localPosition = new Vector3(tile.X, tile.Y, 0f);
 
         MySpriteRenderer = gameObject.AddComponent<SpriteRenderer>();

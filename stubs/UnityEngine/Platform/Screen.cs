@@ -8,7 +8,14 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+        private static ScreenOrientation _orientation = ScreenOrientation.Portrait;
+
+        // Set to AutoRotation, the screen follows the phone, which is held upright: it reads Portrait.
+        public static ScreenOrientation orientation
+        {
+            get { return _orientation == ScreenOrientation.AutoRotation ? ScreenOrientation.Portrait : _orientation; }
+            set { _orientation = value; }
+        }
         public static bool autorotateToPortrait { get; set; } = true;
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
         public static bool autorotateToLandscapeLeft { get; set; } = true;

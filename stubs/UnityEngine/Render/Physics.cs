@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Collider, BoxCollider, Collider2D, Physics2D, RaycastHit2D): colliders
-// hold their values; there is no physics world, so a raycast hits nothing.
+// Stand-in for the Unity engine (UnityEngine.Collider, BoxCollider, Collider2D, BoxCollider2D, Physics2D, RaycastHit2D):
+// colliders hold their values; there is no physics world: a 2D raycast with no direction finds the 2D boxes under its point.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -15,6 +15,21 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
+        public Vector2 offset { get; set; }
+
+        internal virtual bool OverlapPoint(Vector2 point) => false;
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+
+        // The box lies in the object's own XY plane, so the point is taken there.
+        internal override bool OverlapPoint(Vector2 point)
+        {
+            Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
+            return Mathf.Abs(local.x - offset.x) <= size.x / 2f && Mathf.Abs(local.y - offset.y) <= size.y / 2f;
+        }
     }
 
     public struct RaycastHit2D
@@ -27,6 +42,13 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => new RaycastHit2D[0];
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
+        {
+            var hits = new System.Collections.Generic.List<RaycastHit2D>();
+            if (direction == Vector2.zero)
+                foreach (Behaviour b in EngineHost._behaviours)
+                    if (b is Collider2D c && c.isActiveAndEnabled && c.OverlapPoint(origin)) hits.Add(new RaycastHit2D { collider = c });
+            return hits.ToArray();
+        }
     }
 }
