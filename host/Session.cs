@@ -95,7 +95,7 @@ namespace Host
             foreach (MenuManager.MenuEntry entry in MenuManager.GetMenuStack())
                 if (entry.MenuGameObject != null && entry.MenuGameObject.activeInHierarchy) Describe(entry.MenuGameObject, sb);
             BoardModel board = BoardUtil.BoardModel;
-            if (board != null && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameUI != null)
+            if (board != null && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameUI != null && BoardUtil.InGameView.InGameUI.activeInHierarchy)
             {
                 Describe(BoardUtil.InGameView.InGameUI, sb);
                 sb.Append("board ").Append(board.TileWidth).Append('x').Append(board.TileHeight).Append(", ").Append(board.MyState).AppendLine();

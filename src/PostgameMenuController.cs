@@ -419,7 +419,8 @@ public class PostgameMenuController : BaseMenuController
 
 	private Transform GetLeafSourceLocator()
 	{
-		Transform locator = null;
+		// A level type with no scene of its own ("order") sends its leaves from the middle.
+		Transform locator = LeafMidLocator;
 		switch (_levelType)
 		{
 		case "path":

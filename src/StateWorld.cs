@@ -50,6 +50,7 @@ public class StateWorld : FSMBase
 			}
 			GameManager.ActionFSM.Chain(new ActionLeavesOut());
 			GameManager.ActionFSM.Chain(new ActionEnableProgressBar());
+			GameManager.ActionFSM.Chain(new ActionIntroSafari());
 			GameManager.ActionFSM.Chain(new ActionWaitFTUE("GameIntro-1"));
 			if(!GameConfig.instance.Board.PlayFromParkOnly)
 			{

@@ -55,6 +55,9 @@ namespace UnityEngine
                 if (!(_transform is RectTransform)) _transform.ReplaceWith(new RectTransform());
                 return _transform;
             }
+            // What the component requires comes first, as the engine adds it.
+            foreach (RequireComponentAttribute r in type.GetCustomAttributes(typeof(RequireComponentAttribute), true))
+                if (!r.requiredComponent.IsAbstract && GetComponent(r.requiredComponent) == null) AddComponent(r.requiredComponent);
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             _components.Add(c);
