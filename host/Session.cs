@@ -76,7 +76,7 @@ namespace Host
         public bool Swap(int x1, int y1, int x2, int y2)
         {
             BoardModel board = BoardUtil.BoardModel;
-            if (board == null || BoardUtil.BoardCamera == null) return false;
+            if (board == null || BoardUtil.BoardCamera == null || !BoardUtil.BoardCamera.gameObject.activeInHierarchy) return false;
             Vector3 from = BoardUtil.TileCoordToScreenCoord(x1, y1), to = BoardUtil.TileCoordToScreenCoord(x2, y2);
             EngineHost.Touch(TouchPhase.Began, from);
             EngineHost.RunFrames(1);
@@ -94,6 +94,15 @@ namespace Host
             var sb = new StringBuilder();
             foreach (MenuManager.MenuEntry entry in MenuManager.GetMenuStack())
                 if (entry.MenuGameObject != null && entry.MenuGameObject.activeInHierarchy) Describe(entry.MenuGameObject, sb);
+            if (GameManager.State != GameState.BOARD && TrackManager.FirstLevel > 0)
+            {
+                // The map: its levels, and those a player may pick.
+                var playable = new System.Collections.Generic.List<int>();
+                for (int level = TrackManager.FirstLevel; level <= TrackManager.LastLevel; level++)
+                    if (TrackManager.GetLevelNode(level) is LevelNode node && node.Playable) playable.Add(level);
+                sb.Append("map: levels ").Append(TrackManager.FirstLevel).Append('-').Append(TrackManager.LastLevel)
+                  .Append(", playable: ").Append(string.Join(" ", playable)).AppendLine();
+            }
             BoardModel board = BoardUtil.BoardModel;
             if (board != null && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameUI != null && BoardUtil.InGameView.InGameUI.activeInHierarchy)
             {

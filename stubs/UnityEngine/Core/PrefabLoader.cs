@@ -250,14 +250,16 @@ namespace UnityEngine
         static Type FindType(string name, string where)
         {
             if (_types.TryGetValue(name, out Type found)) return found;
+            // The types of the load context the engine runs in, so that a game loaded twice (a test's separate run) finds its own.
+            var context = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(PrefabLoader).Assembly);
             for (int pass = 0; pass < 2 && found == null; pass++)
             {
                 if (pass == 1)
-                    foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                    foreach (Assembly a in context.Assemblies.ToArray())
                         foreach (AssemblyName r in a.GetReferencedAssemblies())
-                            try { Assembly.Load(r); } catch (Exception) { }
+                            try { context.LoadFromAssemblyName(r); } catch (Exception) { }
                 var matches = new List<Type>();
-                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (Assembly a in context.Assemblies)
                 {
                     Type[] types;
                     try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
