@@ -4,5 +4,6 @@ public enum CreatureRouteConfig
 	/// Random is 0, so a default-initialised route config reads as Random.
 	/// </summary>
 	Random,
-	AllSame
+	AllSame,
+	Even
 }

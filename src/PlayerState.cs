@@ -1791,6 +1791,16 @@ public static class PlayerState
 		return rVal;
 	}
 
+	/// <summary>
+	/// Steps of the card tutorial (GetCardTutorialStep): the player first follows the footprints to a
+	/// level node chest, then card chests are unlocked.
+	/// </summary>
+	public static class Tutorial
+	{
+		public const int FOLLOW_FOOTPRINTS = 0;
+		public const int UNLOCKED_CARD_CHESTS = 1;
+	}
+
 	public static int GetCardTutorialStep()
 	{
 		int rVal = 0;

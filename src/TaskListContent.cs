@@ -470,7 +470,7 @@ public class TaskListContent : TaskMenuContent
 
         if (_animalData != null && AnimalLocator != null)
         {
-            AssetLoader.Spawn(gameObject, _animalData.PrefabName, (GameObject animObj) =>
+            AssetLoader.Spawn<WorldAnimalLoader>(gameObject, _animalData.PrefabName, (GameObject animObj) =>
                 {
                     // The spawn callback can arrive after this component is destroyed. Unity's
                     // overloaded null test catches that case.

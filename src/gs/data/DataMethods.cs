@@ -51,6 +51,11 @@ namespace gs.data
 			return Opt<T>((object)obj, path, def);
 		}
 
+		public static void Set<T>(object obj, string path, T value)
+		{
+			Set((IDictionary<string, object>)obj, path, value);
+		}
+
 		/// <summary>
 		/// Missing or non-dictionary steps of the path are replaced by new dictionaries.
 		/// </summary>
