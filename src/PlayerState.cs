@@ -1792,12 +1792,12 @@ public static class PlayerState
 	}
 
 	/// <summary>
-	/// Steps of the card tutorial (GetCardTutorialStep): the player first follows the footprints to a
-	/// level node chest, then card chests are unlocked.
+	/// The card tutorial's steps as GetCardTutorialStep counts them: the story photo, the first rank-up, then
+	/// following the footprints to a level chest (step 2); unlocking the card chests moves it on by one.
 	/// </summary>
 	public static class Tutorial
 	{
-		public const int FOLLOW_FOOTPRINTS = 0;
+		public const int FOLLOW_FOOTPRINTS = 2;
 		public const int UNLOCKED_CARD_CHESTS = 1;
 	}
 

@@ -51,16 +51,12 @@ namespace gs.data
 			return Opt<T>((object)obj, path, def);
 		}
 
-		public static void Set<T>(object obj, string path, T value)
-		{
-			Set((IDictionary<string, object>)obj, path, value);
-		}
-
 		/// <summary>
 		/// Missing or non-dictionary steps of the path are replaced by new dictionaries.
 		/// </summary>
-		public static void Set<T>(IDictionary<string, object> obj, string path, T value)
+		public static void Set<T>(object root, string path, T value)
 		{
+			IDictionary<string, object> obj = (IDictionary<string, object>)root;
 			string[] keys = path.Split('.');
 			for (int i = 0; i < keys.Length - 1; i++)
 			{
