@@ -6,8 +6,5 @@ public enum AttributionEventType
 	Signup,
 	Signup_2,
 	Social,
-	Sale,
-	Entrance,
-	Sale_Value,
-	Tutorial_Complete
+	Sale
 }

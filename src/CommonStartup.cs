@@ -57,6 +57,11 @@ public class CommonStartup : MonoBehaviour
 		PlayerState.Init();
 		ServiceManager.LifeManager.Init();
 		ServiceManager.SocialEventsManager.Init();
+		ServiceManager.Achievement.Init();
+		ServiceManager.PurchaseService.Init();
+		ServiceManager.AdService.Initialize();
+		ServiceManager.AttributionService.Init();
+		ServiceManager.NotificationService.Init();
 		GameManager.Init();
 		MenuManager.PushMenu(MAIN_MENU);
 	}
