@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The launch object that SplashController spawns once the services are up. It lives for the whole
 /// run (CommonRoot), holds what the scenes share (the board root, the level node, the UI
-/// materials), and starts the game: player state, the lives and events services, the game manager,
-/// then the main menu.
+/// materials), and starts the game: player state, the lives, events, achievement, store, ads,
+/// attribution and notification services, the game manager, then the main menu.
 /// </summary>
 public class CommonStartup : MonoBehaviour
 {
