@@ -66,6 +66,14 @@ public class CommonStartup : MonoBehaviour
 		MenuManager.PushMenu(MAIN_MENU);
 	}
 
+	/// <summary>
+	/// Player state changes made without an immediate push are sent at the throttled pace.
+	/// </summary>
+	private void Update()
+	{
+		PlayerState.CheckServerUpdate();
+	}
+
 	private void OnApplicationPause(bool paused)
 	{
 		AppIsPaused = paused;

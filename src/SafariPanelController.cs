@@ -1510,9 +1510,10 @@ public class SafariPanelController : MonoBehaviour
 			DeviceManager.instance.DeviceOrientationChangedEvent.UnRegister(OnOrientationChange);
 		}
 
-		// The park loaded for this screen is unloaded and every tween on owned objects is
-		// cancelled, so no completion callback touches destroyed UI.
-		SafariManager.UnloadPark(SafariParkLoadType.SAFARI_PARK);
+		// The park loaded for this screen, if it loaded one, is unloaded and every tween on owned
+		// objects is cancelled, so no completion callback touches destroyed UI.
+		if (_parkEntry != null)
+			SafariManager.UnloadPark(SafariParkLoadType.SAFARI_PARK);
 		LeanTween.cancel(gameObject);
 
 		if (FavoritePanel != null)

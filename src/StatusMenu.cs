@@ -507,7 +507,8 @@ public class StatusMenu : MonoBehaviour
 		{
 			if(show && PlayerState.MaxLevelCompleted >= GameConfig.instance.LevelRequirementForSoft)
 			{
-				if(!ToggleMapButton.activeInHierarchy){
+				// A hide still running would deactivate the button after this show: it pops in again.
+				if(!ToggleMapButton.activeInHierarchy || LeanTween.isTweening(ToggleMapButton)){
 					LeanTween.cancel(ToggleMapButton);
 					ToggleMapButton.transform.localScale = Vector3.zero;
 					ToggleMapButton.SetActive(true);
@@ -661,7 +662,8 @@ public class StatusMenu : MonoBehaviour
 					if(lbl != null){
 						lbl.text = target.ToString();
 					}
-					if(!PlayButton.activeInHierarchy){
+					// A hide still running would deactivate the button after this show: it pops in again.
+					if(!PlayButton.activeInHierarchy || LeanTween.isTweening(PlayButton)){
 						LeanTween.cancel(PlayButton);
 						PlayButton.transform.localScale = Vector3.zero;
 						PlayButton.SetActive(true);

@@ -48,6 +48,15 @@ namespace Game.Tests
 			screen = first.Show();
 			Assert.Contains("[StatusBanner]", screen);
 			Assert.Contains("map: levels 1-20, playable: 1 2", screen);
+			// The park tutorial leads to the first park task: the map's task button, then the task's Upgrade.
+			Assert.Contains("[GameIntro-4]", screen);
+			run(first, "tap ToggleMapButton", "frames 100", "tap UpgradeButton", "frames 300", "tap CloseButton", "frames 100");
+			// The play-button tutorial: the map's Play opens level 2's menu, whose Play starts it.
+			Assert.Contains("[GameIntro-PlayButton]", (string)first.Show());
+			run(first, "tap PlayButton", "frames 200");
+			Assert.Contains("Level 02", (string)first.Show());
+			run(first, "tap PlayButton", "frames 200");
+			Assert.Equal("moves 22", movesLine((string)first.Show()));
 			run(first, "quit");
 
 			// A second start over the same data: the map, with level 2 the one to play.
@@ -56,6 +65,8 @@ namespace Game.Tests
 			screen = second.Show();
 			Assert.DoesNotContain("[SafariParkMenu]", screen);
 			Assert.Contains("map: levels 1-20, playable: 1 2", screen);
+			run(second, "tap PlayButton", "frames 200");
+			Assert.Contains("Level 02", (string)second.Show());
 			run(second, "quit");
 		}
 
