@@ -2,7 +2,7 @@ namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
 	using System.Collections.Generic;
-	using System.IO;
+	using UnityEngine;
 	using gs;
 	using gs.data;
 	using Xunit;
@@ -15,33 +15,27 @@ namespace Game.Tests
 			IDictionary<string, object> descriptor = JSON.LaxParse<IDictionary<string, object>>(
 				"{'gameId': 'safarismash', 'di': {'gs.quest.QuestManager': 'BulletproofQuestManager'}, 'deviceIdentifier': 'device1'}");
 			descriptor["config0"] = JSON.Parse<object>(config0);
-			descriptor["state0"] = JSON.Parse<object>(UnityEngine.Resources.Load<UnityEngine.TextAsset>("GameServices/state0").text);
+			descriptor["state0"] = JSON.Parse<object>(Resources.Load<TextAsset>("GameServices/state0").text);
 			return descriptor;
-		}
-
-		private static void newDataFolder()
-		{
-			UnityEngine.Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
 		}
 
 		[Fact]
 		public void PlayerStateValueSurvivesRestart()
 		{
-			newDataFolder();
-			GS.Init(descriptor("{}"), null, null);
-			// PlayerState reads and writes M3AClient.State, which is GS.Api.State; UpdateServer ends in GS.Api.Update.
-			Data.Set<object>(GS.Api.State, "maxLevel", 12);
-			GS.Api.Update();
+			string folder = Launch.WithServices();
+			PlayerState.MaxLevelCompleted = 12;
+			// The push to the services waits for the end of the frame.
+			EngineHost.RunFrames(1);
 
-			GS.Init(descriptor("{}"), null, null);
+			Launch.WithServices(folder);
 
-			Assert.Equal(12, Data.Get<int>(GS.Api.State, "maxLevel"));
+			Assert.Equal(12, PlayerState.MaxLevelCompleted);
 		}
 
 		[Fact]
 		public void BulletproofQuestCompletesFromItsRequirements()
 		{
-			newDataFolder();
+			Launch.NewInstall();
 			GS.Init(descriptor("{'quests': {'q1': {'completion': {'wins': {'eval': 'stats.global.wins', 'target': 3}}}}}".Replace('\'', '"')), null, null);
 			gs.quest.QuestManager quests = GS.Api.QuestManager;
 			Assert.Equal("BulletproofQuestManager", quests.GetType().Name);
