@@ -1,7 +1,6 @@
 namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
-	using System.IO;
 	using UnityEngine;
 	using Xunit;
 
@@ -12,11 +11,7 @@ namespace Game.Tests
 	{
 		public RestTests()
 		{
-			EngineHost.Reset();
-			Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-			// As SplashController starts the services: GS with the shipped config.
-			ServiceManager.M3AClient.InitService(null);
-			GameConfig.CreateInstance();
+			Launch.WithServices();
 		}
 
 		[Fact]
