@@ -215,8 +215,13 @@ namespace UnityEngine
         // Calls a message method (any visibility, found on the type or a base) by name, as the engine does; null when there is none.
         internal static object Send(Object target, string name, object arg = null)
         {
-            int count = arg == null ? 0 : 1;
-            Type type = target.GetType();
+            MethodInfo m = FindMethod(target.GetType(), name, arg == null ? 0 : 1);
+            return m == null ? null : Call(target, m, arg == null ? null : new[] { arg });
+        }
+
+        // The instance method of that name and number of parameters, of any visibility, on the type or a base; null when there is none.
+        internal static MethodInfo FindMethod(Type type, string name, int count)
+        {
             if (!_methods.TryGetValue((type, name, count), out MethodInfo m))
             {
                 for (Type t = type; m == null && t != null; t = t.BaseType)
@@ -224,8 +229,13 @@ namespace UnityEngine
                         if (mi.Name == name && mi.GetParameters().Length == count && !mi.IsGenericMethodDefinition) { m = mi; break; }
                 _methods[(type, name, count)] = m;
             }
-            if (m == null) return null;
-            try { return m.Invoke(target, count == 0 ? null : new[] { arg }); }
+            return m;
+        }
+
+        // Runs a method the game set up to be called; what it throws is reported and the frame goes on.
+        internal static object Call(object target, MethodInfo m, object[] args)
+        {
+            try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Report(e.InnerException); return null; }
         }
 

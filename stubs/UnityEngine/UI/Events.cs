@@ -18,24 +18,19 @@ namespace UnityEngine.Events
         public Object objectArgument;
         public string argument;
 
-        // Runs target.methodName with the set argument, or with the event's own when none is set.
+        // Runs target.methodName with the set argument, or with the event's own when none is set; without one, its method of no parameters.
         internal void Invoke(object[] eventArgs)
         {
             if (!Object.Alive(target)) return;
-            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                ParameterInfo[] ps = m.GetParameters();
-                if (m.Name != methodName || ps.Length > 1) continue;
-                object[] args = ps.Length == 0 ? null
-                    : objectArgument is GameObject go && typeof(Component).IsAssignableFrom(ps[0].ParameterType) ? new object[] { go.GetComponent(ps[0].ParameterType) }
-                    : objectArgument != null ? new object[] { objectArgument }
-                    : argument != null ? new[] { Convert.ChangeType(argument, ps[0].ParameterType, CultureInfo.InvariantCulture) }
-                    : eventArgs;
-                if ((args?.Length ?? 0) != ps.Length) continue;
-                try { m.Invoke(target, args); }
-                catch (TargetInvocationException e) { EngineHost.Report(e.InnerException); }
-                return;
-            }
+            MethodInfo m = EngineHost.FindMethod(target.GetType(), methodName, 1);
+            Type p = m?.GetParameters()[0].ParameterType;
+            object[] args = m == null ? null
+                : objectArgument is GameObject go && typeof(Component).IsAssignableFrom(p) ? new object[] { go.GetComponent(p) }
+                : objectArgument != null ? new object[] { objectArgument }
+                : argument != null ? new[] { Convert.ChangeType(argument, p, CultureInfo.InvariantCulture) }
+                : eventArgs.Length == 1 ? eventArgs : null;
+            if (args == null) m = EngineHost.FindMethod(target.GetType(), methodName, 0);
+            if (m != null) EngineHost.Call(target, m, args);
         }
     }
 
