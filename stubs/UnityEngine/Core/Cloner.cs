@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -79,9 +78,7 @@ namespace UnityEngine
             for (Type t = src.GetType(); t != null && !Bases.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool engine = t.Assembly == Engine;
-                    if (f.IsNotSerialized || !Serializable(f.FieldType)) continue;
-                    if (!engine && (f.IsInitOnly || !(f.IsPublic || f.CustomAttributes.Any(a => a.AttributeType.Name.StartsWith("SerializeField"))))) continue;
+                    if (!Serializable(f.FieldType) || (t.Assembly == Engine ? f.IsNotSerialized : !Kept(f))) continue;
                     object v = CopyValue(f.GetValue(src), map, depth);
                     if (v != Skip) f.SetValue(dst, v);
                 }
@@ -113,11 +110,17 @@ namespace UnityEngine
 
         static object Unskip(object v) => v == Skip ? null : v;
 
+        // Whether the engine keeps a field of a game type: public or [SerializeField], neither readonly nor [NonSerialized].
+        internal static bool Kept(FieldInfo f) => (f.IsPublic || f.IsDefined(typeof(SerializeFieldAttribute), false)) && !f.IsInitOnly && !f.IsNotSerialized;
+
+        // The item type of an array or a List, else null.
+        internal static Type ElementType(Type t) =>
+            t.IsArray && t.GetArrayRank() == 1 ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+
         // Whether the engine would keep a field of this type: values, strings, Objects, arrays and Lists of those, and [Serializable] classes.
         internal static bool Serializable(Type t)
         {
-            if (t.IsArray) return Serializable(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+            if (ElementType(t) is Type item) return Serializable(item);
             if (t.IsPrimitive || t.IsEnum || t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (typeof(Delegate).IsAssignableFrom(t) || t.Assembly == typeof(object).Assembly || t.IsInterface || t.IsAbstract) return false;
             return t.IsSerializable || t.Assembly == Engine;

@@ -143,7 +143,7 @@ namespace UnityEngine
             if (index < 0) result = Value(current, type, rest, value, root);
             else
             {
-                Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                Type item = Cloner.ElementType(type);
                 IList list = (IList)current ?? (type.IsArray ? Array.CreateInstance(item, 0) : (IList)Activator.CreateInstance(type));
                 if (type.IsArray && index >= list.Count)
                 {
@@ -204,12 +204,11 @@ namespace UnityEngine
             if (t == typeof(string)) return s.StartsWith("\"") ? Regex.Unescape(s.Substring(1, s.Length - 2)) : s;
             if (t.IsEnum) return Enum.Parse(t, s, true);
             if (t.IsPrimitive) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
-            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+            if (Cloner.ElementType(t) is Type element)
             {
                 if (!s.StartsWith("[") || !s.EndsWith("]")) throw new FormatException("a list is written [a, b]: " + s);
-                Type item = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                object[] items = Split(s.Substring(1, s.Length - 2)).Select(e => Parse(e, item, root)).ToArray();
-                IList list = t.IsArray ? Array.CreateInstance(item, items.Length) : (IList)Activator.CreateInstance(t);
+                object[] items = Split(s.Substring(1, s.Length - 2)).Select(e => Parse(e, element, root)).ToArray();
+                IList list = t.IsArray ? Array.CreateInstance(element, items.Length) : (IList)Activator.CreateInstance(t);
                 for (int i = 0; i < items.Length; i++)
                     if (t.IsArray) list[i] = items[i]; else list.Add(items[i]);
                 return list;

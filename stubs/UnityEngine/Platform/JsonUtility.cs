@@ -34,7 +34,7 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json))
                 return null;
-            object obj = New(type);
+            object obj = Cloner.New(type);
             return Read(Parse(json), obj, type, 0);
         }
 
@@ -72,10 +72,7 @@ namespace UnityEngine
                 {
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        bool serializeField = false;
-                        foreach (var a in f.CustomAttributes)
-                            serializeField |= a.AttributeType.Name == "SerializeFieldAttribute";
-                        if ((f.IsPublic || serializeField) && !f.IsInitOnly && !f.IsNotSerialized && Supported(f.FieldType))
+                        if (Cloner.Kept(f) && Supported(f.FieldType))
                             fields.Add(f);
                     }
                 }
@@ -95,21 +92,12 @@ namespace UnityEngine
             return (type.Attributes & TypeAttributes.Serializable) != 0 && !(type.Namespace ?? "").StartsWith("System");
         }
 
-        private static Type ElementType(Type type)
-        {
-            if (type.IsArray && type.GetArrayRank() == 1)
-                return type.GetElementType();
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                return type.GetGenericArguments()[0];
-            return null;
-        }
-
         // Arrays and lists of lists are not kept.
         private static bool Supported(Type type)
         {
-            var element = ElementType(type);
+            var element = Cloner.ElementType(type);
             if (element != null)
-                return ElementType(element) == null && (IsLeaf(element) || IsNested(element));
+                return Cloner.ElementType(element) == null && (IsLeaf(element) || IsNested(element));
             return IsLeaf(type) || IsNested(type);
         }
 
@@ -130,7 +118,7 @@ namespace UnityEngine
         // Nothing is written as null: a missing string is "", a missing list [], a missing object its defaults.
         private static void WriteValue(Utf8JsonWriter writer, object value, Type type, int depth)
         {
-            var element = ElementType(type);
+            var element = Cloner.ElementType(type);
             if (element != null)
             {
                 writer.WriteStartArray();
@@ -154,7 +142,7 @@ namespace UnityEngine
             else if (type.IsPrimitive)
                 writer.WriteNumberValue(Convert.ToInt64(value));
             else
-                WriteObject(writer, value ?? New(type), type, depth + 1);
+                WriteObject(writer, value ?? Cloner.New(type), type, depth + 1);
         }
 
         // Fields absent from the JSON keep their value.
@@ -173,7 +161,7 @@ namespace UnityEngine
         private static bool TryConvert(JsonElement json, Type type, object current, int depth, out object result)
         {
             result = null;
-            var element = ElementType(type);
+            var element = Cloner.ElementType(type);
             if (element != null)
             {
                 if (json.ValueKind != JsonValueKind.Array)
@@ -213,16 +201,8 @@ namespace UnityEngine
                     result = Convert.ChangeType(json.TryGetInt64(out var l) ? l : (long)json.GetDouble(), type);
                 return true;
             }
-            result = Read(json, current ?? New(type), type, depth + 1);
+            result = Read(json, current ?? Cloner.New(type), type, depth + 1);
             return true;
-        }
-
-        // Made by its parameterless constructor, or without one when it has none.
-        private static object New(Type type)
-        {
-            if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null)
-                return Activator.CreateInstance(type, true);
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         private static object Default(Type type) { return type.IsValueType ? Activator.CreateInstance(type) : null; }
