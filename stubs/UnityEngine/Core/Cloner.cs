@@ -56,11 +56,7 @@ namespace UnityEngine
             }
             go.transform.CopyLocal(src.transform);
             map[src.transform] = go.transform;
-            if (parent != null)
-            {
-                go.transform._parent = parent.transform;
-                parent.transform._children.Add(go.transform);
-            }
+            if (parent != null) go.transform.SetParent(parent.transform, false);
             foreach (Component c in src._components)
             {
                 if (c is Transform) continue;

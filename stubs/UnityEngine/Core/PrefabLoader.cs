@@ -69,11 +69,7 @@ namespace UnityEngine
                 if (word == "object" && (owner is GameObject || result == null))
                 {
                     var go = new GameObject(rest, true);
-                    if (owner is GameObject parent)
-                    {
-                        go.transform._parent = parent.transform;
-                        parent.transform._children.Add(go.transform);
-                    }
+                    if (owner is GameObject parent) go.transform.SetParent(parent.transform, false);
                     else Resources._cache[file] = result = root = go;
                     stack.Add((indent, go));
                 }
