@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Camera, CameraClearFlags): holds its settings and converts points
 // between screen and world space with plain projection math; nothing is rendered.
-using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -8,10 +8,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        private static readonly List<Camera> _cameras = new List<Camera>();
-
-        public Camera() { _cameras.Add(this); }
-
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -27,14 +23,7 @@ namespace UnityEngine
         public bool useOcclusionCulling { get; set; } = true;
 
         // The enabled cameras on active objects.
-        public static Camera[] allCameras
-        {
-            get
-            {
-                _cameras.RemoveAll(c => c == null);
-                return _cameras.FindAll(c => c.enabled && c.gameObject != null && c.gameObject.activeInHierarchy).ToArray();
-            }
-        }
+        public static Camera[] allCameras => EngineHost._behaviours.OfType<Camera>().Where(c => Alive(c) && c.isActiveAndEnabled).ToArray();
 
         // The first enabled camera tagged MainCamera.
         public static Camera main => System.Array.Find(allCameras, c => c.gameObject.tag == "MainCamera");
