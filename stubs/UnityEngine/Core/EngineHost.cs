@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Text;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -134,13 +133,10 @@ namespace UnityEngine
                 if (b._on) Send(b, "OnApplicationQuit");
         }
 
-        /// <summary>The active object of that name or path ("a/b"), or null.</summary>
-        public static GameObject FindObject(string name) => GameObject.Find(name);
-
         /// <summary>Clicks the UnityEngine.UI.Button on the active object of that name or path: runs its onClick. False when there is none, or it is not interactable.</summary>
         public static bool Tap(string objectName)
         {
-            var button = FindObject(objectName)?.GetComponent<UnityEngine.UI.Button>();
+            var button = GameObject.Find(objectName)?.GetComponent<UnityEngine.UI.Button>();
             if (button == null || !button.enabled || !button.interactable) return false;
             button.onClick.Invoke();
             return true;
@@ -151,33 +147,6 @@ namespace UnityEngine
         {
             Input._queued.RemoveAll(t => t.fingerId == fingerId);
             Input._queued.Add(new Touch { fingerId = fingerId, position = position, phase = phase });
-        }
-
-        /// <summary>Presses a key during the next frame; it is released (GetKeyUp) in the frame after.</summary>
-        public static void Key(KeyCode key) => Input._queuedKeys.Add(key);
-
-        /// <summary>The active objects as indented text: name, component types, and the text of any component with a string property "text".</summary>
-        public static string DescribeScene()
-        {
-            var sb = new StringBuilder();
-            foreach (GameObject go in LiveObjects())
-                if (go.transform._parent == null) Describe(go, 0, sb);
-            return sb.ToString();
-        }
-
-        static void Describe(GameObject go, int depth, StringBuilder sb)
-        {
-            if (!go.activeInHierarchy) return;
-            sb.Append(' ', depth * 2).Append(go.name);
-            var names = new List<string>();
-            foreach (Component c in go._components)
-            {
-                if (!(c is Transform)) names.Add(c.GetType().Name);
-                if (c.GetType().GetProperty("text", typeof(string))?.GetValue(c) is string text) names.Add("\"" + text + "\"");
-            }
-            if (names.Count > 0) sb.Append(" [").Append(string.Join(", ", names)).Append(']');
-            sb.AppendLine();
-            foreach (Transform child in go.transform._children) Describe(child.gameObject, depth + 1, sb);
         }
 
         internal static List<GameObject> LiveObjects() => _objects.FindAll(go => !go._destroyed);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode, DeviceOrientation): touches, mouse and keys fed by EngineHost for each frame.
+// Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode, DeviceOrientation): touches and mouse fed by EngineHost for each frame; no key is pressed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,8 +19,6 @@ namespace UnityEngine
     {
         static List<Touch> _touches = new List<Touch>();
         internal static readonly List<Touch> _queued = new List<Touch>();
-        internal static readonly List<KeyCode> _queuedKeys = new List<KeyCode>();
-        static HashSet<KeyCode> _keys = new HashSet<KeyCode>(), _keysUp = new HashSet<KeyCode>();
         static bool _mouse, _mouseDown, _mouseUp;
 
         public static int touchCount => _touches.Count;
@@ -30,7 +28,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button == 0 && _mouse;
         public static bool GetMouseButtonDown(int button) => button == 0 && _mouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && _mouseUp;
-        public static bool GetKeyUp(KeyCode key) => _keysUp.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => false;
         public static float GetAxis(string axisName) => 0f;
         public static Vector3 acceleration => new Vector3(0f, -1f, 0f);
         public static DeviceOrientation deviceOrientation => DeviceOrientation.Portrait;
@@ -56,18 +54,12 @@ namespace UnityEngine
             _mouseUp = f >= 0 && (_touches[f].phase == TouchPhase.Ended || _touches[f].phase == TouchPhase.Canceled);
             _mouse = f >= 0 && !_mouseUp;
             if (f >= 0) mousePosition = new Vector3(_touches[f].position.x, _touches[f].position.y, 0f);
-            _keysUp = _keys;
-            _keys = new HashSet<KeyCode>(_queuedKeys);
-            _queuedKeys.Clear();
         }
 
         internal static void Reset()
         {
             _touches.Clear();
             _queued.Clear();
-            _queuedKeys.Clear();
-            _keys.Clear();
-            _keysUp.Clear();
             _mouse = _mouseDown = _mouseUp = false;
             mousePosition = Vector3.zero;
         }
