@@ -83,8 +83,8 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => First(Collect<T>(true, includeInactive, true));
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Collect<T>(true, includeInactive, false).ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => First(Collect<T>(includeInactive, true));
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Collect<T>(includeInactive, false).ToArray();
 
         public T GetComponentInParent<T>()
         {
@@ -102,8 +102,8 @@ namespace UnityEngine
 
         static T First<T>(List<T> list) => list.Count > 0 ? list[0] : default;
 
-        // This object's components, then (with children) its subtree's depth first; inactive objects only when asked.
-        List<T> Collect<T>(bool children, bool includeInactive, bool firstOnly)
+        // This object's components, then its subtree's depth first; inactive objects only when asked.
+        List<T> Collect<T>(bool includeInactive, bool firstOnly)
         {
             var result = new List<T>();
             var stack = new Stack<GameObject>();
@@ -114,8 +114,7 @@ namespace UnityEngine
                 if (!includeInactive && !go.ActiveInTree) continue;
                 foreach (Component c in go._components)
                     if (c is T t) result.Add(t);
-                if (children)
-                    for (int i = go._transform._children.Count - 1; i >= 0; i--) stack.Push(go._transform._children[i].gameObject);
+                for (int i = go._transform._children.Count - 1; i >= 0; i--) stack.Push(go._transform._children[i].gameObject);
             }
             return result;
         }
