@@ -122,12 +122,7 @@ namespace UnityEngine
 
             public int maxPlaneCount => PlaneCount;
 
-            public void SetPlane(int index, Transform transform)
-            {
-                Transform[] planes = (Transform[])_s._planes.Clone();
-                planes[index] = transform;
-                _s._planes = planes;
-            }
+            public void SetPlane(int index, Transform transform) => _s._planes[index] = transform;
         }
 
         public struct MinMaxCurve
