@@ -13,7 +13,7 @@ namespace UnityEngine
         static readonly Assembly Engine = typeof(Object).Assembly;
         static readonly HashSet<Type> Bases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -30,7 +30,7 @@ namespace UnityEngine
             foreach (var pair in map)
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, 0);
             root.name = src.name + "(Clone)";
-            if (parent != null) root.transform.SetParent(parent, worldPositionStays);
+            if (parent != null) root.transform.SetParent(parent, false);
             if (position != null) root.transform.SetPositionAndRotation(position.Value, rotation.Value);
             foreach (GameObject go in objects)
             {

@@ -21,11 +21,6 @@ namespace UnityEngine
                 if (c._owner == this && c._root == routine) c._done = true;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine._done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in EngineHost._coroutines)

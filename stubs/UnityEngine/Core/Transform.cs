@@ -51,7 +51,6 @@ namespace UnityEngine
             return new Vector3(v.x / _localScale.x, v.y / _localScale.y, v.z / _localScale.z);
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)

@@ -38,12 +38,6 @@ namespace UnityEngine
             return Read(Parse(json), obj, type, 0);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (!string.IsNullOrEmpty(json))
-                Read(Parse(json), objectToOverwrite, objectToOverwrite.GetType(), 0);
-        }
-
         private static JsonElement Parse(string json)
         {
             try

@@ -25,10 +25,10 @@ namespace UnityEngine
                         using var doc = JsonDocument.Parse(File.ReadAllText(path));
                         foreach (var entry in doc.RootElement.EnumerateObject())
                         {
-                            // Each value is written as [kind, value]: "i" int, "f" float, "s" string.
+                            // Each value is written as [kind, value]: "i" int, "s" string.
                             var kind = entry.Value[0].GetString();
                             var value = entry.Value[1];
-                            _values[entry.Name] = kind == "i" ? value.GetInt32() : kind == "f" ? value.GetSingle() : value.GetString();
+                            _values[entry.Name] = kind == "i" ? value.GetInt32() : value.GetString();
                         }
                     }
                 }
@@ -38,13 +38,10 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         private static void Set(string key, object value)
         {
@@ -62,7 +59,6 @@ namespace UnityEngine
                 {
                     writer.WriteStartArray(pair.Key);
                     if (pair.Value is int i) { writer.WriteStringValue("i"); writer.WriteNumberValue(i); }
-                    else if (pair.Value is float f) { writer.WriteStringValue("f"); writer.WriteNumberValue(f); }
                     else { writer.WriteStringValue("s"); writer.WriteStringValue((string)pair.Value); }
                     writer.WriteEndArray();
                 }

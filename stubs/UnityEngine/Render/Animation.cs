@@ -34,8 +34,6 @@ namespace UnityEngine
         // The state of the named clip, or null when there is none.
         public AnimationState this[string name] => _states.Find(s => s.name == name);
 
-        public void AddClip(AnimationClip clip, string newName) => _states.Add(new AnimationState { name = newName, clip = clip });
-
         public AnimationClip GetClip(string name) => this[name]?.clip;
 
         public bool Play() => clip != null && Play(clip.name);

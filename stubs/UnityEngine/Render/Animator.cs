@@ -41,13 +41,8 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => _parameters[id] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
         public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => _parameters[id] = value;
-        public int GetInteger(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0;
         public void SetTrigger(string name) => _parameters[StringToHash(name)] = true;
-        public void SetTrigger(int id) => _parameters[id] = true;
 
         public void Update(float deltaTime) { }
 

@@ -25,7 +25,6 @@ namespace UnityEngine
         public uint randomSeed { get; set; }
         public bool isPlaying { get; private set; }
         public bool isStopped => !isPlaying;
-        public int particleCount => _particles.Length;
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);

@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine.Video.VideoPlayer): holds whether it is playing; no video is shown.
+// Stand-in for the Unity engine (UnityEngine.Video.VideoPlayer): no video is shown, and none is ever started, so it never plays.
 namespace UnityEngine.Video
 {
     public class VideoPlayer : Behaviour
     {
-        public bool isPlaying { get; private set; }
+        public bool isPlaying => false;
 
-        public void Play() => isPlaying = true;
-        public void Pause() => isPlaying = false;
+        public void Pause() { }
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine.Events
 
         public void AddListener(TAction call) { _listeners.Add(call); }
         public void RemoveListener(TAction call) { _listeners.Remove(call); }
-        public void RemoveAllListeners() { _listeners.Clear(); }
 
         // The prefab's calls first, then a copy of the listeners, so a listener may add or remove listeners while the event runs.
         protected TAction[] Calls(params object[] args)

@@ -44,10 +44,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
         private float _fillAmount = 1f;
 
         public float fillAmount { get { return _fillAmount; } set { _fillAmount = System.Math.Clamp(value, 0f, 1f); } }
