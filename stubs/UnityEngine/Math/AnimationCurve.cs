@@ -37,24 +37,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => _keys.Count;
-
-        public Keyframe this[int index] => _keys[index];
-
-        // Returns the new key's index, or -1 when a key already stands at that time.
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < _keys.Count && _keys[i].time < key.time)
-                i++;
-            if (i < _keys.Count && _keys[i].time == key.time)
-                return -1;
-            _keys.Insert(i, key);
-            return i;
-        }
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
         public float Evaluate(float time)
         {
             int n = _keys.Count;

@@ -4,17 +4,9 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random _rng = new System.Random();
-        private static int _seed;
-
-        public static int seed
-        {
-            get => _seed;
-            set => InitState(value);
-        }
 
         public static void InitState(int seed)
         {
-            _seed = seed;
             _rng = new System.Random(seed);
         }
 
@@ -43,15 +35,5 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), angle = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
     }
 }

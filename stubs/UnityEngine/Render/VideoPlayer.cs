@@ -1,10 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine.Video.VideoPlayer): no video is shown, and none is ever started, so it never plays.
+// Stand-in for the Unity engine (UnityEngine.Video.VideoPlayer): no video is shown.
 namespace UnityEngine.Video
 {
     public class VideoPlayer : Behaviour
     {
-        public bool isPlaying => false;
-
         public void Pause() { }
     }
 }
