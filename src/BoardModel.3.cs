@@ -648,7 +648,7 @@ public partial class BoardModel : MatchFinderBoardContext
 						ReduceMatches(null);
 					}
 				}
-				else if (type==BoosterType.CLEAR_SINGLE_BLOCK)
+				else if (type==BoosterType.ROCKET)
 				{
 					SingleBoosterAppliedEvent.Invoke(t);
 					float animalNudgeDuration = GameConfig.instance.Board.BoosterSequenceAnticipationDuration;

@@ -112,7 +112,7 @@ public class BoosterController : MonoBehaviour
 					result = false;
 				}
 			}
-			else if (boosterType == BoosterType.HAMMER)
+			else if (boosterType == BoosterType.ROCKET)
 			{
 				// Hammer refuses an uncaged rainbow block and a tile with neither a swappable nor
 				// a stationary block. Gold overrides both and always allows it.

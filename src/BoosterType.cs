@@ -6,8 +6,5 @@ public enum BoosterType
 	ROCKET,
 	CROSS,
 	RAINBOW,
-	NONE,
-	// The single block booster, named by other pieces
-	CLEAR_SINGLE_BLOCK = ROCKET,
-	HAMMER = ROCKET
+	NONE
 }
