@@ -124,7 +124,7 @@ public class WinStreakBoosterSequence : BoosterSequence {
     protected override void main() {
         SoundManager.PlaySFX("parakeet_land");
         SoundManager.PlaySFX("rainbow_booster_land1");
-        CreateLandingImpactEffect(ParticleManager.instance.BoosterSingleLandEffect, _targetPosition);
+        CreateLandingImpactEffect(ParticleManager.instance.BoosterSingleLandEffect, _targetPosition, 0.5f);
 
         _jumpCount = 0;
         var jumpTime = PlayJumping();
@@ -310,7 +310,7 @@ public class WinStreakBoosterSequence : BoosterSequence {
                     if (stun) {
                         impactEffect = ParticleManager.instance.IceChamberStompEffect;
                     }
-                    CreateLandingImpactEffect(impactEffect, destination);
+                    CreateLandingImpactEffect(impactEffect, destination, 0.5f);
                     if (trailEffect != null) {
                         trailEffect.transform.SetParent(gameObject.transform);
                     }
