@@ -52,9 +52,4 @@ public abstract class BaseCollectionEvent : SocialEvent
 	{
 		return IsActive();
 	}
-
-	public void GiveReward(RedeemableItem item)
-	{
-		PlayerState.AddGameBonus(item, Name);
-	}
 }

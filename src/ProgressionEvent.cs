@@ -52,11 +52,6 @@ public class ProgressionEvent : SocialEvent
 		}
 	}
 
-	public void GiveReward(RedeemableItem item)
-	{
-		PlayerState.AddGameBonus(item, Name);
-	}
-
 	public override void ShowIntroDialog()
 	{
 		base.ShowIntroDialog();

@@ -209,6 +209,11 @@ public abstract class SocialEvent
 		PlayerState.AddGameBonus(rewards, Name);
 	}
 
+	public void GiveReward(RedeemableItem item)
+	{
+		PlayerState.AddGameBonus(item, Name);
+	}
+
 	/// <summary>
 	/// The goal a broken block counts for: a coloured piece ("red_rocket") counts for its colour,
 	/// any other block for its own name.
