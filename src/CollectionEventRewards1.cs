@@ -15,7 +15,7 @@ public class CollectionEventRewards1 : MonoBehaviour
         {
             if (GoalImage != null)
             {
-                GoalImage.sprite = LevelEditor.LevelEditorUtil.GetSpriteForBlockType(tier.Goal.Name);
+                GoalImage.sprite = tier.Goal.GetGoalSprite();
             }
             if (GoalAmountLabel != null)
             {
