@@ -1,24 +1,7 @@
-using UnityEngine;
-
 /// <summary>
-/// A board animal's model. Shown in a map scene it swaps to the material lit for the world.
+/// A board animal's model. Shown in a map scene it swaps to the world material
+/// (BoardMeshMaterials.SetMaterialForMapScenes).
 /// </summary>
-public class BoardAnimal : MonoBehaviour
+public class BoardAnimal : BoardMeshMaterials
 {
-    public Renderer[] Renderers;
-    public Material MapSceneMaterial;
-
-    public void SetMaterialForMapScenes()
-    {
-        if (MapSceneMaterial != null && Renderers != null)
-        {
-            foreach (Renderer r in Renderers)
-            {
-                if (r != null)
-                {
-                    r.sharedMaterial = MapSceneMaterial;
-                }
-            }
-        }
-    }
 }
