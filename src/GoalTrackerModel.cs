@@ -45,11 +45,6 @@ public class GoalTrackerModel
         _progressChanged += handler;
     }
 
-    public void UnregisterForProgressChangedEvent(progressChangedEventHandler handler)
-    {
-        _progressChanged -= handler;
-    }
-
     public void RegisterForGoalCollectedEvent(GoalCollectedHandler handler)
     {
         _goalCollected += handler;

@@ -68,10 +68,6 @@ public abstract class LargeObstacleModel : LayeredBlockModel {
             InitLocations();
         }
     }
-    public LootType Lootable {
-        get { return _lootable; }
-        set { _lootable = value; }
-    }
     public List<Vector2Int> Locations { 
         get { return _locations; } 
         set { _locations = value; } 
