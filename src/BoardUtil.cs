@@ -38,15 +38,7 @@ public static class BoardUtil
 
     public static InGameModel InGameModel
     {
-        get
-        {
-            InGameModel model = InGameRoot.instance != null ? InGameRoot.instance.MyInGameModel : null;
-            if (model == null && InGameView != null)
-            {
-                model = InGameView.MyInGameModel;
-            }
-            return model;
-        }
+        get { return InGameRoot.instance != null ? InGameRoot.instance.MyInGameModel : null; }
     }
 
     public static InGameView InGameView
