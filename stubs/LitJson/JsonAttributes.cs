@@ -29,13 +29,10 @@ namespace LitJson
     {
         const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
         const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static;
-        static bool _registered;
 
+        /// <summary>Called once, by UnityTypeBindings.Register.</summary>
         public static void Register()
         {
-            if (_registered)
-                return;
-            _registered = true;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (assembly.IsDynamic || !Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == typeof(JsonMapper).Assembly.GetName().Name))
@@ -99,7 +96,7 @@ namespace LitJson
                 var field = member as FieldInfo;
                 var property = member as PropertyInfo;
                 object data = Activator.CreateInstance(metadataType);
-                metadataType.GetField("Info").SetValue(data, member);
+                info.SetValue(data, member);
                 metadataType.GetField("IsField").SetValue(data, field != null);
                 metadataType.GetField("Type").SetValue(data, field != null ? field.FieldType : property.PropertyType);
                 written.Add(data);
