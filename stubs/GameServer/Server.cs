@@ -9,8 +9,8 @@ namespace GameServer
 {
 	/// <summary>
 	/// Keeps clans (created, joined, their members, pending players and bans), chat messages by
-	/// topic, mail, gift requests, players' display data and client identifiers, and what was
-	/// tracked. It holds no challenges, pvp events or CRM events. Every answer is
+	/// topic, mail, gift requests, players' display data and client identifiers. Tracking is
+	/// answered and not kept. It holds no challenges, pvp events or CRM events. Every answer is
 	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}}.
 	/// </summary>
 	public static class Server
@@ -20,13 +20,7 @@ namespace GameServer
 		private static List<Dictionary<string, object>> _mail = new List<Dictionary<string, object>>();
 		private static Dictionary<string, Dictionary<string, object>> _gifts = new Dictionary<string, Dictionary<string, object>>();
 		private static Dictionary<string, Dictionary<string, object>> _players = new Dictionary<string, Dictionary<string, object>>();
-		private static List<object> _tracked = new List<object>();
 		private static long _nextId;
-
-		/// <summary>
-		/// Everything tracked: analytics events, purchases and game events, in order.
-		/// </summary>
-		public static List<object> Tracked { get { return _tracked; } }
 
 		public static Dictionary<string, object> Call(string player, string op, IDictionary<string, object> args)
 		{
@@ -118,13 +112,10 @@ namespace GameServer
 				case "pvp.events":
 					return ok("events", new Dictionary<string, object>());
 				case "crm.check":
-				case "crm.triggers":
 				case "oob":
-					return ok();
 				case "analytics.event":
 				case "analytics.mtx":
 				case "event":
-					_tracked.Add(obj("op", op, "player", player, "args", copy(args)));
 					return ok();
 				default:
 					// Challenges, pvp groups and rewards: the stand-in holds none.
