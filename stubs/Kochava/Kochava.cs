@@ -1,27 +1,20 @@
-// Stand-in for the Kochava attribution SDK (Kochava component): keeps the events it is sent, sends nothing.
-using System.Collections.Generic;
+// Stand-in for the Kochava attribution SDK (Kochava component): counts the events it is sent, sends nothing.
 using UnityEngine;
 
 public class Kochava : MonoBehaviour
 {
     public delegate void AttributionCallback(string data);
 
-    static AttributionCallback _attributionCallback;
-
-    /// <summary>The events fired, as (name, data), none of them sent.</summary>
-    public static readonly List<KeyValuePair<string, string>> firedEvents = new List<KeyValuePair<string, string>>();
-
-    public static int eventQueueLength { get { return firedEvents.Count; } }
+    /// <summary>The events fired, none of them sent.</summary>
+    public static int eventQueueLength { get; private set; }
 
     public static string GetKochavaDeviceId() { return string.Empty; }
 
-    public static void SetAttributionCallback(AttributionCallback callback)
-    {
-        _attributionCallback = callback;
-    }
+    /// <summary>No attribution arrives here: the callback is never called.</summary>
+    public static void SetAttributionCallback(AttributionCallback callback) { }
 
     public static void FireEvent(string eventName, string eventData)
     {
-        firedEvents.Add(new KeyValuePair<string, string>(eventName, eventData));
+        eventQueueLength++;
     }
 }
