@@ -36,30 +36,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ValidSwapMatchesBreaksRefillsAndMovesTheGoal()
-		{
-			InGameModel game = startLevel(1, 20, 12);
-			BoardModel board = game.MyBoardModel;
-			// Row 0 reads R R O ..., and (2,1) is red: swapping it down makes three reds.
-			board.GetSwappableBlock(1, 0).Color = BlockColors.RED;
-			board.GetSwappableBlock(2, 1).Color = BlockColors.RED;
-
-			Assert.True(board.Swap(2, 0, 2, 1));
-			Assert.True(EngineHost.RunUntil(() => board.MyState == BoardModel.BoardState.AWAITING_MOVE, 600));
-
-			Assert.True(game.GoalTrackers[0].Progress >= 3);
-			Assert.Equal(19, game.MyMovesModel.MovesLeft);
-			// Everything fell and the spawners filled the board again.
-			for (int x = 0; x < 7; x++)
-			{
-				for (int y = 0; y < 7; y++)
-				{
-					Assert.NotNull(board.GetSwappableBlock(x, y));
-				}
-			}
-		}
-
-		[Fact]
 		public void InvalidSwapIsRefusedAndSwapsBack()
 		{
 			InGameModel game = startLevel(1, 20, 12);
@@ -91,6 +67,7 @@ namespace Game.Tests
 			Assert.Equal(BlockColors.RED, board.GetSwappableBlock(2, 0).Color);
 		}
 
+		// Row 0 reads R R O ..., and (2,1) is red: swapping it down makes three reds, which break; the board refills.
 		[Theory]
 		[InlineData(1, 40, 0, false)] // The last move is spent before the goal: the level is lost.
 		[InlineData(20, 3, 19, true)] // The goal is met with moves left: the level is won.
@@ -104,8 +81,17 @@ namespace Game.Tests
 			Assert.True(board.Swap(2, 0, 2, 1));
 			Assert.True(EngineHost.RunUntil(() => board.TopState == BoardModel.TopBoardState.GAMEOVER, 600));
 
+			Assert.True(game.GoalTrackers[0].Progress >= 3);
 			Assert.Equal(movesLeft, game.MyMovesModel.MovesLeft);
 			Assert.Equal(won, game.AreAllGoalsComplete());
+			// Everything fell and the spawners filled the board again.
+			for (int x = 0; x < 7; x++)
+			{
+				for (int y = 0; y < 7; y++)
+				{
+					Assert.NotNull(board.GetSwappableBlock(x, y));
+				}
+			}
 		}
 
 		[Fact]
