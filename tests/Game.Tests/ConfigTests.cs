@@ -10,7 +10,10 @@ namespace Game.Tests
 	/// </summary>
 	public class ConfigTests
 	{
-		private readonly string _folder = Launch.WithServices();
+		public ConfigTests()
+		{
+			Launch.WithServices();
+		}
 
 		[Fact]
 		public void SkyCloudsTurnAtTheShippedSpeed()
@@ -34,9 +37,6 @@ namespace Game.Tests
 			DeviceState.ConsumeLives(2);
 			DeviceState.SetLivesTimestamp(Util.GetUTCSeconds() - 600);
 
-			// Read back from the device's file.
-			Application.persistentDataPath = Path.Combine(_folder, "other");
-			Application.persistentDataPath = _folder;
 			LifeManager lives = ServiceManager.LifeManager;
 			Assert.Equal(full - 2, DeviceState.GetLives());
 			Assert.Equal(2, lives.GetLivesTillFull());
