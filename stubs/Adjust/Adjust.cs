@@ -1,35 +1,73 @@
-// Stand-in for the Adjust attribution SDK (com.adjust.sdk): takes what it is sent and sends nothing.
+// Stand-in for the Adjust attribution SDK (com.adjust.sdk): keeps what it is sent, sends nothing.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace com.adjust.sdk
 {
     public class Adjust : MonoBehaviour
     {
-        public static void start(AdjustConfig config) { }
-        public static void trackEvent(AdjustEvent adjustEvent) { }
-        public static void addSessionCallbackParameter(string key, string value) { }
+        public static AdjustConfig startedConfig;
+        public static readonly List<AdjustEvent> trackedEvents = new List<AdjustEvent>();
+        public static readonly Dictionary<string, string> sessionCallbackParameters = new Dictionary<string, string>();
+
+        public static void start(AdjustConfig config)
+        {
+            startedConfig = config;
+        }
+
+        public static void trackEvent(AdjustEvent adjustEvent)
+        {
+            trackedEvents.Add(adjustEvent);
+        }
+
+        public static void addSessionCallbackParameter(string key, string value)
+        {
+            sessionCallbackParameters[key] = value;
+        }
     }
 
     public class AdjustConfig
     {
-        public AdjustConfig(string appToken, AdjustEnvironment environment) { }
+        public readonly string appToken;
+        public readonly AdjustEnvironment environment;
+        public bool sendInBackground;
+        public bool launchDeferredDeeplink;
+        public AdjustLogLevel logLevel;
+        public Action<AdjustEventSuccess> eventSuccessDelegate;
+        public Action<AdjustEventFailure> eventFailureDelegate;
+        public Action<AdjustSessionSuccess> sessionSuccessDelegate;
+        public Action<AdjustSessionFailure> sessionFailureDelegate;
+        public Action<string> deferredDeeplinkDelegate;
+        public Action<AdjustAttribution> attributionChangedDelegate;
+        public Action<string> logDelegate;
 
-        public void setSendInBackground(bool value) { }
-        public void setLaunchDeferredDeeplink(bool value) { }
-        public void setLogLevel(AdjustLogLevel value) { }
-        public void setEventSuccessDelegate(Action<AdjustEventSuccess> value) { }
-        public void setEventFailureDelegate(Action<AdjustEventFailure> value) { }
-        public void setSessionSuccessDelegate(Action<AdjustSessionSuccess> value) { }
-        public void setSessionFailureDelegate(Action<AdjustSessionFailure> value) { }
-        public void setDeferredDeeplinkDelegate(Action<string> value) { }
-        public void setAttributionChangedDelegate(Action<AdjustAttribution> value) { }
-        public void setLogDelegate(Action<string> value) { }
+        public AdjustConfig(string appToken, AdjustEnvironment environment)
+        {
+            this.appToken = appToken;
+            this.environment = environment;
+        }
+
+        public void setSendInBackground(bool value) { sendInBackground = value; }
+        public void setLaunchDeferredDeeplink(bool value) { launchDeferredDeeplink = value; }
+        public void setLogLevel(AdjustLogLevel value) { logLevel = value; }
+        public void setEventSuccessDelegate(Action<AdjustEventSuccess> value) { eventSuccessDelegate = value; }
+        public void setEventFailureDelegate(Action<AdjustEventFailure> value) { eventFailureDelegate = value; }
+        public void setSessionSuccessDelegate(Action<AdjustSessionSuccess> value) { sessionSuccessDelegate = value; }
+        public void setSessionFailureDelegate(Action<AdjustSessionFailure> value) { sessionFailureDelegate = value; }
+        public void setDeferredDeeplinkDelegate(Action<string> value) { deferredDeeplinkDelegate = value; }
+        public void setAttributionChangedDelegate(Action<AdjustAttribution> value) { attributionChangedDelegate = value; }
+        public void setLogDelegate(Action<string> value) { logDelegate = value; }
     }
 
     public class AdjustEvent
     {
-        public AdjustEvent(string eventToken) { }
+        public readonly string eventToken;
+
+        public AdjustEvent(string eventToken)
+        {
+            this.eventToken = eventToken;
+        }
     }
 
     public enum AdjustEnvironment

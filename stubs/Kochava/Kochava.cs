@@ -1,20 +1,27 @@
-// Stand-in for the Kochava attribution SDK (Kochava component): counts the events it is sent, sends nothing.
+// Stand-in for the Kochava attribution SDK (Kochava component): keeps the events it is sent, sends nothing.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Kochava : MonoBehaviour
 {
     public delegate void AttributionCallback(string data);
 
-    /// <summary>The events fired, none of them sent.</summary>
-    public static int eventQueueLength { get; private set; }
+    static AttributionCallback _attributionCallback;
+
+    /// <summary>The events fired, as (name, data), none of them sent.</summary>
+    public static readonly List<KeyValuePair<string, string>> firedEvents = new List<KeyValuePair<string, string>>();
+
+    public static int eventQueueLength { get { return firedEvents.Count; } }
 
     public static string GetKochavaDeviceId() { return string.Empty; }
 
-    /// <summary>No attribution arrives here: the callback is never called.</summary>
-    public static void SetAttributionCallback(AttributionCallback callback) { }
+    public static void SetAttributionCallback(AttributionCallback callback)
+    {
+        _attributionCallback = callback;
+    }
 
     public static void FireEvent(string eventName, string eventData)
     {
-        eventQueueLength++;
+        firedEvents.Add(new KeyValuePair<string, string>(eventName, eventData));
     }
 }
