@@ -2,13 +2,10 @@ using System;
 
 /// <summary>
 /// The game's log. The context is the object or type the message is about; its class name heads
-/// the line. Messages below Level are dropped; warnings and errors go out as Unity warnings and
-/// errors.
+/// the line. Warnings and errors go out as Unity warnings and errors.
 /// </summary>
 public static class Log
 {
-	public static gs.log.LogLevel Level = gs.log.LogLevel.Debug;
-
 	public static void Debug(object context, string message)
 	{
 		write(gs.log.LogLevel.Debug, context, message);
@@ -41,11 +38,6 @@ public static class Log
 
 	private static void write(gs.log.LogLevel level, object context, string message)
 	{
-		if (level < Level)
-		{
-			return;
-		}
-
 		string text = "[" + level + "] " + message;
 		if (context != null)
 		{
