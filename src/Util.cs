@@ -53,14 +53,6 @@ public static class Util
 		}
 	}
 
-	public static void SafeInvoke<T1, T2, T3>(this Action<T1, T2, T3> action, T1 arg1, T2 arg2, T3 arg3)
-	{
-		if (action != null)
-		{
-			action(arg1, arg2, arg3);
-		}
-	}
-
 	/// <summary>
 	/// A callback that may be called whether or not action is null.
 	/// </summary>

@@ -33,8 +33,6 @@ namespace gs
 	public class Client : AsyncOpManager, Analytics, CustomerRelationshipManager, Gifting, IdentityManager,
 		PVPEventManager, ServerTime, events.ServerEvents, OOBManager, Information
 	{
-		private static readonly log.Logger _logger = LoggerFactory.GetLogger<Client>();
-
 		private DefaultStateManager _state;
 		private DefaultConfiguration _config;
 		private Dictionary<string, OOBSource> _oobSources = new Dictionary<string, OOBSource>();

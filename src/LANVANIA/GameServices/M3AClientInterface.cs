@@ -9,7 +9,6 @@ namespace LANVANIA.GameServices
 	/// </summary>
 	public interface M3AClientInterface
 	{
-		IPersistableMap Persistence { get; }
 		ClanManagerAccess ClanAccess { get; }
 		ChatManagerAccess ChatAccess { get; }
 		gs.quest.QuestManager QuestManager { get; }
