@@ -6,7 +6,7 @@ using UnityEngine;
 /// One animal of the park and the board, as listed in Resources/AnimalConfig.
 /// </summary>
 [Serializable]
-public partial class AnimalData
+public class AnimalData
 {
 	public enum AnimalGender
 	{
@@ -65,6 +65,9 @@ public partial class AnimalData
 
 	// The boosters the animal brings to the board.
 	public List<BlockTypes> Boosters = new List<BlockTypes>();
+
+	// The win streak the animal offers while it is the favourite; null for none.
+	public AnimalWinStreak WinStreak;
 
 	public List<BlockTypes> GetBoosters()
 	{

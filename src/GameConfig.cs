@@ -10,7 +10,7 @@ using UnityEngine;
 /// alone. Keys left out of the file keep the defaults below.
 /// </summary>
 [Serializable]
-public partial class GameConfig
+public class GameConfig
 {
 	private const string RESOURCE_NAME = "GameConfig";
 
@@ -162,6 +162,12 @@ public partial class GameConfig
 	public AdcolonyConfig Adcolony = new AdcolonyConfig();
 	public IronSourceConfig IronSource = new IronSourceConfig();
 	public NotificationOptInConfig NotificationOptIn = new NotificationOptInConfig();
+	public GachaConfig Gacha = new GachaConfig();
+	public AnimalFinishReactionConfig AnimalFinishReactionConfig = new AnimalFinishReactionConfig();
+	public EventConfig Events = new EventConfig();
+	public List<BoosterDefinition> Boosters = new List<BoosterDefinition>();
+	public AdjustConfig Adjust = new AdjustConfig();
+	public GoogleAchievementsConfig GoogleAchievements = new GoogleAchievementsConfig();
 
 	[Serializable]
 	public class AbTestsConfig
@@ -585,5 +591,46 @@ public partial class GameConfig
 		public float TokenAutoCollectDelay;
 		public Vector3 LevelNodeChestOffset;
 		public AnimalRankSetting[] AnimalRankSettings;
+	}
+
+	[Serializable]
+	public class FtueCard
+	{
+		public SerializedRedeemableItem Item;
+		public RarityType Rarity;
+	}
+
+	[Serializable]
+	public class GachaConfig
+	{
+		public int MaxCardTutorialStep;
+		public FtueCard[] FtueChestCards = new FtueCard[0];
+		public ChestConfig[] Chests = new ChestConfig[0];
+		public HatData[] Hats = new HatData[0];
+		public UniqueRarityConfig[] GachaAnimals = new UniqueRarityConfig[0];
+		public UniqueRarityConfig[] Powerups = new UniqueRarityConfig[0];
+		public CountableRarityConfig[] AnimalCardAmounts = new CountableRarityConfig[0];
+		public CountableRarityConfig[] CoinAmounts = new CountableRarityConfig[0];
+		public CountableRarityConfig[] UnlimitedLivesAmounts = new CountableRarityConfig[0];
+		public RandomChestConfig RandomChest = new RandomChestConfig();
+		public NodeChestConfig NodeChest = new NodeChestConfig();
+		public TimedChestConfig TimedChest = new TimedChestConfig();
+		public Color CommonColor;
+		public Color UncommonColor;
+		public Color RareColor;
+		public Color EpicColor;
+		public Color StoryColor;
+	}
+
+	[Serializable]
+	public class AdjustConfig
+	{
+		public AdjustPlatformConfig Google;
+	}
+
+	[Serializable]
+	public class GoogleAchievementsConfig
+	{
+		public GoogleAchievement[] Achievements = new GoogleAchievement[0];
 	}
 }
