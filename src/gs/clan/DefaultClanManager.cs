@@ -6,7 +6,7 @@ namespace gs.clan
 {
 	/// <summary>
 	/// The player's clan through the game's server: syncUser asks which clan the player is in and
-	/// raises OnConnect or OnDisconnect when that changes. Creating, joining and leaving resync.
+	/// raises OnConnect or OnDisconnect when that changes. Every clan op that succeeds resyncs.
 	/// </summary>
 	public class DefaultClanManager : ClanManager
 	{
@@ -135,7 +135,7 @@ namespace gs.clan
 		}
 
 		/// <summary>
-		/// Sends a clan op; a success that may change the player's clan is followed by a sync.
+		/// Sends a clan op; every success is followed by a sync, as it may change the player's clan.
 		/// </summary>
 		public void Call(string op, IDictionary<string, object> args, Action<IDictionary<string, object>> success, Action<APIError> failure)
 		{
