@@ -66,7 +66,7 @@ public class AnimalData
 	// The boosters the animal brings to the board.
 	public List<BlockTypes> Boosters = new List<BlockTypes>();
 
-	// The win streak it offers while it is the favourite; null for none.
+	// The win streak the animal offers while it is the favourite; null for none.
 	public AnimalWinStreak WinStreak;
 
 	public List<BlockTypes> GetBoosters()
