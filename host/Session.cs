@@ -10,7 +10,7 @@ namespace Host
 {
     public class Session
     {
-        public const string Help = "commands: tap NAME | swap X1 Y1 X2 Y2 | frames N | show | quit";
+        public const string Help = "commands: tap NAME | toggle NAME | type NAME TEXT | swap X1 Y1 X2 Y2 | frames N | show | quit";
 
         /// <summary>The engine's random seed, so that a run given the same input plays the same.</summary>
         public int Seed = 1;
@@ -54,6 +54,19 @@ namespace Host
                     string name = line.Trim().Substring(4).Trim();
                     if (!EngineHost.Tap(name)) _out.WriteLine("no button to tap: " + name);
                     EngineHost.RunFrames(TapFrames);
+                    break;
+                case "toggle":
+                    // A toggle pressed: its value turns over and its onValueChanged runs.
+                    Toggle toggle = GameObject.Find(line.Trim().Substring(6).Trim())?.GetComponent<Toggle>();
+                    if (toggle == null || !toggle.interactable) _out.WriteLine("no toggle to press: " + line.Trim().Substring(6).Trim());
+                    else toggle.isOn = !toggle.isOn;
+                    EngineHost.RunFrames(TapFrames);
+                    break;
+                case "type":
+                    // Text typed into an input field, replacing what it held.
+                    InputField field = words.Length > 1 ? GameObject.Find(words[1])?.GetComponent<InputField>() : null;
+                    if (field == null || !field.interactable || field.readOnly) _out.WriteLine("no input field to type in: " + (words.Length > 1 ? words[1] : ""));
+                    else field.text = words.Length > 2 ? line.Trim().Substring(line.Trim().IndexOf(words[1]) + words[1].Length).Trim() : "";
                     break;
                 case "swap":
                     if (words.Length != 5 || !Swap(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]), int.Parse(words[4])))
@@ -132,7 +145,11 @@ namespace Host
                     Text label = t.GetComponentInChildren<Text>();
                     sb.Append("  (").Append(t.name).Append(')').Append(label != null ? " " + label.text : "").AppendLine();
                 }
-                else if (t.GetComponent<Text>() is Text text && t.GetComponentInParent<Button>() == null)
+                else if (t.GetComponent<Toggle>() is Toggle toggle)
+                    sb.Append("  <").Append(t.name).Append("> ").Append(toggle.isOn ? "on" : "off").AppendLine();
+                else if (t.GetComponent<InputField>() is InputField field)
+                    sb.Append("  {").Append(t.name).Append("}: ").Append(field.text).AppendLine();
+                else if (t.GetComponent<Text>() is Text text && t.GetComponentInParent<Button>() == null && t.GetComponentInParent<InputField>() == null)
                     sb.Append("  ").Append(Path(t, menu.transform)).Append(": ").Append(text.text).AppendLine();
             }
         }
