@@ -540,7 +540,8 @@ public class GameManager : MonoBehaviour
 
 	public static bool IsContentEventLevel(int levelNumber)
 	{
-		return false;
+		ContentEvent contentEvent = ServiceManager.SocialEventsManager.GetActiveContentEvent();
+		return contentEvent != null && contentEvent.Levels.Contains(LevelConfig.GetLevelName(levelNumber));
 	}
 
 	public static void LoadBoardLevel()

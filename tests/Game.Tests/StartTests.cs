@@ -79,9 +79,9 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A swap of two neighbouring plain pieces that lines up three or more of a colour, from the board as shown:
-		/// the first that makes a red line, or else the first that makes any.
+		/// the first that makes a line of the given colour (red), or else the first that makes any.
 		/// </summary>
-		private static int[] findSwap(string screen)
+		internal static int[] findSwap(string screen, char colour = 'R')
 		{
 			string[] lines = screen.Split('\n');
 			int top = Array.FindIndex(lines, l => l.StartsWith("board "));
@@ -111,7 +111,7 @@ namespace Game.Tests
 							return n;
 						}
 						bool lineAt(int px, int py) => line(px, py, 1, 0) >= 3 || line(px, py, 0, 1) >= 3;
-						bool redLine = (b == 'R' && lineAt(x, y)) || (a == 'R' && lineAt(x2, y2));
+						bool redLine = (b == colour && lineAt(x, y)) || (a == colour && lineAt(x2, y2));
 						if (redLine) return new[] { x, y, x2, y2 };
 						if (any == null && (lineAt(x, y) || lineAt(x2, y2))) any = new[] { x, y, x2, y2 };
 					}
@@ -120,7 +120,7 @@ namespace Game.Tests
 			return any;
 		}
 
-		private static void run(dynamic session, params string[] commands)
+		internal static void run(dynamic session, params string[] commands)
 		{
 			foreach (string command in commands)
 				session.Execute(command);
@@ -129,7 +129,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A Session in a new load of the host, the game and the engine, with the engine's data folder pointed at data.
 		/// </summary>
-		private static dynamic start(string data)
+		internal static dynamic start(string data)
 		{
 			var context = new SessionContext();
 			Assembly engine = context.LoadFromAssemblyName(new AssemblyName("Stubs"));
