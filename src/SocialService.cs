@@ -255,11 +255,17 @@ public class SocialService : MonoBehaviour, ISocialService
 	}
 
 	/// <summary>
-	/// The game posts nothing to the social network: every share reports Failed.
+	/// Shares through the sign-in's network; a share posted is tracked.
 	/// </summary>
 	private void publish(SocialShareType type, Action<ResponseCode> callback)
 	{
-		Log.Debug(typeof(SocialService), "Not published: " + type);
-		Util.SafeInvoke(callback, ResponseCode.Failed);
+		ServiceManager.SocialLogin.Share(type.ToString(), (ResponseCode status) =>
+		{
+			if (status == ResponseCode.Ok)
+			{
+				ServiceManager.Analytics.SocialShare(type);
+			}
+			Util.SafeInvoke(callback, status);
+		});
 	}
 }

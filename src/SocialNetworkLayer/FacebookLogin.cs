@@ -52,5 +52,14 @@ namespace SocialNetworkLayer
 			LoginStatusChangedEvent.Invoke();
 			Util.SafeInvoke(callback, ResponseCode.Ok);
 		}
+
+		public void Share(string story, Action<ResponseCode> callback)
+		{
+			FB.FeedShare(story, (bool success) =>
+			{
+				Log.Info(typeof(FacebookLogin), "Facebook share of " + story + (success ? " posted" : " not posted"));
+				Util.SafeInvoke(callback, success ? ResponseCode.Ok : ResponseCode.Failed);
+			});
+		}
 	}
 }

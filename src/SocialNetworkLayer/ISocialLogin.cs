@@ -21,5 +21,10 @@ namespace SocialNetworkLayer
 
 		void Login(Action<ResponseCode> callback);
 		void Logout(Action<ResponseCode> callback);
+
+		/// <summary>
+		/// Posts a story of the game to the network for the signed-in player.
+		/// </summary>
+		void Share(string story, Action<ResponseCode> callback);
 	}
 }

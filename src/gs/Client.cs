@@ -28,7 +28,8 @@ namespace gs
 	/// path, the clock is the device's, the config is the descriptor's config0 and the first state
 	/// its state0. What would go to the game's server (clans, chat, mail, gifts, friends, pvp,
 	/// challenges, CRM, analytics) goes to the in-process server stand-in.
-	/// The client id is the descriptor's device identifier.
+	/// The client id is the descriptor's device identifier. Each answer of the server carries its
+	/// time, against which the device's clock is checked.
 	/// </summary>
 	public class Client : AsyncOpManager, Analytics, CustomerRelationshipManager, Gifting, IdentityManager,
 		PVPEventManager, ServerTime, events.ServerEvents, OOBManager, Information
@@ -36,6 +37,10 @@ namespace gs
 		private DefaultStateManager _state;
 		private DefaultConfiguration _config;
 		private Dictionary<string, OOBSource> _oobSources = new Dictionary<string, OOBSource>();
+		// The device's clock counts as valid while it is within this of the server's.
+		private const long CLOCK_TOLERANCE_MS = 5 * 60 * 1000;
+		private bool _connected;
+		private long? _serverClockOffset;
 
 		public Client(IDictionary<string, object> descriptor)
 		{
@@ -43,6 +48,8 @@ namespace gs
 			Persistence = new FilePersistence(Path.Combine(UnityEngine.Application.persistentDataPath, "gs"), storageChanged);
 			_state = new DefaultStateManager(Persistence, this, Data.Opt<IDictionary<string, object>>(descriptor, "state0"));
 			_config = new DefaultConfiguration(Data.Opt<IDictionary<string, object>>(descriptor, "config0") ?? new Dictionary<string, object>());
+			// Connecting tells the server's time.
+			Send("time", null);
 			ClanManager = new DefaultClanManager(this);
 			ChatManager = new DefaultChatManager(this);
 
@@ -109,11 +116,19 @@ namespace gs
 		}
 
 		/// <summary>
-		/// Sends an op to the server stand-in and returns its answer.
+		/// Sends an op to the server stand-in and returns its answer; the answer tells whether the
+		/// server is reached and what its clock says.
 		/// </summary>
 		public IDictionary<string, object> Send(string op, IDictionary<string, object> args)
 		{
-			return GameServer.Server.Call(ClientId, op, args);
+			IDictionary<string, object> response = GameServer.Server.Call(ClientId, op, args);
+			_connected = response != null;
+			if (Data.Has<long>(response, "time"))
+			{
+				_serverClockOffset = Data.Get<long>(response, "time") - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+				if (OnServerTimeUpdate != null) OnServerTimeUpdate(this, EventArgs.Empty);
+			}
+			return response;
 		}
 
 		/// <summary>
@@ -136,16 +151,14 @@ namespace gs
 		// AsyncOpManager
 
 		/// <summary>
-		/// The answer comes before this returns, so there is nothing left to cancel.
+		/// The in-process server answers before this returns; the handler is the op's, and a
+		/// cancelled op calls back no more.
 		/// </summary>
 		public AsyncOpHandler AsyncOp(string name, IDictionary<string, object> data = null, AsyncOpCallback callback = null)
 		{
-			IDictionary<string, object> response = Send(name, data);
-			if (callback != null)
-			{
-				callback(response);
-			}
-			return null;
+			AsyncOpCall op = new AsyncOpCall(callback);
+			op.Answer(Send(name, data));
+			return op;
 		}
 
 		// Analytics
@@ -169,17 +182,22 @@ namespace gs
 		{
 		}
 
-		// CustomerRelationshipManager: the server sends no CRM events.
+		// CustomerRelationshipManager: the server answers a trigger with the chain of events it holds for it.
 
 		public CustomerRelationshipEvent checkForEvent(string trigger)
 		{
-			Send("crm.check", Data.Obj("trigger", trigger));
-			return null;
+			IList<object> events = crmEvents(trigger);
+			return events.Count > 0 ? new ServerCRMEvent(this, events) : null;
 		}
 
 		public bool isEventAvailable(string trigger)
 		{
-			return false;
+			return crmEvents(trigger).Count > 0;
+		}
+
+		private IList<object> crmEvents(string trigger)
+		{
+			return Data.Opt<IList<object>>(Send("crm.check", Data.Obj("trigger", trigger)), "r.events") ?? new List<object>();
 		}
 
 		public List<string> GetAvailableTriggers()
@@ -222,7 +240,7 @@ namespace gs
 		public string DisplayName { get { return Data.Get<string>(DisplayData, "name"); } }
 		public string DisplayImage { get { return Data.Get<string>(DisplayData, "image"); } }
 		public IDictionary<string, object> DisplayData { get; private set; }
-		public bool Connected { get { return true; } }
+		public bool Connected { get { return _connected; } }
 		public string UserId { get { return ClientId; } }
 
 		public void ChangeDisplayName(string name, Action<IDictionary<string, object>> success, Action<APIError> failure) { changeDisplay(Data.Obj("name", name), success, failure); }
@@ -269,13 +287,16 @@ namespace gs
 			return result;
 		}
 
-		// ServerTime: the device clock is the server's.
+		// ServerTime: the server's clock, as its last answer told it.
 
 		public event EventHandler OnServerTimeUpdate;
 
+		/// <summary>
+		/// False until the server has told its time, and while the device's clock is set away from it.
+		/// </summary>
 		public bool IsClockValid()
 		{
-			return true;
+			return _serverClockOffset.HasValue && Math.Abs(_serverClockOffset.Value) <= CLOCK_TOLERANCE_MS;
 		}
 
 		// ServerEvents: the server pushes no events.

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK's sign-in (Facebook.Unity.FB): no one is ever signed in, and a sign-in reports failure.
+// Stand-in for the Facebook SDK's sign-in and sharing (Facebook.Unity.FB): no one is ever signed in, and a sign-in or a share reports failure.
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +18,11 @@ namespace Facebook.Unity
 
         public static void LogOut()
         {
+        }
+
+        public static void FeedShare(string story, Action<bool> callback)
+        {
+            callback(false);
         }
     }
 }

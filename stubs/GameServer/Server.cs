@@ -11,7 +11,8 @@ namespace GameServer
 	/// Keeps clans (created, joined, their members, pending players and bans), chat messages by
 	/// topic, mail, gift requests, players' display data and client identifiers. Tracking is
 	/// answered and not kept. It holds no challenges, pvp events or CRM events. Every answer is
-	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}}.
+	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}},
+	/// with the server's "time".
 	/// </summary>
 	public static class Server
 	{
@@ -112,6 +113,9 @@ namespace GameServer
 				case "pvp.events":
 					return ok("events", new Dictionary<string, object>());
 				case "crm.check":
+				case "crm.seen":
+				case "crm.complete":
+				case "time":
 				case "oob":
 				case "analytics.event":
 				case "analytics.mtx":
@@ -366,12 +370,12 @@ namespace GameServer
 		{
 			Dictionary<string, object> r = obj(keyValues);
 			r["status"] = "ok";
-			return obj("status", true, "r", r);
+			return obj("status", true, "r", r, "time", now());
 		}
 
 		private static Dictionary<string, object> error(string code, string message)
 		{
-			return obj("status", false, "error", message, "_error", obj("code", code, "message", message));
+			return obj("status", false, "error", message, "_error", obj("code", code, "message", message), "time", now());
 		}
 
 		private static long now()
