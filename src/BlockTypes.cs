@@ -66,10 +66,5 @@ public enum BlockTypes
 	VINE,
 	COVERCANNON,
 	ZOOMCLOUD,
-	STATIONARY_COLOR_BLOCK,
-	// Names other pieces use for a plain match piece
-	NONE = MATCH,
-	ANY = MATCH,
-	BLOCK = MATCH,
-	NORMAL_PIECE = MATCH
+	STATIONARY_COLOR_BLOCK
 }

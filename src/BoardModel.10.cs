@@ -508,7 +508,7 @@ public partial class BoardModel : MatchFinderBoardContext {
             // Loot goes only on a non-goal, uncontained normal piece whose tile has no builder
             // block and whose first two Properties flags are both clear.
             if (!BlockModel.IsGoalBlock( block, MyGoalTrackers)) {
-                if (block.Type == BlockTypes.NORMAL_PIECE) {
+                if (block.Type == BlockTypes.MATCH) {
                     if (!block.IsContained) {
                         if (tile.BuilderBlock() == null) {
                             if (!block.Properties[0] && !block.Properties[1] ) {
@@ -561,7 +561,7 @@ public partial class BoardModel : MatchFinderBoardContext {
             if (TileModel.CanReplaceTile( t )) {
                 BlockModel bm = t.SwappableBlock();
                 if (bm != null) {
-                    if (bm.Type == BlockTypes.NORMAL_PIECE)
+                    if (bm.Type == BlockTypes.MATCH)
                     {
                         if (!bm.IsContained)
                         {
@@ -928,7 +928,7 @@ public partial class BoardModel : MatchFinderBoardContext {
                         BlockModel sb = tmr.SwappableBlock();
                         // Only an uncontained normal piece is replaced; any other draw costs an
                         // attempt and the loop draws again.
-                        if (sb != null && !sb.IsContained && sb.Type == BlockTypes.NORMAL_PIECE) {
+                        if (sb != null && !sb.IsContained && sb.Type == BlockTypes.MATCH) {
                             // The booster takes the replaced piece's colour, or a ratio-weighted
                             // colour when that piece has none, and no colour when it is a rainbow.
                             tmp.Color = sb.Color;

@@ -70,7 +70,7 @@ public partial class BoardModel : MatchFinderBoardContext
 				tm.Break(breakDelay, true);
                 rbbd.breakDelay = breakDelay;
 			}
-			else if (blockType.Type == BlockTypes.NONE || blockType.Type == BlockTypes.SHOE) 
+			else if (blockType.Type == BlockTypes.MATCH || blockType.Type == BlockTypes.SHOE) 
 			{
 				rbbd.breakDelay = breakDelay;
 
@@ -524,7 +524,7 @@ public partial class BoardModel : MatchFinderBoardContext
 				{
 					tileModel.Break(delay);
 				}
-				else if(blockType.Type == BlockTypes.NONE || blockType.Type == BlockTypes.SHOE)
+				else if(blockType.Type == BlockTypes.MATCH || blockType.Type == BlockTypes.SHOE)
 				{
 					BreakBlock(tileModel.X, tileModel.Y, delay);
 					if (!blockType.IsContained) 

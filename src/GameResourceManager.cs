@@ -104,7 +104,7 @@ public class GameResourceManager : UnityEngine.MonoBehaviour {
     public BlockModel GetBlockModel(BlockTypes type) {
         BlockModel blockModel = null;
         // Only these types have a generic model. Any other type returns null and logs an error.
-        if (type == BlockTypes.ANY) {
+        if (type == BlockTypes.MATCH) {
             blockModel = GetBlockModel("any");
         } else if (type == BlockTypes.SHOE) {
             blockModel = GetBlockModel("any_shoe");

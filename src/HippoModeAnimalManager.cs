@@ -298,7 +298,9 @@ public class HippoModeAnimalManager
 
         if (jsonData.Keys.Contains("Type"))
         {
-            manager.Type = (BlockTypes)(int)jsonData["Type"];
+            // The stored number is used as a position among the sorted BlockTypes values. It
+            // round-trips only while those values run 0, 1, 2 and so on without gaps.
+            manager.Type = (BlockTypes)Enum.GetValues(typeof(BlockTypes)).GetValue((int)jsonData["Type"]);
         }
 
         if (jsonData.Keys.Contains("Num"))

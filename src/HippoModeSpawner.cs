@@ -127,7 +127,9 @@ public class HippoModeSpawner
         // Type
         if (jsonData.Keys.Contains("Type"))
         {
-            ret.Type = (BlockTypes)(int)jsonData["Type"];
+            // The stored number is used as a position in the enum's declared value list, not cast
+            // directly to the enum.
+            ret.Type = (BlockTypes)System.Enum.GetValues(typeof(BlockTypes)).GetValue((int)jsonData["Type"]);
         }
 
         // Direction

@@ -28,7 +28,7 @@ public class MovingContainerModel : ContainerModel {
                             BlockModel _bm = t.SwappableBlock();
                             if (_bm.IsSpecialType || _bm.IsPowerUp) {
                                 primary.Add(t);
-                            } else if (_bm.Type == BlockTypes.BLOCK) {
+                            } else if (_bm.Type == BlockTypes.MATCH) {
                                 secondary.Add(t);
                             }
                         }
