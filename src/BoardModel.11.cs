@@ -49,13 +49,7 @@ public partial class BoardModel : MatchFinderBoardContext
         REDUCING,                   // The board is currently processing layer 1 block reductions.
         BALANCING_SWAP_LAYER,       // The board is auto rebalancing blocks on layer 2.
         SHIFTING,                   // The board is currently shifting all blocks from above.
-        USING_BOOSTER,              // The board is currently using a post-game boost like bonus moves.
-        // Names other pieces use for the same states
-        NORMAL = AWAITING_MOVE,
-        ACTIVE = AWAITING_MOVE,
-        WAITING = AWAITING_MOVE,
-        IDLE = AWAITING_MOVE,
-        FALLING = BALANCING_SWAP_LAYER
+        USING_BOOSTER               // The board is currently using a post-game boost like bonus moves.
     }
     public enum CompanionMode
     {

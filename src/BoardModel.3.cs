@@ -609,7 +609,7 @@ public partial class BoardModel : MatchFinderBoardContext
 	{
 		// Boosters act only from NORMAL, and the state is switched at once so a second booster
 		// cannot start.
-		if (MyState == BoardState.NORMAL)
+		if (MyState == BoardState.AWAITING_MOVE)
 		{
 			MyState = BoardState.USING_BOOSTER;
 			
@@ -678,7 +678,7 @@ public partial class BoardModel : MatchFinderBoardContext
 	
 	public void ApplyBoosterFailAt(TileModel t)
 	{
-		if (MyState==BoardState.NORMAL)
+		if (MyState==BoardState.AWAITING_MOVE)
 		{
 			IllegalBoosterAppliedEvent.Invoke(t);
 		}

@@ -240,7 +240,7 @@ public partial class BoardModel:  MatchFinderBoardContext
 			_myState = value;
 			// Only a real change has side effects and raises the state-change event.
 			if (_myState != oldState) {
-				if(_myState == BoardState.ACTIVE) {
+				if(_myState == BoardState.AWAITING_MOVE) {
 					// DDNA-32497 - Controller will be reenabled when exiting settings menu. Once the game
 					// is over (the win fanfare's bonus moves) the board takes no more swaps.
 					if(MenuManager.GetMenu("SettingsInGameMenu") == null && TopState != TopBoardState.GAMEOVER) {
@@ -267,7 +267,7 @@ public partial class BoardModel:  MatchFinderBoardContext
 	
 	private void updateHintState() {
 		if (_topState == TopBoardState.PLAYABLE &&
-			_myState == BoardState.ACTIVE) {
+			_myState == BoardState.AWAITING_MOVE) {
 			CurrentHintState = HintState.HINT_WAITING;
 		} else {
 			CurrentHintState = HintState.HINT_PAUSED;

@@ -143,7 +143,7 @@ public class BoardStartupManager : MonoBehaviour
             }
             AdvanceState();
         }
-        if (_state == BoardStartupState.WAIT_SETTLE && BoardUtil.BoardModel != null && BoardUtil.BoardModel.MyState == BoardModel.BoardState.FALLING)
+        if (_state == BoardStartupState.WAIT_SETTLE && BoardUtil.BoardModel != null && BoardUtil.BoardModel.MyState == BoardModel.BoardState.BALANCING_SWAP_LAYER)
         {
             AdvanceState();
         }

@@ -1459,7 +1459,7 @@ public class InGameMenuController : BaseMenuController
 	/// </summary>
 	private void onBonusMovesReduce(BoardModel.BoardState newBoardState)
 	{
-		if(newBoardState == BoardModel.BoardState.WAITING)
+		if(newBoardState == BoardModel.BoardState.AWAITING_MOVE)
 		{
 			if(BoardUtil.BoardModel != null)
 			{
@@ -1482,7 +1482,7 @@ public class InGameMenuController : BaseMenuController
 
 	public void HandleChatRequest()
 	{
-		if(BoardUtil.BoardModel != null && BoardUtil.BoardModel.MyState == BoardModel.BoardState.WAITING && InGameChat != null)
+		if(BoardUtil.BoardModel != null && BoardUtil.BoardModel.MyState == BoardModel.BoardState.AWAITING_MOVE && InGameChat != null)
 		{
 			_currentRequest = InGameChat.GetPendingRequest();
 			if(_currentRequest != null)
@@ -1498,7 +1498,7 @@ public class InGameMenuController : BaseMenuController
 	/// </summary>
 	private void OnBoardChanged(BoardModel.BoardState newBoardState)
 	{
-		if(newBoardState == BoardModel.BoardState.WAITING)
+		if(newBoardState == BoardModel.BoardState.AWAITING_MOVE)
 		{
 			_usingBooster = false;
 			if(InGameChat != null)
