@@ -7,7 +7,7 @@ public class ActionCollectionRewardsMenu : ActionRewardsMenu
 {
     RewardsMenu rewardsMenu;
 
-    public ActionCollectionRewardsMenu(string chestName, System.Collections.Generic.List<RedeemableItem> rewards, string title = null, string subtitle = null, bool upsell = false, System.Collections.Generic.List<RedeemableItem> upsellRewards = null, StoreProduct product = null) : base(rewards, title, subtitle) {	
+    public ActionCollectionRewardsMenu(string chestName, System.Collections.Generic.List<RedeemableItem> rewards, string title = null, string subtitle = null, bool upsell = false, System.Collections.Generic.List<RedeemableItem> upsellRewards = null, StoreProduct product = null) : base(chestName, rewards, title, subtitle, upsell, upsellRewards, product) {	
     }
 
     public override void OnEnter()

@@ -29,7 +29,13 @@ public class RewardsMenu : MonoBehaviour {
 
     GiftBoxType _giftBoxType;
 
-    // Raised when an upsell offered beside the rewards is bought; this menu offers none.
+    [Header("Upsell")]
+    public GameObject UpsellPanel;
+    public RewardCluster UpsellRewardCluster;
+
+    private StoreProduct _upsellProduct;
+
+    // Raised when the upsell offered beside the rewards is bought.
     public LANVANIAEvent UpsellCompletedEvent = new LANVANIAEvent();
 
     protected virtual void Start() {
@@ -71,6 +77,35 @@ public class RewardsMenu : MonoBehaviour {
         _giftBoxType = giftBoxType;
 
 
+    }
+
+    /// <summary>
+    /// Offers the upsell rewards for the product beside the rewards.
+    /// </summary>
+    public void InitUpsell(List<RedeemableItem> upsellRewards, StoreProduct product) {
+        _upsellProduct = product;
+        if (UpsellRewardCluster != null && upsellRewards != null) {
+            UpsellRewardCluster.Init(upsellRewards);
+        }
+        if (UpsellPanel != null) {
+            UpsellPanel.SetActive(product != null);
+        }
+    }
+
+    /// <summary>
+    /// The upsell's buy button: a purchase that succeeds completes the upsell.
+    /// </summary>
+    public void UpsellPressed() {
+        if (_upsellProduct != null) {
+            ServiceManager.PurchaseService.Purchase(_upsellProduct, (PurchaseResult result) => {
+                if (result.Type == PurchaseResultType.Succeeded) {
+                    if (UpsellPanel != null) {
+                        UpsellPanel.SetActive(false);
+                    }
+                    UpsellCompletedEvent.Invoke();
+                }
+            }, true);
+        }
     }
 
     protected virtual void loadContainer() {
