@@ -1,8 +1,10 @@
-// Stand-in for the game's server (not rebuilt): an in-process store for one local player that keeps what the gs runtime sends it and answers from that, on plain dictionaries; no network is used.
+// Stand-in for the game's server (not rebuilt): an in-process store that keeps what the gs runtime sends it and answers from that, on plain dictionaries; no network is used. What it holds is kept in GameServer.json in the game's data folder; a new one starts from the data files (*.json) in GameServer/ beside the program (this folder's files): other players, their clans, posts and gift requests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace GameServer
@@ -12,19 +14,66 @@ namespace GameServer
 	/// topic, mail, gift requests, players' display data and client identifiers. Tracking is
 	/// answered and not kept. It holds no challenges, pvp events or CRM events. Every answer is
 	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}}.
+	/// All it holds is in State, one entry a table by name, saved after each op that may change it.
 	/// </summary>
-	public static class Server
+	public static partial class Server
 	{
-		private static Dictionary<string, Dictionary<string, object>> _clans = new Dictionary<string, Dictionary<string, object>>();
-		private static Dictionary<string, List<object>> _chat = new Dictionary<string, List<object>>();
-		private static List<Dictionary<string, object>> _mail = new List<Dictionary<string, object>>();
-		private static Dictionary<string, Dictionary<string, object>> _gifts = new Dictionary<string, Dictionary<string, object>>();
-		private static Dictionary<string, Dictionary<string, object>> _players = new Dictionary<string, Dictionary<string, object>>();
+		private static Dictionary<string, Dictionary<string, object>> _clans;
+		private static Dictionary<string, List<object>> _chat;
+		private static List<Dictionary<string, object>> _mail;
+		private static Dictionary<string, Dictionary<string, object>> _gifts;
+		private static Dictionary<string, Dictionary<string, object>> _players;
 		private static long _nextId;
+		private static Dictionary<string, object> _state;
+
+		/// <summary>
+		/// Raised with the topic and the message for each post; a new server (another data folder)
+		/// starts with no listeners.
+		/// </summary>
+		public static event Action<string, Dictionary<string, object>> Posted;
+		private static string _stateFile;
+
+		// Ops that only read: nothing is saved after them.
+		private static readonly HashSet<string> _reads = new HashSet<string> { "chat.list", "clan.user", "clan.search", "id.display", "id.friends",
+			"client.get", "gift.items", "GetFriendsMapDataOp", "GetFriendsLevelDataOp", "pvp.events", "crm.check", "oob", "analytics.event", "analytics.mtx", "event" };
+
+		/// <summary>
+		/// Every table the server holds, by name, as read from its file (plain dictionaries, lists,
+		/// strings, numbers): kept with the rest.
+		/// </summary>
+		public static Dictionary<string, object> State
+		{
+			get
+			{
+				string file = Path.Combine(UnityEngine.Application.persistentDataPath, "GameServer.json");
+				if (_stateFile != file)
+				{
+					load(file);
+				}
+				return _state;
+			}
+		}
 
 		public static Dictionary<string, object> Call(string player, string op, IDictionary<string, object> args)
 		{
+			Dictionary<string, object> state = State;
 			args = args ?? new Dictionary<string, object>();
+			Dictionary<string, object> answer = answerOp(player, op, args);
+			if (!_reads.Contains(op) && !(op == "RetrieveInboxMessagesOp" && !true.Equals(get(args, "clear"))))
+			{
+				state["clans"] = _clans;
+				state["chat"] = _chat;
+				state["mail"] = _mail;
+				state["gifts"] = _gifts;
+				state["players"] = _players;
+				state["nextId"] = _nextId;
+				File.WriteAllText(_stateFile, JsonSerializer.Serialize(state));
+			}
+			return answer;
+		}
+
+		private static Dictionary<string, object> answerOp(string player, string op, IDictionary<string, object> args)
+		{
 			string area = op.Split('.')[0];
 			if (area == "clan")
 			{
@@ -34,12 +83,7 @@ namespace GameServer
 			switch (op)
 			{
 				case "chat.post":
-					List<object> topic = topicOf(args);
-					Dictionary<string, object> message = (Dictionary<string, object>)copy(args["message"]);
-					message["id"] = topic.Count;
-					message["ts"] = now();
-					topic.Add(message);
-					return ok("message", copy(message));
+					return ok("message", post((string)get(args, "topic"), (Dictionary<string, object>)copy(args["message"])));
 				case "chat.list":
 					int start = Math.Max(0, Convert.ToInt32(get(args, "start") ?? 0));
 					int count = Convert.ToInt32(get(args, "count") ?? 0);
@@ -79,15 +123,8 @@ namespace GameServer
 					}
 					return ok("info", info);
 				case "id.friends":
-					return ok("friends", copy(get(me, "friends") ?? new List<object>()));
-				case "id.verify":
-				case "id.create":
-				case "id.validate":
-				case "id.login":
-				case "id.logout":
-				case "id.reset":
-				case "id.password":
-					return ok("userId", player);
+					// The players this one lists as friends and those who list this one.
+					return ok("friends", _players.Values.Where(p => p != me && (listed(me, "friends").Contains(p["id"]) || listed(p, "friends").Contains(player))).Select(p => copy(p)).ToList());
 				case "client.set":
 					((Dictionary<string, object>)me["identifiers"])[(string)args["name"]] = args["value"];
 					return ok();
@@ -96,6 +133,8 @@ namespace GameServer
 				case "gift.request":
 					string giftId = "gift" + (++_nextId);
 					_gifts[giftId] = obj("id", giftId, "group", get(args, "group"), "type", get(args, "type"), "params", copy(get(args, "params")), "from", player, "state", "requested");
+					// The request is posted to the group's chat (tag 2: a gift request), as from the player.
+					post((string)get(args, "group"), obj("tag", 2, "body", string.Empty, "source", player, "name", get(me, "name"), "request", giftId, "item", get(args, "type")));
 					return ok("id", giftId);
 				case "gift.fulfill":
 				case "gift.accept":
@@ -132,7 +171,7 @@ namespace GameServer
 					return ok("clan", copy(mine),
 						"invites", idsWhere(c => ((IDictionary<string, object>)c["invited"]).ContainsKey(player)),
 						"requests", idsWhere(c => ((IDictionary<string, object>)c["pending"]).ContainsKey(player)),
-						"bans", idsWhere(c => ((IDictionary<string, object>)c["banned"]).ContainsKey(player)));
+						"bans", idsWhere(c => isBanned(c, player)));
 				case "clan.create":
 					if (mine != null)
 					{
@@ -167,7 +206,7 @@ namespace GameServer
 				{
 					return error("ALREADY_IN_CLAN", "already in a clan");
 				}
-				if (banned.ContainsKey(player))
+				if (isBanned(clan, player))
 				{
 					return error("NOT_ALLOWED", "banned from this clan");
 				}
@@ -189,7 +228,7 @@ namespace GameServer
 					_clans.Remove((string)clan["id"]);
 				}
 			}
-			else if (op == "clan.update")
+			else if (op == "clan.update" && (user == player || rank(members, player) <= 2))
 			{
 				if (!members.ContainsKey(user))
 				{
@@ -197,9 +236,9 @@ namespace GameServer
 				}
 				merge((Dictionary<string, object>)members[user], get(args, "data"));
 			}
-			else if (Convert.ToInt32(((IDictionary<string, object>)members[player])["rank"]) > 2)
+			else if (rank(members, player) > 2)
 			{
-				// Only the leader, masters and admins run the clan.
+				// Only the leader, masters and admins run the clan and edit others' data.
 				return error("NOT_AUTHORIZED", "not authorized");
 			}
 			else
@@ -239,7 +278,8 @@ namespace GameServer
 						}
 						else
 						{
-							((IDictionary<string, object>)members[user])["rank"] = Convert.ToInt32(args["rank"]);
+							// No one is raised above the rank of who raises them.
+							((IDictionary<string, object>)members[user])["rank"] = Math.Max(Convert.ToInt32(args["rank"]), rank(members, player));
 						}
 						break;
 					case "clan.ban":
@@ -268,7 +308,7 @@ namespace GameServer
 		/// <summary>
 		/// Understands the clan filters the game writes: "lower(d.name) LIKE '%x%'", "d.field = n",
 		/// "meta().id like '%x'", "meta().id like id('clan:x')", and such clauses joined by "or" in
-		/// parentheses. Other filters let every clan through.
+		/// parentheses. Other filters match no clan.
 		/// </summary>
 		private static bool matches(Dictionary<string, object> clan, string filter)
 		{
@@ -292,12 +332,95 @@ namespace GameServer
 				{
 					if (id.EndsWith(unescape(m.Groups[1].Value))) return true;
 				}
-				else
-				{
-					return true;
-				}
 			}
 			return false;
+		}
+
+		private static bool isBanned(Dictionary<string, object> clan, string player)
+		{
+			IDictionary<string, object> ban = get((IDictionary<string, object>)clan["banned"], player) as IDictionary<string, object>;
+			return ban != null && Convert.ToInt64(get(ban, "until") ?? 0L) > now();
+		}
+
+		private static int rank(IDictionary<string, object> members, string player)
+		{
+			return Convert.ToInt32(get((IDictionary<string, object>)members[player], "rank") ?? 3);
+		}
+
+		private static List<object> listed(IDictionary<string, object> record, string key)
+		{
+			return ((get(record, key) as IEnumerable) ?? new List<object>()).Cast<object>().ToList();
+		}
+
+		/// <summary>
+		/// Reads the server's file in the data folder, or, the first time, the data files beside
+		/// the program; a table one file lacks comes from the data files.
+		/// </summary>
+		private static void load(string file)
+		{
+			_stateFile = file;
+			_state = new Dictionary<string, object>();
+			Posted = null;
+			string folder = Path.Combine(AppContext.BaseDirectory, "GameServer");
+			foreach (string data in Directory.Exists(folder) ? Directory.GetFiles(folder, "*.json").OrderBy(f => f) : Enumerable.Empty<string>())
+			{
+				// The data files' tables of the same name join, entry by entry.
+				foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)read(data))
+				{
+					if (get(_state, pair.Key) is Dictionary<string, object> had && pair.Value is Dictionary<string, object>)
+					{
+						merge(had, pair.Value);
+					}
+					else
+					{
+						_state[pair.Key] = pair.Value;
+					}
+				}
+			}
+			if (File.Exists(file))
+			{
+				merge(_state, read(file));
+			}
+			_clans = table("clans").ToDictionary(p => p.Key, p => (Dictionary<string, object>)p.Value);
+			_chat = table("chat").ToDictionary(p => p.Key, p => (List<object>)p.Value);
+			_mail = ((get(_state, "mail") as List<object>) ?? new List<object>()).Cast<Dictionary<string, object>>().ToList();
+			_gifts = table("gifts").ToDictionary(p => p.Key, p => (Dictionary<string, object>)p.Value);
+			_players = table("players").ToDictionary(p => p.Key, p => (Dictionary<string, object>)p.Value);
+			_nextId = Convert.ToInt64(get(_state, "nextId") ?? 0L);
+		}
+
+		private static Dictionary<string, object> table(string name)
+		{
+			return (get(_state, name) as Dictionary<string, object>) ?? new Dictionary<string, object>();
+		}
+
+		private static object read(string file)
+		{
+			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
+			{
+				return plain(document.RootElement);
+			}
+		}
+
+		private static object plain(JsonElement element)
+		{
+			switch (element.ValueKind)
+			{
+				case JsonValueKind.Object:
+					return element.EnumerateObject().ToDictionary(p => p.Name, p => plain(p.Value));
+				case JsonValueKind.Array:
+					return element.EnumerateArray().Select(plain).ToList();
+				case JsonValueKind.String:
+					return element.GetString();
+				case JsonValueKind.Number:
+					return element.TryGetInt64(out long whole) ? (object)whole : element.GetDouble();
+				case JsonValueKind.True:
+					return true;
+				case JsonValueKind.False:
+					return false;
+				default:
+					return null;
+			}
 		}
 
 		private static string unescape(string literal)
@@ -315,9 +438,31 @@ namespace GameServer
 			return _clans.Values.Where(test).ToDictionary(c => (string)c["id"], c => (object)obj());
 		}
 
+		/// <summary>
+		/// Adds a message to a topic and hands a copy to those listening to it (the chat clients in
+		/// this process, as the server pushes posts); returns another copy.
+		/// </summary>
+		private static Dictionary<string, object> post(string topic, Dictionary<string, object> message)
+		{
+			List<object> messages = topicOf(topic);
+			message["id"] = messages.Count;
+			message["ts"] = now();
+			messages.Add(message);
+			if (Posted != null)
+			{
+				Posted(topic ?? string.Empty, (Dictionary<string, object>)copy(message));
+			}
+			return (Dictionary<string, object>)copy(message);
+		}
+
 		private static List<object> topicOf(IDictionary<string, object> args)
 		{
-			string topic = (string)get(args, "topic") ?? string.Empty;
+			return topicOf((string)get(args, "topic"));
+		}
+
+		private static List<object> topicOf(string topic)
+		{
+			topic = topic ?? string.Empty;
 			if (!_chat.ContainsKey(topic))
 			{
 				_chat[topic] = new List<object>();
@@ -329,7 +474,18 @@ namespace GameServer
 		{
 			if (!_players.ContainsKey(player))
 			{
+				// A new player starts as the data's "newPlayer" says: the friends it lists, and the
+				// mail in its inbox.
 				_players[player] = obj("id", player, "identifiers", obj());
+				merge(_players[player], get(_state, "newPlayer"));
+				foreach (object mail in listed(_players[player], "inbox"))
+				{
+					Dictionary<string, object> delivered = (Dictionary<string, object>)copy(mail);
+					delivered["id"] = "mail" + (++_nextId);
+					delivered["toId"] = player;
+					_mail.Add(delivered);
+				}
+				_players[player].Remove("inbox");
 			}
 			return _players[player];
 		}

@@ -76,7 +76,8 @@ namespace Game.Tests
 			mail.SendGift(new[] { new SocialFriend(friend, "Friend") }, RedeemableItem.Create("Leaves", 2), code => sent = code);
 			Assert.Equal(ResponseCode.Ok, sent);
 			IList<object> friendInbox = Data.Get<IList<object>>(GameServer.Server.Call(friend, "RetrieveInboxMessagesOp", null), "r.messages");
-			Assert.Equal(me, Data.Get<string>(Assert.Single(friendInbox), "fromId"));
+			// Beside the mail a new player finds from the server's data.
+			Assert.Single(friendInbox, m => Data.Get<string>(m, "fromId") == me);
 
 			// The friend's device sends a gift back, as the game sends one.
 			SendMessageToFriendsOp op = new SendMessageToFriendsOp(new[] { me }, MailCategory.Gift, string.Empty, Data.Obj("type", "Leaves", "num", 5));

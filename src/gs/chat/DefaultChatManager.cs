@@ -6,7 +6,8 @@ namespace gs.chat
 {
 	/// <summary>
 	/// Chat on one topic at a time through the game's server. Connecting fetches the messages after
-	/// lastMessage; a sent message comes back through Received like any other.
+	/// lastMessage; after that the server pushes each post on the topic (a sent message too), and
+	/// each comes through Received once.
 	/// </summary>
 	public class DefaultChatManager : ChatManager
 	{
@@ -35,12 +36,15 @@ namespace gs.chat
 			_topic = topic;
 			LastMessage = lastMessage;
 			GetMessages(lastMessage + 1, 0);
+			GameServer.Server.Posted -= pushed;
+			GameServer.Server.Posted += pushed;
 			return true;
 		}
 
 		public void Disconnect()
 		{
 			_topic = null;
+			GameServer.Server.Posted -= pushed;
 			if (Disconnected != null)
 			{
 				Disconnected(this, EventArgs.Empty);
@@ -86,6 +90,14 @@ namespace gs.chat
 			Send(message);
 		}
 
+		private void pushed(string topic, Dictionary<string, object> message)
+		{
+			if (topic == _topic)
+			{
+				received(Data.Obj("status", true), Data.Arr(message));
+			}
+		}
+
 		private void received(IDictionary<string, object> response, IList<object> list)
 		{
 			if (!Data.Opt(response, "status", false))
@@ -96,7 +108,11 @@ namespace gs.chat
 			List<ChatMessage> messages = new List<ChatMessage>();
 			foreach (object m in list)
 			{
-				LastMessage = Math.Max(LastMessage, Data.Get<int>(m, "id"));
+				if (Data.Get<int>(m, "id") <= LastMessage)
+				{
+					continue;
+				}
+				LastMessage = Data.Get<int>(m, "id");
 				messages.Add(new ChatMessage
 				{
 					Tag = (ChatMessageType)Data.Get<int>(m, "tag"),
