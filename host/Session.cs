@@ -52,7 +52,7 @@ namespace Host
                     break;
                 case "tap":
                     string name = line.Trim().Substring(4).Trim();
-                    if (!EngineHost.Tap(name)) _out.WriteLine("no button to tap: " + name);
+                    if (!EngineHost.Tap(name) && !TouchWorld(name)) _out.WriteLine("no button or world object on screen to tap: " + name);
                     EngineHost.RunFrames(TapFrames);
                     break;
                 case "toggle":
@@ -101,6 +101,25 @@ namespace Host
             return true;
         }
 
+        /// <summary>
+        /// A finger put down and lifted on the world object of that name (one with a collider), at its screen position
+        /// through the camera of the game's state; false when there is none or it is off the screen.
+        /// </summary>
+        public bool TouchWorld(string name)
+        {
+            Collider collider = GameObject.Find(name)?.GetComponentInChildren<Collider>();
+            Camera camera = GameManager.State == GameState.BOARD ? BoardUtil.BoardCamera
+                : GameManager.State == GameState.CONTENT_EVENT ? ContentEventMenuController.instance?.EventCam : CameraManager.GetCamera();
+            if (collider == null || camera == null) return false;
+            Vector3 screen = camera.WorldToScreenPoint(collider is BoxCollider box ? box.transform.TransformPoint(box.center) : collider.transform.position);
+            if (screen.z <= 0 || screen.x < 0 || screen.y < 0 || screen.x > Screen.width || screen.y > Screen.height) return false;
+            EngineHost.Touch(TouchPhase.Began, screen);
+            EngineHost.RunFrames(1);
+            EngineHost.Touch(TouchPhase.Ended, screen);
+            EngineHost.RunFrames(1);
+            return true;
+        }
+
         /// <summary>The active screen: the open menus with their labels and buttons, the level's HUD and its board as a grid.</summary>
         public string Show()
         {
@@ -109,12 +128,19 @@ namespace Host
                 if (entry.MenuGameObject != null && entry.MenuGameObject.activeInHierarchy) Describe(entry.MenuGameObject, sb);
             if (GameManager.State != GameState.BOARD && TrackManager.FirstLevel > 0)
             {
-                // The map: its levels, and those a player may pick.
-                var playable = new System.Collections.Generic.List<int>();
+                // The map: its levels, and those a player may pick, each with the stars its node shows.
+                var playable = new System.Collections.Generic.List<string>();
+                var stars = new System.Collections.Generic.List<string>();
                 for (int level = TrackManager.FirstLevel; level <= TrackManager.LastLevel; level++)
-                    if (TrackManager.GetLevelNode(level) is LevelNode node && node.Playable) playable.Add(level);
+                    if (TrackManager.GetLevelNode(level) is LevelNode node && node.Playable)
+                    {
+                        playable.Add(level.ToString());
+                        int shown = node.Stars == null ? 0 : Array.FindAll(node.Stars, star => star != null && star.activeSelf).Length;
+                        if (shown > 0) stars.Add(level + " " + new string('*', shown));
+                    }
                 sb.Append("map: levels ").Append(TrackManager.FirstLevel).Append('-').Append(TrackManager.LastLevel)
-                  .Append(", playable: ").Append(string.Join(" ", playable)).AppendLine();
+                  .Append(", playable: ").Append(string.Join(" ", playable))
+                  .Append(stars.Count > 0 ? ", stars: " + string.Join(", ", stars) : "").AppendLine();
             }
             BoardModel board = BoardUtil.BoardModel;
             if (board != null && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameUI != null && BoardUtil.InGameView.InGameUI.activeInHierarchy)

@@ -134,6 +134,13 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Calls the method of that name on every MonoBehaviour of this object.</summary>
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            foreach (Component c in _components.ToArray())
+                if (c is MonoBehaviour mb) EngineHost.Send(mb, methodName);
+        }
+
         /// <summary>Calls the method of that name on every active MonoBehaviour of this object and its active children.</summary>
         public void BroadcastMessage(string methodName, SendMessageOptions options)
         {

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Collider, BoxCollider, Collider2D, BoxCollider2D, Physics2D, RaycastHit2D):
-// colliders hold their values; there is no physics world: a 2D raycast with no direction finds the 2D boxes under its point.
+// Stand-in for the Unity engine (UnityEngine.Collider, BoxCollider, Physics, RaycastHit, Collider2D, BoxCollider2D, Physics2D,
+// RaycastHit2D): colliders hold their values; there is no physics world: a ray meets the enabled boxes on active objects
+// (Physics.Raycast the nearest), and a 2D raycast with no direction finds the 2D boxes under its point.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -11,6 +12,59 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        // The distance along the ray to where it enters the box (in the object's own space, scaled and turned with it), or -1.
+        internal float Intersect(Ray ray)
+        {
+            Vector3 o = transform.InverseTransformPoint(ray.origin) - center, d = transform.InverseTransformPoint(ray.origin + ray.direction) - center - o;
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float half = Mathf.Abs(size[i]) / 2f;
+                if (Mathf.Abs(d[i]) < 1e-6f)
+                {
+                    if (Mathf.Abs(o[i]) > half) return -1f;
+                    continue;
+                }
+                float t1 = (-half - o[i]) / d[i], t2 = (half - o[i]) / d[i];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            if (far < Mathf.Max(near, 0f)) return -1f;
+            return Vector3.Distance(ray.origin, transform.TransformPoint(o + d * Mathf.Max(near, 0f) + center));
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; set; }
+        public Vector3 point { get; set; }
+        public float distance { get; set; }
+        public Transform transform => collider != null ? collider.transform : null;
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            var hits = new System.Collections.Generic.List<RaycastHit>();
+            foreach (GameObject go in EngineHost.LiveObjects())
+                if (go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
+                    foreach (Component c in go._components)
+                        if (c is BoxCollider box && box.enabled && box.Intersect(ray) is float distance && distance >= 0f && distance <= maxDistance)
+                            hits.Add(new RaycastHit { collider = box, distance = distance, point = ray.origin + ray.direction * distance });
+            return hits.ToArray();
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default;
+            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
+                if (hitInfo.collider == null || hit.distance < hitInfo.distance) hitInfo = hit;
+            return hitInfo.collider != null;
+        }
     }
 
     public class Collider2D : Behaviour

@@ -1,0 +1,75 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System;
+	using System.IO;
+	using System.Reflection;
+	using System.Runtime.Loader;
+	using Xunit;
+
+	/// <summary>
+	/// Taps on the world map, through the host's Session over a saved game, as a tester makes one.
+	/// </summary>
+	public class WorldTests
+	{
+		// Level 1 won with three stars and the giraffe's first task done: the state the README's input leaves.
+		private const string AfterLevelOne = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":2}},\"displayVersion\":1,\"first_launch\":1,"
+			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,"
+			+ "\"GameIntro-4\":true,\"GameIntro-PlayButton\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":1},\"maxLevel\":1,"
+			+ "\"currentLevel\":2,\"levels\":{\"1\":{\"score\":51300,\"stars\":3}},\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true}},"
+			+ "\"sid\":null,\"sv\":null}}";
+
+		[Fact]
+		public void TappingAPlayedLevelsNodeOpensItsMenuToReplayIt()
+		{
+			dynamic session = start(AfterLevelOne);
+			run(session, "tap PlayButton", "frames 300");
+			Assert.Contains("playable: 1 2, stars: 1 ***", (string)session.Show());
+
+			run(session, "tap level_1");
+			string screen = session.Show();
+			Assert.Contains("[PregameMenuNew]", screen);
+			Assert.Contains("Level 01", screen);
+			run(session, "tap PlayButton", "frames 200");
+			Assert.Contains("MovesPanel/MainPanel/Text: 20", (string)session.Show());
+			run(session, "quit");
+		}
+
+		private static void run(dynamic session, params string[] commands)
+		{
+			foreach (string command in commands)
+				session.Execute(command);
+		}
+
+		/// <summary>A Session in a new load of the host, the game and the engine, over a data folder holding the saved state.</summary>
+		private static dynamic start(string state)
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			Directory.CreateDirectory(Path.Combine(data, "gs"));
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), state);
+			var context = new SessionContext();
+			Assembly engine = context.LoadFromAssemblyName(new AssemblyName("Stubs"));
+			engine.GetType("UnityEngine.Application").GetProperty("persistentDataPath").SetValue(null, data);
+			Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
+			dynamic session = Activator.CreateInstance(host.GetType("Host.Session"), TextWriter.Null);
+			session.Start();
+			return session;
+		}
+
+		// Loads the program's own assemblies afresh from the test's folder; the runtime's are shared.
+		private class SessionContext : AssemblyLoadContext
+		{
+			private static readonly string[] Own = { "Host", "Game", "Stubs", "LitJson" };
+
+			public SessionContext() : base(true)
+			{
+			}
+
+			protected override Assembly Load(AssemblyName name)
+			{
+				string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+				return Array.IndexOf(Own, name.Name) >= 0 && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+			}
+		}
+	}
+}
