@@ -19,6 +19,24 @@ namespace Game.Tests
 			+ "\"currentLevel\":2,\"levels\":{\"1\":{\"score\":51300,\"stars\":3}},\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true}},"
 			+ "\"sid\":null,\"sv\":null}}";
 
+		// Level 20 won and the first park's tasks done, leaves enough for the gate's task.
+		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
+			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
+			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
+			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},"
+			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
+
+		[Fact]
+		public void TheGateTaskOpensTheGateIntoTheSecondArea()
+		{
+			dynamic session = start(FirstParkDone);
+			run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100");
+			Assert.Contains("Description: Open the gate", (string)session.Show());
+			run(session, "tap UpgradeButton", "frames 600");
+			Assert.Contains("map: levels 21-21, playable: 21", (string)session.Show());
+			run(session, "quit");
+		}
+
 		[Fact]
 		public void TappingAPlayedLevelsNodeOpensItsMenuToReplayIt()
 		{
