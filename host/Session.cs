@@ -120,7 +120,7 @@ namespace Host
             if (board != null && BoardUtil.InGameView != null && BoardUtil.InGameView.InGameUI != null && BoardUtil.InGameView.InGameUI.activeInHierarchy)
             {
                 Describe(BoardUtil.InGameView.InGameUI, sb);
-                sb.Append("board ").Append(board.TileWidth).Append('x').Append(board.TileHeight).Append(", ").Append(board.MyState).AppendLine();
+                sb.Append("board ").Append(board.TileWidth).Append('x').Append(board.TileHeight).Append(", ").Append(board.MyState).Append(", ").Append(BoardStartupManager.GetState()).AppendLine();
                 for (int y = board.TileHeight - 1; y >= 0; y--)
                 {
                     sb.Append(y.ToString().PadLeft(3)).Append(' ');
