@@ -19,8 +19,9 @@ namespace Game.Tests
 			+ "\"currentLevel\":2,\"levels\":{\"1\":{\"score\":51300,\"stars\":3}},\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true}},"
 			+ "\"sid\":null,\"sv\":null}}";
 
-		// Level 20 won and the first park's tasks done, leaves enough for the gate's task.
-		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
+		// Level 20 won and the first park's tasks done, leaves enough for the gate's task; the live events' intros seen.
+		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,"
+			+ "\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
 			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
 			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},"

@@ -24,7 +24,9 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        private readonly List<AnimationState> _states = new List<AnimationState>();
+        // The clips it holds, as a prefab names them (m_Animations[0].name = idle); a state each, made on first use.
+        private AnimationClip[] m_Animations = new AnimationClip[0];
+        [System.NonSerialized] private List<AnimationState> _states;
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
@@ -32,7 +34,9 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         // The state of the named clip, or null when there is none.
-        public AnimationState this[string name] => _states.Find(s => s.name == name);
+        public AnimationState this[string name] => States.Find(s => s.name == name);
+
+        private List<AnimationState> States => _states ??= new List<AnimationState>(System.Array.ConvertAll(m_Animations, c => new AnimationState { name = c.name, clip = c }));
 
         public AnimationClip GetClip(string name) => this[name]?.clip;
 
@@ -61,6 +65,6 @@ namespace UnityEngine
 
         public void Stop() => isPlaying = false;
 
-        public IEnumerator GetEnumerator() => _states.GetEnumerator();
+        public IEnumerator GetEnumerator() => States.GetEnumerator();
     }
 }
