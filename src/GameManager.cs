@@ -540,8 +540,9 @@ public class GameManager : MonoBehaviour
 
 	public static bool IsContentEventLevel(int levelNumber)
 	{
+		// The event's map numbers its level nodes 1 to the count of its levels (SafariManager).
 		ContentEvent contentEvent = ServiceManager.SocialEventsManager.GetActiveContentEvent();
-		return contentEvent != null && contentEvent.Levels.Contains(LevelConfig.GetLevelName(levelNumber));
+		return contentEvent != null && ContentEventMenuController.instance != null && levelNumber >= 1 && levelNumber <= contentEvent.Levels.Count;
 	}
 
 	public static void LoadBoardLevel()

@@ -16,11 +16,17 @@ namespace Game.Tests
 			"\"maxLevel\":2,\"currentLevel\":3,\"levels\":{\"1\":{\"score\":5000,\"stars\":3},\"2\":{\"score\":5000,\"stars\":2}}," +
 			"\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true}},\"sid\":null,\"sv\":null}}";
 
-		private static dynamic startAtLevelThree()
+		// The same player once the events' intros have been seen.
+		private static readonly string IntrosSeenState = LevelTwoState.Replace("\"first_launch\":1,",
+			"\"first_launch\":1,\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,");
+
+		private static dynamic startAtLevelThree(string data, string state = LevelTwoState)
 		{
-			string data = Directory.CreateTempSubdirectory().FullName;
-			Directory.CreateDirectory(Path.Combine(data, "gs"));
-			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), LevelTwoState);
+			if (!Directory.Exists(Path.Combine(data, "gs")))
+			{
+				Directory.CreateDirectory(Path.Combine(data, "gs"));
+				File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), state);
+			}
 			dynamic session = StartTests.start(data);
 			StartTests.run(session, "tap PlayButton", "frames 300");
 			return session;
@@ -29,7 +35,8 @@ namespace Game.Tests
 		[Fact]
 		public void EachEventShowsItsIntroOnceAndItsBadgeOnTheMap()
 		{
-			dynamic session = startAtLevelThree();
+			string data = Directory.CreateTempSubdirectory().FullName;
+			dynamic session = startAtLevelThree(data);
 			Assert.Contains("[EventLivesIntroMenu]", (string)session.Show());
 			StartTests.run(session, "tap CloseButton");
 			Assert.Contains("[EventProgressionIntroMenu]", (string)session.Show());
@@ -38,14 +45,69 @@ namespace Game.Tests
 			StartTests.run(session, "tap PlayButton");
 			string screen = session.Show();
 			Assert.Contains("[ContentEventMenu]", screen);
-			Assert.Contains("TextPanel/Text: Collect <color=#005EFF>blue</color>", screen);
-			StartTests.run(session, "tap CloseButton", "tap ContinueButton", "frames 100");
-			Assert.Contains("[CollectionEventIntro-2]", (string)session.Show());
-			StartTests.run(session, "tap CloseButton", "frames 100");
+			Assert.Contains("TextPanel/Text: Collect <color=#005EFF>red</color>", screen);
+			// Close leaves the event's map; the collection intro stays until its Continue.
+			StartTests.run(session, "tap CloseButton");
 			screen = session.Show();
-			Assert.Contains("CollectionEventBadge(Clone)/Progress: 0/5", screen);
+			Assert.DoesNotContain("[ContentEventMenu]", screen);
+			Assert.Contains("(ContinueButton)", screen);
+			StartTests.run(session, "quit");
+
+			// Started again, the intros have been seen: the map's HUD shows each event's badge.
+			session = startAtLevelThree(data);
+			screen = session.Show();
+			Assert.DoesNotContain("Intro", screen);
+			Assert.Contains("CollectionEventBadge(Clone)/Progress: 0/10", screen);
 			Assert.Contains("(ProgressionBadgeButton)", screen);
 			Assert.Contains("(ContentBadgeButton)", screen);
+			StartTests.run(session, "quit");
+		}
+	
+
+		[Fact]
+		public void WinningALevelCountsItsRedPiecesAndTheTierReachedGivesItsRewards()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 24 && screen.Contains("board ") && !screen.Contains("Goal/Text: \n"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen, 'Y');
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			StartTests.run(session, "frames 300");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			// Back on the map, the task menu first; then the tier reached (ten red pieces) and its rewards.
+			StartTests.run(session, "tap NextButton", "frames 300", "tap CloseButton", "frames 200");
+			Assert.Contains("[CollectionEventRewards-1]", (string)session.Show());
+			StartTests.run(session, "tap ContinueButton", "frames 100");
+			screen = session.Show();
+			Assert.Contains("[RewardsMenu]", screen);
+			StartTests.run(session, "tap TapButton", "tap TapButton", "frames 100", "tap ContinueButton", "frames 300");
+			// The next tier's intro follows.
+			Assert.Contains("[CollectionEventIntro-1]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheGateIntoTheNextAreaOpensTheProgressionChestOfALevelBeaten()
+		{
+			// Level 20 won and the first park's tasks done (as host/Saves/FirstParkDone.json), the intros seen; the event began
+			// at level 19, so its first chest (one level on) is earned.
+			string state = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
+				+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
+				+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
+				+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
+				+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
+			state = state.Replace("\"first_launch\":1,", IntrosSeenState.Substring(IntrosSeenState.IndexOf("\"first_launch\":1,"), IntrosSeenState.IndexOf("\"startHardAwarded") - IntrosSeenState.IndexOf("\"first_launch\":1,")));
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			StartTests.run(session, "tap ToggleMapButton", "frames 100", "tap UpgradeButton", "frames 600");
+			string screen = session.Show();
+			Assert.Contains("map: levels 21-21", screen);
+			Assert.Contains("[OpenProgressionChestPopup]", screen);
+			StartTests.run(session, "tap CollectButton", "frames 200");
+			Assert.DoesNotContain("[OpenProgressionChestPopup]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 	}
