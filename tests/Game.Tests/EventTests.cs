@@ -110,5 +110,18 @@ namespace Game.Tests
 			Assert.DoesNotContain("[OpenProgressionChestPopup]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
+
+		[Fact]
+		public void DuringTheHappyHourALevelIsPlayedWithNoLivesLeft()
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			// No lives left, the last one just spent.
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"lives\":[\"s\",\"0\"],\"lives_ts\":[\"s\",\"" + now + "\"]}");
+			dynamic session = startAtLevelThree(data, IntrosSeenState);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			Assert.Contains("MovesPanel/MainPanel/Text: 24", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
 	}
 }
