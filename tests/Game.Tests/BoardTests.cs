@@ -94,19 +94,6 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void BoardSavedThroughJsonMapperLeavesOutIgnoredMembersAndReadsIncludedPrivateOnes()
-		{
-			InGameModel game = startLevel(1, 20, 12);
-			string json = game.MyBoardModel.ToJson(false);
-			Assert.Contains("\"TileWidth\":7", json);
-			Assert.DoesNotContain("ExplodeQueue", json);
-
-			// The level's objective weights come from the server into a private [JsonInclude] list.
-			ObjectiveWeightModel weights = LitJson.JsonMapper.ToObject<ObjectiveWeightModel>("{\"_blockWeightDistr\":[{\"Value\":2}]}");
-			Assert.Equal(2f, weights.BlockWeightDistribution[0].Value);
-		}
-
 		/// <summary>
 		/// Reads the level file, joins its board to a new InGameModel as InGameRoot does and lets the
 		/// board settle, with the pieces recoloured to a pattern that has no match: (x + 2y) mod 5

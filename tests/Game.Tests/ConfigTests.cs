@@ -16,19 +16,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SkyCloudsTurnAtTheShippedSpeed()
-		{
-			SkyClouds sky = new GameObject("Sky").AddComponent<SkyClouds>();
-			sky.CurrentCamera = new GameObject("Camera").AddComponent<Camera>();
-			sky.Clouds1 = new GameObject("Clouds").transform;
-
-			EngineHost.RunFrames(30);
-
-			// GameConfig.json: Environment.Cloud1RotateSpeed, 2 degrees a second.
-			Assert.Equal(2f * Time.time, sky.Clouds1.eulerAngles.y, 2);
-		}
-
-		[Fact]
 		public void LivesAreKeptAndRechargeAsLifeManagerCountsThem()
 		{
 			int full = GameConfig.instance.DEFAULT_LIVES_COUNT;

@@ -51,12 +51,12 @@ namespace Game.Tests
 			Assert.True(PlayerState.IsParkStepComplete(stage.StageId));
 			fsm.Shutdown();
 
-			// The animal's reward, given once when it joins the park.
+			// The animal's reward (GameConfig.json's NamedRewards: 10 coins for the giraffe), given once when it joins the park.
 			int coins = PlayerState.GetHardCurrency();
 			ParkReward reward = new ParkReward(node.AnimalName);
 			Assert.True(reward.IsAvailable);
 			reward.Redeem();
-			Assert.True(PlayerState.GetHardCurrency() > coins);
+			Assert.Equal(coins + 10, PlayerState.GetHardCurrency());
 			Assert.False(new ParkReward(node.AnimalName).IsAvailable);
 		}
 

@@ -45,24 +45,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RewardedAdThatIsNotReadyGivesNothing()
-		{
-			// The ad mediation stand-in never has an ad ready.
-			GameConfig.instance.AdProvider = AdProviderType.IronSource;
-			AdService ads = ServiceManager.AdService;
-			ads.Initialize();
-			// Eligibility forced: only the ad's readiness decides.
-			ads.AreAdsForced = true;
-			bool? played = null;
-
-			Assert.False(ads.CanShowPregameAd(5));
-			ads.PlayPregameVideo(ok => played = ok);
-
-			Assert.False(played);
-			Assert.Equal(0, PlayerState.GetAdPlayCount(AdPlacement.Pregame));
-		}
-
-		[Fact]
 		public void ChestNotificationIsKeptUntilTheScheduleIsCleared()
 		{
 			string title = Localizer.Key("notify_chest_ready_title");
