@@ -35,6 +35,8 @@ public static class AttributionEventTypeUtil
 public class AttributionService : MonoBehaviour
 {
     Dictionary<AttributionEventType, OneTimeAttributionEventTracker> _attributionEventTrackers;
+    // The install tracker the start-up object brings, started before Init.
+    IAttributionImplemention _implementation;
 
     public string AdvertiserId { get { return ServiceManager.AttributionProvider.AdvertiserId; } }
 
@@ -45,16 +47,29 @@ public class AttributionService : MonoBehaviour
     }
 
     /// <summary>
-    /// The start-up object's early hand-over. Attribution here goes through the provider, which
-    /// needs nothing before Init.
+    /// The start-up object's early hand-over: the Kochava tracker its prefab brings is started
+    /// here, ahead of Init; without the prefab attribution is not supported.
     /// </summary>
     public void EarlyInit(AttributionStartUp attributionStartUp)
     {
+        if (attributionStartUp.KochavaAnalyticsPrefab != null)
+        {
+            _implementation = new KochavaAttributionImplemention();
+        }
+        else
+        {
+            _implementation = new StubAttributionImplemention();
+        }
+        _implementation.EarlyInit(attributionStartUp);
     }
 
     public void Init()
     {
         ServiceManager.AttributionProvider.Init();
+        if (_implementation != null)
+        {
+            _implementation.Init();
+        }
 
         // Types already flagged as fired in PlayerState get no tracker, so each milestone is
         // reported at most once across launches. Each tracker registers its own listeners when

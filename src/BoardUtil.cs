@@ -100,11 +100,13 @@ public static class BoardUtil
     }
 
     /// <summary>
-    /// The board plays at one speed; timings divided by it stay as configured.
+    /// The board's speed, which its timings are divided by: Board.FastGameplaySpeed while the
+    /// player has fast gameplay on (the settings' toggle), else 1.
     /// </summary>
     public static float GetGameBoardSpeed()
     {
-        return 1f;
+        float fast = GameConfig.instance.Board.FastGameplaySpeed;
+        return GameManager.FastGameplay && fast > 0f ? fast : 1f;
     }
 
     public static float GetGravity()

@@ -233,6 +233,8 @@ public class GameConfig
 		public bool AllowPlayFromSafariPark;
 		public bool PlayFromParkOnly;
 		public bool ShowFastPlayInSettings;
+		// The board's speed while the player has fast gameplay on.
+		public float FastGameplaySpeed;
 		public bool UseSpecularGamePieces;
 		public int BoosterCrossLandscapeColumnStartOffset;
 		public int BoosterCrossLandscapeRowEndOffset;
