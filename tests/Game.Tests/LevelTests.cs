@@ -67,5 +67,19 @@ namespace Game.Tests
 			Assert.Contains("\"hardCurrency\":{\"free\":40", saved(data, "gs/LocalState.json"));
 			run(session, "quit");
 		}
+
+		[Fact]
+		public void RetryPlaysTheLevelAgain()
+		{
+			dynamic session = levelOne(out _);
+			outOfMoves(session);
+			run(session, "tap CloseButton", "frames 200");
+			Assert.Contains("[ReplayMenu]", (string)session.Show());
+			run(session, "tap RetryButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("MovesPanel/MainPanel/Text: 20", screen);
+			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", screen);
+			run(session, "quit");
+		}
 	}
 }
