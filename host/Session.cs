@@ -10,7 +10,7 @@ namespace Host
 {
     public class Session
     {
-        public const string Help = "commands: tap NAME | toggle NAME | type NAME TEXT | swap X1 Y1 X2 Y2 | frames N | show | quit";
+        public const string Help = "commands: tap NAME | toggle NAME | type NAME TEXT | swap X1 Y1 X2 Y2 | touch X Y | frames N | show | quit";
 
         /// <summary>The engine's random seed, so that a run given the same input plays the same.</summary>
         public int Seed = 1;
@@ -72,6 +72,10 @@ namespace Host
                     if (words.Length != 5 || !Swap(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]), int.Parse(words[4])))
                         _out.WriteLine("no board to swap on");
                     break;
+                case "touch":
+                    if (words.Length != 3 || !Touch(int.Parse(words[1]), int.Parse(words[2])))
+                        _out.WriteLine("no board to touch");
+                    break;
                 case "show":
                     _out.Write(Show());
                     break;
@@ -96,6 +100,23 @@ namespace Host
             EngineHost.Touch(TouchPhase.Moved, to);
             EngineHost.RunFrames(1);
             EngineHost.Touch(TouchPhase.Ended, to);
+            EngineHost.RunFrames(2);
+            EngineHost.RunUntil(() => BoardUtil.BoardModel != board || board.MyState == BoardModel.BoardState.AWAITING_MOVE, SwapFrames);
+            return true;
+        }
+
+        /// <summary>
+        /// A finger put down on the tile and lifted without moving (a booster aimed at the tile), then frames until the
+        /// board awaits a move again.
+        /// </summary>
+        public bool Touch(int x, int y)
+        {
+            BoardModel board = BoardUtil.BoardModel;
+            if (board == null || BoardUtil.BoardCamera == null || !BoardUtil.BoardCamera.gameObject.activeInHierarchy) return false;
+            Vector3 at = BoardUtil.TileCoordToScreenCoord(x, y);
+            EngineHost.Touch(TouchPhase.Began, at);
+            EngineHost.RunFrames(1);
+            EngineHost.Touch(TouchPhase.Ended, at);
             EngineHost.RunFrames(2);
             EngineHost.RunUntil(() => BoardUtil.BoardModel != board || board.MyState == BoardModel.BoardState.AWAITING_MOVE, SwapFrames);
             return true;

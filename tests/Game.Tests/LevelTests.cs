@@ -81,5 +81,20 @@ namespace Game.Tests
 			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", screen);
 			run(session, "quit");
 		}
+
+		[Fact]
+		public void BoosterBoughtWithCoinsIsUsedOnTheBoard()
+		{
+			dynamic session = levelOne(out string data);
+			run(session, "toggle Rocket");
+			Assert.Contains("[PowerupPurchaseMenu]", (string)session.Show());
+			run(session, "tap BuyButton", "frames 100");
+			Assert.Contains("Rocket/Amount: 1", (string)session.Show());
+			Assert.Contains("\"hardCurrency\":{\"free\":40", saved(data, "gs/LocalState.json"));
+			run(session, "toggle Rocket", "touch 3 3", "frames 60");
+			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", (string)session.Show());
+			Assert.Contains("\"boosters_lifetime\":{\"rocket\":{\"used\":1}", saved(data, "gs/LocalState.json"));
+			run(session, "quit");
+		}
 	}
 }
