@@ -70,7 +70,7 @@ public partial class BoardModel : MatchFinderBoardContext
 				tm.Break(breakDelay, true);
                 rbbd.breakDelay = breakDelay;
 			}
-			else if (blockType.Type == BlockTypes.NONE || blockType.Type == BlockTypes.SHOE) 
+			else if (blockType.Type == BlockTypes.MATCH || blockType.Type == BlockTypes.SHOE) 
 			{
 				rbbd.breakDelay = breakDelay;
 
@@ -524,7 +524,7 @@ public partial class BoardModel : MatchFinderBoardContext
 				{
 					tileModel.Break(delay);
 				}
-				else if(blockType.Type == BlockTypes.NONE || blockType.Type == BlockTypes.SHOE)
+				else if(blockType.Type == BlockTypes.MATCH || blockType.Type == BlockTypes.SHOE)
 				{
 					BreakBlock(tileModel.X, tileModel.Y, delay);
 					if (!blockType.IsContained) 
@@ -609,7 +609,7 @@ public partial class BoardModel : MatchFinderBoardContext
 	{
 		// Boosters act only from NORMAL, and the state is switched at once so a second booster
 		// cannot start.
-		if (MyState == BoardState.NORMAL)
+		if (MyState == BoardState.AWAITING_MOVE)
 		{
 			MyState = BoardState.USING_BOOSTER;
 			
@@ -678,7 +678,7 @@ public partial class BoardModel : MatchFinderBoardContext
 	
 	public void ApplyBoosterFailAt(TileModel t)
 	{
-		if (MyState==BoardState.NORMAL)
+		if (MyState==BoardState.AWAITING_MOVE)
 		{
 			IllegalBoosterAppliedEvent.Invoke(t);
 		}
