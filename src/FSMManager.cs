@@ -3,10 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Makes the game's state machines and ticks them. The first CreateFSM adds a kept "FSMManager"
-/// object whose Update and LateUpdate run every FSM, the last made first: GameManager makes the
-/// world FSM before the action FSM, and an action waiting on the world (ActionLoadBoardLevel on
-/// the board the world's CheckCleanup destroys) must see the world's request done by the engine
-/// at the end of a frame before it goes on.
+/// object whose Update and LateUpdate run every FSM, in the order they were made.
 /// </summary>
 public class FSMManager : MonoBehaviour
 {
@@ -39,7 +36,7 @@ public class FSMManager : MonoBehaviour
 	{
 		// A copy, so an FSM made or shut down during the tick joins or leaves on the next one.
 		FSM[] fsms = _fsms.ToArray();
-		for (int i = fsms.Length - 1; i >= 0; --i)
+		for (int i = 0; i < fsms.Length; ++i)
 		{
 			fsms[i].Update();
 		}
@@ -48,7 +45,7 @@ public class FSMManager : MonoBehaviour
 	void LateUpdate()
 	{
 		FSM[] fsms = _fsms.ToArray();
-		for (int i = fsms.Length - 1; i >= 0; --i)
+		for (int i = 0; i < fsms.Length; ++i)
 		{
 			fsms[i].LateUpdate();
 		}
