@@ -1,6 +1,10 @@
 namespace Game.Tests
 {
+	using System;
+	using System.Collections;
 	using System.IO;
+	using System.Linq;
+	using System.Runtime.Loader;
 	using Xunit;
 	using static StartTests;
 
@@ -94,6 +98,23 @@ namespace Game.Tests
 			run(session, "toggle Rocket", "touch 3 3", "frames 60");
 			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", (string)session.Show());
 			Assert.Contains("\"boosters_lifetime\":{\"rocket\":{\"used\":1}", saved(data, "gs/LocalState.json"));
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void WinStreakItemsComeOntoTheBoardAtTheStart()
+		{
+			dynamic session = start(Directory.CreateTempSubdirectory().FullName);
+			run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 200");
+			// What the pre-game menu's Play redeems from a streak: a PregameItem puts its item in GameManager.PregameInventory.
+			Type manager = AssemblyLoadContext.GetLoadContext(((object)session).GetType().Assembly).Assemblies
+				.First(a => a.GetName().Name == "Game").GetType("GameManager");
+			var inventory = (IList)manager.GetField("PregameInventory").GetValue(null);
+			inventory.Add(Enum.Parse(inventory.GetType().GetGenericArguments()[0], "PregameMoves"));
+			run(session, "tap PlayButton", "frames 400");
+			string screen = session.Show();
+			Assert.Contains("MovesPanel/MainPanel/Text: 21", screen);
+			Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
 			run(session, "quit");
 		}
 	}
