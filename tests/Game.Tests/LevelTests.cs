@@ -17,6 +17,9 @@ namespace Game.Tests
 		// Swaps on level 1 (seed 1) that spend its 20 moves without meeting the goal.
 		private const string OutOfMoves = "0 5 0 6,1 4 1 5,1 3 2 3,1 5 1 6,4 5 5 5,6 3 6 4,4 4 5 4,2 2 3 2,0 4 1 4,3 3 4 3,0 3 1 3,0 3 1 3,1 5 1 6,1 3 1 4,1 5 2 5,3 5 3 6,1 4 2 4,1 5 1 6,2 5 2 6,6 0 6 1";
 
+		// The same, after three boosters bought (45 of the 50 starter coins) and the rocket used on (3, 3).
+		private const string OutOfMovesAfterBoosters = "0 5 0 6,4 5 5 5,6 3 6 4,2 5 2 6,0 3 1 3,2 2 3 2,2 0 3 0,2 6 3 6,5 1 6 1,5 3 5 4,4 4 5 4,5 2 5 3,3 4 4 4,4 4 5 4,2 6 3 6,4 6 5 6,3 5 3 6,4 4 5 4,0 5 0 6,2 0 3 0";
+
 		// A new player at level 1, played: the intro's park closed, the pre-game menu's Play.
 		private static dynamic levelOne(out string data)
 		{
@@ -26,9 +29,9 @@ namespace Game.Tests
 			return session;
 		}
 
-		private static void outOfMoves(dynamic session)
+		private static void outOfMoves(dynamic session, string swaps = OutOfMoves)
 		{
-			foreach (string swap in OutOfMoves.Split(','))
+			foreach (string swap in swaps.Split(','))
 				run(session, "swap " + swap);
 			run(session, "frames 100");
 		}
@@ -69,6 +72,21 @@ namespace Game.Tests
 			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
 			Assert.Contains("MovesPanel/MainPanel/Text: 5", screen);
 			Assert.Contains("\"hardCurrency\":{\"free\":40", saved(data, "gs/LocalState.json"));
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void ContinueWithoutTheCoinsLeadsToTheStore()
+		{
+			dynamic session = levelOne(out _);
+			run(session, "toggle Cross", "tap BuyButton", "frames 100", "toggle Rainbow", "tap BuyButton", "frames 100",
+				"toggle Rocket", "tap BuyButton", "frames 100", "toggle Rocket", "touch 3 3", "frames 60");
+			outOfMoves(session, OutOfMovesAfterBoosters);
+			Assert.Contains("Coins: 5", (string)session.Show());
+			run(session, "tap ContinueButton", "frames 100");
+			string screen = session.Show();
+			Assert.Contains("[StoreMenu]", screen);
+			Assert.Contains("MovesPanel/MainPanel/Text: 0", screen);
 			run(session, "quit");
 		}
 
