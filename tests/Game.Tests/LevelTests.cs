@@ -1,6 +1,10 @@
 namespace Game.Tests
 {
+	using System;
+	using System.Collections;
 	using System.IO;
+	using System.Linq;
+	using System.Runtime.Loader;
 	using Xunit;
 	using static StartTests;
 
@@ -13,6 +17,9 @@ namespace Game.Tests
 		// Swaps on level 1 (seed 1) that spend its 20 moves without meeting the goal.
 		private const string OutOfMoves = "0 5 0 6,1 4 1 5,1 3 2 3,1 5 1 6,4 5 5 5,6 3 6 4,4 4 5 4,2 2 3 2,0 4 1 4,3 3 4 3,0 3 1 3,0 3 1 3,1 5 1 6,1 3 1 4,1 5 2 5,3 5 3 6,1 4 2 4,1 5 1 6,2 5 2 6,6 0 6 1";
 
+		// The same, after three boosters bought (45 of the 50 starter coins) and the rocket used on (3, 3).
+		private const string OutOfMovesAfterBoosters = "0 5 0 6,4 5 5 5,6 3 6 4,2 5 2 6,0 3 1 3,2 2 3 2,2 0 3 0,2 6 3 6,5 1 6 1,5 3 5 4,4 4 5 4,5 2 5 3,3 4 4 4,4 4 5 4,2 6 3 6,4 6 5 6,3 5 3 6,4 4 5 4,0 5 0 6,2 0 3 0";
+
 		// A new player at level 1, played: the intro's park closed, the pre-game menu's Play.
 		private static dynamic levelOne(out string data)
 		{
@@ -22,9 +29,9 @@ namespace Game.Tests
 			return session;
 		}
 
-		private static void outOfMoves(dynamic session)
+		private static void outOfMoves(dynamic session, string swaps = OutOfMoves)
 		{
-			foreach (string swap in OutOfMoves.Split(','))
+			foreach (string swap in swaps.Split(','))
 				run(session, "swap " + swap);
 			run(session, "frames 100");
 		}
@@ -65,6 +72,67 @@ namespace Game.Tests
 			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
 			Assert.Contains("MovesPanel/MainPanel/Text: 5", screen);
 			Assert.Contains("\"hardCurrency\":{\"free\":40", saved(data, "gs/LocalState.json"));
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void ContinueWithoutTheCoinsLeadsToTheStore()
+		{
+			dynamic session = levelOne(out _);
+			run(session, "toggle Cross", "tap BuyButton", "frames 100", "toggle Rainbow", "tap BuyButton", "frames 100",
+				"toggle Rocket", "tap BuyButton", "frames 100", "toggle Rocket", "touch 3 3", "frames 60");
+			outOfMoves(session, OutOfMovesAfterBoosters);
+			Assert.Contains("Coins: 5", (string)session.Show());
+			run(session, "tap ContinueButton", "frames 100");
+			string screen = session.Show();
+			Assert.Contains("[StoreMenu]", screen);
+			Assert.Contains("MovesPanel/MainPanel/Text: 0", screen);
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void RetryPlaysTheLevelAgain()
+		{
+			dynamic session = levelOne(out _);
+			outOfMoves(session);
+			run(session, "tap CloseButton", "frames 200");
+			Assert.Contains("[ReplayMenu]", (string)session.Show());
+			run(session, "tap RetryButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("MovesPanel/MainPanel/Text: 20", screen);
+			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", screen);
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void BoosterBoughtWithCoinsIsUsedOnTheBoard()
+		{
+			dynamic session = levelOne(out string data);
+			run(session, "toggle Rocket");
+			Assert.Contains("[PowerupPurchaseMenu]", (string)session.Show());
+			run(session, "tap BuyButton", "frames 100");
+			Assert.Contains("Rocket/Amount: 1", (string)session.Show());
+			Assert.Contains("\"hardCurrency\":{\"free\":40", saved(data, "gs/LocalState.json"));
+			run(session, "toggle Rocket", "touch 3 3", "frames 60");
+			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", (string)session.Show());
+			Assert.Contains("\"boosters_lifetime\":{\"rocket\":{\"used\":1}", saved(data, "gs/LocalState.json"));
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void WinStreakItemsComeOntoTheBoardAtTheStart()
+		{
+			dynamic session = start(Directory.CreateTempSubdirectory().FullName);
+			run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 200");
+			// What the pre-game menu's Play redeems from a streak: a PregameItem puts its item in GameManager.PregameInventory.
+			Type manager = AssemblyLoadContext.GetLoadContext(((object)session).GetType().Assembly).Assemblies
+				.First(a => a.GetName().Name == "Game").GetType("GameManager");
+			var inventory = (IList)manager.GetField("PregameInventory").GetValue(null);
+			inventory.Add(Enum.Parse(inventory.GetType().GetGenericArguments()[0], "PregameMoves"));
+			run(session, "tap PlayButton", "frames 400");
+			string screen = session.Show();
+			Assert.Contains("MovesPanel/MainPanel/Text: 21", screen);
+			Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
 			run(session, "quit");
 		}
 	}
