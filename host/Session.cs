@@ -156,12 +156,14 @@ namespace Host
 
         private static string Path(Transform t, Transform root) => t.parent == root || t.parent == null ? t.name : Path(t.parent, root) + "/" + t.name;
 
-        // Two letters a tile: its piece's colour and kind ("R " a red piece, "R-" a row breaker, "**" a rainbow), ". " none.
+        // Two letters a tile: its piece's colour and kind ("R " a red piece, "R-" a row breaker, "**" a rainbow), ". " none;
+        // "r#" a piece held (caged) that can't be swapped, "##" an obstacle in its place.
         private static string Piece(TileModel tile)
         {
             if (tile == null || !tile.Active) return "  ";
             BlockModel block = tile.SwappableBlock();
-            if (block == null) return ". ";
+            if (block == null) return tile.Blocks[TileModel.STATIONARY_LAYER] != null ? "##" : ". ";
+            if (!block.IsSwappable) return char.ToLower(block.Color == BlockColors.NONE ? '?' : block.Color.ToString()[0]) + "#";
             string color = block.Color == BlockColors.NONE ? "?" : block.Color.ToString().Substring(0, 1);
             switch (block.Type)
             {

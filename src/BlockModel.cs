@@ -593,9 +593,9 @@ public class BlockModel
 						LayeredBlockModel layered = retVal as LayeredBlockModel;
 						if (layered != null)
 						{
-							// "hit" is read as a string and parsed, while "timer" is read as an
-							// int.
-							layered.Breaks = Util.StringToInt((string)bd["hit"]);
+							// "hit" is parsed from its text, so the number ToJson writes and a
+							// quoted one both read.
+							layered.Breaks = Util.StringToInt(bd["hit"].ToString());
 						}
 					}
 

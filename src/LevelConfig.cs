@@ -42,8 +42,20 @@ public static class LevelConfig
             type = "order";
             // Reading a level builds a BoardModel, which installs itself in BoardUtil; the board
             // in play is put back.
+            // Large obstacles are read through the board root's piece views, which the map does not
+            // have, and the type needs none of them: the level is read without them.
             BoardModel current = BoardUtil.BoardModel;
-            LevelDefinition level = JsonLoadingUtil.LoadLevelFromJson(new ResourceLevel(GetLevelName(levelNumber), false).GetJson());
+            string json = new ResourceLevel(GetLevelName(levelNumber), false).GetJson();
+            if (!string.IsNullOrEmpty(json))
+            {
+                LitJson.JsonData data = LitJson.JsonMapper.ToObject(json);
+                if (data.Keys.Contains(LevelDefinition.BOARD_MODEL_KEY))
+                {
+                    ((System.Collections.IDictionary)data[LevelDefinition.BOARD_MODEL_KEY]).Remove("LargeObstacles:");
+                }
+                json = data.ToJson();
+            }
+            LevelDefinition level = JsonLoadingUtil.LoadLevelFromJson(json);
             BoardUtil.SetBoardModel(current);
             if (level != null)
             {

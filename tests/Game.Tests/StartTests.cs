@@ -71,7 +71,7 @@ namespace Game.Tests
 		}
 
 		// The line "Portrait/MovesPanel/MainPanel/Text: N" of the level's HUD, as "moves N".
-		private static string movesLine(string screen)
+		internal static string movesLine(string screen)
 		{
 			string line = screen.Split('\n').FirstOrDefault(l => l.Contains("MovesPanel/MainPanel/Text:"));
 			return line == null ? "" : "moves " + line.Substring(line.IndexOf(':') + 1).Trim();
@@ -81,7 +81,7 @@ namespace Game.Tests
 		/// A swap of two neighbouring plain pieces that lines up three or more of a colour, from the board as shown:
 		/// the first that makes a red line, or else the first that makes any.
 		/// </summary>
-		private static int[] findSwap(string screen)
+		internal static int[] findSwap(string screen)
 		{
 			string[] lines = screen.Split('\n');
 			int top = Array.FindIndex(lines, l => l.StartsWith("board "));
@@ -120,7 +120,7 @@ namespace Game.Tests
 			return any;
 		}
 
-		private static void run(dynamic session, params string[] commands)
+		internal static void run(dynamic session, params string[] commands)
 		{
 			foreach (string command in commands)
 				session.Execute(command);
@@ -129,7 +129,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A Session in a new load of the host, the game and the engine, with the engine's data folder pointed at data.
 		/// </summary>
-		private static dynamic start(string data)
+		internal static dynamic start(string data)
 		{
 			var context = new SessionContext();
 			Assembly engine = context.LoadFromAssemblyName(new AssemblyName("Stubs"));

@@ -17,7 +17,8 @@
 //   @Panel/Play   @                    an object of this prefab by path from the root (@ alone is the root); the field's
 //                                      type picks the GameObject, its Transform or its component of that type
 //   res:Prefabs/Coin                   another resource (prefab, .asset, data file), loaded as the field's type
-//   blank                              a blank placeholder of the field's type (Sprite, Texture2D, AudioClip, Material...)
+//   blank                              a blank placeholder of the field's type (Sprite, Texture2D, AudioClip, Material...;
+//                                      a Sprite where the field takes any Object, as a sprite atlas slot does)
 //   null
 //   @Panel Menu.OnPlay   @ Menu.OnClose(@)   a UnityEvent's call set in the prefab: the component of that type on the object
 //                                      by path, its method, and an argument or none ([a, b] for several calls)
@@ -169,7 +170,7 @@ namespace UnityEngine
             if (s.StartsWith("res:")) return Resources.Load(s.Substring(4).Trim(), t);
             if (typeof(Object).IsAssignableFrom(t) && s == "blank")
             {
-                var blank = (Object)Cloner.New(t);
+                var blank = (Object)Cloner.New(t == typeof(Object) ? typeof(Sprite) : t);
                 blank.name = "blank";
                 return blank;
             }
