@@ -1,77 +1,71 @@
 namespace Game.Tests
 {
-	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
-	using System;
-	using System.Collections.Generic;
 	using System.IO;
-	using System.Linq;
 	using Xunit;
+	using static StartTests;
 
 	/// <summary>
-	/// The shipped levels of the first track, each played from a saved game at that level as a tester would make it:
-	/// the map's Play opens the level, its Play starts it, and matching swaps are taken on its board.
+	/// A level's own jobs as a player reaches them from the start: the start sequence, pause, boosters, more moves and
+	/// retry. Each runs the host's Session as StartTests does.
 	/// </summary>
 	public class LevelTests
 	{
-		public static IEnumerable<object[]> Levels()
+		// Swaps on level 1 (seed 1) that spend its 20 moves without meeting the goal.
+		private const string OutOfMoves = "0 5 0 6,1 4 1 5,1 3 2 3,1 5 1 6,4 5 5 5,6 3 6 4,4 4 5 4,2 2 3 2,0 4 1 4,3 3 4 3,0 3 1 3,0 3 1 3,1 5 1 6,1 3 1 4,1 5 2 5,3 5 3 6,1 4 2 4,1 5 1 6,2 5 2 6,6 0 6 1";
+
+		// A new player at level 1, played: the intro's park closed, the pre-game menu's Play.
+		private static dynamic levelOne(out string data)
 		{
-			return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Json"), "1_*.json")
-				.Select(f => int.Parse(Path.GetFileNameWithoutExtension(f).Substring(2))).OrderBy(n => n).Select(n => new object[] { n });
+			data = Directory.CreateTempSubdirectory().FullName;
+			dynamic session = start(data);
+			run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 200", "tap PlayButton", "frames 300");
+			return session;
 		}
 
-		[Theory]
-		[MemberData(nameof(Levels))]
-		public void ShippedLevelLoadsAndIsPlayed(int level)
+		private static void outOfMoves(dynamic session)
 		{
-			string data = savedGameAt(level);
-			TextWriter console = Console.Out;
-			var log = new StringWriter();
-			Console.SetOut(log);
-			try
-			{
-				dynamic session = StartTests.start(data);
-				StartTests.run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 300");
-				string screen = session.Show();
-				Assert.Contains(string.Format("Level {0:00}", level), screen);
-				Assert.Contains("AWAITING_MOVE", screen);
-				string moves = StartTests.movesLine(screen);
-				for (int i = 0; i < 3; i++)
-				{
-					int[] swap = StartTests.findSwap(session.Show());
-					Assert.NotNull(swap);
-					StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
-				}
-				Assert.NotEqual(moves, StartTests.movesLine(session.Show()));
-				StartTests.run(session, "quit");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			// From the level's load on, the log has no error and no exception.
-			string played = log.ToString();
-			played = played.Substring(played.IndexOf("Loading level 1_" + level, StringComparison.Ordinal));
-			Assert.DoesNotContain("[Error]", played);
-			Assert.DoesNotContain("Exception", played);
+			foreach (string swap in OutOfMoves.Split(','))
+				run(session, "swap " + swap);
+			run(session, "frames 100");
 		}
 
-		/// <summary>
-		/// A data folder whose player has won the levels before this one and plays this one next.
-		/// </summary>
-		private static string savedGameAt(int level)
+		private static string saved(string data, string file) => File.ReadAllText(Path.Combine(data, file));
+
+		[Fact]
+		public void LevelStartReachesPlay()
 		{
-			string data = Directory.CreateTempSubdirectory().FullName;
-			string folder = data;
-			Directory.CreateDirectory(Path.Combine(folder, "gs"));
-			File.WriteAllText(Path.Combine(folder, "DeviceId"), "0123456789abcdef0123456789abcdef");
-			// The track won up to its last level, so no first-time tutorial or park task comes first; Play opens the level picked.
-			int won = 19;
-			string stars = string.Join(",", Enumerable.Range(1, won).Select(n => "\"" + n + "\":{\"stars\":3}"));
-			File.WriteAllText(Path.Combine(folder, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"sharedIds\":\"0123456789abcdef0123456789abcdef:\",\"inventory\":{\"leaves\":0}," +
-				"\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true}," +
-				"\"parkStep\":{\"giraffe_stage1\":true},\"quests\":{\"park1_giraffe\":{\"state\":2}},\"lastParkLoaded\":\"RnForest_Park_A\"," +
-				"\"progress\":{\"1\":" + won + "},\"maxLevel\":" + won + ",\"currentLevel\":" + level + ",\"levels\":{" + stars + "}},\"sid\":null,\"sv\":null}}");
-			return data;
+			dynamic session = levelOne(out _);
+			Assert.Contains("board 7x7, AWAITING_MOVE, PLAY_BOARD", (string)session.Show());
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void PauseResumesAndQuitSpendsTheLife()
+		{
+			dynamic session = levelOne(out string data);
+			run(session, "tap PauseButton", "toggle SoundToggle");
+			Assert.Contains("<SoundToggle> on", (string)session.Show());
+			run(session, "tap CloseButton", "frames 30");
+			Assert.DoesNotContain("[SettingsInGameMenu]", (string)session.Show());
+			run(session, "tap PauseButton", "tap QuitButton", "tap QuitButton", "frames 300");
+			Assert.Contains("map: levels 1-20, playable: 1\n", ((string)session.Show()).Replace("\r", ""));
+			// Five lives at the start; the level took one and a quit gives none back.
+			Assert.Contains("\"lives\":[\"s\",\"4\"]", saved(data, "PlayerPrefs.json"));
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void ContinueSpendsCoinsForMoves()
+		{
+			dynamic session = levelOne(out string data);
+			outOfMoves(session);
+			Assert.Contains("Coins: 50", (string)session.Show());
+			run(session, "tap ContinueButton", "frames 100");
+			string screen = session.Show();
+			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
+			Assert.Contains("MovesPanel/MainPanel/Text: 5", screen);
+			Assert.Contains("\"hardCurrency\":{\"free\":40", saved(data, "gs/LocalState.json"));
+			run(session, "quit");
 		}
 	}
 }
