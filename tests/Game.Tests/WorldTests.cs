@@ -22,7 +22,7 @@ namespace Game.Tests
 		// Level 20 won and the first park's tasks done, leaves enough for the gate's task.
 		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
-			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
+			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true,\"GameIntro-12-2\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
 			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},"
 			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
 
@@ -34,6 +34,19 @@ namespace Game.Tests
 			Assert.Contains("Description: Open the gate", (string)session.Show());
 			run(session, "tap UpgradeButton", "frames 600");
 			Assert.Contains("map: levels 21-21, playable: 21", (string)session.Show());
+			run(session, "quit");
+		}
+
+		[Fact]
+		public void WinningTheLastShippedLevelEndsAtTheEndOfContentPopup()
+		{
+			// The gate opened: the player is in the second area, at its level 21.
+			dynamic session = start(FirstParkDone.Replace("\"giraffe_stage3\":true", "\"giraffe_stage3\":true,\"RnForest_A_Gate\":true").Replace("\"leaves\":30", "\"leaves\":10"));
+			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			run(session, "swap 0 2 1 2", "swap 2 3 3 3", "swap 2 1 2 2", "swap 2 2 3 2", "frames 300");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			run(session, "tap NextButton", "frames 300");
+			Assert.Contains("[EndOfContentPopup]", (string)session.Show());
 			run(session, "quit");
 		}
 
