@@ -33,7 +33,9 @@ namespace Game.Tests
 			run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100");
 			Assert.Contains("Description: Open the gate", (string)session.Show());
 			run(session, "tap UpgradeButton", "frames 600");
-			Assert.Contains("map: levels 21-21, playable: 21", (string)session.Show());
+			string screen = session.Show();
+			Assert.Contains("WelcomeText: Welcome to Rainforest Falls!", screen);
+			Assert.Contains("map: levels 21-21, playable: 21", screen);
 			run(session, "quit");
 		}
 
