@@ -2,9 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Turns a tap off the UI into a touch on the world: the ray through the touch (CameraManager.ScreenToRay) finds the
-/// nearest collider; a map node under it is tapped (OnTap) and, when the finger lifts on it, selected
-/// (GameManager.SelectNode); anything else gets OnTouchDown, or OnTouchDown_NonInteractive while the game is not
-/// interactive (a menu, an action or a tutorial holds it).
+/// nearest collider. While the game is not interactive (a menu, an action, the board) what it meets gets
+/// OnTouchDown_NonInteractive; otherwise a map node is tapped (OnTap) and, when the finger lifts on it, selected
+/// (GameManager.SelectNode), and anything else gets OnTouchDown.
 /// </summary>
 public class WorldTapController : MonoBehaviour
 {
@@ -34,14 +34,18 @@ public class WorldTapController : MonoBehaviour
 			if (Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit))
 			{
 				MapNode node = hit.collider.GetComponentInParent<MapNode>();
-				if (node != null)
+				if (!GameManager.IsInteractive())
+				{
+					hit.collider.gameObject.SendMessage("OnTouchDown_NonInteractive", SendMessageOptions.DontRequireReceiver);
+				}
+				else if (node != null)
 				{
 					_touchedNode = node;
 					node.OnTap();
 				}
 				else
 				{
-					hit.collider.gameObject.SendMessage(GameManager.IsInteractive() ? "OnTouchDown" : "OnTouchDown_NonInteractive", SendMessageOptions.DontRequireReceiver);
+					hit.collider.gameObject.SendMessage("OnTouchDown", SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}
@@ -51,7 +55,7 @@ public class WorldTapController : MonoBehaviour
 			RaycastHit hit;
 			MapNode node = _touchedNode;
 			_touchedNode = null;
-			if (node != null && GameManager.IsInteractive() && node.CanSelect() &&
+			if (GameManager.IsInteractive() && node.CanSelect() &&
 				Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit) && hit.collider.GetComponentInParent<MapNode>() == node)
 			{
 				GameManager.SelectNode(node);
