@@ -46,7 +46,15 @@ namespace Game.Tests
 			// The gate opened: the player is in the second area, at its level 21.
 			dynamic session = start(FirstParkDone.Replace("\"giraffe_stage3\":true", "\"giraffe_stage3\":true,\"RnForest_A_Gate\":true").Replace("\"leaves\":30", "\"leaves\":10"));
 			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
-			run(session, "swap 1 1 2 1", "swap 3 2 4 2", "frames 300");
+			// Swaps that match, red ones first, until the goal is met.
+			string screen = session.Show();
+			for (int i = 0; i < 20 && !screen.Contains("Goal/Text: \n"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			run(session, "frames 300");
 			Assert.Contains("[PostgameMenu]", (string)session.Show());
 			run(session, "tap NextButton", "frames 300");
 			Assert.Contains("[EndOfContentPopup]", (string)session.Show());
