@@ -27,12 +27,14 @@ public class ChooseWorldContent : MonoBehaviour
         for (int i = 0; i < SafariConfig.instance.WorldList.Count; i++)
         {
             SafariData world = SafariConfig.instance.WorldList[i];
-            if (world.IsUnlocked())
+            // The special park is the content event's (its menu loads it), not a world of the map.
+            if (world.IsUnlocked() && !world.IsSpecialPark)
             {
                 int index = i;
                 Button button = Instantiate(WorldButtonPrefab);
                 button.transform.SetParent(ButtonParent, false);
-                Text label = button.GetComponentInChildren<Text>();
+                // The tab is still inactive while it fills (MultiTaskMenu shows it after Init).
+                Text label = button.GetComponentInChildren<Text>(true);
                 if (label != null)
                 {
                     label.text = Localizer.Key(world.LocalizationKey);

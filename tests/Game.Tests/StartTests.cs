@@ -120,7 +120,7 @@ namespace Game.Tests
 			return any;
 		}
 
-		private static void run(dynamic session, params string[] commands)
+		internal static void run(dynamic session, params string[] commands)
 		{
 			foreach (string command in commands)
 				session.Execute(command);
@@ -129,7 +129,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A Session in a new load of the host, the game and the engine, with the engine's data folder pointed at data.
 		/// </summary>
-		private static dynamic start(string data)
+		internal static dynamic start(string data)
 		{
 			var context = new SessionContext();
 			Assembly engine = context.LoadFromAssemblyName(new AssemblyName("Stubs"));

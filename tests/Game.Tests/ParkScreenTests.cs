@@ -1,0 +1,136 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System.IO;
+	using System.Linq;
+	using System.Runtime.Loader;
+	using System.Text.RegularExpressions;
+	using Xunit;
+
+	/// <summary>
+	/// The park's screens, its tutorials and the story, as a player reaches them in the host's Session: from a new
+	/// player, or from a saved game at the level a screen needs, written into the data folder as a tester would.
+	/// </summary>
+	public class ParkScreenTests
+	{
+		[Fact]
+		public void TheIntroStoryPlaysItsVideoViewThenTheParkOpens()
+		{
+			dynamic session = StartTests.start(Directory.CreateTempSubdirectory().FullName);
+			session.TapFrames = 1;
+			StartTests.run(session, "tap PlayButton");
+			bool shown = false;
+			for (int i = 0; i < 30 && !shown; i++)
+			{
+				shown = find(session, "Fullscreen(Clone)") != null;
+				StartTests.run(session, "frames 1");
+			}
+			Assert.True(shown);
+			StartTests.run(session, "frames 300");
+			Assert.Null(find(session, "Fullscreen(Clone)"));
+			Assert.Contains("[SafariParkMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AfterLevelTwoTheTaskMenuTutorialLocksTheMenuUntilTheNextTaskIsDone()
+		{
+			// Level 3 won with the giraffe's second stage not done: the task menu plays GameIntro-12.
+			dynamic session = StartTests.start(saved(3, 40, "\"giraffe_stage1\":true", ""));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100");
+			string screen = session.Show();
+			Assert.Contains("[GameIntro-12]", screen);
+			Assert.DoesNotContain("(CloseButton)", screen);
+			StartTests.run(session, "tap UpgradeButton", "frames 300", "tap ToggleMapButton", "frames 100");
+			screen = session.Show();
+			Assert.DoesNotContain("[GameIntro-12]", screen);
+			Assert.Contains("Giraffe task UI 03", screen);
+			Assert.Contains("(CloseButton)", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void ATaskWithTooFewLeavesOpensCompleteMoreWhosePlayLeadsToTheNextLevel()
+		{
+			dynamic session = StartTests.start(saved(2, 5, "\"giraffe_stage1\":true", ",\"GameIntro-12\":true"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap UpgradeButton", "frames 200");
+			Assert.Contains("[CompleteMoreMenu]", (string)session.Show());
+			StartTests.run(session, "tap PlayButton", "frames 200");
+			Assert.Contains("Level 03", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AtTheParksLastLevelWithTasksLeftPlayOffersToUpgradeOrSkip()
+		{
+			// The first park's last level, read from the park data.
+			string config = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "SafariConfig.asset"));
+			int last = int.Parse(Regex.Match(config, @"WorldList\[1\]\.LastLevel = (\d+)").Groups[1].Value);
+			dynamic session = StartTests.start(saved(last, 5, "\"giraffe_stage1\":true", ",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap UpgradeButton", "frames 200",
+				"tap PlayButton", "frames 200");
+			Assert.Contains("[SkipUpgradingMenu]", (string)session.Show());
+			StartTests.run(session, "tap PlayOnButton", "frames 100");
+			Assert.Contains("[ConfirmSkipUpgradeMenu]", (string)session.Show());
+			StartTests.run(session, "tap CancelButton", "frames 100");
+			Assert.DoesNotContain("[ConfirmSkipUpgradeMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheGiraffesLastStageUnlocksItWithItsPopup()
+		{
+			dynamic session = StartTests.start(saved(3, 40, "\"giraffe_stage1\":true,\"giraffe_stage2\":true", ",\"GameIntro-12\":true"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap UpgradeButton");
+			bool shown = false;
+			for (int i = 0; i < 20 && !shown; i++)
+			{
+				shown = ((string)session.Show()).Contains("[AnimalUnlockPopup]");
+				StartTests.run(session, "frames 10");
+			}
+			Assert.True(shown);
+			StartTests.run(session, "frames 300");
+			Assert.DoesNotContain("[AnimalUnlockPopup]", (string)session.Show());
+			Assert.NotNull(find(session, "PfGiraffe(Clone)"));
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheParksTabListsTheMapsUnlockedParks()
+		{
+			dynamic session = StartTests.start(saved(2, 40, "\"giraffe_stage1\":true,\"giraffe_stage2\":true", ",\"GameIntro-12\":true"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap WorldButton", "frames 60");
+			string screen = session.Show();
+			// The first park only: the content event's park is not one of the map's.
+			Assert.Single(Regex.Matches(screen, @"\(World\(Clone\)\) Park rnforest a"));
+			StartTests.run(session, "tap World(Clone)", "frames 100");
+			Assert.DoesNotContain("[MultiTaskMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		/// <summary>
+		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
+		/// done and the tutorials seen after the first ones.
+		/// </summary>
+		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials)
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			string levels = string.Join(",", Enumerable.Range(1, maxLevel).Select(l => "\"" + l + "\":{\"score\":50000,\"stars\":3,\"attempts\":0}"));
+			Directory.CreateDirectory(Path.Combine(data, "gs"));
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,"
+				+ "\"lastParkLoaded\":\"RnForest_Park_A\",\"quests\":{\"park1_giraffe\":{\"state\":2}},\"favoriteCreature\":\"animalLion\","
+				+ "\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true" + tutorials + "},"
+				+ "\"progress\":{\"1\":" + maxLevel + "},\"maxLevel\":" + maxLevel + ",\"currentLevel\":" + (maxLevel + 1) + ",\"levels\":{" + levels + "},"
+				+ "\"inventory\":{\"leaves\":" + leaves + "},\"parkStep\":{" + parkSteps + "}},\"sid\":null,\"sv\":null}}");
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"lives\":[\"s\",\"5\"]}");
+			return data;
+		}
+
+		// The live object of that name in the Session's own load of the engine, or null.
+		private static object find(dynamic session, string name)
+		{
+			var engine = AssemblyLoadContext.GetLoadContext(((object)session).GetType().Assembly).Assemblies.First(a => a.GetName().Name == "Stubs");
+			return engine.GetType("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name });
+		}
+	}
+}
