@@ -102,7 +102,7 @@ namespace Game.Tests
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap WorldButton", "frames 60");
 			string screen = session.Show();
 			// The first park only: the content event's park is not one of the map's.
-			Assert.Single(Regex.Matches(screen, @"\(World\(Clone\)\) Park rnforest a"));
+			Assert.Single(Regex.Matches(screen, @"\(World\(Clone\)\) Rainforest\n"));
 			StartTests.run(session, "tap World(Clone)", "frames 100");
 			Assert.DoesNotContain("[MultiTaskMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
@@ -110,7 +110,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
-		/// done and the tutorials seen after the first ones.
+		/// done and the tutorials seen after the first ones; the live events' intros seen.
 		/// </summary>
 		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials)
 		{
@@ -118,6 +118,7 @@ namespace Game.Tests
 			string levels = string.Join(",", Enumerable.Range(1, maxLevel).Select(l => "\"" + l + "\":{\"score\":50000,\"stars\":3,\"attempts\":0}"));
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
 			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,"
+				+ "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,"
 				+ "\"lastParkLoaded\":\"RnForest_Park_A\",\"quests\":{\"park1_giraffe\":{\"state\":2}},\"favoriteCreature\":\"animalLion\","
 				+ "\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true" + tutorials + "},"
 				+ "\"progress\":{\"1\":" + maxLevel + "},\"maxLevel\":" + maxLevel + ",\"currentLevel\":" + (maxLevel + 1) + ",\"levels\":{" + levels + "},"
