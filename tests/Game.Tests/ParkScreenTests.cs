@@ -108,6 +108,26 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void TheParksHatButtonListsTheHatsAndPutsAnUnlockedOneOnTheFavouriteAnimal()
+		{
+			// A player before the intro, the lion their favourite, who holds the safari hat.
+			string data = Directory.CreateTempSubdirectory().FullName;
+			Directory.CreateDirectory(Path.Combine(data, "gs"));
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"),
+				"{\"v\":0,\"d\":{\"s\":{\"hats\":{\"hatSafari\":true},\"favoriteCreature\":\"animalLion\"},\"sid\":null,\"sv\":null}}");
+			dynamic session = StartTests.start(data);
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap HatButton", "frames 60");
+			Assert.Contains("(hatSafari) hatSafari\n", (string)session.Show());
+			StartTests.run(session, "tap hatSafari", "frames 60");
+			Assert.DoesNotContain("[HatSelectionMenuNew]", (string)session.Show());
+			StartTests.run(session, "tap HatButton", "frames 60");
+			Assert.Contains("(hatSafari) hatSafari *", (string)session.Show());
+			StartTests.run(session, "tap HatSelectionMenuNew/CloseButton", "frames 60");
+			Assert.DoesNotContain("[HatSelectionMenuNew]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		/// <summary>
 		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
 		/// done and the tutorials seen after the first ones; the live events' intros seen.
