@@ -34,7 +34,7 @@ public class CalendarDayReward
 	/// <summary>
 	/// The day whose reward is collected next.
 	/// </summary>
-	private static int nextIndex
+	public static int NextIndex
 	{
 		get { return days.Count > 0 ? PlayerState.GetInt(NEXT_INDEX_KEY) % days.Count : 0; }
 	}
@@ -47,9 +47,9 @@ public class CalendarDayReward
 		CalendarDayReward day = null;
 		if (CanCollect())
 		{
-			day = days[nextIndex];
+			day = days[NextIndex];
 			PlayerState.AddGameBonus(RedeemableItem.Create(day.Rewards), "Calendar");
-			PlayerState.SetValue(NEXT_INDEX_KEY, nextIndex + 1);
+			PlayerState.SetValue(NEXT_INDEX_KEY, NextIndex + 1);
 			PlayerState.SetValue(LAST_DAY_KEY, today);
 			Log.Info(typeof(CalendarDayReward), "Collected calendar day " + day.Name);
 		}

@@ -50,9 +50,16 @@ public static class DeviceState
 		return GetValue<int>(LIVES);
 	}
 
+	/// <summary>
+	/// Raises LIVES_CHANGED with the old and new count, which the HUD's LifeController shows.
+	/// </summary>
 	public static void SetLives(int lives)
 	{
+		LifeController.LivesData data;
+		data.OldLives = GetLives();
+		data.NewLives = lives;
 		SetValue(LIVES, lives);
+		WorldEventManager.TriggerEvent(WorldEventType.LIVES_CHANGED, data);
 	}
 
 	/// <summary>

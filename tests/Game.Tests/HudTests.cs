@@ -37,5 +37,40 @@ namespace Game.Tests
 			Assert.Null(MenuManager.GetMenu("WaitingMenu"));
 			Assert.Equal(Localizer.Key("popup_purchase_cancelled_desc"), MenuManager.GetMenu("WarningPopup").GetComponent<WarningController>().MessageLabel.Label.text);
 		}
+
+		[Fact]
+		public void OutOfLivesGetLivesSpendsCoinsForAFullRefillAndGoesOn()
+		{
+			InventoryExchange exchange = GameConfig.instance.AddLivesExchange;
+			PlayerState.AddHardCurrency(exchange.Cost, false);
+			DeviceState.SetLives(0);
+			bool refilled = false;
+
+			GameManager.ActionFSM.PushState(new ActionOutOfLivesMenu(() => refilled = true), true);
+			Assert.True(EngineHost.Tap("GetLivesButton"));
+			EngineHost.RunFrames(30);
+			Assert.True(refilled);
+			Assert.Equal(GameConfig.instance.DEFAULT_LIVES_COUNT, DeviceState.GetLives());
+			Assert.Equal(0, PlayerState.GetHardCurrency());
+			Assert.Null(MenuManager.GetMenu("OutOfLivesMenuNew"));
+		}
+
+		[Fact]
+		public void CalendarGivesOneDaysRewardADay()
+		{
+			CalendarDayReward first = GameConfig.instance.Events.Calendar[0];
+			GameManager.ActionFSM.PushState(new ActionCalendarRewardsMenu(), true);
+			Assert.True(EngineHost.Tap("CollectButton"));
+			EngineHost.RunFrames(100);
+			Assert.Equal(first.Rewards[0].Count, PlayerState.GetHardCurrency());
+			Assert.True(EngineHost.Tap("TapButton"));
+			EngineHost.RunFrames(30);
+			Assert.Null(MenuManager.GetMenu("CalendarMenu"));
+
+			// Collected today: the calendar doesn't open again until tomorrow.
+			GameManager.ActionFSM.PushState(new ActionCalendarRewardsMenu(), true);
+			Assert.Null(MenuManager.GetMenu("CalendarMenu"));
+			Assert.Equal(1, CalendarDayReward.NextIndex);
+		}
 	}
 }

@@ -45,6 +45,9 @@ namespace Game.Tests
 			Assert.Contains("Stars/Star1: *", screen);
 
 			run(first, "tap NextButton", "frames 300");
+			// The day's calendar reward, then the map.
+			Assert.Contains("[CalendarMenu]", (string)first.Show());
+			run(first, "tap CollectButton", "frames 100", "tap TapButton", "frames 100");
 			screen = first.Show();
 			Assert.Contains("[StatusBanner]", screen);
 			Assert.Contains("map: levels 1-20, playable: 1 2", screen);
