@@ -73,7 +73,7 @@ namespace gs
 
 		public string SocialId
 		{
-			get { return _state.SocialId; }
+			get { return _state.SocialId ?? string.Empty; }
 			set { _state.SocialId = value; }
 		}
 
