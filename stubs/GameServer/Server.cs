@@ -13,8 +13,8 @@ namespace GameServer
 	/// Keeps clans (created, joined, their members, pending players and bans), chat messages by
 	/// topic, mail, gift requests, players' display data and client identifiers. Tracking is
 	/// answered and not kept. It holds no challenges, pvp events or CRM events. Every answer is
-	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}}.
-	/// All it holds is in State, one entry a table by name, saved after each op that may change it.
+	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}},
+	/// with the server's "time". All it holds is in State, one entry a table by name, saved after each op that may change it.
 	/// </summary>
 	public static partial class Server
 	{
@@ -151,6 +151,9 @@ namespace GameServer
 				case "pvp.events":
 					return ok("events", new Dictionary<string, object>());
 				case "crm.check":
+				case "crm.seen":
+				case "crm.complete":
+				case "time":
 				case "oob":
 				case "analytics.event":
 				case "analytics.mtx":
@@ -522,12 +525,12 @@ namespace GameServer
 		{
 			Dictionary<string, object> r = obj(keyValues);
 			r["status"] = "ok";
-			return obj("status", true, "r", r);
+			return obj("status", true, "r", r, "time", now());
 		}
 
 		private static Dictionary<string, object> error(string code, string message)
 		{
-			return obj("status", false, "error", message, "_error", obj("code", code, "message", message));
+			return obj("status", false, "error", message, "_error", obj("code", code, "message", message), "time", now());
 		}
 
 		private static long now()
