@@ -107,8 +107,11 @@ namespace GameServer
 					_mail.RemoveAll(m => ids.Contains(m["id"]));
 					return ok();
 				case "GetFriendsMapDataOp":
-				case "GetFriendsLevelDataOp":
 					return ok("friends", ((IEnumerable)args["friends"]).Cast<object>().Where(id => _players.ContainsKey(id.ToString())).Select(id => (object)copy(_players[id.ToString()])).ToList());
+				case "GetFriendsLevelDataOp":
+					// Each friend's best score on the level, from the scores by level its record holds.
+					return ok("friends", ((IEnumerable)args["friends"]).Cast<object>().Where(id => _players.ContainsKey(id.ToString()))
+						.Select(id => (object)obj("id", id, "score", get((get(_players[id.ToString()], "scores") as IDictionary<string, object>) ?? obj(), get(args, "level").ToString()) ?? 0)).ToList());
 				case "id.change":
 					foreach (KeyValuePair<string, object> pair in args)
 					{
