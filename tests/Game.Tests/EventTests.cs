@@ -29,6 +29,8 @@ namespace Game.Tests
 			}
 			dynamic session = StartTests.start(data);
 			StartTests.run(session, "tap PlayButton", "frames 300");
+			// The day's calendar reward first.
+			StartTests.run(session, "tap CollectButton", "frames 100", "tap TapButton", "frames 100");
 			return session;
 		}
 
