@@ -137,7 +137,7 @@ namespace Game.Tests
 			string data = Directory.CreateTempSubdirectory().FullName;
 			string levels = string.Join(",", Enumerable.Range(1, maxLevel).Select(l => "\"" + l + "\":{\"score\":50000,\"stars\":3,\"attempts\":0}"));
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
-			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,"
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,\"calendar_last_day\":99999999,"
 				+ "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,"
 				+ "\"lastParkLoaded\":\"RnForest_Park_A\",\"quests\":{\"park1_giraffe\":{\"state\":2}},\"favoriteCreature\":\"animalLion\","
 				+ "\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true" + tutorials + "},"

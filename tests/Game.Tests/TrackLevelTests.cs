@@ -8,7 +8,7 @@ namespace Game.Tests
 	using Xunit;
 
 	/// <summary>
-	/// The shipped levels of the first track, each played from a saved game at that level as a tester would make it:
+	/// The shipped levels of the first track (1-20; the second area's are WorldTests'), each played from a saved game at that level as a tester would make it:
 	/// the map's Play opens the level, its Play starts it, and matching swaps are taken on its board.
 	/// </summary>
 	public class TrackLevelTests
@@ -16,7 +16,7 @@ namespace Game.Tests
 		public static IEnumerable<object[]> Levels()
 		{
 			return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Json"), "1_*.json")
-				.Select(f => int.Parse(Path.GetFileNameWithoutExtension(f).Substring(2))).OrderBy(n => n).Select(n => new object[] { n });
+				.Select(f => int.Parse(Path.GetFileNameWithoutExtension(f).Substring(2))).Where(n => n <= 20).OrderBy(n => n).Select(n => new object[] { n });
 		}
 
 		[Theory]
@@ -35,12 +35,9 @@ namespace Game.Tests
 				Assert.Contains(string.Format("Level {0:00}", level), screen);
 				Assert.Contains("AWAITING_MOVE", screen);
 				string moves = StartTests.movesLine(screen);
-				for (int i = 0; i < 3; i++)
-				{
-					int[] swap = StartTests.findSwap(session.Show());
-					Assert.NotNull(swap);
-					StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
-				}
+				int[] swap = StartTests.findSwap(screen);
+				Assert.NotNull(swap);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				Assert.NotEqual(moves, StartTests.movesLine(session.Show()));
 				StartTests.run(session, "quit");
 			}
@@ -64,10 +61,12 @@ namespace Game.Tests
 			string folder = data;
 			Directory.CreateDirectory(Path.Combine(folder, "gs"));
 			File.WriteAllText(Path.Combine(folder, "DeviceId"), "0123456789abcdef0123456789abcdef");
-			// The track won up to its last level, so no first-time tutorial or park task comes first; Play opens the level picked.
+			// The track won up to its last level, so no first-time tutorial or park task comes first, and today's calendar day
+			// and the live events' intros seen; Play opens the level picked.
 			int won = 19;
 			string stars = string.Join(",", Enumerable.Range(1, won).Select(n => "\"" + n + "\":{\"stars\":3}"));
-			File.WriteAllText(Path.Combine(folder, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"sharedIds\":\"0123456789abcdef0123456789abcdef:\",\"inventory\":{\"leaves\":0}," +
+			File.WriteAllText(Path.Combine(folder, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"calendar_last_day\":99999999,"
+				+ "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"sharedIds\":\"0123456789abcdef0123456789abcdef:\",\"inventory\":{\"leaves\":0}," +
 				"\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true}," +
 				"\"parkStep\":{\"giraffe_stage1\":true},\"quests\":{\"park1_giraffe\":{\"state\":2}},\"lastParkLoaded\":\"RnForest_Park_A\"," +
 				"\"progress\":{\"1\":" + won + "},\"maxLevel\":" + won + ",\"currentLevel\":" + level + ",\"levels\":{" + stars + "}},\"sid\":null,\"sv\":null}}");

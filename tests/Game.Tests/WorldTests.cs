@@ -12,15 +12,15 @@ namespace Game.Tests
 	/// </summary>
 	public class WorldTests
 	{
-		// Level 1 won with three stars and the giraffe's first task done: the state the README's input leaves.
-		private const string AfterLevelOne = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":2}},\"displayVersion\":1,\"first_launch\":1,"
+		// Level 1 won with three stars and the giraffe's first task done: the state the README's input leaves; today's calendar day collected.
+		private const string AfterLevelOne = "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"quests\":{\"park1_giraffe\":{\"state\":2}},\"displayVersion\":1,\"first_launch\":1,"
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,"
 			+ "\"GameIntro-4\":true,\"GameIntro-PlayButton\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":1},\"maxLevel\":1,"
 			+ "\"currentLevel\":2,\"levels\":{\"1\":{\"score\":51300,\"stars\":3}},\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true}},"
 			+ "\"sid\":null,\"sv\":null}}";
 
-		// Level 20 won and the first park's tasks done, leaves enough for the gate's task; the live events' intros seen.
-		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,"
+		// Level 20 won and the first park's tasks done, leaves enough for the gate's task; today's calendar day collected and the live events' intros seen.
+		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,"
 			+ "\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
 			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true,\"GameIntro-12-2\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
