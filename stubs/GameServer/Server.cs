@@ -12,7 +12,7 @@ namespace GameServer
 	/// <summary>
 	/// Keeps clans (created, joined, their members, pending players and bans), chat messages by
 	/// topic, mail, gift requests, players' display data and client identifiers. Tracking is
-	/// answered and not kept. It holds no challenges, pvp events or CRM events. Every answer is
+	/// answered and not kept. Its challenges and pvp events are in Events.cs. Every answer is
 	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}},
 	/// with the server's "time". All it holds is in State, one entry a table by name, saved after each op that may change it.
 	/// </summary>
@@ -152,19 +152,19 @@ namespace GameServer
 				case "gift.items":
 					return ok("items", copy(_gifts.Values.Where(g => Equals(g["from"], player) && Equals(g["state"], "fulfilled")).ToList()));
 				case "pvp.events":
-					return ok("events", new Dictionary<string, object>());
+				case "oob":
+					return eventOp(player, op, args);
 				case "crm.check":
 				case "crm.seen":
 				case "crm.complete":
 				case "time":
-				case "oob":
 				case "analytics.event":
 				case "analytics.mtx":
 				case "event":
 					return ok();
 				default:
-					// Challenges, pvp groups and rewards: the stand-in holds none.
-					return error("NOT_FOUND", op + ": not found");
+					// Challenges, pvp groups and rewards (Events.cs).
+					return eventOp(player, op, args);
 			}
 		}
 

@@ -125,5 +125,38 @@ namespace Game.Tests
 			Assert.Contains("MovesPanel/MainPanel/Text: 24", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
+
+		[Fact]
+		public void AClanMemberGetsTheServersTeamChallengeAndItsRedPiecesCountForTheClan()
+		{
+			Launch.WithServices();
+			GameConfig.instance.Mode.ClansEnabled = true;
+			((LANVANIA.GameServices.M3AClient)ServiceManager.M3AClient).CheckClanFlag();
+			PlayerState.MaxLevelCompleted = 15;
+			// As CommonStartup starts it.
+			ServiceManager.SocialEventsManager.Init();
+			ClanSearchResult search = null;
+			ServiceManager.ClanService.Search("Lion Pride", null, false, result => search = result);
+			ClanPlayerResult joined = null;
+			ServiceManager.ClanService.Join(search.clans[0], result => joined = result);
+			Assert.Null(joined.error);
+
+			// The challenge list comes with the next out-of-band exchange, its clan match with the one after.
+			gs.GS.Api.Update();
+			gs.GS.Api.Update();
+			TeamCollectionEvent team = Assert.IsType<TeamCollectionEvent>(Assert.Single(ServiceManager.ChallengeService.CurrentTeamEvents));
+			Assert.True(team.IsActive());
+
+			ServiceManager.SocialEventsManager.StartLevel(3, false);
+			for (int i = 0; i < 12; i++)
+			{
+				ServiceManager.SocialEventsManager.Collect(i % 2 == 0 ? "red" : "blue");
+			}
+			ServiceManager.SocialEventsManager.CompleteLevel(true, 3, false);
+			System.Collections.Generic.List<ChallengeLeaderboardData> board = null;
+			ServiceManager.ChallengeService.GetMatchLeaderboard(team.EventId, (ok, data) => board = data);
+			ChallengeLeaderboardData mine = Assert.Single(board, entry => entry.Id == ServiceManager.ClanService.MyClan.UniqueID);
+			Assert.Equal(126, mine.Score);
+		}
 	}
 }
