@@ -16,9 +16,19 @@ namespace Game.Tests
 			"\"maxLevel\":2,\"currentLevel\":3,\"levels\":{\"1\":{\"score\":5000,\"stars\":3},\"2\":{\"score\":5000,\"stars\":2}}," +
 			"\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true}},\"sid\":null,\"sv\":null}}";
 
+		// The live events' intros seen.
+		private const string IntrosSeen = "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,";
+
 		// The same player once the events' intros have been seen.
-		private static readonly string IntrosSeenState = LevelTwoState.Replace("\"first_launch\":1,",
-			"\"first_launch\":1,\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,");
+		private static readonly string IntrosSeenState = LevelTwoState.Replace("\"first_launch\":1,", "\"first_launch\":1," + IntrosSeen);
+
+		// Level 20 won and the first park's tasks done (as host/Saves/FirstParkDone.json), the intros seen; the progression
+		// event began at level 19, so its first chest (one level on) is earned.
+		private const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
+			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
+			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
+			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
+			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
 
 		private static dynamic startAtLevelThree(string data, string state = LevelTwoState)
 		{
@@ -95,15 +105,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheGateIntoTheNextAreaOpensTheProgressionChestOfALevelBeaten()
 		{
-			// Level 20 won and the first park's tasks done (as host/Saves/FirstParkDone.json), the intros seen; the event began
-			// at level 19, so its first chest (one level on) is earned.
-			string state = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
-				+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
-				+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
-				+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
-				+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
-			state = state.Replace("\"first_launch\":1,", IntrosSeenState.Substring(IntrosSeenState.IndexOf("\"first_launch\":1,"), IntrosSeenState.IndexOf("\"startHardAwarded") - IntrosSeenState.IndexOf("\"first_launch\":1,")));
-			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, ParkDoneState);
 			StartTests.run(session, "tap ToggleMapButton", "frames 100", "tap UpgradeButton", "frames 600");
 			string screen = session.Show();
 			Assert.Contains("map: levels 21-21", screen);
@@ -157,6 +159,18 @@ namespace Game.Tests
 			ServiceManager.ChallengeService.GetMatchLeaderboard(team.EventId, (ok, data) => board = data);
 			ChallengeLeaderboardData mine = Assert.Single(board, entry => entry.Id == ServiceManager.ClanService.MyClan.UniqueID);
 			Assert.Equal(126, mine.Score);
+		}
+
+		[Fact]
+		public void JoiningAClanOpensTheTeamChallengesIntroWithItsLeaderboardOfClans()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, ParkDoneState);
+			StartTests.run(session, "tap ClanButton", "frames 100", "tap ClanListElement(Clone)", "frames 100", "tap RequestJoinButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("[TeamCollectionEventIntroPopup]", screen);
+			Assert.Contains("Clan1/ClanName: Lion Pride", screen);
+			Assert.Contains("(TeamCollectionBadgeButton)", screen);
+			StartTests.run(session, "quit");
 		}
 	}
 }
