@@ -241,9 +241,8 @@ public partial class BoardModel:  MatchFinderBoardContext
 			// Only a real change has side effects and raises the state-change event.
 			if (_myState != oldState) {
 				if(_myState == BoardState.AWAITING_MOVE) {
-					// DDNA-32497 - Controller will be reenabled when exiting settings menu. Once the game
-					// is over (the win fanfare's bonus moves) the board takes no more swaps.
-					if(MenuManager.GetMenu("SettingsInGameMenu") == null && TopState != TopBoardState.GAMEOVER) {
+					// DDNA-32497 - Controller will be reenabled when exiting settings menu
+					if(MenuManager.GetMenu("SettingsInGameMenu") == null ) {
 						SwapController.CanSwap = true;
 					}
 					if (TopState == TopBoardState.PLAYABLE) {

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Turns the player's input into board swaps. A swap is cached when asked for and made on the next
-/// Update while swapping is allowed.
+/// Update while swapping is allowed; once the game is over (the win fanfare's bonus moves, which
+/// leave the board awaiting a move between rounds) a swap is dropped, as the moves are the fanfare's.
 /// </summary>
 public class SwapController : MonoBehaviour
 {
@@ -36,6 +37,10 @@ public class SwapController : MonoBehaviour
 
     protected void tryCachedSwap()
     {
+        if (_hasCachedSwap && BoardUtil.BoardModel != null && BoardUtil.BoardModel.TopState == BoardModel.TopBoardState.GAMEOVER)
+        {
+            _hasCachedSwap = false;
+        }
         if (_hasCachedSwap && CanSwap && BoardUtil.BoardModel != null)
         {
             _hasCachedSwap = false;
