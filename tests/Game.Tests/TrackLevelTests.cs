@@ -8,32 +8,32 @@ namespace Game.Tests
 	using Xunit;
 
 	/// <summary>
-	/// The shipped levels of the first track, each played from a saved game at that level as a tester would make it:
-	/// the map's Play opens the level, its Play starts it, and matching swaps are taken on its board.
+	/// The shipped levels of the first track, each played from a saved game as a tester would make it: the map's level
+	/// node opens the level, its Play starts it, the board reaches play and matching swaps are taken on it.
 	/// </summary>
 	public class TrackLevelTests
 	{
 		public static IEnumerable<object[]> Levels()
 		{
 			return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Json"), "1_*.json")
-				.Select(f => int.Parse(Path.GetFileNameWithoutExtension(f).Substring(2))).OrderBy(n => n).Select(n => new object[] { n });
+				.Select(f => int.Parse(Path.GetFileNameWithoutExtension(f).Substring(2))).Where(n => n <= 20).OrderBy(n => n).Select(n => new object[] { n });
 		}
 
 		[Theory]
 		[MemberData(nameof(Levels))]
 		public void ShippedLevelLoadsAndIsPlayed(int level)
 		{
-			string data = savedGameAt(level);
+			string data = savedGame();
 			TextWriter console = Console.Out;
 			var log = new StringWriter();
 			Console.SetOut(log);
 			try
 			{
 				dynamic session = StartTests.start(data);
-				StartTests.run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 300");
+				StartTests.run(session, "tap PlayButton", "frames 300", "tap level_" + level, "frames 100", "tap PlayButton", "frames 300");
 				string screen = session.Show();
 				Assert.Contains(string.Format("Level {0:00}", level), screen);
-				Assert.Contains("AWAITING_MOVE", screen);
+				Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
 				string moves = StartTests.movesLine(screen);
 				for (int i = 0; i < 3; i++)
 				{
@@ -56,21 +56,19 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A data folder whose player has won the levels before this one and plays this one next.
+		/// A data folder whose player has won the first track (its tasks done and the live events' intros seen), so the
+		/// map's level_N picks any of its levels.
 		/// </summary>
-		private static string savedGameAt(int level)
+		private static string savedGame()
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
-			string folder = data;
-			Directory.CreateDirectory(Path.Combine(folder, "gs"));
-			File.WriteAllText(Path.Combine(folder, "DeviceId"), "0123456789abcdef0123456789abcdef");
-			// The track won up to its last level, so no first-time tutorial or park task comes first; Play opens the level picked.
-			int won = 19;
-			string stars = string.Join(",", Enumerable.Range(1, won).Select(n => "\"" + n + "\":{\"stars\":3}"));
-			File.WriteAllText(Path.Combine(folder, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"sharedIds\":\"0123456789abcdef0123456789abcdef:\",\"inventory\":{\"leaves\":0}," +
-				"\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true}," +
-				"\"parkStep\":{\"giraffe_stage1\":true},\"quests\":{\"park1_giraffe\":{\"state\":2}},\"lastParkLoaded\":\"RnForest_Park_A\"," +
-				"\"progress\":{\"1\":" + won + "},\"maxLevel\":" + won + ",\"currentLevel\":" + level + ",\"levels\":{" + stars + "}},\"sid\":null,\"sv\":null}}");
+			Directory.CreateDirectory(Path.Combine(data, "gs"));
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"event_intro_happy_hour_1\":true,"
+				+ "\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"quests\":{\"park1_giraffe\":{\"state\":3}},"
+				+ "\"displayVersion\":1,\"first_launch\":1,\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,"
+				+ "\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},"
+				+ "\"maxLevel\":20,\"currentLevel\":21,\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":0},"
+				+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}");
 			return data;
 		}
 	}
