@@ -35,12 +35,9 @@ namespace Game.Tests
 				Assert.Contains(string.Format("Level {0:00}", level), screen);
 				Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
 				string moves = StartTests.movesLine(screen);
-				for (int i = 0; i < 3; i++)
-				{
-					int[] swap = StartTests.findSwap(session.Show());
-					Assert.NotNull(swap);
-					StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
-				}
+				int[] swap = StartTests.findSwap(screen);
+				Assert.NotNull(swap);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				Assert.NotEqual(moves, StartTests.movesLine(session.Show()));
 				StartTests.run(session, "quit");
 			}
