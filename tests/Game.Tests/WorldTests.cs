@@ -72,6 +72,7 @@ namespace Game.Tests
 			string screen = session.Show();
 			Assert.Contains("[PregameMenuNew]", screen);
 			Assert.Contains("Level 01", screen);
+			Assert.Contains("Stars/Star3: *", screen);
 			run(session, "tap PlayButton", "frames 200");
 			Assert.Contains("MovesPanel/MainPanel/Text: 20", (string)session.Show());
 			run(session, "quit");
