@@ -30,8 +30,9 @@ namespace UnityEngine
                 near = Mathf.Max(near, Mathf.Min(t1, t2));
                 far = Mathf.Min(far, Mathf.Max(t1, t2));
             }
-            if (far < Mathf.Max(near, 0f)) return -1f;
-            return Vector3.Distance(ray.origin, transform.TransformPoint(o + d * Mathf.Max(near, 0f) + center));
+            // A ray that starts inside the box does not meet it, as in the engine.
+            if (far < near || near < 0f) return -1f;
+            return Vector3.Distance(ray.origin, transform.TransformPoint(o + d * near + center));
         }
     }
 
