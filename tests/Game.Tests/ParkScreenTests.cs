@@ -128,6 +128,30 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void AWonLevelShowsTheFriendsTotemBeforeThePostGameMenu()
+		{
+			// From level 10 on the player meets the server's friends (jam social); level 1 replayed from the map.
+			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true",
+				",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_1", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 20 && screen.Contains("AWAITING_MOVE"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			StartTests.run(session, "frames 300");
+			screen = session.Show();
+			Assert.Contains("[TotemMenu]", screen);
+			Assert.Contains("Totem(Clone)/Name: You", screen);
+			Assert.Contains("Totem(Clone)/Rank: 2", screen);
+			StartTests.run(session, "tap CloseButton", "frames 100");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		/// <summary>
 		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
 		/// done and the tutorials seen after the first ones; the live events' intros seen.
