@@ -81,7 +81,7 @@ namespace Game.Tests
 		/// A swap of two neighbouring plain pieces that lines up three or more of a colour, from the board as shown:
 		/// the first that makes a red line, or else the first that makes any.
 		/// </summary>
-		private static int[] findSwap(string screen)
+		internal static int[] findSwap(string screen)
 		{
 			string[] lines = screen.Split('\n');
 			int top = Array.FindIndex(lines, l => l.StartsWith("board "));
