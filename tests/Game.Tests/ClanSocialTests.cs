@@ -20,8 +20,8 @@ namespace Game.Tests
 		public void AClanIsFoundJoinedChattedInLeftAndCreatedAndKeptOnRestart()
 		{
 			string data = clansOpen();
-			dynamic session = StartTests.start(data);
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton");
+			dynamic session = started(data);
+			StartTests.run(session, "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton");
 			Assert.Contains("PackName: <color=#144C99FF>Lion Pride</color>", (string)session.Show());
 			// The chat tutorial's steps: Ask, the lives, OK.
 			StartTests.run(session, "tap ChatButton", "tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "type MessageInput Hello pride", "tap SendButton");
@@ -32,8 +32,8 @@ namespace Game.Tests
 			StartTests.run(session, "tap ClanInfoButton", "tap LeaveClanButton", "tap AcceptButton", "tap ClanButton", "tap NextTabButton", "tap NextTabButton",
 				"type ClanNameInput Night Owls", "tap CreateClanButton", "tap ChatButton", "type MessageInput Owls here", "tap SendButton", "quit");
 
-			dynamic again = StartTests.start(data);
-			StartTests.run(again, "tap PlayButton", "frames 300", "tap ClanButton");
+			dynamic again = started(data);
+			StartTests.run(again, "tap ClanButton");
 			screen = again.Show();
 			Assert.Contains("ChatPanel/ClanName: Night Owls", screen);
 			Assert.Contains("ChatSent(Clone)/Message: Owls here", screen);
@@ -45,13 +45,13 @@ namespace Game.Tests
 		public void MailIsListedInTheMessagesTabAndAcceptedOnce()
 		{
 			string data = clansOpen();
-			dynamic session = StartTests.start(data);
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap MessagesButton");
+			dynamic session = started(data);
+			StartTests.run(session, "tap MessagesButton");
 			Assert.Contains("InboxMail(Clone)/Label: Maya: 1 ", (string)session.Show());
 			StartTests.run(session, "tap AcceptButton", "quit");
 
-			dynamic again = StartTests.start(data);
-			StartTests.run(again, "tap PlayButton", "frames 300", "tap MessagesButton");
+			dynamic again = started(data);
+			StartTests.run(again, "tap MessagesButton");
 			Assert.DoesNotContain("InboxMail", (string)again.Show());
 			StartTests.run(again, "quit");
 		}
@@ -59,8 +59,8 @@ namespace Game.Tests
 		[Fact]
 		public void FriendsShowOnTheMapTabAndOnTheLevelsLeaderboard()
 		{
-			dynamic session = StartTests.start(clansOpen());
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap MapButton");
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap MapButton");
 			Assert.Contains("Friends/SocialMapFriend(Clone)/Name: Tom", (string)session.Show());
 			StartTests.run(session, "tap PlayButton", "frames 200");
 			string screen = session.Show();
@@ -86,8 +86,8 @@ namespace Game.Tests
 		public void TheNameAskedAfterAGameIsKeptAndSentToTheServer()
 		{
 			string data = clansOpen();
-			dynamic session = StartTests.start(data);
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			dynamic session = started(data);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
 			// Any matches until the level is won.
 			string screen = session.Show();
 			for (int i = 0; i < 40 && screen.Contains("AWAITING_MOVE"); i++)
@@ -101,8 +101,8 @@ namespace Game.Tests
 			StartTests.run(session, "type NameInput Alex", "tap NameOkButton", "quit");
 
 			// On a new start the name is the player's, and the server shows it with the player's posts.
-			dynamic again = StartTests.start(data);
-			StartTests.run(again, "tap PlayButton", "frames 300", "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton", "tap ChatButton",
+			dynamic again = started(data);
+			StartTests.run(again, "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton", "tap ChatButton",
 				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "type MessageInput Hi", "tap SendButton");
 			Assert.Contains("ChatSent(Clone)/Name: Alex", (string)again.Show());
 			StartTests.run(again, "quit");
@@ -136,6 +136,14 @@ namespace Game.Tests
 			GameServer.Server.Call("p_ines", "gift.fulfill", Data.Obj("group", clans.MyClan.UniqueID, "request", asked));
 			GameServer.Server.Call("p_ines", "chat.post", Data.Obj("topic", clans.MyClan.UniqueID, "message", Data.Obj("tag", 3, "source", "p_ines", "name", "Ines", "request", asked)));
 			Assert.Contains(history, m => m.Type == ChatType.ReceiveGift && m.Id == asked && m.SenderId == "p_ines");
+		}
+
+		// A start over the data folder, on to the map: the day's calendar, when it opens, collected and closed.
+		private static dynamic started(string data)
+		{
+			dynamic session = StartTests.start(data);
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap CollectButton", "frames 60", "tap TapButton", "frames 100");
+			return session;
 		}
 
 		// A new data folder holding the tester's saved game host/Saves/ClansOpen.json.
