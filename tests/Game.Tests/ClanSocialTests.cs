@@ -96,7 +96,14 @@ namespace Game.Tests
 				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				screen = session.Show();
 			}
-			StartTests.run(session, "frames 300", "tap NextButton", "frames 300");
+			// The friends' totem for the level won comes first, and the collection event's tier, its reward and the next
+			// tier's intros after the post-game menu; each goes on with its Continue, Close or a tap.
+			StartTests.run(session, "frames 300", "tap CloseButton", "frames 300", "tap NextButton", "frames 300");
+			for (int i = 0; i < 8 && !((string)session.Show()).Contains("[NameEnterMenu]"); i++)
+			{
+				string shown = session.Show();
+				StartTests.run(session, shown.Contains("(TapButton)") ? "tap TapButton" : shown.Contains("(ContinueButton)") ? "tap ContinueButton" : "tap CloseButton", "frames 300");
+			}
 			Assert.Contains("[NameEnterMenu]", (string)session.Show());
 			StartTests.run(session, "type NameInput Alex", "tap NameOkButton", "quit");
 
