@@ -80,21 +80,12 @@ namespace Game.Tests
 		public void WinningALevelCountsItsRedPiecesAndTheTierReachedGivesItsRewards()
 		{
 			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
-			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
-			string screen = session.Show();
-			for (int i = 0; i < 24 && screen.Contains("board ") && !screen.Contains("Goal/Text: \n"); i++)
-			{
-				int[] swap = StartTests.findSwap(screen, 'Y');
-				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
-				screen = session.Show();
-			}
-			StartTests.run(session, "frames 300");
-			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			winLevelThree(session);
 			// Back on the map, the task menu first; then the tier reached (ten red pieces) and its rewards.
 			StartTests.run(session, "tap NextButton", "frames 300", "tap CloseButton", "frames 200");
 			Assert.Contains("[CollectionEventRewards-1]", (string)session.Show());
 			StartTests.run(session, "tap ContinueButton", "frames 100");
-			screen = session.Show();
+			string screen = session.Show();
 			Assert.Contains("[RewardsMenu]", screen);
 			StartTests.run(session, "tap TapButton", "tap TapButton", "frames 100", "tap ContinueButton", "frames 300");
 			// The next tier's intro follows.
@@ -171,6 +162,37 @@ namespace Game.Tests
 			Assert.Contains("Clan1/ClanName: Lion Pride", screen);
 			Assert.Contains("(TeamCollectionBadgeButton)", screen);
 			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheLastTierOffersItsUpsellThroughTheStoreUnpaidThenTheOutro()
+		{
+			// The first tier reached, 25 of the last tier's 30 red pieces collected.
+			string state = IntrosSeenState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":25,");
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			winLevelThree(session);
+			StartTests.run(session, "tap NextButton", "frames 300", "tap CloseButton", "frames 200", "tap ContinueButton", "frames 200");
+			Assert.Contains("[CollectionEventRewards-3]", (string)session.Show());
+			StartTests.run(session, "tap ContinueButton", "frames 200", "tap UpsellButton", "frames 100", "tap TapButton", "tap TapButton", "frames 200");
+			// Billing answers unpaid: the store's error, no upsell rewards; then the event's outro.
+			Assert.Contains("Message: Purchase error.", (string)session.Show());
+			StartTests.run(session, "tap OkayButton", "frames 300");
+			Assert.Contains("[CollectionEventOutro-1]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		private static void winLevelThree(dynamic session)
+		{
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 24 && screen.Contains("board ") && !screen.Contains("Goal/Text: \n"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen, 'Y');
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			StartTests.run(session, "frames 300");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
 		}
 	}
 }
