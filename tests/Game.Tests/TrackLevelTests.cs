@@ -52,6 +52,22 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", played);
 		}
 
+		[Fact]
+		public void LayeredBlockReadsBackTheHitsItIsWrittenWith()
+		{
+			UnityEngine.EngineHost.Reset();
+			GameResourceManager resources = new UnityEngine.GameObject("GameResources").AddComponent<GameResourceManager>();
+			RockView rocks = new UnityEngine.GameObject("rocks").AddComponent<RockView>();
+			rocks.Model = new RockModel { Type = BlockTypes.ROCK, Breaks = 1 };
+			resources.BlockTable["rocks"] = rocks;
+			BlockModel written = resources.GetBlockModel("rocks");
+			((LayeredBlockModel)written).Breaks = 3;
+
+			BlockModel read = BlockModel.FromJsonData(LitJson.JsonMapper.ToObject(written.ToJson(true)));
+
+			Assert.Equal(3, ((LayeredBlockModel)read).Breaks);
+		}
+
 		/// <summary>
 		/// A data folder whose player has won the first track (its tasks done, today's calendar day and the live events' intros seen), so the
 		/// map's level_N picks any of its levels.
