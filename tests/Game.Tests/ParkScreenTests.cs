@@ -154,7 +154,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
-		/// done and the tutorials seen after the first ones; the live events' intros seen.
+		/// done and the tutorials seen after the first ones; the live events' intros seen and today's calendar day
+		/// collected.
 		/// </summary>
 		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials)
 		{
@@ -163,6 +164,7 @@ namespace Game.Tests
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
 			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,\"calendar_last_day\":99999999,"
 				+ "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,"
+				+ "\"calendar_last_day\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 + ","
 				+ "\"lastParkLoaded\":\"RnForest_Park_A\",\"quests\":{\"park1_giraffe\":{\"state\":2}},\"favoriteCreature\":\"animalLion\","
 				+ "\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true" + tutorials + "},"
 				+ "\"progress\":{\"1\":" + maxLevel + "},\"maxLevel\":" + maxLevel + ",\"currentLevel\":" + (maxLevel + 1) + ",\"levels\":{" + levels + "},"

@@ -54,7 +54,8 @@ namespace Game.Tests
 				run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				screen = session.Show();
 			}
-			run(session, "frames 300");
+			// The friends' totem comes first (the player meets them from level 10 on).
+			run(session, "frames 300", "tap CloseButton", "frames 100");
 			Assert.Contains("[PostgameMenu]", (string)session.Show());
 			run(session, "tap NextButton", "frames 300");
 			Assert.Contains("[EndOfContentPopup]", (string)session.Show());
