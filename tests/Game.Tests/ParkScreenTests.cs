@@ -152,20 +152,35 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void PastLevelFourWithTheGiraffeTheAnimalsTabPlaysTheWinStreakIntro()
+		{
+			dynamic session = StartTests.start(saved(5, 5, "\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true",
+				",\"GameIntro-12\":true,\"GameIntro-12-2\":true",
+				"\"quests\":{\"park1_giraffe\":{\"state\":5}},\"animals\":{\"animalLion\":true,\"animalGiraffe\":true}"));
+			StartTests.run(session, "tap PlayButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("Title: Multi menu animals", screen);
+			Assert.Contains("[WinStreakTutorial-Intro]", screen);
+			StartTests.run(session, "tap ContinueButton", "frames 100");
+			Assert.DoesNotContain("[WinStreakTutorial-Intro]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		/// <summary>
 		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
-		/// done and the tutorials seen after the first ones; the live events' intros seen and today's calendar day
+		/// done, the giraffe's quest (or animal) and the tutorials seen after the first ones; the live events' intros seen and today's calendar day
 		/// collected.
 		/// </summary>
-		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials)
+		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials,
+			string giraffe = "\"quests\":{\"park1_giraffe\":{\"state\":2}}")
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			string levels = string.Join(",", Enumerable.Range(1, maxLevel).Select(l => "\"" + l + "\":{\"score\":50000,\"stars\":3,\"attempts\":0}"));
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
 			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,\"calendar_last_day\":99999999,"
 				+ "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,"
-				+ "\"calendar_last_day\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400 + ","
-				+ "\"lastParkLoaded\":\"RnForest_Park_A\",\"quests\":{\"park1_giraffe\":{\"state\":2}},\"favoriteCreature\":\"animalLion\","
+				+ "\"lastParkLoaded\":\"RnForest_Park_A\"," + giraffe + ",\"favoriteCreature\":\"animalLion\","
 				+ "\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true" + tutorials + "},"
 				+ "\"progress\":{\"1\":" + maxLevel + "},\"maxLevel\":" + maxLevel + ",\"currentLevel\":" + (maxLevel + 1) + ",\"levels\":{" + levels + "},"
 				+ "\"inventory\":{\"leaves\":" + leaves + "},\"parkStep\":{" + parkSteps + "}},\"sid\":null,\"sv\":null}}");
