@@ -134,16 +134,7 @@ namespace Game.Tests
 			// From level 10 on the player meets the server's friends (jam social); level 1 replayed from the map.
 			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true",
 				",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_1", "frames 200", "tap PlayButton", "frames 200");
-			string screen = session.Show();
-			for (int i = 0; i < 20 && screen.Contains("AWAITING_MOVE"); i++)
-			{
-				int[] swap = StartTests.findSwap(screen);
-				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
-				screen = session.Show();
-			}
-			StartTests.run(session, "frames 300");
-			screen = session.Show();
+			string screen = replayLevelOne(session);
 			Assert.Contains("[TotemMenu]", screen);
 			Assert.Contains("Totem(Clone)/Name: You", screen);
 			Assert.Contains("Totem(Clone)/Rank: 2", screen);
@@ -165,6 +156,36 @@ namespace Game.Tests
 			StartTests.run(session, "tap ContinueButton", "frames 100");
 			Assert.DoesNotContain("[WinStreakTutorial-Intro]", (string)session.Show());
 			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AtTheParksLastLevelWithTasksLeftTheTaskMenuOpensWithTheDoorReminder()
+		{
+			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true", ",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
+			replayLevelOne(session);
+			StartTests.run(session, "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Tester",
+				"tap NameOkButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("[MultiTaskMenu]", screen);
+			Assert.Contains("[GenericSafariDialogReversed]", screen);
+			StartTests.run(session, "tap Panel", "frames 30", "tap Panel", "frames 100");
+			Assert.DoesNotContain("[GenericSafariDialogReversed]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		// From the map, level 1's node, its Play, and swaps until the level is won; the screen after.
+		private static string replayLevelOne(dynamic session)
+		{
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_1", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 20 && screen.Contains("AWAITING_MOVE"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			StartTests.run(session, "frames 300");
+			return session.Show();
 		}
 
 		/// <summary>
