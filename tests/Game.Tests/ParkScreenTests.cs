@@ -14,9 +14,11 @@ namespace Game.Tests
 	public class ParkScreenTests
 	{
 		[Fact]
-		public void TheIntroStoryPlaysItsVideoViewThenTheParkOpens()
+		public void TheTitleGivesWayToTheIntroStorysVideoViewThenTheParkOpens()
 		{
 			dynamic session = StartTests.start(Directory.CreateTempSubdirectory().FullName);
+			// The title backdrop stays behind the main menu until the story's video shows.
+			Assert.NotNull(find(session, "TitleScreen(Clone)"));
 			session.TapFrames = 1;
 			StartTests.run(session, "tap PlayButton");
 			bool shown = false;
@@ -28,6 +30,7 @@ namespace Game.Tests
 			Assert.True(shown);
 			StartTests.run(session, "frames 300");
 			Assert.Null(find(session, "Fullscreen(Clone)"));
+			Assert.Null(find(session, "TitleScreen(Clone)"));
 			Assert.Contains("[SafariParkMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
@@ -83,9 +86,9 @@ namespace Game.Tests
 			dynamic session = StartTests.start(saved(3, 40, "\"giraffe_stage1\":true,\"giraffe_stage2\":true", ",\"GameIntro-12\":true"));
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap UpgradeButton");
 			bool shown = false;
-			for (int i = 0; i < 20 && !shown; i++)
+			for (int i = 0; i < 30 && !shown; i++)
 			{
-				shown = ((string)session.Show()).Contains("[AnimalUnlockPopup]");
+				shown = ((string)session.Show()).Contains("UnlockText: Animal giraffe unlocked!");
 				StartTests.run(session, "frames 10");
 			}
 			Assert.True(shown);
