@@ -1,4 +1,5 @@
-// Stand-in for the Prime31 push plugin (Prime31.GoogleCloudMessaging, GoogleCloudMessagingManager): no push service here, so registration never answers.
+// Stand-in for the Prime31 push plugin (Prime31.GoogleCloudMessaging, GoogleCloudMessagingManager): no push service here;
+// register answers at once with a local token for the sender, as the plugin's success event would, and no push ever arrives.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +9,7 @@ namespace Prime31
     {
         public static void register(string gcmSenderId)
         {
+            GoogleCloudMessagingManager.registrationSucceededEvent?.Invoke("local-" + gcmSenderId);
         }
 
         public static void checkForNotifications()

@@ -72,5 +72,31 @@ namespace Game.Tests
 			Assert.Null(MenuManager.GetMenu("CalendarMenu"));
 			Assert.Equal(1, CalendarDayReward.NextIndex);
 		}
+
+		[Fact]
+		public void PiggyBankFillsWithStarsAfterAWinAndItsPurchaseIsRefused()
+		{
+			PlayerState.MaxLevelCompleted = GameConfig.instance.PiggyBank.MinLevelCompleted + 1;
+			Assert.True(PiggyBankManager.IsActive(true));
+			int start = PiggyBankManager.GetCoins();
+			GameManager.PostGameInfo = new PostGameInfo { level = 3, wonGame = true, showPost = true, stars = 3, newStars = 3 };
+
+			GameManager.ActionFSM.PushState(new ActionPostPiggyBankMenu(), true);
+			EngineHost.RunFrames(30);
+			Assert.NotNull(MenuManager.GetMenu("PostPiggyBankMenu"));
+			EngineHost.RunFrames(150);
+			Assert.Null(MenuManager.GetMenu("PostPiggyBankMenu"));
+			Assert.Equal(start + PiggyBankManager.GetCoinsForStars(3, 3, false), PiggyBankManager.GetCoins());
+
+			// Full enough to buy: the piggy bank's product is offered, and the billing refuses it.
+			ServiceManager.PurchaseService.Init();
+			EngineHost.RunFrames(2);
+			MenuManager.PushMenu("PiggyBankMenu");
+			EngineHost.RunFrames(2);
+			Assert.True(EngineHost.Tap("PurchaseButton"));
+			EngineHost.RunFrames(30);
+			Assert.Equal(start + PiggyBankManager.GetCoinsForStars(3, 3, false), PiggyBankManager.GetCoins());
+			Assert.NotNull(MenuManager.GetMenu("WarningPopup"));
+		}
 	}
 }
