@@ -98,5 +98,33 @@ namespace Game.Tests
 			Assert.Equal(start + PiggyBankManager.GetCoinsForStars(3, 3, false), PiggyBankManager.GetCoins());
 			Assert.NotNull(MenuManager.GetMenu("WarningPopup"));
 		}
+
+		[Fact]
+		public void SettingsChangedInTheSocialPanelAreKeptOnRestart()
+		{
+			string data = Application.persistentDataPath;
+			new GameObject("Notifications").AddComponent<Prime31OnLaunchNotificationListener>();
+			ServiceManager.NotificationService.Init();
+			// The push stand-in's registration answers: notifications are on.
+			Assert.True(ServiceManager.NotificationService.NotificationsEnabled);
+			Assert.False(string.IsNullOrEmpty(ServiceManager.NotificationService.RegistrationId));
+
+			// What SocialPanelController.SettingsPressed shows.
+			GameObject hud = MenuManager.PushMenu("StatusBanner");
+			hud.transform.Find("SocialPanel/MainPanel/SettingsPanel").gameObject.SetActive(true);
+			GameObject.Find("SoundToggle").GetComponent<Toggle>().isOn = true;
+			GameObject.Find("MusicToggle").GetComponent<Toggle>().isOn = true;
+			Assert.True(EngineHost.Tap("FastButton"));
+			Assert.True(EngineHost.Tap("NotificationsButton"));
+			Assert.False(ServiceManager.NotificationService.NotificationsEnabled);
+
+			Launch.WithServices(data);
+			new GameObject("Notifications").AddComponent<Prime31OnLaunchNotificationListener>();
+			ServiceManager.NotificationService.Init();
+			Assert.True(SoundManager.SFXMuted);
+			Assert.True(SoundManager.MusicMuted);
+			Assert.True(DeviceState.GetValue<bool>("fast_game"));
+			Assert.False(ServiceManager.NotificationService.NotificationsEnabled);
+		}
 	}
 }

@@ -1,0 +1,65 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns a tap off the UI into a touch on the world: the ray through the touch (CameraManager.ScreenToRay) finds the
+/// nearest collider. While the game is not interactive (a menu, an action, the board) what it meets gets
+/// OnTouchDown_NonInteractive; otherwise a map node is tapped (OnTap) and, when the finger lifts on it, selected
+/// (GameManager.SelectNode), and anything else gets OnTouchDown.
+/// </summary>
+public class WorldTapController : MonoBehaviour
+{
+	public static WorldTapController instance = null;
+
+	MapNode _touchedNode = null;
+
+	void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+		}
+		else
+		{
+			Log.Warning(this, "Multiple WorldTapController detected.");
+			UnityEngine.Object.Destroy(gameObject);
+		}
+	}
+
+	void Update()
+	{
+		if (Input.GetMouseButtonDown(0) && !InputController.TouchingUI)
+		{
+			_touchedNode = null;
+			RaycastHit hit;
+			if (Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit))
+			{
+				MapNode node = hit.collider.GetComponentInParent<MapNode>();
+				if (!GameManager.IsInteractive())
+				{
+					hit.collider.gameObject.SendMessage("OnTouchDown_NonInteractive", SendMessageOptions.DontRequireReceiver);
+				}
+				else if (node != null)
+				{
+					_touchedNode = node;
+					node.OnTap();
+				}
+				else
+				{
+					hit.collider.gameObject.SendMessage("OnTouchDown", SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
+		else if (Input.GetMouseButtonUp(0) && _touchedNode != null)
+		{
+			// A tap lifted on the node it began on selects it; a drag off it selects nothing.
+			RaycastHit hit;
+			MapNode node = _touchedNode;
+			_touchedNode = null;
+			if (GameManager.IsInteractive() && node.CanSelect() &&
+				Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit) && hit.collider.GetComponentInParent<MapNode>() == node)
+			{
+				GameManager.SelectNode(node);
+			}
+		}
+	}
+}
