@@ -12,6 +12,8 @@ public class WeightedItem
 	[JsonInclude]
 	public float Weight;
 
+	public WeightedItem(){}
+
 	public WeightedItem(SerializedRedeemableItem item, float weight)
 	{
 		Item = item;

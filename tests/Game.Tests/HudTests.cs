@@ -126,5 +126,25 @@ namespace Game.Tests
 			Assert.True(DeviceState.GetValue<bool>("fast_game"));
 			Assert.False(ServiceManager.NotificationService.NotificationsEnabled);
 		}
+
+		[Fact]
+		public void FullStarChestOnTheHudOpensWithItsRewards()
+		{
+			PlayerState.UpdateStarCurrency(GameConfig.instance.StarChest.StarsRequired);
+			int coins = PlayerState.GetHardCurrency();
+			MenuManager.PushMenu("StatusBanner");
+			EngineHost.RunFrames(2);
+
+			Assert.True(EngineHost.Tap("StarChestBadge"));
+			EngineHost.RunFrames(5);
+			Assert.Equal(0, PlayerState.GetStarCurrency());
+			Assert.True(PlayerState.GetHardCurrency() > coins);
+			Assert.True(EngineHost.Tap("OpenButton"));
+			EngineHost.RunFrames(90);
+			Assert.Equal(3, MenuManager.GetMenu("ChestOpenMenu").GetComponentsInChildren<ChestRewardController>().Length);
+			Assert.True(EngineHost.Tap("CollectButton"));
+			EngineHost.RunFrames(90);
+			Assert.Null(MenuManager.GetMenu("ChestOpenMenu"));
+		}
 	}
 }
