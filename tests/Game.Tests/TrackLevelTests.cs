@@ -76,7 +76,7 @@ namespace Game.Tests
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
-			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"event_intro_happy_hour_1\":true,"
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"event_intro_happy_hour_1\":true,"
 				+ "\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"quests\":{\"park1_giraffe\":{\"state\":3}},"
 				+ "\"displayVersion\":1,\"first_launch\":1,\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,"
 				+ "\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},"
