@@ -96,8 +96,14 @@ namespace Game.Tests
 				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				screen = session.Show();
 			}
-			StartTests.run(session, "frames 300", "tap NextButton", "frames 300");
-			Assert.Contains("[NameEnterMenu]", (string)session.Show());
+			// Through the menus after the win (friends' board, post-game, the events' rewards) to the name's.
+			for (int i = 0; i < 15 && !screen.Contains("[NameEnterMenu]"); i++)
+			{
+				string button = new[] { "NextButton", "ContinueButton", "TapButton", "CloseButton" }.FirstOrDefault(b => screen.Contains("  (" + b + ")"));
+				StartTests.run(session, button == null ? "frames 300" : "tap " + button, "frames 300");
+				screen = session.Show();
+			}
+			Assert.Contains("[NameEnterMenu]", screen);
 			StartTests.run(session, "type NameInput Alex", "tap NameOkButton", "quit");
 
 			// On a new start the name is the player's, and the server shows it with the player's posts.

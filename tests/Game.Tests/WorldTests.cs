@@ -55,6 +55,9 @@ namespace Game.Tests
 				screen = session.Show();
 			}
 			run(session, "frames 300");
+			// The friends' board on the level comes first once friends are open (jam social), then the post-game menu.
+			if (((string)session.Show()).Contains("[TotemMenu]"))
+				run(session, "tap CloseButton", "frames 300");
 			Assert.Contains("[PostgameMenu]", (string)session.Show());
 			run(session, "tap NextButton", "frames 300");
 			Assert.Contains("[EndOfContentPopup]", (string)session.Show());
