@@ -72,5 +72,79 @@ namespace Game.Tests
 			Assert.Null(MenuManager.GetMenu("CalendarMenu"));
 			Assert.Equal(1, CalendarDayReward.NextIndex);
 		}
+
+		[Fact]
+		public void PiggyBankFillsWithStarsAfterAWinAndItsPurchaseIsRefused()
+		{
+			PlayerState.MaxLevelCompleted = GameConfig.instance.PiggyBank.MinLevelCompleted + 1;
+			Assert.True(PiggyBankManager.IsActive(true));
+			int start = PiggyBankManager.GetCoins();
+			GameManager.PostGameInfo = new PostGameInfo { level = 3, wonGame = true, showPost = true, stars = 3, newStars = 3 };
+
+			GameManager.ActionFSM.PushState(new ActionPostPiggyBankMenu(), true);
+			EngineHost.RunFrames(30);
+			Assert.NotNull(MenuManager.GetMenu("PostPiggyBankMenu"));
+			EngineHost.RunFrames(150);
+			Assert.Null(MenuManager.GetMenu("PostPiggyBankMenu"));
+			Assert.Equal(start + PiggyBankManager.GetCoinsForStars(3, 3, false), PiggyBankManager.GetCoins());
+
+			// Full enough to buy: the piggy bank's product is offered, and the billing refuses it.
+			ServiceManager.PurchaseService.Init();
+			EngineHost.RunFrames(2);
+			MenuManager.PushMenu("PiggyBankMenu");
+			EngineHost.RunFrames(2);
+			Assert.True(EngineHost.Tap("PurchaseButton"));
+			EngineHost.RunFrames(30);
+			Assert.Equal(start + PiggyBankManager.GetCoinsForStars(3, 3, false), PiggyBankManager.GetCoins());
+			Assert.NotNull(MenuManager.GetMenu("WarningPopup"));
+		}
+
+		[Fact]
+		public void SettingsChangedInTheSocialPanelAreKeptOnRestart()
+		{
+			string data = Application.persistentDataPath;
+			new GameObject("Notifications").AddComponent<Prime31OnLaunchNotificationListener>();
+			ServiceManager.NotificationService.Init();
+			// The push stand-in's registration answers: notifications are on.
+			Assert.True(ServiceManager.NotificationService.NotificationsEnabled);
+			Assert.False(string.IsNullOrEmpty(ServiceManager.NotificationService.RegistrationId));
+
+			// What SocialPanelController.SettingsPressed shows.
+			GameObject hud = MenuManager.PushMenu("StatusBanner");
+			hud.transform.Find("SocialPanel/MainPanel/SettingsPanel").gameObject.SetActive(true);
+			GameObject.Find("SoundToggle").GetComponent<Toggle>().isOn = true;
+			GameObject.Find("MusicToggle").GetComponent<Toggle>().isOn = true;
+			Assert.True(EngineHost.Tap("FastButton"));
+			Assert.True(EngineHost.Tap("NotificationsButton"));
+			Assert.False(ServiceManager.NotificationService.NotificationsEnabled);
+
+			Launch.WithServices(data);
+			new GameObject("Notifications").AddComponent<Prime31OnLaunchNotificationListener>();
+			ServiceManager.NotificationService.Init();
+			Assert.True(SoundManager.SFXMuted);
+			Assert.True(SoundManager.MusicMuted);
+			Assert.True(DeviceState.GetValue<bool>("fast_game"));
+			Assert.False(ServiceManager.NotificationService.NotificationsEnabled);
+		}
+
+		[Fact]
+		public void FullStarChestOnTheHudOpensWithItsRewards()
+		{
+			PlayerState.UpdateStarCurrency(GameConfig.instance.StarChest.StarsRequired);
+			int coins = PlayerState.GetHardCurrency();
+			MenuManager.PushMenu("StatusBanner");
+			EngineHost.RunFrames(2);
+
+			Assert.True(EngineHost.Tap("StarChestBadge"));
+			EngineHost.RunFrames(5);
+			Assert.Equal(0, PlayerState.GetStarCurrency());
+			Assert.True(PlayerState.GetHardCurrency() > coins);
+			Assert.True(EngineHost.Tap("OpenButton"));
+			EngineHost.RunFrames(90);
+			Assert.Equal(3, MenuManager.GetMenu("ChestOpenMenu").GetComponentsInChildren<ChestRewardController>().Length);
+			Assert.True(EngineHost.Tap("CollectButton"));
+			EngineHost.RunFrames(90);
+			Assert.Null(MenuManager.GetMenu("ChestOpenMenu"));
+		}
 	}
 }

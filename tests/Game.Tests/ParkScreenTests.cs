@@ -14,9 +14,11 @@ namespace Game.Tests
 	public class ParkScreenTests
 	{
 		[Fact]
-		public void TheIntroStoryPlaysItsVideoViewThenTheParkOpens()
+		public void TheTitleGivesWayToTheIntroStorysVideoViewThenTheParkOpens()
 		{
 			dynamic session = StartTests.start(Directory.CreateTempSubdirectory().FullName);
+			// The title backdrop stays behind the main menu until the story's video shows.
+			Assert.NotNull(find(session, "TitleScreen(Clone)"));
 			session.TapFrames = 1;
 			StartTests.run(session, "tap PlayButton");
 			bool shown = false;
@@ -28,6 +30,7 @@ namespace Game.Tests
 			Assert.True(shown);
 			StartTests.run(session, "frames 300");
 			Assert.Null(find(session, "Fullscreen(Clone)"));
+			Assert.Null(find(session, "TitleScreen(Clone)"));
 			Assert.Contains("[SafariParkMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
@@ -83,9 +86,9 @@ namespace Game.Tests
 			dynamic session = StartTests.start(saved(3, 40, "\"giraffe_stage1\":true,\"giraffe_stage2\":true", ",\"GameIntro-12\":true"));
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100", "tap UpgradeButton");
 			bool shown = false;
-			for (int i = 0; i < 20 && !shown; i++)
+			for (int i = 0; i < 30 && !shown; i++)
 			{
-				shown = ((string)session.Show()).Contains("[AnimalUnlockPopup]");
+				shown = ((string)session.Show()).Contains("UnlockText: Animal giraffe unlocked!");
 				StartTests.run(session, "frames 10");
 			}
 			Assert.True(shown);
@@ -134,6 +137,48 @@ namespace Game.Tests
 			// From level 10 on the player meets the server's friends (jam social); level 1 replayed from the map.
 			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true",
 				",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
+			string screen = replayLevelOne(session);
+			Assert.Contains("[TotemMenu]", screen);
+			Assert.Contains("Totem(Clone)/Name: You", screen);
+			Assert.Contains("Totem(Clone)/Rank: 2", screen);
+			StartTests.run(session, "tap CloseButton", "frames 100");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void PastLevelFourWithTheGiraffeTheAnimalsTabPlaysTheWinStreakIntro()
+		{
+			dynamic session = StartTests.start(saved(5, 5, "\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true",
+				",\"GameIntro-12\":true,\"GameIntro-12-2\":true",
+				"\"quests\":{\"park1_giraffe\":{\"state\":5}},\"animals\":{\"animalLion\":true,\"animalGiraffe\":true}"));
+			StartTests.run(session, "tap PlayButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("Title: Multi menu animals", screen);
+			Assert.Contains("[WinStreakTutorial-Intro]", screen);
+			StartTests.run(session, "tap ContinueButton", "frames 100");
+			Assert.DoesNotContain("[WinStreakTutorial-Intro]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AtTheParksLastLevelWithTasksLeftTheTaskMenuOpensWithTheDoorReminder()
+		{
+			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true", ",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
+			replayLevelOne(session);
+			StartTests.run(session, "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Tester",
+				"tap NameOkButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("[MultiTaskMenu]", screen);
+			Assert.Contains("[GenericSafariDialogReversed]", screen);
+			StartTests.run(session, "tap Panel", "frames 30", "tap Panel", "frames 100");
+			Assert.DoesNotContain("[GenericSafariDialogReversed]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		// From the map, level 1's node, its Play, and swaps until the level is won; the screen after.
+		private static string replayLevelOne(dynamic session)
+		{
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_1", "frames 200", "tap PlayButton", "frames 200");
 			string screen = session.Show();
 			for (int i = 0; i < 20 && screen.Contains("AWAITING_MOVE"); i++)
@@ -143,27 +188,23 @@ namespace Game.Tests
 				screen = session.Show();
 			}
 			StartTests.run(session, "frames 300");
-			screen = session.Show();
-			Assert.Contains("[TotemMenu]", screen);
-			Assert.Contains("Totem(Clone)/Name: You", screen);
-			Assert.Contains("Totem(Clone)/Rank: 2", screen);
-			StartTests.run(session, "tap CloseButton", "frames 100");
-			Assert.Contains("[PostgameMenu]", (string)session.Show());
-			StartTests.run(session, "quit");
+			return session.Show();
 		}
 
 		/// <summary>
 		/// A data folder holding a saved game: levels 1 to maxLevel won with three stars, the leaves, the park steps
-		/// done and the tutorials seen after the first ones; the live events' intros seen.
+		/// done, the giraffe's quest (or animal) and the tutorials seen after the first ones; the live events' intros seen and today's calendar day
+		/// collected.
 		/// </summary>
-		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials)
+		private static string saved(int maxLevel, int leaves, string parkSteps, string tutorials,
+			string giraffe = "\"quests\":{\"park1_giraffe\":{\"state\":2}}")
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			string levels = string.Join(",", Enumerable.Range(1, maxLevel).Select(l => "\"" + l + "\":{\"score\":50000,\"stars\":3,\"attempts\":0}"));
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
-			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,\"calendar_last_day\":99999999,"
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"first_launch\":1,\"startHardAwarded\":1,\"calendar_last_day\":99999999,\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,"
 				+ "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,"
-				+ "\"lastParkLoaded\":\"RnForest_Park_A\",\"quests\":{\"park1_giraffe\":{\"state\":2}},\"favoriteCreature\":\"animalLion\","
+				+ "\"lastParkLoaded\":\"RnForest_Park_A\"," + giraffe + ",\"favoriteCreature\":\"animalLion\","
 				+ "\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true" + tutorials + "},"
 				+ "\"progress\":{\"1\":" + maxLevel + "},\"maxLevel\":" + maxLevel + ",\"currentLevel\":" + (maxLevel + 1) + ",\"levels\":{" + levels + "},"
 				+ "\"inventory\":{\"leaves\":" + leaves + "},\"parkStep\":{" + parkSteps + "}},\"sid\":null,\"sv\":null}}");

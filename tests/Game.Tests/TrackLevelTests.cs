@@ -52,6 +52,22 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", played);
 		}
 
+		[Fact]
+		public void LayeredBlockReadsBackTheHitsItIsWrittenWith()
+		{
+			UnityEngine.EngineHost.Reset();
+			GameResourceManager resources = new UnityEngine.GameObject("GameResources").AddComponent<GameResourceManager>();
+			RockView rocks = new UnityEngine.GameObject("rocks").AddComponent<RockView>();
+			rocks.Model = new RockModel { Type = BlockTypes.ROCK, Breaks = 1 };
+			resources.BlockTable["rocks"] = rocks;
+			BlockModel written = resources.GetBlockModel("rocks");
+			((LayeredBlockModel)written).Breaks = 3;
+
+			BlockModel read = BlockModel.FromJsonData(LitJson.JsonMapper.ToObject(written.ToJson(true)));
+
+			Assert.Equal(3, ((LayeredBlockModel)read).Breaks);
+		}
+
 		/// <summary>
 		/// A data folder whose player has won the first track (its tasks done, today's calendar day and the live events' intros seen), so the
 		/// map's level_N picks any of its levels.
@@ -60,7 +76,7 @@ namespace Game.Tests
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
-			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"event_intro_happy_hour_1\":true,"
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"event_intro_happy_hour_1\":true,"
 				+ "\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"quests\":{\"park1_giraffe\":{\"state\":3}},"
 				+ "\"displayVersion\":1,\"first_launch\":1,\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,"
 				+ "\"GameIntro-6\":true,\"GameIntro-4\":true,\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},"
