@@ -10,7 +10,7 @@ namespace Game.Tests
 	public class EventTests
 	{
 		// A player who has won levels 1 and 2 and done the giraffe's first two tasks.
-		private const string LevelTwoState = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":2}},\"first_launch\":1," +
+		private const string LevelTwoState = "{\"v\":0,\"d\":{\"s\":{\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"quests\":{\"park1_giraffe\":{\"state\":2}},\"first_launch\":1," +
 			"\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true," +
 			"\"GameIntro-4\":true,\"GameIntro-PlayButton\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":1,\"2\":1}," +
 			"\"maxLevel\":2,\"currentLevel\":3,\"levels\":{\"1\":{\"score\":5000,\"stars\":3},\"2\":{\"score\":5000,\"stars\":2}}," +
@@ -24,7 +24,7 @@ namespace Game.Tests
 
 		// Level 20 won and the first park's tasks done (as host/Saves/FirstParkDone.json), the intros seen; the progression
 		// event began at level 19, so its first chest (one level on) is earned.
-		private const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
+		private const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
 			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
 			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"

@@ -164,7 +164,9 @@ namespace Game.Tests
 		[Fact]
 		public void AtTheParksLastLevelWithTasksLeftTheTaskMenuOpensWithTheDoorReminder()
 		{
-			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true", ",\"GameIntro-12\":true,\"GameIntro-12-2\":true"));
+			// The collection event's tiers already reached, so no tier's rewards come after the level.
+			dynamic session = StartTests.start(saved(20, 5, "\"giraffe_stage1\":true", ",\"GameIntro-12\":true,\"GameIntro-12-2\":true",
+				"\"quests\":{\"park1_giraffe\":{\"state\":2}},\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30"));
 			replayLevelOne(session);
 			StartTests.run(session, "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Tester",
 				"tap NameOkButton", "frames 300");
