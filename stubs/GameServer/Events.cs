@@ -1,4 +1,4 @@
-// Stand-in for the game's server (not rebuilt), its live events: the team collection challenges it pushes to clan members under the out-of-band key "chm", their clan matches, and the end-of-content (pvp) events, as Events.json beside this file holds them.
+// Stand-in for the game's server (not rebuilt), its live events: the team collection challenges it pushes to clan members under the out-of-band key "chm", their clan matches, the end-of-content (pvp) events and the CRM events by trigger, as Events.json beside this file holds them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,6 +26,14 @@ namespace GameServer
 				IDictionary<string, object> chm = get(args, "chm") as IDictionary<string, object>;
 				bool stale = chm != null && (Equals(get(chm, "cmd"), "fcc") || Convert.ToInt64(get(chm, "a") ?? 0L) != ChallengeListTs);
 				return clan != null && stale ? ok("chm", obj("ts", ChallengeListTs, "c", copy(table("challenges").Values.ToList()))) : ok();
+			}
+			if (op == "crm.check")
+			{
+				// A trigger's CRM events, each offered to a player once.
+				List<object> seen = listed(playerRecord(player), "crmSeen");
+				List<object> offered = listed(table("crm"), (string)get(args, "trigger") ?? string.Empty).Where(e => !seen.Contains(get((IDictionary<string, object>)e, "id"))).ToList();
+				playerRecord(player)["crmSeen"] = seen.Concat(offered.Select(e => get((IDictionary<string, object>)e, "id"))).ToList();
+				return ok("events", copy(offered));
 			}
 			if (op.StartsWith("pvp."))
 			{

@@ -12,7 +12,7 @@ namespace GameServer
 	/// <summary>
 	/// Keeps clans (created, joined, their members, pending players and bans), chat messages by
 	/// topic, mail, gift requests, players' display data and client identifiers. Tracking is
-	/// answered and not kept. Its challenges and pvp events are in Events.cs. Every answer is
+	/// answered and not kept. Its challenges, pvp and CRM events are in Events.cs. Every answer is
 	/// {"status": true, "r": {...}} or {"status": false, "error": message, "_error": {"code", "message"}},
 	/// with the server's "time". All it holds is in State, one entry a table by name, saved after each op that may change it.
 	/// </summary>
@@ -35,7 +35,7 @@ namespace GameServer
 
 		// Ops that only read: nothing is saved after them.
 		private static readonly HashSet<string> _reads = new HashSet<string> { "chat.list", "clan.user", "clan.search", "id.display", "id.friends",
-			"client.get", "gift.items", "GetFriendsMapDataOp", "GetFriendsLevelDataOp", "pvp.events", "crm.check", "oob", "analytics.event", "analytics.mtx", "event" };
+			"client.get", "gift.items", "GetFriendsMapDataOp", "GetFriendsLevelDataOp", "pvp.events", "oob", "analytics.event", "analytics.mtx", "event" };
 
 		/// <summary>
 		/// Every table the server holds, by name, as read from its file (plain dictionaries, lists,
@@ -153,8 +153,8 @@ namespace GameServer
 					return ok("items", copy(_gifts.Values.Where(g => Equals(g["from"], player) && Equals(g["state"], "fulfilled")).ToList()));
 				case "pvp.events":
 				case "oob":
-					return eventOp(player, op, args);
 				case "crm.check":
+					return eventOp(player, op, args);
 				case "crm.seen":
 				case "crm.complete":
 				case "time":

@@ -26,7 +26,7 @@ namespace Game.Tests
 		// event began at level 19, so its first chest (one level on) is earned.
 		private const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
-			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
+			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true,\"GameIntro-12-2\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
 			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
 			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
 
@@ -81,6 +81,7 @@ namespace Game.Tests
 		{
 			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
 			winLevelThree(session);
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
 			// Back on the map, the task menu first; then the tier reached (ten red pieces) and its rewards.
 			StartTests.run(session, "tap NextButton", "frames 300", "tap CloseButton", "frames 200");
 			Assert.Contains("[CollectionEventRewards-1]", (string)session.Show());
@@ -181,9 +182,9 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
-		private static void winLevelThree(dynamic session)
+		private static void winLevelThree(dynamic session, bool fromMap = true)
 		{
-			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			StartTests.run(session, fromMap ? "tap PlayButton" : "frames 1", "frames 200", "tap PlayButton", "frames 200");
 			string screen = session.Show();
 			for (int i = 0; i < 24 && screen.Contains("board ") && !screen.Contains("Goal/Text: \n"); i++)
 			{
@@ -192,7 +193,21 @@ namespace Game.Tests
 				screen = session.Show();
 			}
 			StartTests.run(session, "frames 300");
-			Assert.Contains("[PostgameMenu]", (string)session.Show());
+		}
+
+		[Fact]
+		public void TheServersSaleAfterLevelThreeIsBoughtThroughTheStoreUnpaid()
+		{
+			// Level 20 won, the collection event's tiers reached; level 3 replayed from its node.
+			string state = ParkDoneState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30,");
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			StartTests.run(session, "tap level_3", "frames 200");
+			winLevelThree(session, false);
+			Assert.Contains("[InputBlocker]", (string)session.Show());
+			StartTests.run(session, "tap purchase", "frames 100", "tap CloseButton", "frames 100");
+			// Billing answers unpaid: the purchase is cancelled, nothing given.
+			Assert.Contains("Message: Purchase cancelled.", (string)session.Show());
+			StartTests.run(session, "quit");
 		}
 	}
 }
