@@ -52,7 +52,7 @@ namespace Host
                     break;
                 case "tap":
                     string name = line.Trim().Substring(4).Trim();
-                    if (!EngineHost.Tap(name) && !TouchWorld(name)) _out.WriteLine("no button or world object on screen to tap: " + name);
+                    if (!EngineHost.Tap(name) && !TapNth(name) && !TouchWorld(name)) _out.WriteLine("no button or world object on screen to tap: " + name);
                     EngineHost.RunFrames(TapFrames);
                     break;
                 case "toggle":
@@ -119,6 +119,22 @@ namespace Host
             EngineHost.Touch(TouchPhase.Ended, at);
             EngineHost.RunFrames(2);
             EngineHost.RunUntil(() => BoardUtil.BoardModel != board || board.MyState == BoardModel.BoardState.AWAITING_MOVE, SwapFrames);
+            return true;
+        }
+
+        /// <summary>
+        /// "NAME#N": the Nth (from 1) button of that name in the open menus, where a list's rows share one name.
+        /// </summary>
+        private static bool TapNth(string name)
+        {
+            int hash = name.LastIndexOf('#');
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int n)) return false;
+            var buttons = new System.Collections.Generic.List<Button>();
+            foreach (MenuManager.MenuEntry entry in MenuManager.GetMenuStack())
+                if (entry.MenuGameObject != null && entry.MenuGameObject.activeInHierarchy)
+                    buttons.AddRange(Array.FindAll(entry.MenuGameObject.GetComponentsInChildren<Button>(), b => b.name == name.Substring(0, hash)));
+            if (n < 1 || n > buttons.Count || !buttons[n - 1].interactable) return false;
+            buttons[n - 1].onClick.Invoke();
             return true;
         }
 

@@ -14,7 +14,10 @@ namespace Game.Tests
 		public HudTests()
 		{
 			Launch.WithServices();
+			// A bundle load left running by an earlier test's menu ends with that test.
+			LANVANIA.AssetManager.WebBundleRequest.WWWCount = 0;
 			new GameObject("DeviceManager").AddComponent<DeviceManager>();
+			new GameObject("GameResources").AddComponent<GameResourceManager>();
 			MenuManager.Init();
 			GameManager.ActionFSM = FSMManager.CreateFSM();
 		}
@@ -145,6 +148,26 @@ namespace Game.Tests
 			Assert.True(EngineHost.Tap("CollectButton"));
 			EngineHost.RunFrames(90);
 			Assert.Null(MenuManager.GetMenu("ChestOpenMenu"));
+		}
+
+		[Fact]
+		public void TheTaskMenusAnimalsTabMakesTheShownAnimalTheFavourite()
+		{
+			PlayerState.UnlockAnimal("animalGiraffe");
+			Assert.NotEqual("animalGiraffe", PlayerState.GetFavoriteCreature());
+			MenuManager.PushMenu("MultiTaskMenu");
+			EngineHost.RunFrames(2);
+
+			Assert.True(EngineHost.Tap("AnimalButton"));
+			EngineHost.RunFrames(5);
+			AnimalStreakSelectButton giraffe = MenuManager.GetMenu("MultiTaskMenu").GetComponentsInChildren<AnimalStreakSelectButton>()[1];
+			Assert.Equal("animalGiraffe", giraffe.AnimalName);
+			giraffe.GetComponent<Button>().onClick.Invoke();
+			EngineHost.RunFrames(30);
+			Assert.True(EngineHost.Tap("FavouriteButton"));
+			Assert.Equal("animalGiraffe", PlayerState.GetFavoriteCreature());
+			MenuManager.PopNow("MultiTaskMenu");
+			EngineHost.RunFrames(5);
 		}
 	}
 }
