@@ -169,5 +169,31 @@ namespace Game.Tests
 			MenuManager.PopNow("MultiTaskMenu");
 			EngineHost.RunFrames(5);
 		}
+
+		[Fact]
+		public void AWinAddedToTheFavouritesStreakShowsItsProgressAndGivingUpWarns()
+		{
+			PlayerState.MaxLevelCompleted = GameConfig.instance.WinStreakEarlyLevel;
+			PlayerState.TutorialCompleted("WinStreakTutorial-Intro");
+			PlayerState.FavoriteCreature("animalLion");
+			PlayerState.SetWinStreak(1);
+			GameManager.PostGameInfo = new PostGameInfo { level = PlayerState.MaxLevelCompleted, wonGame = true, priorStreak = 0 };
+			Assert.True(WinStreakUtils.IsRecordingWinStreak);
+
+			GameManager.ActionFSM.PushState(new ActionWinStreakProgressCheck(), true);
+			EngineHost.RunFrames(60);
+			GameObject progress = MenuManager.GetMenu("WinStreakProgress");
+			Assert.Equal(Localizer.Key("win_streak_win", "1"), progress.transform.Find("Streak/CurrentWins/Label").GetComponent<Text>().text);
+			Assert.True(EngineHost.Tap("CloseButton"));
+			EngineHost.RunFrames(30);
+			Assert.Null(MenuManager.GetMenu("WinStreakProgress"));
+
+			// Giving a level up with the streak running warns first; Close gives it up.
+			bool gaveUp = false;
+			GameManager.ActionFSM.PushState(new ActionWinStreakInProgressMenu(() => { }, () => gaveUp = true, Localizer.Key("win_streak_quit_warning")), true);
+			Assert.Equal(Localizer.Key("win_streak_win", "1"), MenuManager.GetMenu("WinStreakInProgressPopup").transform.Find("Wins").GetComponent<Text>().text);
+			Assert.True(EngineHost.Tap("CloseButton"));
+			Assert.True(gaveUp);
+		}
 	}
 }
