@@ -18,6 +18,7 @@ namespace Game.Tests
 			LANVANIA.AssetManager.WebBundleRequest.WWWCount = 0;
 			new GameObject("DeviceManager").AddComponent<DeviceManager>();
 			new GameObject("GameResources").AddComponent<GameResourceManager>();
+			new GameObject("ParticleManager").AddComponent<ParticleManager>();
 			MenuManager.Init();
 			GameManager.ActionFSM = FSMManager.CreateFSM();
 		}
