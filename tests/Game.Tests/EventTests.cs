@@ -1,0 +1,176 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System.IO;
+	using Xunit;
+
+	/// <summary>
+	/// The live events of GameConfig.json, for a player past level 2 (a saved game, as a tester writes it).
+	/// </summary>
+	public class EventTests
+	{
+		// A player who has won levels 1 and 2 and done the giraffe's first two tasks.
+		private const string LevelTwoState = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":2}},\"first_launch\":1," +
+			"\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true," +
+			"\"GameIntro-4\":true,\"GameIntro-PlayButton\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":1,\"2\":1}," +
+			"\"maxLevel\":2,\"currentLevel\":3,\"levels\":{\"1\":{\"score\":5000,\"stars\":3},\"2\":{\"score\":5000,\"stars\":2}}," +
+			"\"inventory\":{\"leaves\":20},\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true}},\"sid\":null,\"sv\":null}}";
+
+		// The live events' intros seen.
+		private const string IntrosSeen = "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,";
+
+		// The same player once the events' intros have been seen.
+		private static readonly string IntrosSeenState = LevelTwoState.Replace("\"first_launch\":1,", "\"first_launch\":1," + IntrosSeen);
+
+		// Level 20 won and the first park's tasks done (as host/Saves/FirstParkDone.json), the intros seen; the progression
+		// event began at level 19, so its first chest (one level on) is earned.
+		private const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
+			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
+			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
+			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
+			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
+
+		private static dynamic startAtLevelThree(string data, string state = LevelTwoState)
+		{
+			if (!Directory.Exists(Path.Combine(data, "gs")))
+			{
+				Directory.CreateDirectory(Path.Combine(data, "gs"));
+				File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), state);
+			}
+			dynamic session = StartTests.start(data);
+			StartTests.run(session, "tap PlayButton", "frames 300");
+			// The day's calendar reward first.
+			StartTests.run(session, "tap CollectButton", "frames 100", "tap TapButton", "frames 100");
+			return session;
+		}
+
+		[Fact]
+		public void EachEventShowsItsIntroOnceAndItsBadgeOnTheMap()
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			dynamic session = startAtLevelThree(data);
+			Assert.Contains("[EventLivesIntroMenu]", (string)session.Show());
+			StartTests.run(session, "tap CloseButton");
+			Assert.Contains("[EventProgressionIntroMenu]", (string)session.Show());
+			StartTests.run(session, "tap CloseButton");
+			Assert.Contains("[EventContentIntroMenu]", (string)session.Show());
+			StartTests.run(session, "tap PlayButton");
+			string screen = session.Show();
+			Assert.Contains("[ContentEventMenu]", screen);
+			Assert.Contains("TextPanel/Text: Collect <color=#005EFF>red</color>", screen);
+			// Close leaves the event's map; the collection intro stays until its Continue.
+			StartTests.run(session, "tap CloseButton");
+			screen = session.Show();
+			Assert.DoesNotContain("[ContentEventMenu]", screen);
+			Assert.Contains("(ContinueButton)", screen);
+			StartTests.run(session, "quit");
+
+			// Started again, the intros have been seen: the map's HUD shows each event's badge.
+			session = startAtLevelThree(data);
+			screen = session.Show();
+			Assert.DoesNotContain("Intro", screen);
+			Assert.Contains("CollectionEventBadge(Clone)/Progress: 0/10", screen);
+			Assert.Contains("(ProgressionBadgeButton)", screen);
+			Assert.Contains("(ContentBadgeButton)", screen);
+			StartTests.run(session, "quit");
+		}
+	
+
+		[Fact]
+		public void WinningALevelCountsItsRedPiecesAndTheTierReachedGivesItsRewards()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 24 && screen.Contains("board ") && !screen.Contains("Goal/Text: \n"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen, 'Y');
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			StartTests.run(session, "frames 300");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			// Back on the map, the task menu first; then the tier reached (ten red pieces) and its rewards.
+			StartTests.run(session, "tap NextButton", "frames 300", "tap CloseButton", "frames 200");
+			Assert.Contains("[CollectionEventRewards-1]", (string)session.Show());
+			StartTests.run(session, "tap ContinueButton", "frames 100");
+			screen = session.Show();
+			Assert.Contains("[RewardsMenu]", screen);
+			StartTests.run(session, "tap TapButton", "tap TapButton", "frames 100", "tap ContinueButton", "frames 300");
+			// The next tier's intro follows.
+			Assert.Contains("[CollectionEventIntro-1]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheGateIntoTheNextAreaOpensTheProgressionChestOfALevelBeaten()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, ParkDoneState);
+			StartTests.run(session, "tap ToggleMapButton", "frames 100", "tap UpgradeButton", "frames 600");
+			string screen = session.Show();
+			Assert.Contains("map: levels 21-21", screen);
+			Assert.Contains("[OpenProgressionChestPopup]", screen);
+			StartTests.run(session, "tap CollectButton", "frames 200");
+			Assert.DoesNotContain("[OpenProgressionChestPopup]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void DuringTheHappyHourALevelIsPlayedWithNoLivesLeft()
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			// No lives left, the last one just spent.
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"lives\":[\"s\",\"0\"],\"lives_ts\":[\"s\",\"" + now + "\"]}");
+			dynamic session = startAtLevelThree(data, IntrosSeenState);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			Assert.Contains("MovesPanel/MainPanel/Text: 24", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AClanMemberGetsTheServersTeamChallengeAndItsRedPiecesCountForTheClan()
+		{
+			Launch.WithServices();
+			GameConfig.instance.Mode.ClansEnabled = true;
+			((LANVANIA.GameServices.M3AClient)ServiceManager.M3AClient).CheckClanFlag();
+			PlayerState.MaxLevelCompleted = 15;
+			// As CommonStartup starts it.
+			ServiceManager.SocialEventsManager.Init();
+			ClanSearchResult search = null;
+			ServiceManager.ClanService.Search("Lion Pride", null, false, result => search = result);
+			ClanPlayerResult joined = null;
+			ServiceManager.ClanService.Join(search.clans[0], result => joined = result);
+			Assert.Null(joined.error);
+
+			// The challenge list comes with the next out-of-band exchange, its clan match with the one after.
+			gs.GS.Api.Update();
+			gs.GS.Api.Update();
+			TeamCollectionEvent team = Assert.IsType<TeamCollectionEvent>(Assert.Single(ServiceManager.ChallengeService.CurrentTeamEvents));
+			Assert.True(team.IsActive());
+
+			ServiceManager.SocialEventsManager.StartLevel(3, false);
+			for (int i = 0; i < 12; i++)
+			{
+				ServiceManager.SocialEventsManager.Collect(i % 2 == 0 ? "red" : "blue");
+			}
+			ServiceManager.SocialEventsManager.CompleteLevel(true, 3, false);
+			System.Collections.Generic.List<ChallengeLeaderboardData> board = null;
+			ServiceManager.ChallengeService.GetMatchLeaderboard(team.EventId, (ok, data) => board = data);
+			ChallengeLeaderboardData mine = Assert.Single(board, entry => entry.Id == ServiceManager.ClanService.MyClan.UniqueID);
+			Assert.Equal(126, mine.Score);
+		}
+
+		[Fact]
+		public void JoiningAClanOpensTheTeamChallengesIntroWithItsLeaderboardOfClans()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, ParkDoneState);
+			StartTests.run(session, "tap ClanButton", "frames 100", "tap ClanListElement(Clone)", "frames 100", "tap RequestJoinButton", "frames 300");
+			string screen = session.Show();
+			Assert.Contains("[TeamCollectionEventIntroPopup]", screen);
+			Assert.Contains("Clan1/ClanName: Lion Pride", screen);
+			Assert.Contains("(TeamCollectionBadgeButton)", screen);
+			StartTests.run(session, "quit");
+		}
+	}
+}
