@@ -14,7 +14,11 @@ namespace Game.Tests
 		public HudTests()
 		{
 			Launch.WithServices();
+			// A bundle load left running by an earlier test's menu ends with that test.
+			LANVANIA.AssetManager.WebBundleRequest.WWWCount = 0;
 			new GameObject("DeviceManager").AddComponent<DeviceManager>();
+			new GameObject("GameResources").AddComponent<GameResourceManager>();
+			new GameObject("ParticleManager").AddComponent<ParticleManager>();
 			MenuManager.Init();
 			GameManager.ActionFSM = FSMManager.CreateFSM();
 		}
@@ -145,6 +149,52 @@ namespace Game.Tests
 			Assert.True(EngineHost.Tap("CollectButton"));
 			EngineHost.RunFrames(90);
 			Assert.Null(MenuManager.GetMenu("ChestOpenMenu"));
+		}
+
+		[Fact]
+		public void TheTaskMenusAnimalsTabMakesTheShownAnimalTheFavourite()
+		{
+			PlayerState.UnlockAnimal("animalGiraffe");
+			Assert.NotEqual("animalGiraffe", PlayerState.GetFavoriteCreature());
+			MenuManager.PushMenu("MultiTaskMenu");
+			EngineHost.RunFrames(2);
+
+			Assert.True(EngineHost.Tap("AnimalButton"));
+			EngineHost.RunFrames(5);
+			AnimalStreakSelectButton giraffe = MenuManager.GetMenu("MultiTaskMenu").GetComponentsInChildren<AnimalStreakSelectButton>()[1];
+			Assert.Equal("animalGiraffe", giraffe.AnimalName);
+			giraffe.GetComponent<Button>().onClick.Invoke();
+			EngineHost.RunFrames(30);
+			Assert.True(EngineHost.Tap("FavouriteButton"));
+			Assert.Equal("animalGiraffe", PlayerState.GetFavoriteCreature());
+			MenuManager.PopNow("MultiTaskMenu");
+			EngineHost.RunFrames(5);
+		}
+
+		[Fact]
+		public void AWinAddedToTheFavouritesStreakShowsItsProgressAndGivingUpWarns()
+		{
+			PlayerState.MaxLevelCompleted = GameConfig.instance.WinStreakEarlyLevel;
+			PlayerState.TutorialCompleted("WinStreakTutorial-Intro");
+			PlayerState.FavoriteCreature("animalLion");
+			PlayerState.SetWinStreak(1);
+			GameManager.PostGameInfo = new PostGameInfo { level = PlayerState.MaxLevelCompleted, wonGame = true, priorStreak = 0 };
+			Assert.True(WinStreakUtils.IsRecordingWinStreak);
+
+			GameManager.ActionFSM.PushState(new ActionWinStreakProgressCheck(), true);
+			EngineHost.RunFrames(60);
+			GameObject progress = MenuManager.GetMenu("WinStreakProgress");
+			Assert.Equal(Localizer.Key("win_streak_win", "1"), progress.transform.Find("Streak/CurrentWins/Label").GetComponent<Text>().text);
+			Assert.True(EngineHost.Tap("CloseButton"));
+			EngineHost.RunFrames(30);
+			Assert.Null(MenuManager.GetMenu("WinStreakProgress"));
+
+			// Giving a level up with the streak running warns first; Close gives it up.
+			bool gaveUp = false;
+			GameManager.ActionFSM.PushState(new ActionWinStreakInProgressMenu(() => { }, () => gaveUp = true, Localizer.Key("win_streak_quit_warning")), true);
+			Assert.Equal(Localizer.Key("win_streak_win", "1"), MenuManager.GetMenu("WinStreakInProgressPopup").transform.Find("Wins").GetComponent<Text>().text);
+			Assert.True(EngineHost.Tap("CloseButton"));
+			Assert.True(gaveUp);
 		}
 	}
 }
