@@ -145,11 +145,11 @@ namespace Game.Tests
 			Assert.Contains(history, m => m.Type == ChatType.ReceiveGift && m.Id == asked && m.SenderId == "p_ines");
 		}
 
-		// A start over the data folder, on to the map: the day's calendar, when it opens, collected and closed.
+		// A start over the data folder, on to the map.
 		private static dynamic started(string data)
 		{
 			dynamic session = StartTests.start(data);
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap CollectButton", "frames 60", "tap TapButton", "frames 100");
+			StartTests.run(session, "tap PlayButton", "frames 300");
 			return session;
 		}
 
