@@ -147,7 +147,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PastLevelFourWithTheGiraffeTheAnimalsTabPlaysTheWinStreakIntro()
+		public void PastLevelFourWithTheGiraffeTheAnimalsTabPlaysTheWinStreakTutorialThroughToItsClose()
 		{
 			dynamic session = StartTests.start(saved(5, 5, "\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true",
 				",\"GameIntro-12\":true,\"GameIntro-12-2\":true",
@@ -156,8 +156,13 @@ namespace Game.Tests
 			string screen = session.Show();
 			Assert.Contains("Title: Multi menu animals", screen);
 			Assert.Contains("[WinStreakTutorial-Intro]", screen);
+			// The intro's Continue; the Animals tab blocks input a while, then asks for a favourite, then to close.
+			StartTests.run(session, "tap ContinueButton", "frames 120");
+			Assert.Contains("[WinStreakTutorial-SelectAnimal]", (string)session.Show());
+			StartTests.run(session, "tap FavouriteButton", "frames 60");
+			Assert.Contains("[WinStreakTutorial-CloseMenu]", (string)session.Show());
 			StartTests.run(session, "tap ContinueButton", "frames 100");
-			Assert.DoesNotContain("[WinStreakTutorial-Intro]", (string)session.Show());
+			Assert.DoesNotContain("[MultiTaskMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 
