@@ -196,5 +196,20 @@ namespace Game.Tests
 			Assert.True(EngineHost.Tap("CloseButton"));
 			Assert.True(gaveUp);
 		}
+
+		[Fact]
+		public void TheHudShowsLivesAndBalances()
+		{
+			PlayerState.AddHardCurrency(7, false);
+			PlayerState.AddLeaves(12);
+			DeviceState.SetLives(GameConfig.instance.DEFAULT_LIVES_COUNT);
+			GameObject hud = MenuManager.PushMenu("StatusBanner");
+			EngineHost.RunFrames(2);
+			DeviceState.SetLives(GameConfig.instance.DEFAULT_LIVES_COUNT - 1);
+			EngineHost.RunFrames(2);
+			Assert.Equal((GameConfig.instance.DEFAULT_LIVES_COUNT - 1).ToString(), hud.transform.Find("Lives/HeartGroup/Count").GetComponent<Text>().text);
+			Assert.Equal("7", hud.transform.Find("Balances/Coins").GetComponent<Text>().text);
+			Assert.Equal("12", hud.transform.Find("Balances/Leaves").GetComponent<Text>().text);
+		}
 	}
 }
