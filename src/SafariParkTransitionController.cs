@@ -49,6 +49,10 @@ public class SafariParkTransitionController : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// Uncovers the screen. onDone runs before the curtain's menu is popped, so the HUD state the
+    /// caller goes on to set is in place when the pop animates the HUD.
+    /// </summary>
     public static void TransitionLeavesOut(Action onDone = null)
     {
         GameObject menu = MenuManager.GetMenu(LEAVES_MENU);
@@ -62,8 +66,8 @@ public class SafariParkTransitionController : MonoBehaviour
         SoundManager.PlaySFX("leaves_out");
         leaves.play("Out", () =>
         {
-            MenuManager.PopMenu(LEAVES_MENU, 0f);
             onDone.SafeInvoke();
+            MenuManager.PopMenu(LEAVES_MENU, 0f);
         });
     }
 

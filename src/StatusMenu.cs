@@ -507,8 +507,7 @@ public class StatusMenu : MonoBehaviour
 		{
 			if(show && PlayerState.MaxLevelCompleted >= GameConfig.instance.LevelRequirementForSoft)
 			{
-				// A hide still running would deactivate the button after this show: it pops in again.
-				if(!ToggleMapButton.activeInHierarchy || LeanTween.isTweening(ToggleMapButton)){
+				if(!ToggleMapButton.activeInHierarchy){
 					LeanTween.cancel(ToggleMapButton);
 					ToggleMapButton.transform.localScale = Vector3.zero;
 					ToggleMapButton.SetActive(true);
@@ -662,8 +661,7 @@ public class StatusMenu : MonoBehaviour
 					if(lbl != null){
 						lbl.text = target.ToString();
 					}
-					// A hide still running would deactivate the button after this show: it pops in again.
-					if(!PlayButton.activeInHierarchy || LeanTween.isTweening(PlayButton)){
+					if(!PlayButton.activeInHierarchy){
 						LeanTween.cancel(PlayButton);
 						PlayButton.transform.localScale = Vector3.zero;
 						PlayButton.SetActive(true);
