@@ -419,7 +419,8 @@ public class PostgameMenuController : BaseMenuController
 
 	private Transform GetLeafSourceLocator()
 	{
-		// A level type with no scene of its own ("order") sends its leaves from the middle.
+		// A case whose locator is not set keeps the default, as does a level type with no case
+		// ("order"): the middle locator, which the leaves fly through anyway.
 		Transform locator = LeafMidLocator;
 		switch (_levelType)
 		{
