@@ -186,6 +186,8 @@ public class ContentEventMenuController : MonoBehaviour
 			DeviceManager.instance.DeviceOrientationChangedEvent.UnRegister(OnOrientationChange);
 		}
 		SafariManager.UnloadPark(SafariParkLoadType.SAFARI_PARK);	
+		// The map's park, which LoadPark unloaded for the event's, is loaded back for the map.
+		SafariManager.LoadPark(ParkController.instance.GetCurrentPark(), SafariParkLoadType.SAFARI_PARK, true);
 		LeanTween.cancel(gameObject);
 		if(_mapAnimal != null)
 		{

@@ -182,6 +182,17 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void AfterTheContentEventsMapTheMapsTaskIsUpgradedInItsPark()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName);
+			// The intros, the content event's map closed, then the collection event's intro.
+			StartTests.run(session, "tap CloseButton", "tap CloseButton", "tap PlayButton", "tap CloseButton", "tap ContinueButton", "tap CloseButton", "frames 60");
+			StartTests.run(session, "tap ToggleMapButton", "frames 60", "tap UpgradeButton", "frames 200");
+			Assert.Contains("UnlockText: Animal giraffe unlocked!", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		private static void winLevelThree(dynamic session, bool fromMap = true)
 		{
 			StartTests.run(session, fromMap ? "tap PlayButton" : "frames 1", "frames 200", "tap PlayButton", "frames 200");
