@@ -3,8 +3,6 @@ namespace Game.Tests
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
 	using System;
 	using System.IO;
-	using System.Reflection;
-	using System.Runtime.Loader;
 	using Xunit;
 
 	/// <summary>
@@ -31,13 +29,13 @@ namespace Game.Tests
 		public void TheGateTaskOpensTheGateIntoTheSecondArea()
 		{
 			dynamic session = start(FirstParkDone);
-			run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100");
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ToggleMapButton", "frames 100");
 			Assert.Contains("Description: Open the gate", (string)session.Show());
-			run(session, "tap UpgradeButton", "frames 600");
+			StartTests.run(session, "tap UpgradeButton", "frames 600");
 			string screen = session.Show();
 			Assert.Contains("WelcomeText: Welcome to Rainforest Falls!", screen);
 			Assert.Contains("map: levels 21-21, playable: 21", screen);
-			run(session, "quit");
+			StartTests.run(session, "quit");
 		}
 
 		[Fact]
@@ -45,75 +43,47 @@ namespace Game.Tests
 		{
 			// The gate opened: the player is in the second area, at its level 21.
 			dynamic session = start(FirstParkDone.Replace("\"giraffe_stage3\":true", "\"giraffe_stage3\":true,\"RnForest_A_Gate\":true").Replace("\"leaves\":30", "\"leaves\":10"));
-			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
 			// Swaps that match, red ones first, until the goal is met.
 			string screen = session.Show();
 			for (int i = 0; i < 20 && !screen.Contains("Goal/Text: \n"); i++)
 			{
 				int[] swap = StartTests.findSwap(screen);
-				run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				screen = session.Show();
 			}
 			// The friends' totem comes first (the player meets them from level 10 on).
-			run(session, "frames 300", "tap CloseButton", "frames 100");
+			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100");
 			Assert.Contains("[PostgameMenu]", (string)session.Show());
-			run(session, "tap NextButton", "frames 300");
+			StartTests.run(session, "tap NextButton", "frames 300");
 			Assert.Contains("[EndOfContentPopup]", (string)session.Show());
-			run(session, "quit");
+			StartTests.run(session, "quit");
 		}
 
 		[Fact]
 		public void TappingAPlayedLevelsNodeOpensItsMenuToReplayIt()
 		{
 			dynamic session = start(AfterLevelOne);
-			run(session, "tap PlayButton", "frames 300");
+			StartTests.run(session, "tap PlayButton", "frames 300");
 			Assert.Contains("playable: 1 2, stars: 1 ***", (string)session.Show());
 
-			run(session, "tap level_1");
+			StartTests.run(session, "tap level_1");
 			string screen = session.Show();
 			Assert.Contains("[PregameMenuNew]", screen);
 			Assert.Contains("Level 01", screen);
 			Assert.Contains("Stars/Star3: *", screen);
-			run(session, "tap PlayButton", "frames 200");
+			StartTests.run(session, "tap PlayButton", "frames 200");
 			Assert.Contains("MovesPanel/MainPanel/Text: 20", (string)session.Show());
-			run(session, "quit");
+			StartTests.run(session, "quit");
 		}
 
-		private static void run(dynamic session, params string[] commands)
-		{
-			foreach (string command in commands)
-				session.Execute(command);
-		}
-
-		/// <summary>A Session in a new load of the host, the game and the engine, over a data folder holding the saved state.</summary>
+		/// <summary>A Session over a data folder holding the saved state.</summary>
 		private static dynamic start(string state)
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
 			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), state);
-			var context = new SessionContext();
-			Assembly engine = context.LoadFromAssemblyName(new AssemblyName("Stubs"));
-			engine.GetType("UnityEngine.Application").GetProperty("persistentDataPath").SetValue(null, data);
-			Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
-			dynamic session = Activator.CreateInstance(host.GetType("Host.Session"), TextWriter.Null);
-			session.Start();
-			return session;
-		}
-
-		// Loads the program's own assemblies afresh from the test's folder; the runtime's are shared.
-		private class SessionContext : AssemblyLoadContext
-		{
-			private static readonly string[] Own = { "Host", "Game", "Stubs", "LitJson" };
-
-			public SessionContext() : base(true)
-			{
-			}
-
-			protected override Assembly Load(AssemblyName name)
-			{
-				string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-				return Array.IndexOf(Own, name.Name) >= 0 && File.Exists(path) ? LoadFromAssemblyPath(path) : null;
-			}
+			return StartTests.start(data);
 		}
 	}
 }
