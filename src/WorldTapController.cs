@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Turns a tap off the UI into a touch on the world: the ray through the touch (CameraManager.ScreenToRay) finds the
 /// nearest collider. While the game is not interactive (a menu, an action, the board) what it meets gets
-/// OnTouchDown_NonInteractive; otherwise a map node is tapped (OnTap) and, when the finger lifts on it, selected
-/// (GameManager.SelectNode), and anything else gets OnTouchDown.
+/// OnTouchDown_NonInteractive; otherwise a map node hit by its own collider is tapped (OnTap) and, when the finger lifts
+/// on it, selected (GameManager.SelectNode), and anything else (a chest standing on a node too) gets OnTouchDown.
 /// </summary>
 public class WorldTapController : MonoBehaviour
 {
@@ -33,7 +33,7 @@ public class WorldTapController : MonoBehaviour
 			RaycastHit hit;
 			if (Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit))
 			{
-				MapNode node = hit.collider.GetComponentInParent<MapNode>();
+				MapNode node = hit.collider.GetComponent<MapNode>();
 				if (!GameManager.IsInteractive())
 				{
 					hit.collider.gameObject.SendMessage("OnTouchDown_NonInteractive", SendMessageOptions.DontRequireReceiver);
@@ -56,7 +56,7 @@ public class WorldTapController : MonoBehaviour
 			MapNode node = _touchedNode;
 			_touchedNode = null;
 			if (GameManager.IsInteractive() && node.CanSelect() &&
-				Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit) && hit.collider.GetComponentInParent<MapNode>() == node)
+				Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit) && hit.collider.GetComponent<MapNode>() == node)
 			{
 				GameManager.SelectNode(node);
 			}

@@ -166,6 +166,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATapOnAChestOnTheTrackShowsItsTiersRewardsNotTheLevelUnderIt()
+		{
+			// The event began at level 18: the first tier's chest stands on level 20's node.
+			string state = ParkDoneState.Replace("_start\":19", "_start\":18");
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			StartTests.run(session, "tap PfChestLow(Clone)", "frames 30");
+			string screen = session.Show();
+			Assert.Contains("Rewards/Label: 5", screen);
+			Assert.DoesNotContain("[PregameMenuNew]", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void TheLastTierOffersItsUpsellThroughTheStoreUnpaidThenTheOutro()
 		{
 			// The first tier reached, 25 of the last tier's 30 red pieces collected.
