@@ -193,6 +193,17 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void TheContentEventsMapHasANodeForItsFirstLevelThatIsPlayed()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
+			StartTests.run(session, "tap ContentBadgeButton", "frames 100", "tap LevelNode(Clone)", "frames 100");
+			Assert.Contains("Portrait/LevelLabel: Level 01", (string)session.Show());
+			StartTests.run(session, "tap PlayButton", "frames 200");
+			Assert.Contains("board 7x7", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		private static void winLevelThree(dynamic session, bool fromMap = true)
 		{
 			StartTests.run(session, fromMap ? "tap PlayButton" : "frames 1", "frames 200", "tap PlayButton", "frames 200");
