@@ -220,5 +220,19 @@ namespace Game.Tests
 			Assert.Contains("Message: Purchase cancelled.", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
+
+		[Fact]
+		public void TheServersSaleClosedLeavesItsTimedBadgeOnTheMap()
+		{
+			string state = ParkDoneState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30,");
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			StartTests.run(session, "tap level_3", "frames 200");
+			winLevelThree(session, false);
+			// The sale closed unbought, then the level's leaderboard and its result.
+			StartTests.run(session, "tap close", "frames 100", "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Ana", "tap NameOkButton", "frames 200");
+			// Back on the map (its name asked first), the sale's badge counts down to its expiry.
+			Assert.Contains("EventBadges/CrmSaleTimedBadge(Clone)/Timer: 26681d", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
 	}
 }

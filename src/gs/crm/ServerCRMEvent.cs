@@ -7,7 +7,8 @@ namespace gs.crm
 	/// <summary>
 	/// The chain of CRM events the server answered a trigger with, each {"id", "type", "expireAt",
 	/// "data", "popup"}. hasNext moves on to the next event of the chain (to the first on its first
-	/// call); the other members read the current one, and seen and complete report it to the server.
+	/// call) and, with none after, stays on the last; the other members read the current one, and seen and
+	/// complete report it to the server.
 	/// </summary>
 	public class ServerCRMEvent : CustomerRelationshipEvent
 	{
@@ -57,9 +58,10 @@ namespace gs.crm
 
 		public bool hasNext()
 		{
+			if (_index + 1 >= _events.Count) { return false; }
 			_index++;
 			_popup = null;
-			return _index < _events.Count;
+			return true;
 		}
 	}
 }
