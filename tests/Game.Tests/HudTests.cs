@@ -152,6 +152,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLevelNodeChestOnTheMapTellsTheLevelThatOpensIt()
+		{
+			// Level 9 won: the chest stands on level 10, the next node.
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":9},\"maxLevel\":9,\"currentLevel\":10"));
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap LevelNodeChest(Clone)", "frames 30");
+			Assert.Contains("MainPanel/Label: Reach level 10 to open this chest.", (string)session.Show());
+			StartTests.run(session, "frames 200");
+			Assert.DoesNotContain("[LevelNodeChestInfo]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void TheTaskMenusAnimalsTabMakesTheShownAnimalTheFavourite()
 		{
 			PlayerState.UnlockAnimal("animalGiraffe");

@@ -18,7 +18,7 @@ namespace Game.Tests
 			+ "\"sid\":null,\"sv\":null}}";
 
 		// Level 20 won and the first park's tasks done, leaves enough for the gate's task; today's calendar day collected and the live events' intros seen.
-		private const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,"
+		internal const string FirstParkDone = "{\"v\":0,\"d\":{\"s\":{\"calendar_last_day\":99999999,\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,"
 			+ "\"event_intro_content_1\":true,\"event_intro_collection_1\":true,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1,"
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
 			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true,\"GameIntro-12-2\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
@@ -78,7 +78,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A Session over a data folder holding the saved state.</summary>
-		private static dynamic start(string state)
+		internal static dynamic start(string state)
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			Directory.CreateDirectory(Path.Combine(data, "gs"));
