@@ -166,6 +166,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATapOnAChestOnTheTrackShowsItsTiersRewardsNotTheLevelUnderIt()
+		{
+			// The event began at level 18: the first tier's chest stands on level 20's node.
+			string state = ParkDoneState.Replace("_start\":19", "_start\":18");
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			StartTests.run(session, "tap PfChestLow(Clone)", "frames 30");
+			string screen = session.Show();
+			Assert.Contains("Rewards/Label: 5", screen);
+			Assert.DoesNotContain("[PregameMenuNew]", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void TheLastTierOffersItsUpsellThroughTheStoreUnpaidThenTheOutro()
 		{
 			// The first tier reached, 25 of the last tier's 30 red pieces collected.
@@ -190,6 +203,17 @@ namespace Game.Tests
 			StartTests.run(session, "tap CloseButton", "tap CloseButton", "tap PlayButton", "tap CloseButton", "tap ContinueButton", "tap CloseButton", "frames 60");
 			StartTests.run(session, "tap ToggleMapButton", "frames 60", "tap UpgradeButton", "frames 200");
 			Assert.Contains("UnlockText: Animal giraffe unlocked!", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheContentEventsMapHasANodeForItsFirstLevelThatIsPlayed()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
+			StartTests.run(session, "tap ContentBadgeButton", "frames 100", "tap LevelNode(Clone)", "frames 100");
+			Assert.Contains("Portrait/LevelLabel: Level 01", (string)session.Show());
+			StartTests.run(session, "tap PlayButton", "frames 200");
+			Assert.Contains("board 7x7", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 
