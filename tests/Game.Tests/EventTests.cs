@@ -246,7 +246,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheServersSaleClosedLeavesItsTimedBadgeOnTheMap()
+		public void TheServersSaleClosedLeavesItsTimedBadgeWhoseTapOffersTheServersLinkToTheSettingsMenu()
 		{
 			string state = ParkDoneState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30,");
 			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
@@ -256,18 +256,7 @@ namespace Game.Tests
 			StartTests.run(session, "tap close", "frames 100", "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Ana", "tap NameOkButton", "frames 200");
 			// Back on the map (its name asked first), the sale's badge counts down to its expiry.
 			Assert.Contains("EventBadges/CrmSaleTimedBadge(Clone)/Timer: 26681d", (string)session.Show());
-			StartTests.run(session, "quit");
-		}
-
-		[Fact]
-		public void TheSalesBadgeTappedOffersTheServersLinkToTheSettingsMenu()
-		{
-			string state = ParkDoneState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30,");
-			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
-			StartTests.run(session, "tap level_3", "frames 200");
-			winLevelThree(session, false);
-			StartTests.run(session, "tap close", "frames 100", "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Ana", "tap NameOkButton", "frames 200");
-			// On the map, the task menu closed: the sale's badge brings the server's settings link, whose ok opens the menu.
+			// The task menu closed: the sale's badge brings the server's settings link, whose ok opens the menu.
 			StartTests.run(session, "tap CloseButton", "frames 100", "tap CrmSaleBadgeButton", "frames 100", "tap ok", "frames 200");
 			Assert.Contains("[SettingsMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
