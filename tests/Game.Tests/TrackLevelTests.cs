@@ -72,7 +72,7 @@ namespace Game.Tests
 		/// A data folder whose player has won the first track (its tasks done, today's calendar day and the live events' intros seen), so the
 		/// map's level_N picks any of its levels.
 		/// </summary>
-		private static string savedGame()
+		internal static string savedGame()
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			Directory.CreateDirectory(Path.Combine(data, "gs"));

@@ -1,0 +1,35 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System.Linq;
+	using Xunit;
+
+	/// <summary>
+	/// The pieces whose views hold their own models (vine, popsicle, dual alternator, lava cake, small snake), each in the
+	/// first-track level that ships it, played from the map as a tester would: its goal, the first the HUD shows, counts
+	/// the piece broken or collected as its model says.
+	/// </summary>
+	public class PieceTests
+	{
+		[Theory]
+		// A popsicle under ice (2x1) is collected once both its tiles are free of ice.
+		[InlineData(4, "1", "", "swap 2 3 3 3")]
+		// A vine breaks from a match beside it (it spreads over the waffles meanwhile).
+		[InlineData(5, "2", "1", "swap 2 2 2 1")]
+		// Two dual alternators break from one match beside both.
+		[InlineData(13, "2", "", "swap 4 5 4 6")]
+		// A lava cake (2x2) takes three hits.
+		[InlineData(14, "3", "", "swap 3 1 4 1", "swap 3 1 4 1", "swap 2 0 3 0", "swap 3 5 3 6", "swap 2 4 2 5", "swap 0 0 0 1", "swap 2 0 2 1", "swap 2 4 2 5")]
+		// A small snake (three tiles in a line) takes three hits.
+		[InlineData(18, "3", "", "swap 5 5 6 5", "swap 5 2 5 3")]
+		public void PieceIsBrokenAsItsModelSays(int level, string before, string after, params string[] swaps)
+		{
+			dynamic session = StartTests.start(TrackLevelTests.savedGame());
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_" + level, "frames 100", "tap PlayButton", "frames 300");
+			Assert.Contains("Goal/Text: " + before + "\n", (string)session.Show());
+			StartTests.run(session, swaps.Concat(new[] { "frames 60" }).ToArray());
+			Assert.Contains("Goal/Text: " + after + "\n", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+	}
+}
