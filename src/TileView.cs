@@ -53,6 +53,15 @@ public class TileView : MonoBehaviour
             MySpriteRenderer.sharedMaterial = GameResourceManager.instance.TileMaterial;
         }
         MySpriteRenderer.enabled = tile.Active && !tile.InvisibleBrick;
+        tile.AddIceFromZoomEvent.Register(updateContainersAfter);
+    }
+
+    /// <summary>
+    /// A cover the model lays on this tile (a zoom cloud's trail) is drawn once its delay has passed.
+    /// </summary>
+    private void updateContainersAfter(float delay)
+    {
+        LeanTween.delayedCall(gameObject, delay, UpdateTileWithContainers);
     }
 
     /// <summary>
