@@ -265,7 +265,8 @@ namespace gs
 			}, failure);
 		}
 
-		// PVPEventManager: the server holds no pvp events.
+		// PVPEventManager: the server holds the pvp events and their groups; an op on an event sends the player's
+		// score for it as the state holds it (the state the game's server keeps of the player).
 
 		public event EventHandler OnUserIdChange;
 
@@ -279,7 +280,7 @@ namespace gs
 		private IDictionary<string, object> pvpOp(string op, string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure)
 		{
 			IDictionary<string, object> result = null;
-			Call(op, Data.Obj("eventId", eventId), (IDictionary<string, object> r) =>
+			Call(op, Data.Obj("eventId", eventId, "score", eventId != null ? Data.Opt<object>(State, eventId + "Score", null) : null), (IDictionary<string, object> r) =>
 			{
 				result = r;
 				if (success != null) success(r);

@@ -10,7 +10,8 @@ namespace GameServer
 	/// Challenges (table "challenges", by id) run for every clan: a clan's match keeps what each
 	/// member collected (table "matches", by clan and challenge), ranked against the other clans'
 	/// totals the data gives ("clanScores"). Pvp events (table "pvpEvents") are listed as they are;
-	/// a player's group is the players the server knows, with their event scores ("pvpScores").
+	/// a player's group is the players the server knows, with their event scores ("pvpScores", the
+	/// player's best as its ops bring it).
 	/// </summary>
 	public static partial class Server
 	{
@@ -100,11 +101,18 @@ namespace GameServer
 				return error("NOT_FOUND", "event not found");
 			}
 			Dictionary<string, object> scores = (get(table("pvpScores"), eventId) as Dictionary<string, object>) ?? new Dictionary<string, object>();
+			// The player's score the op brings is kept, the best one.
+			if (get(args, "score") != null && Convert.ToInt64(get(args, "score")) > Convert.ToInt64(get(scores, player) ?? 0L))
+			{
+				scores[player] = Convert.ToInt64(get(args, "score"));
+				_state["pvpScores"] = table("pvpScores");
+				((Dictionary<string, object>)_state["pvpScores"])[eventId] = scores;
+			}
 			// The group: the players the server knows who scored, and the player.
 			Dictionary<string, object> users = new Dictionary<string, object>();
 			foreach (string id in scores.Keys.Concat(new[] { player }).Distinct())
 			{
-				users[id] = obj("display", copy(get(playerRecord(id), "data")), "currentVal", get(scores, id) ?? 0L);
+				users[id] = obj("display", copy(playerRecord(id)), "currentVal", get(scores, id) ?? 0L);
 			}
 			switch (op)
 			{

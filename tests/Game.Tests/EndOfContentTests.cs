@@ -1,0 +1,46 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using Xunit;
+
+	/// <summary>
+	/// The end-of-content events the server stand-in holds (stubs/GameServer/Events.json), for a player who has won the
+	/// last shipped level (as host/Saves/EndOfContent.json).
+	/// </summary>
+	public class EndOfContentTests
+	{
+		// Level 21 won behind the gate, with a score of 12 in the event that has ended.
+		private static readonly string LastLevelWon = WorldTests.FirstParkDone.Replace("\"giraffe_stage3\":true", "\"giraffe_stage3\":true,\"RnForest_A_Gate\":true")
+			.Replace("\"progress\":{\"1\":20},\"maxLevel\":20", "\"progress\":{\"1\":21},\"maxLevel\":21").Replace("\"leaves\":30", "\"leaves\":10")
+			.Replace("\"first_launch\":1,", "\"first_launch\":1,\"turtle_tracks_0Score\":12,");
+
+		[Fact]
+		public void TheEndedEventsRewardIsClaimedAndARoundOfTheRunningOneIsScored()
+		{
+			dynamic session = WorldTests.start(LastLevelWon);
+			StartTests.run(session, "tap PlayButton", "frames 300");
+			// The running event's intro, then the ended event's reward for second place (40, 12, 8).
+			Assert.Contains("[EndOfContentPreGameMenu]\n  Title: Congratulations", (string)session.Show());
+			StartTests.run(session, "tap CloseButton", "frames 200");
+			string screen = session.Show();
+			Assert.Contains("Subtitle: You placed 2!", screen);
+			Assert.Contains("Balances/Coins: 30", screen);
+
+			// The badge opens the event's pre-game; a round on its infinite path, its steps the score.
+			StartTests.run(session, "tap TapButton", "frames 100", "tap EndOfContentBadgeButton", "frames 100",
+				"tap EndOfContentPreGameMenu/PregameBottom/PlayButton", "frames 300", "tap ContinueButton", "frames 100");
+			screen = session.Show();
+			Assert.Contains("Portrait/ScorePanel/Score: 0", screen);
+			for (int i = 0; i < 30 && screen.Contains("AWAITING_MOVE"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			Assert.Contains("InfinitePath/Traveled: You traveled 2 steps!", screen);
+			StartTests.run(session, "tap CloseButton", "frames 300");
+			Assert.Contains("[EndOfContentPreGameMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+	}
+}
