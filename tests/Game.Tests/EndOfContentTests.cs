@@ -31,10 +31,11 @@ namespace Game.Tests
 				"tap EndOfContentPreGameMenu/PregameBottom/PlayButton", "frames 300", "tap ContinueButton", "frames 100");
 			screen = session.Show();
 			Assert.Contains("Portrait/ScorePanel/Score: 0", screen);
-			for (int i = 0; i < 30 && screen.Contains("AWAITING_MOVE"); i++)
+			// Swaps that match until out of moves; the turtle's two steps to the trophy bring the next board and a move.
+			for (int i = 0; i < 40 && !screen.Contains("[OutOfMovesMenu]"); i++)
 			{
 				int[] swap = StartTests.findSwap(screen);
-				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				StartTests.run(session, screen.Contains("AWAITING_MOVE") ? string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]) : "frames 100");
 				screen = session.Show();
 			}
 			Assert.Contains("InfinitePath/Traveled: You traveled 2 steps!", screen);
