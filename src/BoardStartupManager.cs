@@ -92,7 +92,8 @@ public class BoardStartupManager : MonoBehaviour
                     PreTutorial();
                     break;
                 case BoardStartupState.WAIT_SETTLE:
-                    // Update leaves WAIT_SETTLE only once the board reports FALLING.
+                    // Update leaves WAIT_SETTLE only once the board reports its blocks falling:
+                    // StartBoard's balance, BALANCING_SWAP_LAYER.
                     if (BoardUtil.BoardModel != null)
                     {
                         BoardUtil.BoardModel.StartBoard();

@@ -1510,10 +1510,12 @@ public class SafariPanelController : MonoBehaviour
 			DeviceManager.instance.DeviceOrientationChangedEvent.UnRegister(OnOrientationChange);
 		}
 
-		// The park loaded for this screen, if it loaded one, is unloaded and every tween on owned
-		// objects is cancelled, so no completion callback touches destroyed UI.
-		if (_parkEntry != null)
-			SafariManager.UnloadPark(SafariParkLoadType.SAFARI_PARK);
+		// The park loaded for this screen is unloaded and every tween on owned objects is
+		// cancelled, so no completion callback touches destroyed UI.
+		SafariManager.UnloadPark(SafariParkLoadType.SAFARI_PARK);
+		// The map's park, which the unload takes whichever screen loaded it, is loaded back for the map.
+		if (ParkController.instance != null)
+			SafariManager.LoadPark(ParkController.instance.GetCurrentPark(), SafariParkLoadType.SAFARI_PARK, true);
 		LeanTween.cancel(gameObject);
 
 		if (FavoritePanel != null)

@@ -448,7 +448,8 @@ public static class TrackManager
     }
 
     /// <summary>
-    /// The map's tracks and level nodes are laid out when a world loads; nothing moves per frame.
+    /// The map's tracks and level nodes are laid out when a world loads: LoadWorld spawns every track
+    /// at once and keeps none in Tracks, so nothing is loaded or unloaded by the camera's distance.
     /// </summary>
     public static void UpdateTracks()
     {
