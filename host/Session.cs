@@ -10,7 +10,7 @@ namespace Host
 {
     public class Session
     {
-        public const string Help = "commands: tap NAME | toggle NAME | type NAME TEXT | swap X1 Y1 X2 Y2 | touch X Y | frames N | show | quit";
+        public const string Help = "commands: tap NAME | toggle NAME | type NAME TEXT | swap X1 Y1 X2 Y2 | touch X Y | doubletap | frames N | show | quit";
 
         /// <summary>The engine's random seed, so that a run given the same input plays the same.</summary>
         public int Seed = 1;
@@ -75,6 +75,18 @@ namespace Host
                 case "touch":
                     if (words.Length != 3 || !Touch(int.Parse(words[1]), int.Parse(words[2])))
                         _out.WriteLine("no board to touch");
+                    break;
+                case "doubletap":
+                    // Two taps in quick succession at the middle of the screen.
+                    Vector2 middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                    for (int i = 0; i < 2; i++)
+                    {
+                        EngineHost.Touch(TouchPhase.Began, middle);
+                        EngineHost.RunFrames(1);
+                        EngineHost.Touch(TouchPhase.Ended, middle);
+                        EngineHost.RunFrames(1);
+                    }
+                    EngineHost.RunFrames(TapFrames);
                     break;
                 case "show":
                     _out.Write(Show());

@@ -220,7 +220,7 @@ namespace Game.Tests
 		}
 
 		// The live object of that name in the Session's own load of the engine, or null.
-		private static object find(dynamic session, string name)
+		internal static object find(dynamic session, string name)
 		{
 			var engine = AssemblyLoadContext.GetLoadContext(((object)session).GetType().Assembly).Assemblies.First(a => a.GetName().Name == "Stubs");
 			return engine.GetType("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name });
