@@ -157,7 +157,7 @@ public class AnimalBoosterMeter : MonoBehaviour {
 	}
 
 	private void stateChanged( BoardModel.BoardState state ) {
-		// Checks wait for the IDLE state, so the meter reacts only once the board settles.
+		// Checks wait for the AWAITING_MOVE state, so the meter reacts only once the board settles.
 		if ( state == BoardModel.BoardState.AWAITING_MOVE ) {
 			// Show tutorial when the meter is filled
 			bool shouldShowFilledTutorial = ( !PlayerState.IsTutorialCompleted( "MeterFilledTutorial" ) && IsFull() );

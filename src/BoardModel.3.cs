@@ -607,7 +607,7 @@ public partial class BoardModel : MatchFinderBoardContext
 	
 	public void ApplyBoosterAt(TileModel t, BoosterType type)
 	{
-		// Boosters act only from NORMAL, and the state is switched at once so a second booster
+		// Boosters act only from AWAITING_MOVE, and the state is switched at once so a second booster
 		// cannot start.
 		if (MyState == BoardState.AWAITING_MOVE)
 		{

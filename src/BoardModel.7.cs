@@ -255,7 +255,7 @@ public partial class BoardModel:  MatchFinderBoardContext
 					}
 				} else {
 					SwapController.CanSwap = false;
-					// While the board is not ACTIVE, swaps are blocked and hints are paused.
+					// While the board is not AWAITING_MOVE, swaps are blocked and hints are paused.
 					CurrentHintState = HintState.HINT_PAUSED;
 				}
 				

@@ -1104,7 +1104,7 @@ public class InGameMenuController : BaseMenuController
 					//is this the last one?
 					if(i == numBlocksToCreate-1)
 					{
-						// Registers for board state changes before ReduceMatches, so the WAITING
+						// Registers for board state changes before ReduceMatches, so the AWAITING_MOVE
 						// state reached after the reduction is caught by onBonusMovesReduce.
 						void PlayBonusTimeUpModeAndResetIt()
 						{
@@ -1453,7 +1453,7 @@ public class InGameMenuController : BaseMenuController
 	}
 
 	/// <summary>
-	/// While power-ups remain, each WAITING state queues and reduces them again while staying
+	/// While power-ups remain, each AWAITING_MOVE state queues and reduces them again while staying
 	/// registered. Once none remain, it unregisters and re-enters PlayBonusMoves to use up any
 	/// moves left.
 	/// </summary>
@@ -1493,7 +1493,7 @@ public class InGameMenuController : BaseMenuController
 	}
 
 	/// <summary>
-	/// WAITING means the board is idle: the booster lock lifts and any pending clan gift request is
+	/// AWAITING_MOVE means the board is idle: the booster lock lifts and any pending clan gift request is
 	/// shown. USING_BOOSTER blocks pause and chat until then.
 	/// </summary>
 	private void OnBoardChanged(BoardModel.BoardState newBoardState)
