@@ -2,7 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// A board object that may come from the game piece pool: despawning gives it back to the pool,
-/// or destroys it when it was not pooled.
+/// kept under the game's resources as the board's shutdown keeps its pieces (so a board destroyed
+/// while the level goes on, as an infinite path's, takes none of them), or destroys it when it was
+/// not pooled.
 /// </summary>
 public class PoolObject : MonoBehaviour
 {
@@ -18,7 +20,7 @@ public class PoolObject : MonoBehaviour
         PrefabPoolManager pool = GameResourceManager.instance != null ? GameResourceManager.instance.GamePiecePool : null;
         if (pool != null && pool.IsSpawned(gameObject))
         {
-            pool.Despawn(gameObject);
+            pool.Despawn(gameObject, GameResourceManager.instance.gameObject.transform);
         }
         else
         {
