@@ -1,10 +1,6 @@
 namespace Game.Tests
 {
-	using System;
-	using System.Collections;
 	using System.IO;
-	using System.Linq;
-	using System.Runtime.Loader;
 	using Xunit;
 	using static StartTests;
 
@@ -120,18 +116,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WinStreakItemsComeOntoTheBoardAtTheStart()
+		public void AStreakWonOnTheMapBringsItsItemsToTheNextLevelsStart()
 		{
-			dynamic session = start(Directory.CreateTempSubdirectory().FullName);
-			run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 200");
-			// What the pre-game menu's Play redeems from a streak: a PregameItem puts its item in GameManager.PregameInventory.
-			Type manager = AssemblyLoadContext.GetLoadContext(((object)session).GetType().Assembly).Assemblies
-				.First(a => a.GetName().Name == "Game").GetType("GameManager");
-			var inventory = (IList)manager.GetField("PregameInventory").GetValue(null);
-			inventory.Add(Enum.Parse(inventory.GetType().GetGenericArguments()[0], "PregameMoves"));
-			run(session, "tap PlayButton", "frames 400");
+			// The first park's saved game with level 9 the last won (as HudTests' level-node chest).
+			string data = Directory.CreateTempSubdirectory().FullName;
+			Directory.CreateDirectory(Path.Combine(data, "gs"));
+			File.WriteAllText(Path.Combine(data, "gs", "LocalState.json"), WorldTests.FirstParkDone
+				.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":9},\"maxLevel\":9,\"currentLevel\":10"));
+			dynamic session = start(data);
+			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "tap PlayButton", "frames 300",
+				"swap 0 2 1 2", "swap 1 0 1 1", "swap 2 3 2 4", "swap 3 3 4 3", "swap 4 0 5 0", "frames 300");
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			run(session, "quit");
+			// Level 10 won (its spawner's two hippos broken), a streak of one: the lion's first tier, an extra move, comes onto level 11's board.
+			session = start(data);
+			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "frames 100", "tap PlayButton", "frames 400");
 			string screen = session.Show();
-			Assert.Contains("MovesPanel/MainPanel/Text: 21", screen);
+			Assert.Contains("Level 11", screen);
+			Assert.Contains("MovesPanel/MainPanel/Text: 26", screen);
 			Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
 			run(session, "quit");
 		}
