@@ -144,7 +144,18 @@ namespace Host
         /// </summary>
         public bool TouchWorld(string name)
         {
-            Collider collider = GameObject.Find(name)?.GetComponentInChildren<Collider>();
+            // "NAME#N": the Nth object of that name beside the first (a map's level nodes share one name).
+            int hash = name.LastIndexOf('#');
+            GameObject target = GameObject.Find(hash < 0 ? name : name.Substring(0, hash));
+            if (hash >= 0 && target != null && target.transform.parent != null && int.TryParse(name.Substring(hash + 1), out int n))
+            {
+                int seen = 0;
+                GameObject nth = null;
+                foreach (Transform sibling in target.transform.parent)
+                    if (sibling.name == target.name && sibling.gameObject.activeInHierarchy && ++seen == n) nth = sibling.gameObject;
+                target = nth;
+            }
+            Collider collider = target?.GetComponentInChildren<Collider>();
             Camera camera = GameManager.State == GameState.BOARD ? BoardUtil.BoardCamera
                 : GameManager.State == GameState.CONTENT_EVENT ? ContentEventMenuController.instance?.EventCam : CameraManager.GetCamera();
             if (collider == null || camera == null) return false;

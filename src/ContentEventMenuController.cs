@@ -132,6 +132,7 @@ public class ContentEventMenuController : MonoBehaviour
 		SoundManager.PlaySFX("popup_close");
 		CameraEffects.ShowWorld(true);	
 		SoundManager.PlayWorldMusic();
+		GameManager.State = GameState.WORLD;
 
 		MenuManager.PopMenu("ContentEventMenu");
 	}

@@ -113,7 +113,15 @@ public class StateWorld : FSMBase
     {
 		Resources.UnloadUnusedAssets();
 	
-    	GameManager.State = GameState.WORLD;
+		// Back from a level of the content event: its map stays in its state; the event done, the map closes.
+		ContentEvent contentEvent = ServiceManager.SocialEventsManager.GetActiveContentEvent();
+		bool onEventMap = ContentEventMenuController.instance != null && contentEvent != null && !contentEvent.IsComplete();
+		if (ContentEventMenuController.instance != null && !onEventMap)
+		{
+			ContentEventMenuController.instance.CloseButtonPressed();
+			MenuManager.ShowWarning("Content Event", "Congrats, you have completed this event!");
+		}
+    	GameManager.State = onEventMap ? GameState.CONTENT_EVENT : GameState.WORLD;
         SoundManager.PlayWorldMusic();
         CameraEffects.ShowWorld(true);
         CameraManager.Lock(false);

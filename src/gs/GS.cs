@@ -12,8 +12,8 @@ namespace gs
 		public static Client Api { get; private set; }
 
 		/// <summary>
-		/// Calls success once the runtime is ready; failure is not called, as nothing remote is
-		/// waited for.
+		/// Calls success once the runtime is ready, then asks the server for the player's clan; failure
+		/// is not called, as nothing remote is waited for.
 		/// </summary>
 		public static void Init(IDictionary<string, object> descriptor, Action success, Action<APIError> failure)
 		{
@@ -22,6 +22,8 @@ namespace gs
 			{
 				success();
 			}
+			// The player's clan is known once the game listens (a clan it starts in is connected to, as one joined).
+			Api.ClanManager.syncUser();
 		}
 	}
 }

@@ -20,17 +20,17 @@ namespace Game.Tests
 		private const string IntrosSeen = "\"event_intro_happy_hour_1\":true,\"event_intro_progression_1\":true,\"event_intro_content_1\":true,\"event_intro_collection_1\":true,";
 
 		// The same player once the events' intros have been seen.
-		private static readonly string IntrosSeenState = LevelTwoState.Replace("\"first_launch\":1,", "\"first_launch\":1," + IntrosSeen);
+		internal static readonly string IntrosSeenState = LevelTwoState.Replace("\"first_launch\":1,", "\"first_launch\":1," + IntrosSeen);
 
 		// Level 20 won and the first park's tasks done (as host/Saves/FirstParkDone.json), the intros seen; the progression
 		// event began at level 19, so its first chest (one level on) is earned.
-		private const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
+		internal const string ParkDoneState = "{\"v\":0,\"d\":{\"s\":{\"piggyBankIntroViewed\":true,\"piggyBankTimer\":1700000000,\"quests\":{\"park1_giraffe\":{\"state\":3}},\"displayVersion\":1,\"first_launch\":1," + IntrosSeen
 			+ "\"startHardAwarded\":1,\"lastParkLoaded\":\"RnForest_Park_A\",\"tutorialDone\":{\"GameIntro-1\":true,\"GameIntro-6\":true,\"GameIntro-4\":true,"
 			+ "\"GameIntro-PlayButton\":true,\"GameIntro-12\":true,\"GameIntro-12-2\":true},\"favoriteCreature\":\"animalLion\",\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21,"
 			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
 			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
 
-		private static dynamic startAtLevelThree(string data, string state = LevelTwoState)
+		internal static dynamic startAtLevelThree(string data, string state = LevelTwoState)
 		{
 			if (!Directory.Exists(Path.Combine(data, "gs")))
 			{
@@ -217,7 +217,7 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
-		private static void winLevelThree(dynamic session, bool fromMap = true)
+		internal static void winLevelThree(dynamic session, bool fromMap = true)
 		{
 			StartTests.run(session, fromMap ? "tap PlayButton" : "frames 1", "frames 200", "tap PlayButton", "frames 200");
 			string screen = session.Show();

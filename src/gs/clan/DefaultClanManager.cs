@@ -7,6 +7,7 @@ namespace gs.clan
 	/// <summary>
 	/// The player's clan through the game's server: syncUser asks which clan the player is in and
 	/// raises OnConnect or OnDisconnect when that changes. Every clan op that succeeds resyncs.
+	/// The first sync is GS.Init's, once the game has registered its listeners.
 	/// </summary>
 	public class DefaultClanManager : ClanManager
 	{
@@ -15,7 +16,6 @@ namespace gs.clan
 		public DefaultClanManager(Client client)
 		{
 			_client = client;
-			syncUser();
 		}
 
 		public event EventHandler<ClanManagerEventArgs> OnConnect;

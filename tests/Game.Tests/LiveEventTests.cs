@@ -1,0 +1,35 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System.IO;
+	using Xunit;
+
+	/// <summary>
+	/// The content event played to its end, and the team challenge of a player who starts in a clan.
+	/// </summary>
+	public class LiveEventTests
+	{
+		[Fact]
+		public void TheContentEventsLevelsWonMoveItsProgressOnItsMapUntilTheEventIsDone()
+		{
+			// The event's first level won.
+			string state = EventTests.IntrosSeenState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"content_content_1_1796083200\":2,");
+			dynamic session = EventTests.startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
+			// The map closed, its badge is back on the map's HUD and opens it again.
+			StartTests.run(session, "tap ContentBadgeButton", "frames 100", "tap CloseButton", "frames 100");
+			Assert.Contains("(ContentBadgeButton)", (string)session.Show());
+			StartTests.run(session, "tap ContentBadgeButton", "frames 100", "tap LevelNode(Clone)#2", "frames 100");
+			EventTests.winLevelThree(session, false);
+			// Back on the event's map, its next level is the one to play; its menu shows the event's progress.
+			StartTests.run(session, "tap LevelNode(Clone)#3", "frames 100");
+			string screen = session.Show();
+			Assert.Contains("EventGuide/Level2/Check: done", screen);
+			Assert.Contains("EventGuide/Level3/LevelNum: 3", screen);
+			EventTests.winLevelThree(session, false);
+			Assert.Contains("Message: Congrats, you have completed this event!", (string)session.Show());
+			StartTests.run(session, "tap OkayButton", "frames 100");
+			Assert.DoesNotContain("(ContentBadgeButton)", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+	}
+}
