@@ -46,8 +46,9 @@ public class AsyncOpChallengeManager : PriorityService, OOBSource, Persistable, 
 		OnChallengeChanges = new LANVANIAEvent();
 
 		_client = client;
-		_client.Persistence.register(this);
+		// Made before registering: registering recovers the stored state, the completed matches with it.
 		_completedChallengeMatches = new HashSet<string>();
+		_client.Persistence.register(this);
 		_client.ClanManager.OnDisconnect += ClanDisconnectHandler;
 		_client.ClanManager.OnConnect += ClanConnectHandler;
 		_client.OOB.register(OOB_KEY, this);

@@ -22,10 +22,11 @@ namespace GameServer
 			Dictionary<string, object> clan = _clans.Values.FirstOrDefault(c => players(c).ContainsKey(player));
 			if (op == "oob")
 			{
-				// The challenge list goes to a clan member who asks for it or has not seen it.
+				// The challenge list (those not yet ended) goes to a clan member who asks for it or has not seen it.
 				IDictionary<string, object> chm = get(args, "chm") as IDictionary<string, object>;
 				bool stale = chm != null && (Equals(get(chm, "cmd"), "fcc") || Convert.ToInt64(get(chm, "a") ?? 0L) != ChallengeListTs);
-				return clan != null && stale ? ok("chm", obj("ts", ChallengeListTs, "c", copy(table("challenges").Values.ToList()))) : ok();
+				List<object> running = table("challenges").Values.Where(c => Convert.ToInt64(get((IDictionary<string, object>)c, "enddate")) >= now()).ToList();
+				return clan != null && stale ? ok("chm", obj("ts", ChallengeListTs, "c", copy(running))) : ok();
 			}
 			if (op == "crm.check")
 			{

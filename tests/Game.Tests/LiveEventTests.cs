@@ -1,6 +1,7 @@
 namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System;
 	using System.IO;
 	using Xunit;
 
@@ -29,6 +30,37 @@ namespace Game.Tests
 			Assert.Contains("Message: Congrats, you have completed this event!", (string)session.Show());
 			StartTests.run(session, "tap OkayButton", "frames 100");
 			Assert.DoesNotContain("(ContentBadgeButton)", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AClanMemberStartingInTheClanGetsItsChallengeAndCollectsTheEndedOnesClanAndPlayerRewards()
+		{
+			string data = Directory.CreateTempSubdirectory().FullName;
+			dynamic session = EventTests.startAtLevelThree(data, EventTests.ParkDoneState);
+			StartTests.run(session, "tap ClanButton", "frames 100", "tap ClanListElement(Clone)", "frames 100", "tap RequestJoinButton", "frames 300", "quit");
+			// Started again in the clan, with no challenge kept on the device (as after a reinstall): the server's comes.
+			File.Delete(Path.Combine(data, "gs", "AsyncOpChallengeManager.json"));
+			session = StartTests.start(data);
+			StartTests.run(session, "tap PlayButton", "frames 300");
+			Assert.Contains("(TeamCollectionBadgeButton)", (string)session.Show());
+			StartTests.run(session, "quit");
+
+			// The tester's saved challenges: last week's, taken part in and ended, and this week's.
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "host", "Saves", "TeamChallengeEnded.json")))
+			{
+				dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+			}
+			File.Copy(Path.Combine(dir, "host", "Saves", "TeamChallengeEnded.json"), Path.Combine(data, "gs", "AsyncOpChallengeManager.json"), true);
+			session = StartTests.start(data);
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap ChestButton", "frames 100");
+			string screen = session.Show();
+			// The clan's first place and the player's share, collected from the server.
+			Assert.Contains("Rewards2/Reward1/Amount: 50", screen);
+			Assert.Contains("Rewards2/Reward2/Amount: 5", screen);
+			StartTests.run(session, "tap OkayButton", "frames 100");
+			Assert.Contains("(TeamCollectionBadgeButton)", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 	}
