@@ -425,9 +425,11 @@ public class GameManager : MonoBehaviour
 			ActionFSM.Chain(new ActionLevelStars());
 			ActionFSM.Chain(new ActionAutoPopupTaskMenu());
 			ActionFSM.Chain(new ActionWaitMapAnimalJump(true));
+			ActionFSM.Chain(new ActionLevelNodeChestCheck());
 			ActionFSM.Chain(new ActionEndOfWorldLeafCheck());
 			ActionFSM.Chain(new ActionUpdatePlayer());
 			ActionFSM.Chain(new ActionNotify());
+			ActionFSM.Chain(new ActionShowNextLevelNodeChest());
 			ActionFSM.Chain(new ActionWinStreakText());
 			ActionFSM.Chain(new ActionEndOfContentMenu());
 			ActionFSM.Chain(new ActionCalendarRewardsMenu());

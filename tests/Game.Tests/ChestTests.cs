@@ -5,15 +5,18 @@ namespace Game.Tests
 	using Xunit;
 
 	/// <summary>
-	/// The card chests on the map: the timed chest from the HUD's badge, opened card by card, through the host's
-	/// Session over a saved game.
+	/// The card chests on the map: the timed chest from the HUD's badge and the chest on a level's node, opened card
+	/// by card, through the host's Session over a saved game.
 	/// </summary>
 	public class ChestTests
 	{
+		// The card tutorial done: a chest closes back to where it was opened, not into the tutorial's park.
+		private static readonly string TutorialDone = WorldTests.FirstParkDone.Replace("\"favoriteCreature\"", "\"CardTutorialStep\":3,\"favoriteCreature\"");
+
 		[Fact]
 		public void TheTimedChestOpensWhenReadyGivesItsCardsAndStartsItsTimer()
 		{
-			dynamic session = WorldTests.start(WorldTests.FirstParkDone);
+			dynamic session = WorldTests.start(TutorialDone);
 			StartTests.run(session, "tap PlayButton", "frames 200", "tap ChestButton", "frames 30");
 			Assert.Contains("(LowChestButton) Collect", (string)session.Show());
 
@@ -25,9 +28,37 @@ namespace Game.Tests
 			Assert.Contains("Overview/Row1/OverviewCard(Clone)/Count: x1", screen);
 			Assert.Contains("Balances/Coins: 20", screen);
 
-			// Closed, it leads on into the card tutorial's park; back on the map, the chest's time runs.
-			StartTests.run(session, "tap ScreenButton", "frames 90", "tap CloseButton", "frames 90", "tap ChestButton", "frames 30");
-			Assert.Matches(new Regex(@"\(LowChestButton\) 0[01]:\d\d"), (string)session.Show());
+			// Closed, back on the map: the chest's time runs.
+			StartTests.run(session, "tap ScreenButton", "frames 90", "tap ChestButton", "frames 30");
+			screen = session.Show();
+			Assert.DoesNotContain("[CardChestOpenMenu]", screen);
+			Assert.Matches(new Regex(@"\(LowChestButton\) 0[01]:\d\d"), screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void WinningTheLevelTheNodeChestStandsOnOpensIt()
+		{
+			// Level 9 won and a chest opened before: the medium chest stands on level 10, the next node.
+			dynamic session = WorldTests.start(TutorialDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":9},\"maxLevel\":9,\"currentLevel\":10,\"chest_count\":1"));
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 30 && !screen.Contains("Goal/Text: \n"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			// The friends' totem, the post-game menu, then on the map the player's animal opens the chest.
+			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100", "tap NextButton", "frames 300");
+			Assert.Contains("[CardChestOpenMenu]", (string)session.Show());
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
+			// The medium chest's three cards, coins from the config (10 common, 25 uncommon).
+			Assert.Equal(3, Regex.Matches((string)session.Show(), @"Overview/Row1/OverviewCard\(Clone\)/Count: x(10|25)").Count);
+			StartTests.run(session, "tap ScreenButton", "frames 100");
+			screen = session.Show();
+			Assert.DoesNotContain("[CardChestOpenMenu]", screen);
+			Assert.Contains("Balances/Coins: 50", screen);
 			StartTests.run(session, "quit");
 		}
 	}
