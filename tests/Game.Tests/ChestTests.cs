@@ -37,6 +37,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheStoresHighChestIsBoughtWithCoinsAndOpened()
+		{
+			dynamic session = WorldTests.start(TutorialDone.Replace("\"favoriteCreature\"", "\"chest_count\":1,\"hardCurrency\":{\"free\":150},\"favoriteCreature\""));
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap ChestButton", "frames 30", "tap HighChestButton", "frames 120");
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
+			// Its four cards, the last in the overview's second row; 100 coins spent, the cards' coins given.
+			string screen = session.Show();
+			Assert.Contains("Overview/Row2/OverviewCard(Clone)/Count: x", screen);
+			Assert.Contains("Balances/Coins: 135", screen);
+			StartTests.run(session, "tap ScreenButton", "frames 100");
+			Assert.Contains("(HighChestButton) 100", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void WinningTheLevelTheNodeChestStandsOnOpensIt()
 		{
 			// Level 9 won and a chest opened before: the medium chest stands on level 10, the next node.
