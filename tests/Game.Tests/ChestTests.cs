@@ -54,8 +54,8 @@ namespace Game.Tests
 		[Fact]
 		public void WinningTheLevelTheNodeChestStandsOnOpensIt()
 		{
-			// Level 9 won and a chest opened before: the medium chest stands on level 10, the next node.
-			dynamic session = WorldTests.start(TutorialDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":9},\"maxLevel\":9,\"currentLevel\":10,\"chest_count\":1"));
+			// Level 14 won and a chest opened before: a low chest stands on level 15, the next node.
+			dynamic session = WorldTests.start(TutorialDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":14},\"maxLevel\":14,\"currentLevel\":15,\"chest_count\":1"));
 			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
 			string screen = session.Show();
 			for (int i = 0; i < 30 && !screen.Contains("Goal/Text: \n"); i++)
@@ -67,13 +67,13 @@ namespace Game.Tests
 			// The friends' totem, the post-game menu, then on the map the player's animal opens the chest.
 			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100", "tap NextButton", "frames 300");
 			Assert.Contains("[CardChestOpenMenu]", (string)session.Show());
-			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
-			// The medium chest's three cards, coins from the config (10 common, 25 uncommon).
-			Assert.Equal(3, Regex.Matches((string)session.Show(), @"Overview/Row1/OverviewCard\(Clone\)/Count: x(10|25)").Count);
-			StartTests.run(session, "tap ScreenButton", "frames 100");
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
+			// The low chest's two cards, ten coins each (the config's common coins), given as it opened.
 			screen = session.Show();
-			Assert.DoesNotContain("[CardChestOpenMenu]", screen);
-			Assert.Contains("Balances/Coins: 50", screen);
+			Assert.Equal(2, Regex.Matches(screen, @"Overview/Row1/OverviewCard\(Clone\)/Count: x10").Count);
+			Assert.Contains("Balances/Coins: 25", screen);
+			StartTests.run(session, "tap ScreenButton", "frames 100");
+			Assert.DoesNotContain("[CardChestOpenMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 	}
