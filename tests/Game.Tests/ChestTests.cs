@@ -1,0 +1,80 @@
+namespace Game.Tests
+{
+	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System.Text.RegularExpressions;
+	using Xunit;
+
+	/// <summary>
+	/// The card chests on the map: the timed chest from the HUD's badge and the chest on a level's node, opened card
+	/// by card, through the host's Session over a saved game.
+	/// </summary>
+	public class ChestTests
+	{
+		// The card tutorial done: a chest closes back to where it was opened, not into the tutorial's park.
+		private static readonly string TutorialDone = WorldTests.FirstParkDone.Replace("\"favoriteCreature\"", "\"CardTutorialStep\":3,\"favoriteCreature\"");
+
+		[Fact]
+		public void TheTimedChestOpensWhenReadyGivesItsCardsAndStartsItsTimer()
+		{
+			dynamic session = WorldTests.start(TutorialDone);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap ChestButton", "frames 30");
+			Assert.Contains("(LowChestButton) Collect", (string)session.Show());
+
+			// The first chest opened is the first-time chest: its cards from the config, one a tap, then all of them.
+			StartTests.run(session, "tap LowChestButton", "frames 120", "tap ScreenButton", "frames 120");
+			Assert.Contains("Card/Count: x20", (string)session.Show());
+			StartTests.run(session, "tap ScreenButton", "frames 60", "tap ScreenButton", "frames 60");
+			string screen = session.Show();
+			Assert.Contains("Overview/Row1/OverviewCard(Clone)/Count: x1", screen);
+			Assert.Contains("Balances/Coins: 20", screen);
+
+			// Closed, back on the map: the chest's time runs.
+			StartTests.run(session, "tap ScreenButton", "frames 90", "tap ChestButton", "frames 30");
+			screen = session.Show();
+			Assert.DoesNotContain("[CardChestOpenMenu]", screen);
+			Assert.Matches(new Regex(@"\(LowChestButton\) 0[01]:\d\d"), screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheStoresHighChestIsBoughtWithCoinsAndOpened()
+		{
+			dynamic session = WorldTests.start(TutorialDone.Replace("\"favoriteCreature\"", "\"chest_count\":1,\"hardCurrency\":{\"free\":150},\"favoriteCreature\""));
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap ChestButton", "frames 30", "tap HighChestButton", "frames 120");
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
+			// Its four cards, the last in the overview's second row; 100 coins spent, the cards' coins given.
+			string screen = session.Show();
+			Assert.Contains("Overview/Row2/OverviewCard(Clone)/Count: x", screen);
+			Assert.Contains("Balances/Coins: 135", screen);
+			StartTests.run(session, "tap ScreenButton", "frames 100");
+			Assert.Contains("(HighChestButton) 100", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void WinningTheLevelTheNodeChestStandsOnOpensIt()
+		{
+			// Level 14 won and a chest opened before: a low chest stands on level 15, the next node.
+			dynamic session = WorldTests.start(TutorialDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":14},\"maxLevel\":14,\"currentLevel\":15,\"chest_count\":1"));
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			for (int i = 0; i < 30 && !screen.Contains("Goal/Text: \n"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+				screen = session.Show();
+			}
+			// The friends' totem, the post-game menu, then on the map the player's animal opens the chest.
+			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100", "tap NextButton", "frames 300");
+			Assert.Contains("[CardChestOpenMenu]", (string)session.Show());
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
+			// The low chest's two cards, ten coins each (the config's common coins), given as it opened.
+			screen = session.Show();
+			Assert.Equal(2, Regex.Matches(screen, @"Overview/Row1/OverviewCard\(Clone\)/Count: x10").Count);
+			Assert.Contains("Balances/Coins: 25", screen);
+			StartTests.run(session, "tap ScreenButton", "frames 100");
+			Assert.DoesNotContain("[CardChestOpenMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+	}
+}
