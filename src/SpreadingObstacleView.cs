@@ -4,6 +4,26 @@
 /// </summary>
 public class SpreadingObstacleView : ContainerView
 {
+    [HideInSubClass]
+    public SpreadingObstacleModel MySpreadingObstacle;
+
+    public override BlockModel Model
+    {
+        get { return MySpreadingObstacle; }
+        set { MySpreadingObstacle = value as SpreadingObstacleModel; }
+    }
+
+    protected override LayeredBlockModel LayeredBlock
+    {
+        get { return MySpreadingObstacle; }
+    }
+
+    public override void InitFromBlockModel(BlockModel model)
+    {
+        MySpreadingObstacle = model as SpreadingObstacleModel;
+        base.InitFromBlockModel(model);
+    }
+
     /// <summary>
     /// Redraws this obstacle and the spreading obstacles around it.
     /// </summary>

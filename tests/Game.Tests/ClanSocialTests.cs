@@ -154,7 +154,7 @@ namespace Game.Tests
 		}
 
 		// A new data folder holding the tester's saved game host/Saves/ClansOpen.json.
-		private static string clansOpen()
+		internal static string clansOpen()
 		{
 			string dir = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(dir, "host", "Saves", "ClansOpen.json")))

@@ -53,6 +53,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LevelSixteenIsWonWithTheSpidersWebsStillOnTheBoard()
+		{
+			// The tester's saved game with level 15 won: the last goal is met while webs hold pieces, and the win
+			// resolves those webs.
+			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
+				"swap 0 3 0 4", "swap 1 2 2 2", "swap 5 4 5 5", "swap 3 4 4 4", "swap 2 4 2 5");
+			Assert.Matches("[a-z]#", (string)session.Show());
+			StartTests.run(session, "swap 3 4 3 5", "frames 300");
+			Assert.Contains("[TotemMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void LayeredBlockReadsBackTheHitsItIsWrittenWith()
 		{
 			UnityEngine.EngineHost.Reset();
