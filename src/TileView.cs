@@ -54,10 +54,11 @@ public class TileView : MonoBehaviour
         }
         MySpriteRenderer.enabled = tile.Active && !tile.InvisibleBrick;
         tile.AddIceFromZoomEvent.Register(updateContainersAfter);
+        tile.AddCoverFromCannonEvent.Register(updateContainersAfter);
     }
 
     /// <summary>
-    /// A cover the model lays on this tile (a zoom cloud's trail) is drawn once its delay has passed.
+    /// A cover the model lays on this tile (a zoom cloud's trail, a cannon's shot) is drawn once its delay has passed.
     /// </summary>
     private void updateContainersAfter(float delay)
     {
