@@ -730,8 +730,8 @@ public class CardChestOpenController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Tutorial step 1 goes to the park menu through a leaf transition. Otherwise the chest-check
-	/// states are popped and the menu closes.
+	/// Tutorial step 1 goes to the park menu through a leaf transition, its state holding the action
+	/// queue until the park closes. Otherwise the chest-check states are popped and the menu closes.
 	/// </summary>
 	void DismissPanel() {
 
@@ -747,7 +747,9 @@ public class CardChestOpenController : MonoBehaviour {
 				if (this != null && gameObject != null) {
 					PlayerState.SetLastSafariParkLoaded("RnForest_Park_A");
 					MenuManager.PopMenu(gameObject);
-					MenuManager.PushMenu("SafariParkMenu", true);
+					GameManager.ActionFSM.PushState(new ActionPostGameSafari(), true);
+					GameManager.ActionFSM.PopState(typeof(ActionLevelNodeChestCheck).Name);
+					GameManager.ActionFSM.PopState(typeof(ActionIntroChestCheck).Name);
 				}				
 			});
 		} else {

@@ -10,13 +10,13 @@ namespace Game.Tests
 	/// </summary>
 	public class ChestTests
 	{
-		// The card tutorial done: a chest closes back to where it was opened, not into the tutorial's park.
+		// A chest opened before and the card tutorial done: a chest closes back to where it was opened, not into the park.
 		private static readonly string TutorialDone = WorldTests.FirstParkDone.Replace("\"favoriteCreature\"", "\"CardTutorialStep\":3,\"favoriteCreature\"");
 
 		[Fact]
 		public void TheTimedChestOpensWhenReadyGivesItsCardsAndStartsItsTimer()
 		{
-			dynamic session = WorldTests.start(TutorialDone);
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone);
 			StartTests.run(session, "tap PlayButton", "frames 200", "tap ChestButton", "frames 30");
 			Assert.Contains("(LowChestButton) Collect", (string)session.Show());
 
@@ -28,8 +28,8 @@ namespace Game.Tests
 			Assert.Contains("Overview/Row1/OverviewCard(Clone)/Count: x1", screen);
 			Assert.Contains("Balances/Coins: 20", screen);
 
-			// Closed, back on the map: the chest's time runs.
-			StartTests.run(session, "tap ScreenButton", "frames 90", "tap ChestButton", "frames 30");
+			// Closed, the card tutorial's park, closed back to the map: the chest's time runs.
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap CloseButton", "frames 100", "tap ChestButton", "frames 30");
 			screen = session.Show();
 			Assert.DoesNotContain("[CardChestOpenMenu]", screen);
 			Assert.Matches(new Regex(@"\(LowChestButton\) 0[01]:\d\d"), screen);
