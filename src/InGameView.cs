@@ -469,6 +469,9 @@ public class InGameView : MonoBehaviour
 			// Counts one cleared board for each chained board.
 			MyInGameModel.MyInfinitePathTracker.BoardsCleared++;
 
+			// createBoardView registers the view's handlers again, so the old board's go first.
+			UnregisterForEvents();
+
 			// Installed globally before positioning, since CalculatePosition reads
 			// BoardUtil.BoardModel to decide the companion offset.
 			BoardUtil.SetBoardModel(bm);

@@ -27,6 +27,28 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void AnEndOfContentRoundGivenUpOnItsSecondBoardLeavesNoOutOfMovesMenuBehind()
+		{
+			// The event's round from the tester's save: the turtle's path end brings a second board, out of moves Close.
+			dynamic session = StartTests.start(saved("EndOfContent.json"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 200", "tap TapButton", "frames 100",
+				"tap EndOfContentBadgeButton", "frames 100", "tap EndOfContentPreGameMenu/PregameBottom/PlayButton", "frames 300",
+				"tap ContinueButton", "frames 100");
+			string screen = session.Show();
+			for (int i = 0; i < 40 && !screen.Contains("[OutOfMovesMenu]"); i++)
+			{
+				int[] swap = StartTests.findSwap(screen);
+				StartTests.run(session, screen.Contains("AWAITING_MOVE") ? string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]) : "frames 100");
+				screen = session.Show();
+			}
+			StartTests.run(session, "tap CloseButton", "frames 300");
+			screen = session.Show();
+			Assert.Contains("[EndOfContentPreGameMenu]", screen);
+			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
+			StartTests.run(session, "quit");
+		}
+
 		// A new data folder holding the tester's saved game of that name from host/Saves.
 		private static string saved(string name)
 		{
