@@ -39,8 +39,11 @@ namespace Game.Tests
 				screen = session.Show();
 			}
 			Assert.Contains("InfinitePath/Traveled: You traveled 2 steps!", screen);
+			// Close leaves no second out-of-moves menu behind (each board of the path registers its handlers once).
 			StartTests.run(session, "tap CloseButton", "frames 300");
-			Assert.Contains("[EndOfContentPreGameMenu]", (string)session.Show());
+			screen = session.Show();
+			Assert.Contains("[EndOfContentPreGameMenu]", screen);
+			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
 			StartTests.run(session, "quit");
 		}
 	}

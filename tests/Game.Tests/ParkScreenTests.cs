@@ -167,6 +167,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void PastTheWinStreakLevelTheGiraffesIntroGoesOnToPickingAFavourite()
+		{
+			// The first park done and the giraffe unlocked (as a player who did its last task has it): the win-streak
+			// intro shows the giraffe's streak, whose tiers must be there for its Continue to go on.
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"favoriteCreature\"", "\"animals\":{\"animalGiraffe\":true},\"favoriteCreature\""));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 100");
+			Assert.Contains("[WinStreakTutorial-Intro]", (string)session.Show());
+			StartTests.run(session, "tap ContinueButton", "frames 120");
+			Assert.Contains("[WinStreakTutorial-SelectAnimal]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void AtTheParksLastLevelWithTasksLeftTheTaskMenuOpensWithTheDoorReminder()
 		{
 			// The collection event's tiers already reached, so no tier's rewards come after the level.
