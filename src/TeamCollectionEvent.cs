@@ -352,9 +352,9 @@ public class TeamCollectionEvent : BaseCollectionEvent
                 };
 
                 action();
-                // The reward menu is chained straight away, without waiting for the confirmation
-                // result.
-                MenuManager.ChainMenuState(new ActionEventRewardMenu(data.Value.Rewards, string.Empty, string.Empty));
+                // The reward menu is queued straight away, without waiting for the confirmation
+                // result; the rewards come after the dialogs' chain was pushed, so it goes last.
+                GameManager.ActionFSM.PushLast(new ActionEventRewardMenu(data.Value.Rewards, string.Empty, string.Empty));
             }
         });
     }

@@ -29,7 +29,8 @@ namespace gs
 	/// its state0. What would go to the game's server (clans, chat, mail, gifts, friends, pvp,
 	/// challenges, CRM, analytics) goes to the in-process server stand-in.
 	/// The client id is the descriptor's device identifier. Each answer of the server carries its
-	/// time, against which the device's clock is checked.
+	/// time, against which the device's clock is checked. A request goes at once; its answer, and
+	/// what the answer raises, comes at a later frame, as over a network.
 	/// </summary>
 	public class Client : AsyncOpManager, Analytics, CustomerRelationshipManager, Gifting, IdentityManager,
 		PVPEventManager, ServerTime, events.ServerEvents, OOBManager, Information
@@ -41,6 +42,9 @@ namespace gs
 		private const long CLOCK_TOLERANCE_MS = 5 * 60 * 1000;
 		private bool _connected;
 		private long? _serverClockOffset;
+		// Answers and pushes of the server with the frame they came in, handed on at a later frame as
+		// a network's would come.
+		private Queue<KeyValuePair<int, Action>> _answers = new Queue<KeyValuePair<int, Action>>();
 
 		public Client(IDictionary<string, object> descriptor)
 		{
@@ -107,7 +111,36 @@ namespace gs
 			_state.Update();
 			Dictionary<string, object> request = Data.Obj();
 			processRequest(request);
-			processResponse(Data.Opt<IDictionary<string, object>>(Send("oob", request), "r"));
+			Send("oob", request, (IDictionary<string, object> response) => processResponse(Data.Opt<IDictionary<string, object>>(response, "r")));
+		}
+
+		/// <summary>
+		/// Hands on what the server answered or pushed before this frame; what that brings on comes
+		/// a frame later. GS.Init's runner calls this each frame.
+		/// </summary>
+		public void DeliverAnswers()
+		{
+			while (_answers.Count > 0 && _answers.Peek().Key < UnityEngine.Time.frameCount)
+			{
+				_answers.Dequeue().Value();
+			}
+		}
+
+		/// <summary>
+		/// Keeps an answer or a push of the server for a later frame.
+		/// </summary>
+		public void Later(Action answer)
+		{
+			_answers.Enqueue(new KeyValuePair<int, Action>(UnityEngine.Time.frameCount, answer));
+		}
+
+		/// <summary>
+		/// Sends an op to the server stand-in at once; its answer goes to answer at a later frame.
+		/// </summary>
+		public void Send(string op, IDictionary<string, object> args, Action<IDictionary<string, object>> answer)
+		{
+			IDictionary<string, object> response = Send(op, args);
+			Later(() => answer(response));
 		}
 
 		public void FireGameEvent(string trigger)
@@ -132,32 +165,34 @@ namespace gs
 		}
 
 		/// <summary>
-		/// Sends an op and hands its "r" to success, or an APIError with the server's message to
-		/// failure.
+		/// Sends an op and, at a later frame, hands its "r" to success, or an APIError with the
+		/// server's message to failure.
 		/// </summary>
 		public void Call(string op, IDictionary<string, object> args, Action<IDictionary<string, object>> success, Action<APIError> failure)
 		{
-			IDictionary<string, object> response = Send(op, args);
-			if (Data.Opt(response, "status", false))
+			Send(op, args, (IDictionary<string, object> response) =>
 			{
-				if (success != null) success(Data.Get<IDictionary<string, object>>(response, "r"));
-			}
-			else if (failure != null)
-			{
-				failure(new APIError(Data.Opt(response, "error", "unknown error")));
-			}
+				if (Data.Opt(response, "status", false))
+				{
+					if (success != null) success(Data.Get<IDictionary<string, object>>(response, "r"));
+				}
+				else if (failure != null)
+				{
+					failure(new APIError(Data.Opt(response, "error", "unknown error")));
+				}
+			});
 		}
 
 		// AsyncOpManager
 
 		/// <summary>
-		/// The in-process server answers before this returns; the handler is the op's, and a
-		/// cancelled op calls back no more.
+		/// The answer calls back at a later frame; the handler is the op's, and an op cancelled
+		/// before then calls back no more.
 		/// </summary>
 		public AsyncOpHandler AsyncOp(string name, IDictionary<string, object> data = null, AsyncOpCallback callback = null)
 		{
 			AsyncOpCall op = new AsyncOpCall(callback);
-			op.Answer(Send(name, data));
+			Send(name, data, op.Answer);
 			return op;
 		}
 
@@ -170,12 +205,15 @@ namespace gs
 
 		public void TrackMTX(MTXTrackingData trackingData, Action<bool> callback = null)
 		{
-			IDictionary<string, object> response = Send("analytics.mtx", Data.Obj("productId", trackingData.ProductId, "quantity", trackingData.Quantity,
-				"marketId", trackingData.MarketId, "storeTransactionId", trackingData.StoreTransactionId, "responseCode", trackingData.ResponseCode));
-			if (callback != null)
-			{
-				callback(Data.Opt(response, "status", false));
-			}
+			Send("analytics.mtx", Data.Obj("productId", trackingData.ProductId, "quantity", trackingData.Quantity,
+				"marketId", trackingData.MarketId, "storeTransactionId", trackingData.StoreTransactionId, "responseCode", trackingData.ResponseCode),
+				(IDictionary<string, object> response) =>
+				{
+					if (callback != null)
+					{
+						callback(Data.Opt(response, "status", false));
+					}
+				});
 		}
 
 		public void Flush()
@@ -209,8 +247,10 @@ namespace gs
 
 		public void Request(string groupId, string type, IDictionary<string, object> parameters = null, Action<bool, string> callback = null)
 		{
-			IDictionary<string, object> response = Send("gift.request", Data.Obj("group", groupId, "type", type, "params", parameters));
-			if (callback != null) callback(Data.Opt(response, "status", false), Data.Get<string>(response, "r.id"));
+			Send("gift.request", Data.Obj("group", groupId, "type", type, "params", parameters), (IDictionary<string, object> response) =>
+			{
+				if (callback != null) callback(Data.Opt(response, "status", false), Data.Get<string>(response, "r.id"));
+			});
 		}
 
 		public void Fulfill(string groupId, string requestId, Action<bool> callback = null)
@@ -225,14 +265,18 @@ namespace gs
 
 		public void GetItems(string groupId, Action<bool, List<object>> callback = null)
 		{
-			IDictionary<string, object> response = Send("gift.items", Data.Obj("group", groupId));
-			if (callback != null) callback(Data.Opt(response, "status", false), Data.Get<List<object>>(response, "r.items"));
+			Send("gift.items", Data.Obj("group", groupId), (IDictionary<string, object> response) =>
+			{
+				if (callback != null) callback(Data.Opt(response, "status", false), Data.Get<List<object>>(response, "r.items"));
+			});
 		}
 
 		private void giftOp(string op, string groupId, string requestId, Action<bool> callback)
 		{
-			IDictionary<string, object> response = Send(op, Data.Obj("group", groupId, "request", requestId));
-			if (callback != null) callback(Data.Opt(response, "status", false));
+			Send(op, Data.Obj("group", groupId, "request", requestId), (IDictionary<string, object> response) =>
+			{
+				if (callback != null) callback(Data.Opt(response, "status", false));
+			});
 		}
 
 		// IdentityManager: the player is the client id; display data is kept by the server.
@@ -277,15 +321,13 @@ namespace gs
 		public void calculateReward(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { pvpOp("pvp.calculate", eventId, success, failure); }
 		public void ackReward(string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure) { pvpOp("pvp.ack", eventId, success, failure); }
 
+		/// <summary>
+		/// The answer comes later, to success or failure; none is known on return.
+		/// </summary>
 		private IDictionary<string, object> pvpOp(string op, string eventId, Action<IDictionary<string, object>> success, Action<APIError> failure)
 		{
-			IDictionary<string, object> result = null;
-			Call(op, Data.Obj("eventId", eventId, "score", eventId != null ? Data.Opt<object>(State, eventId + "Score", null) : null), (IDictionary<string, object> r) =>
-			{
-				result = r;
-				if (success != null) success(r);
-			}, failure);
-			return result;
+			Call(op, Data.Obj("eventId", eventId, "score", eventId != null ? Data.Opt<object>(State, eventId + "Score", null) : null), success, failure);
+			return null;
 		}
 
 		// ServerTime: the server's clock, as its last answer told it.

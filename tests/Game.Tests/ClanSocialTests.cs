@@ -122,27 +122,33 @@ namespace Game.Tests
 			IClanService clans = ServiceManager.ClanService;
 			ClanSearchResult found = null;
 			clans.Search("lion", null, false, result => found = result);
-			clans.Join(Assert.Single(found.clans), result => Assert.Null(result.error));
+			Launch.Answered(() => found != null);
+			ClanPlayerResult joined = null;
+			clans.Join(Assert.Single(found.clans), result => joined = result);
+			Launch.Answered(() => joined != null);
+			Assert.Null(joined.error);
 			Assert.NotNull(clans.MyClan);
 			List<ChatMessageModel> history = ServiceManager.ChatService.History;
-			Assert.Contains(history, m => m.Type == ChatType.RequestGift && m.SenderId == "p_ines");
+			Launch.Answered(() => history.Any(m => m.Type == ChatType.RequestGift && m.SenderId == "p_ines"));
 
 			// The player asks: the server posts the request to the clan's chat.
 			string asked = null;
 			ServiceManager.ClanGiftingService.RequestGift("lives:1", id => asked = id);
-			Assert.Contains(history, m => m.Type == ChatType.RequestGift && m.Id == asked && m.SenderId == ServiceManager.M3AClient.ClientId);
+			Launch.Answered(() => asked != null);
+			Launch.Answered(() => history.Any(m => m.Type == ChatType.RequestGift && m.Id == asked && m.SenderId == ServiceManager.M3AClient.ClientId));
 			Assert.False(ServiceManager.ClanGiftingService.CanRequestGift);
 
 			// The player donates to a clanmate's request, once.
 			bool? donated = null;
 			ServiceManager.ClanGiftingService.FulfillRequest("gift_ines1", "lives:1", ok => donated = ok);
+			Launch.Answered(() => donated != null);
 			Assert.True(donated);
 			Assert.Equal(ServiceManager.ClanGiftingService.RemainingGifts("lives:1"), GameConfig.instance.ClanMaxGiftsDefault - 1);
 
 			// A clanmate donates to the player's request from their device: its post reaches the chat.
 			GameServer.Server.Call("p_ines", "gift.fulfill", Data.Obj("group", clans.MyClan.UniqueID, "request", asked));
 			GameServer.Server.Call("p_ines", "chat.post", Data.Obj("topic", clans.MyClan.UniqueID, "message", Data.Obj("tag", 3, "source", "p_ines", "name", "Ines", "request", asked)));
-			Assert.Contains(history, m => m.Type == ChatType.ReceiveGift && m.Id == asked && m.SenderId == "p_ines");
+			Launch.Answered(() => history.Any(m => m.Type == ChatType.ReceiveGift && m.Id == asked && m.SenderId == "p_ines"));
 		}
 
 		// A start over the data folder, on to the map.

@@ -40,7 +40,10 @@ namespace Game.Tests
 			}
 			Assert.Contains("InfinitePath/Traveled: You traveled 2 steps!", screen);
 			StartTests.run(session, "tap CloseButton", "frames 300");
-			Assert.Contains("[EndOfContentPreGameMenu]", (string)session.Show());
+			screen = session.Show();
+			Assert.Contains("[EndOfContentPreGameMenu]", screen);
+			// The score's answer, come after the menu opened, fills its leaderboard.
+			Assert.Contains("Leaderboard/List/Content/Row(Clone)/Name: Ravi", screen);
 			StartTests.run(session, "quit");
 		}
 	}

@@ -131,13 +131,17 @@ namespace Game.Tests
 			ServiceManager.SocialEventsManager.Init();
 			ClanSearchResult search = null;
 			ServiceManager.ClanService.Search("Lion Pride", null, false, result => search = result);
+			Launch.Answered(() => search != null);
 			ClanPlayerResult joined = null;
 			ServiceManager.ClanService.Join(search.clans[0], result => joined = result);
+			Launch.Answered(() => joined != null);
 			Assert.Null(joined.error);
 
-			// The challenge list comes with the next out-of-band exchange, its clan match with the one after.
+			// The challenge list comes with the answer to the next out-of-band exchange, its clan match with the one after.
 			gs.GS.Api.Update();
+			UnityEngine.EngineHost.RunFrames(2);
 			gs.GS.Api.Update();
+			UnityEngine.EngineHost.RunFrames(2);
 			TeamCollectionEvent team = Assert.IsType<TeamCollectionEvent>(Assert.Single(ServiceManager.ChallengeService.CurrentTeamEvents));
 			Assert.True(team.IsActive());
 
@@ -149,6 +153,7 @@ namespace Game.Tests
 			ServiceManager.SocialEventsManager.CompleteLevel(true, 3, false);
 			System.Collections.Generic.List<ChallengeLeaderboardData> board = null;
 			ServiceManager.ChallengeService.GetMatchLeaderboard(team.EventId, (ok, data) => board = data);
+			Launch.Answered(() => board != null);
 			ChallengeLeaderboardData mine = Assert.Single(board, entry => entry.Id == ServiceManager.ClanService.MyClan.UniqueID);
 			Assert.Equal(126, mine.Score);
 		}

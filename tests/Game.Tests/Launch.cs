@@ -44,5 +44,14 @@ namespace Game.Tests
 			ServiceManager.M3AClient.InitService(null);
 			return folder;
 		}
+
+		/// <summary>
+		/// Runs frames until the server's answer has come (at a later frame than its request, as a
+		/// network's), at most ten.
+		/// </summary>
+		public static void Answered(System.Func<bool> answered)
+		{
+			Xunit.Assert.True(EngineHost.RunUntil(answered, 10), "no answer from the server");
+		}
 	}
 }

@@ -37,6 +37,7 @@ namespace Game.Tests
 			string name = unique("Pack");
 			ClanUpdateResult created = null;
 			clans.Create(new ClanModel(null) { ClanName = name }, result => created = result);
+			Launch.Answered(() => created != null);
 			Assert.Null(created.error);
 			string clanId = clans.MyClan.UniqueID;
 			Assert.Equal(ClanRank.Leader, clans.MyClanPlayer.Rank);
@@ -47,23 +48,25 @@ namespace Game.Tests
 			GameServer.Server.Call(friend, "clan.join", Data.Obj("id", clanId));
 			ClanPlayerResult left = null;
 			clans.Leave(result => left = result);
+			Launch.Answered(() => left != null);
 			Assert.Null(left.error);
 			Assert.Null(clans.MyClan);
 
 			ClanSearchResult search = null;
 			clans.Search(name, null, false, result => search = result);
+			Launch.Answered(() => search != null);
 			ClanModel found = Assert.Single(search.clans);
 			Assert.Equal(clanId, found.UniqueID);
 			ClanPlayerResult joined = null;
 			clans.Join(found, result => joined = result);
+			Launch.Answered(() => joined != null);
 			Assert.Null(joined.error);
 			Assert.Equal(new[] { friend, me }.OrderBy(id => id), clans.MyClan.ClanPlayers.Keys.OrderBy(id => id));
 
 			// A post leaves with the chat's next send, in the next frame, and comes back into the
-			// history.
+			// history with the server's answer.
 			ServiceManager.ChatService.Send("hello " + name);
-			EngineHost.RunFrames(1);
-			Assert.Contains(ServiceManager.ChatService.History, m => m.Body == "hello " + name && m.SenderId == me && m.Type == ChatType.Text);
+			Launch.Answered(() => ServiceManager.ChatService.History.Any(m => m.Body == "hello " + name && m.SenderId == me && m.Type == ChatType.Text));
 		}
 
 		[Fact]
@@ -74,6 +77,7 @@ namespace Game.Tests
 			string friend = unique("friend");
 			ResponseCode? sent = null;
 			mail.SendGift(new[] { new SocialFriend(friend, "Friend") }, RedeemableItem.Create("Leaves", 2), code => sent = code);
+			Launch.Answered(() => sent != null);
 			Assert.Equal(ResponseCode.Ok, sent);
 			IList<object> friendInbox = Data.Get<IList<object>>(GameServer.Server.Call(friend, "RetrieveInboxMessagesOp", null), "r.messages");
 			// Beside the mail a new player finds from the server's data.
@@ -82,13 +86,17 @@ namespace Game.Tests
 			// The friend's device sends a gift back, as the game sends one.
 			SendMessageToFriendsOp op = new SendMessageToFriendsOp(new[] { me }, MailCategory.Gift, string.Empty, Data.Obj("type", "Leaves", "num", 5));
 			GameServer.Server.Call(friend, "SendMessageToFriendsOp", op.Params);
-			mail.UpdateMail(null);
+			bool updated = false;
+			mail.UpdateMail(code => updated = true);
+			Launch.Answered(() => updated);
 			Mail gift = Assert.Single(mail.Mailbox, m => m.FromId == friend);
 			int before = PlayerState.GetLeavesBalance();
 			gift.Accept();
 			gift.Accept();
 			Assert.Equal(before + 5, PlayerState.GetLeavesBalance());
-			mail.UpdateMail(null);
+			updated = false;
+			mail.UpdateMail(code => updated = true);
+			Launch.Answered(() => updated);
 			Assert.DoesNotContain(mail.Mailbox, m => m.FromId == friend);
 		}
 

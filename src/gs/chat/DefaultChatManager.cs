@@ -69,8 +69,10 @@ namespace gs.chat
 		{
 			IDictionary<string, object> fields = Data.Obj("tag", (int)message.Tag, "body", message.Body, "userTag", message.UserTag, "userData", message.UserData,
 				"source", message.Source, "name", message.Name, "user", message.User, "request", message.Request, "item", message.Item);
-			IDictionary<string, object> response = _client.Send("chat.post", Data.Obj("topic", _topic, "message", fields));
-			received(response, Data.Arr(Data.Get<object>(response, "r.message")));
+			_client.Send("chat.post", Data.Obj("topic", _topic, "message", fields), (IDictionary<string, object> response) =>
+			{
+				received(response, Data.Arr(Data.Get<object>(response, "r.message")));
+			});
 		}
 
 		/// <summary>
@@ -78,8 +80,10 @@ namespace gs.chat
 		/// </summary>
 		public void GetMessages(int start, int count)
 		{
-			IDictionary<string, object> response = _client.Send("chat.list", Data.Obj("topic", _topic, "start", start, "count", count));
-			received(response, Data.Get<IList<object>>(response, "r.messages"));
+			_client.Send("chat.list", Data.Obj("topic", _topic, "start", start, "count", count), (IDictionary<string, object> response) =>
+			{
+				received(response, Data.Get<IList<object>>(response, "r.messages"));
+			});
 		}
 
 		public void RequestGift(string itemId, string requestId)
@@ -92,10 +96,14 @@ namespace gs.chat
 
 		private void pushed(string topic, Dictionary<string, object> message)
 		{
-			if (topic == _topic)
+			// It comes at a later frame, to a client still on the topic.
+			_client.Later(() =>
 			{
-				received(Data.Obj("status", true), Data.Arr(message));
-			}
+				if (topic == _topic)
+				{
+					received(Data.Obj("status", true), Data.Arr(message));
+				}
+			});
 		}
 
 		private void received(IDictionary<string, object> response, IList<object> list)

@@ -5,9 +5,9 @@ using gs.data;
 namespace gs.clan
 {
 	/// <summary>
-	/// The player's clan through the game's server: syncUser asks which clan the player is in and
-	/// raises OnConnect or OnDisconnect when that changes. Every clan op that succeeds resyncs.
-	/// The first sync is GS.Init's, once the game has registered its listeners.
+	/// The player's clan through the game's server: syncUser asks which clan the player is in and,
+	/// at the answer's frame, raises OnConnect or OnDisconnect when that changes. Every clan op that
+	/// succeeds resyncs before its success is called. The first sync is GS.Init's.
 	/// </summary>
 	public class DefaultClanManager : ClanManager
 	{
@@ -66,9 +66,22 @@ namespace gs.clan
 
 		public void syncUser()
 		{
+			syncUser(null);
+		}
+
+		private void syncUser(Action then)
+		{
 			syncing = true;
 			raise(OnSyncStart);
-			IDictionary<string, object> r = Data.Get<IDictionary<string, object>>(_client.Send("clan.user", null), "r");
+			_client.Send("clan.user", null, (IDictionary<string, object> response) =>
+			{
+				synced(Data.Get<IDictionary<string, object>>(response, "r"));
+				if (then != null) then();
+			});
+		}
+
+		private void synced(IDictionary<string, object> r)
+		{
 			syncing = false;
 			if (r == null)
 			{
@@ -135,20 +148,25 @@ namespace gs.clan
 		}
 
 		/// <summary>
-		/// Sends a clan op; every success is followed by a sync, as it may change the player's clan.
+		/// Sends a clan op; every success is followed by a sync, as it may change the player's clan,
+		/// and success is called once the sync is answered.
 		/// </summary>
 		public void Call(string op, IDictionary<string, object> args, Action<IDictionary<string, object>> success, Action<APIError> failure)
 		{
-			IDictionary<string, object> response = _client.Send(op, args);
-			if (Data.Opt(response, "status", false))
+			_client.Send(op, args, (IDictionary<string, object> response) =>
 			{
-				syncUser();
-				if (success != null) success(Data.Get<IDictionary<string, object>>(response, "r"));
-			}
-			else if (failure != null)
-			{
-				failure(mapErrorCode(Data.Get<IDictionary<string, object>>(response, "_error")));
-			}
+				if (Data.Opt(response, "status", false))
+				{
+					syncUser(() =>
+					{
+						if (success != null) success(Data.Get<IDictionary<string, object>>(response, "r"));
+					});
+				}
+				else if (failure != null)
+				{
+					failure(mapErrorCode(Data.Get<IDictionary<string, object>>(response, "_error")));
+				}
+			});
 		}
 
 		private void raise(EventHandler<ClanManagerEventArgs> handler)
