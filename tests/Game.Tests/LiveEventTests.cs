@@ -54,7 +54,7 @@ namespace Game.Tests
 			}
 			File.Copy(Path.Combine(dir, "host", "Saves", "TeamChallengeEnded.json"), Path.Combine(data, "gs", "AsyncOpChallengeManager.json"), true);
 			session = StartTests.start(data);
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap ChestButton", "frames 100");
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap EventCompletePopup/ChestButton", "frames 100");
 			string screen = session.Show();
 			// The clan's first place and the player's share, collected from the server.
 			Assert.Contains("Rewards2/Reward1/Amount: 50", screen);
