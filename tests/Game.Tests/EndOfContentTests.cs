@@ -44,6 +44,8 @@ namespace Game.Tests
 			screen = session.Show();
 			Assert.Contains("[EndOfContentPreGameMenu]", screen);
 			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
+			// The score's answer, come after the menu opened, fills its leaderboard.
+			Assert.Contains("Leaderboard/List/Content/Row(Clone)/Name: Ravi", screen);
 			StartTests.run(session, "quit");
 		}
 	}

@@ -54,13 +54,23 @@ namespace Game.Tests
 			}
 			File.Copy(Path.Combine(dir, "host", "Saves", "TeamChallengeEnded.json"), Path.Combine(data, "gs", "AsyncOpChallengeManager.json"), true);
 			session = StartTests.start(data);
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap ChestButton", "frames 100");
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap EventCompletePopup/ChestButton", "frames 100");
 			string screen = session.Show();
 			// The clan's first place and the player's share, collected from the server.
 			Assert.Contains("Rewards2/Reward1/Amount: 50", screen);
 			Assert.Contains("Rewards2/Reward2/Amount: 5", screen);
 			StartTests.run(session, "tap OkayButton", "frames 100");
 			Assert.Contains("(TeamCollectionBadgeButton)", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheTeamChallengesBadgeShowsTheClansRankOnceTheLeaderboardAnswers()
+		{
+			// The badge asks for the match's leaderboard and then clears its rank; the answer, a frame later, fills it.
+			dynamic session = EventTests.startAtLevelThree(Directory.CreateTempSubdirectory().FullName, EventTests.ParkDoneState);
+			StartTests.run(session, "tap ClanButton", "frames 100", "tap ClanListElement(Clone)", "frames 100", "tap RequestJoinButton", "frames 300");
+			Assert.Contains("EventBadges/TeamCollectionEventBadge(Clone)/Rank: 1", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 	}
