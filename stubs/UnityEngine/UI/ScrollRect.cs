@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.UI.ScrollRect): holds its scroll position and velocity; setting a position runs onValueChanged.
+// Stand-in for the Unity engine (UnityEngine.UI.ScrollRect): holds its scroll position and velocity; setting a position runs onValueChanged
+// (a horizontal one also moves the content across the room it has beyond the scroll rect's own width, as the engine does).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -20,7 +21,17 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition
         {
             get { return _horizontalNormalizedPosition; }
-            set { _horizontalNormalizedPosition = value; onValueChanged.Invoke(new Vector2(_horizontalNormalizedPosition, _verticalNormalizedPosition)); }
+            set
+            {
+                _horizontalNormalizedPosition = value;
+                if (content != null)
+                {
+                    RectTransform view = transform as RectTransform;
+                    float room = content.rect.width - (view != null ? view.rect.width : 0f);
+                    content.localPosition = new Vector3(-value * room, content.localPosition.y, content.localPosition.z);
+                }
+                onValueChanged.Invoke(new Vector2(_horizontalNormalizedPosition, _verticalNormalizedPosition));
+            }
         }
 
         public float verticalNormalizedPosition
