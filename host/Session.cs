@@ -169,7 +169,8 @@ namespace Host
             }
             Collider collider = target?.GetComponentInChildren<Collider>();
             Camera camera = GameManager.State == GameState.BOARD ? BoardUtil.BoardCamera
-                : GameManager.State == GameState.CONTENT_EVENT ? ContentEventMenuController.instance?.EventCam : CameraManager.GetCamera();
+                : GameManager.State == GameState.CONTENT_EVENT ? ContentEventMenuController.instance?.EventCam
+                : GameManager.State == GameState.SAFARI && SafariPanelController.instance != null ? SafariPanelController.instance.RenderCam : CameraManager.GetCamera();
             if (collider == null || camera == null) return false;
             Vector3 screen = camera.WorldToScreenPoint(collider is BoxCollider box ? box.transform.TransformPoint(box.center) : collider.transform.position);
             if (screen.z <= 0 || screen.x < 0 || screen.y < 0 || screen.x > Screen.width || screen.y > Screen.height) return false;
@@ -264,10 +265,11 @@ namespace Host
             }
         }
 
-        // What scene "GameMain" holds: the splash (SplashController) with the startup objects and the launch object (CommonStartup).
+        // What scene "GameMain" holds: the UI's event system, the splash (SplashController) with the startup objects and the launch object (CommonStartup).
         private static void BuildScene(string scene)
         {
             if (scene != "GameMain") return;
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             var splash = new GameObject("Splash");
             splash.SetActive(false);
             SplashController controller = splash.AddComponent<SplashController>();

@@ -7,11 +7,14 @@ public class SafariChestRewardErrorMenu : MonoBehaviour {
 	public Text TimerLabel;
 
 	private ParkReward _parkReward;
+	private GameState _lastState;
 
 	public void Init(ParkReward reward)
 	{
 		_parkReward = reward;
 
+		// The state it covers (the park screen's) comes back on close, as the reminder popups do.
+		_lastState = GameManager.State;
 		GameManager.State = GameState.WARNING;
 
 		WorldEventManager.RegisterForEvent( WorldEventType.TICK, onTick);
@@ -45,6 +48,7 @@ public class SafariChestRewardErrorMenu : MonoBehaviour {
 	{
 		// Unregistering before the pop keeps ticks from reaching this menu after it closes.
 		WorldEventManager.UnRegisterForEvent( WorldEventType.TICK, onTick);
+		GameManager.State = _lastState;
 		
 		MenuManager.PopMenu("SafariChestRewardErrorPopup", 0.1f, true);
 	}

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns a tap off the UI into a touch on the world: the ray through the touch (CameraManager.ScreenToRay) finds the
-/// nearest collider. While the game is not interactive (a menu, an action, the board) what it meets gets
+/// Turns a tap off the UI into a touch on the world: the ray through the touch (CameraManager.ScreenToRay, or the park
+/// screen's camera while it shows a park) finds the nearest collider. While the game is not interactive (a menu, an action, the board) what it meets gets
 /// OnTouchDown_NonInteractive; otherwise a map node hit by its own collider is tapped (OnTap) and, when the finger lifts
 /// on it, selected (GameManager.SelectNode), and anything else (a chest standing on a node too) gets OnTouchDown.
 /// </summary>
@@ -31,7 +31,7 @@ public class WorldTapController : MonoBehaviour
 		{
 			_touchedNode = null;
 			RaycastHit hit;
-			if (Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit))
+			if (Physics.Raycast(ScreenToRay(Input.mousePosition), out hit))
 			{
 				MapNode node = hit.collider.GetComponent<MapNode>();
 				if (!GameManager.IsInteractive())
@@ -56,10 +56,20 @@ public class WorldTapController : MonoBehaviour
 			MapNode node = _touchedNode;
 			_touchedNode = null;
 			if (GameManager.IsInteractive() && node.CanSelect() &&
-				Physics.Raycast(CameraManager.ScreenToRay(Input.mousePosition), out hit) && hit.collider.GetComponent<MapNode>() == node)
+				Physics.Raycast(ScreenToRay(Input.mousePosition), out hit) && hit.collider.GetComponent<MapNode>() == node)
 			{
 				GameManager.SelectNode(node);
 			}
 		}
+	}
+
+	static Ray ScreenToRay(Vector2 pos)
+	{
+		// The park screen draws its park through its own camera (the map's stops rendering meanwhile).
+		if (GameManager.State == GameState.SAFARI && SafariPanelController.instance != null && SafariPanelController.instance.RenderCam != null)
+		{
+			return SafariPanelController.instance.RenderCam.ScreenPointToRay(new Vector3(pos.x, pos.y, 0));
+		}
+		return CameraManager.ScreenToRay(pos);
 	}
 }
