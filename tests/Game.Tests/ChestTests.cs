@@ -55,7 +55,24 @@ namespace Game.Tests
 		public void WinningTheLevelTheNodeChestStandsOnOpensIt()
 		{
 			// Level 14 won and a chest opened before: a low chest stands on level 15, the next node.
-			dynamic session = WorldTests.start(TutorialDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":14},\"maxLevel\":14,\"currentLevel\":15,\"chest_count\":1"));
+			dynamic session = winNextLevel(TutorialDone, 14, ",\"chest_count\":1");
+			Assert.Contains("[CardChestOpenMenu]", (string)session.Show());
+			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
+			// The low chest's two cards, ten coins each (the config's common coins), given as it opened.
+			string screen = session.Show();
+			Assert.Equal(2, Regex.Matches(screen, @"Overview/Row1/OverviewCard\(Clone\)/Count: x10").Count);
+			Assert.Contains("Balances/Coins: 25", screen);
+			StartTests.run(session, "tap ScreenButton", "frames 100");
+			Assert.DoesNotContain("[CardChestOpenMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		// From the saved state with level `won` the last won: the next level's Play, swaps that match until its goals are
+		// met, the friends' totem closed and the post-game's Next, back on the map (where a chest on that level opens).
+		internal static dynamic winNextLevel(string state, int won, string more = "")
+		{
+			dynamic session = WorldTests.start(state.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21",
+				"\"progress\":{\"1\":" + won + "},\"maxLevel\":" + won + ",\"currentLevel\":" + (won + 1) + more));
 			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
 			string screen = session.Show();
 			for (int i = 0; i < 30 && !screen.Contains("Goal/Text: \n"); i++)
@@ -64,17 +81,8 @@ namespace Game.Tests
 				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				screen = session.Show();
 			}
-			// The friends' totem, the post-game menu, then on the map the player's animal opens the chest.
 			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100", "tap NextButton", "frames 300");
-			Assert.Contains("[CardChestOpenMenu]", (string)session.Show());
-			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100");
-			// The low chest's two cards, ten coins each (the config's common coins), given as it opened.
-			screen = session.Show();
-			Assert.Equal(2, Regex.Matches(screen, @"Overview/Row1/OverviewCard\(Clone\)/Count: x10").Count);
-			Assert.Contains("Balances/Coins: 25", screen);
-			StartTests.run(session, "tap ScreenButton", "frames 100");
-			Assert.DoesNotContain("[CardChestOpenMenu]", (string)session.Show());
-			StartTests.run(session, "quit");
+			return session;
 		}
 	}
 }

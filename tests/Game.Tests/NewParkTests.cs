@@ -42,16 +42,7 @@ namespace Game.Tests
 		// where the second park, unlocked by that level, is paged to.
 		private static dynamic intoTheSecondPark()
 		{
-			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":19},\"maxLevel\":19,\"currentLevel\":20"));
-			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
-			string screen = session.Show();
-			for (int i = 0; i < 30 && !screen.Contains("Goal/Text: \n"); i++)
-			{
-				int[] swap = StartTests.findSwap(screen);
-				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
-				screen = session.Show();
-			}
-			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100", "tap NextButton", "frames 300");
+			dynamic session = ChestTests.winNextLevel(WorldTests.FirstParkDone, 19);
 			StartTests.run(session, "tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 200");
 			StartTests.run(session, "tap SafariPage(Clone)#3", "frames 300");
 			return session;
