@@ -167,6 +167,8 @@ namespace Game.Tests
 			Assert.Contains("[TeamCollectionEventIntroPopup]", screen);
 			Assert.Contains("Clan1/ClanName: Lion Pride", screen);
 			Assert.Contains("(TeamCollectionBadgeButton)", screen);
+			// The badge asks for the match's leaderboard and then clears its rank; the answer, a frame later, fills it.
+			Assert.Contains("EventBadges/TeamCollectionEventBadge(Clone)/Rank: 1", screen);
 			StartTests.run(session, "quit");
 		}
 

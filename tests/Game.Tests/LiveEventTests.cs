@@ -63,15 +63,5 @@ namespace Game.Tests
 			Assert.Contains("(TeamCollectionBadgeButton)", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
-
-		[Fact]
-		public void TheTeamChallengesBadgeShowsTheClansRankOnceTheLeaderboardAnswers()
-		{
-			// The badge asks for the match's leaderboard and then clears its rank; the answer, a frame later, fills it.
-			dynamic session = EventTests.startAtLevelThree(Directory.CreateTempSubdirectory().FullName, EventTests.ParkDoneState);
-			StartTests.run(session, "tap ClanButton", "frames 100", "tap ClanListElement(Clone)", "frames 100", "tap RequestJoinButton", "frames 300");
-			Assert.Contains("EventBadges/TeamCollectionEventBadge(Clone)/Rank: 1", (string)session.Show());
-			StartTests.run(session, "quit");
-		}
 	}
 }
