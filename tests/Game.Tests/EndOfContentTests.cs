@@ -44,8 +44,9 @@ namespace Game.Tests
 			screen = session.Show();
 			Assert.Contains("[EndOfContentPreGameMenu]", screen);
 			Assert.DoesNotContain("[OutOfMovesMenu]", screen);
-			// The score's answer, come after the menu opened, fills its leaderboard.
+			// The score's answer, come after the menu opened, fills its leaderboard; the player's row (no name) shows the steps just sent.
 			Assert.Contains("Leaderboard/List/Content/Row(Clone)/Name: Ravi", screen);
+			Assert.Contains("Row(Clone)/Name: \n  Leaderboard/List/Content/Row(Clone)/Score: 2", screen);
 			StartTests.run(session, "quit");
 		}
 	}
