@@ -124,6 +124,7 @@ public class EventTeamCollectionIntroMenu : MonoBehaviour {
 	public void DismissPanel() {
 		// Hide this panel.
 		WorldEventManager.UnRegisterForEvent(WorldEventType.TICK, onTick);
+		GameManager.State = GameState.WORLD;
 		MenuManager.PopMenu(gameObject, 0.5f, true);
 	}
 }

@@ -44,6 +44,9 @@ namespace Game.Tests
 			session = StartTests.start(data);
 			StartTests.run(session, "tap PlayButton", "frames 300");
 			Assert.Contains("(TeamCollectionBadgeButton)", (string)session.Show());
+			// The badge's intro closed, the map's nodes take taps again.
+			StartTests.run(session, "tap TeamCollectionBadgeButton", "frames 100", "tap CloseButton", "frames 100", "tap level_3", "frames 100");
+			Assert.Contains("Portrait/LevelLabel: Level 03", (string)session.Show());
 			StartTests.run(session, "quit");
 
 			// The tester's saved challenges: last week's, taken part in and ended, and this week's.
