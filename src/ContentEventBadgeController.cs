@@ -48,7 +48,7 @@ public class ContentEventBadgeController : EventBadgeController
 			ContentEvent evt = ServiceManager.SocialEventsManager.GetActiveEvent<ContentEvent>();
 			if(evt != null)
 			{
-				gameObject.SetActive(evt.IsActive());
+				gameObject.SetActive(evt.IsActive() && !evt.IsComplete());
 			}
 		}
 		else

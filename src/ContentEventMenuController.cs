@@ -133,6 +133,7 @@ public class ContentEventMenuController : MonoBehaviour
 		CameraEffects.ShowWorld(true);	
 		SoundManager.PlayWorldMusic();
 		GameManager.State = GameState.WORLD;
+		GameManager.HUDState = HUDState.ALL;
 
 		MenuManager.PopMenu("ContentEventMenu");
 	}

@@ -29,7 +29,11 @@ namespace Game.Tests
 			EventTests.winLevelThree(session, false);
 			Assert.Contains("Message: Congrats, you have completed this event!", (string)session.Show());
 			StartTests.run(session, "tap OkayButton", "frames 100");
-			Assert.DoesNotContain("(ContentBadgeButton)", (string)session.Show());
+			// Its badge is gone; the map's HUD, hidden by the level's Play, is back with Play and the other badges.
+			screen = session.Show();
+			Assert.DoesNotContain("(ContentBadgeButton)", screen);
+			Assert.Contains("(PlayButton) 3", screen);
+			Assert.Contains("(ProgressionBadgeButton)", screen);
 			StartTests.run(session, "quit");
 		}
 
