@@ -217,6 +217,9 @@ namespace Host
                 sb.Append("    ");
                 for (int x = 0; x < board.TileWidth; x++) sb.Append(x.ToString().PadLeft(3));
                 sb.AppendLine();
+                // The alternators on the board, each at its tile with its state.
+                if (board.ActiveAlternators != null && board.ActiveAlternators.Count > 0)
+                    sb.Append("alternators: ").Append(string.Join(", ", board.ActiveAlternators.ConvertAll(a => a.X + "," + a.Y + " " + a.CurrentState))).AppendLine();
             }
             return sb.ToString();
         }

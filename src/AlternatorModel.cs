@@ -116,11 +116,18 @@ abstract public class AlternatorModel : BlockModel
 
     public override bool Break(float delay = 0.0f, bool ignoreEffect = false)
     {
+        // Broken in a lootable state, the block drops its loot (once, on the break itself).
+        bool looted = !Broken && Lootable == LootType.REWARD;
         if (base.Break(delay, ignoreEffect))
         {
             if (MyBoardModel != null && MyBoardModel.ActiveAlternators != null)
             {
                 MyBoardModel.ActiveAlternators.Remove(this);
+            }
+
+            if (looted && MyBoardModel != null)
+            {
+                MyBoardModel.DropLoot(X, Y, _lootCount, this, true);
             }
             
             if ( MyTileModel != null )

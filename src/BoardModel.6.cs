@@ -364,6 +364,7 @@ public partial class BoardModel : MatchFinderBoardContext
 				if (tile != null)
 				{
 					_lootSpawnQueue.Enqueue(new LootDrop(tile, count, spawner, pool, delay));
+					NeedLootSpawn = true;
 				}
             }
 		}

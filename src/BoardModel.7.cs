@@ -490,6 +490,11 @@ public partial class BoardModel:  MatchFinderBoardContext
 				}
 			}
 			
+			AlternatorModel alternator = tile.SwappableBlock() as AlternatorModel;
+			if (alternator != null) {
+				ActivateAlternator(alternator);
+			}
+
 			GeneratorModel generator = tile.GetGenerator();
 			if (generator != null) {
 				GeneratorBlocks.Add(generator);

@@ -45,6 +45,8 @@ public partial class BoardModel : MatchFinderBoardContext
                     {
                         NeedPostSwapActions = false;
                         TickAllTimedBlocks();
+                        // Alternators a swap triggers step to their next state once a move.
+                        if (ActiveAlternators != null) ActiveAlternators.FindAll(a => a.SCTrigger == AlternatorModel.AlternateTrigger.ALT_SWAP).ForEach(a => a.StateTransition());
                         doPostSwapAction();
                     }
                     else if (hippoAction())
@@ -62,10 +64,11 @@ public partial class BoardModel : MatchFinderBoardContext
                         NeedPostSwapActions = false;
                         ReduceMatches(null);
                     }
-                    else if (SpreadLootFromGenerators())
+                    else if (SpreadLootFromGenerators() || NeedLootSpawn)
                     {
                         // After loot spreads, the board waits 1.5 s and then finishes without
                         // another ReduceMatches pass.
+                        NeedLootSpawn = false;
                         ProcessLootQueue();
                         LeanTween.delayedCall(BoardUtil.BoardRoot, 1.5f, balanceDoneEvent);
                     }

@@ -128,6 +128,8 @@ public abstract class LargeObstacleModel : LayeredBlockModel {
     /// swap countdown, and Breaks is untouched. ignoreEffect is not passed on to the layered break.
     /// </summary>
     public override bool Break(float delay = 0.0f, bool ignoreEffect = false) {
+        // A lootable obstacle drops its loot on the hit that breaks it, once.
+        bool looted = !Broken && _lootable == LootType.REWARD;
         if (Breaks <= 1) {
             delay += 1f;
         }
@@ -142,6 +144,9 @@ public abstract class LargeObstacleModel : LayeredBlockModel {
             }
         } else if (base.Break(delay)) {
             MyBoardModel.RemoveLargeObstacle(this, delay);
+            if (looted) {
+                MyBoardModel.DropLoot(X, Y, _lootCount, this, true);
+            }
         }
         return Broken;
     }

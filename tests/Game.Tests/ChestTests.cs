@@ -71,9 +71,7 @@ namespace Game.Tests
 		// met, the friends' totem closed and the post-game's Next, back on the map (where a chest on that level opens).
 		internal static dynamic winNextLevel(string state, int won, string more = "")
 		{
-			dynamic session = WorldTests.start(state.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21",
-				"\"progress\":{\"1\":" + won + "},\"maxLevel\":" + won + ",\"currentLevel\":" + (won + 1) + more));
-			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			dynamic session = playNextLevel(state, won, more);
 			string screen = session.Show();
 			for (int i = 0; i < 30 && !screen.Contains("Goal/Text: \n"); i++)
 			{
@@ -82,6 +80,15 @@ namespace Game.Tests
 				screen = session.Show();
 			}
 			StartTests.run(session, "frames 300", "tap CloseButton", "frames 100", "tap NextButton", "frames 300");
+			return session;
+		}
+
+		// From the saved state with level `won` the last won: the map's Play and the pre-game menu's Play start the next level.
+		internal static dynamic playNextLevel(string state, int won, string more = "")
+		{
+			dynamic session = WorldTests.start(state.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21",
+				"\"progress\":{\"1\":" + won + "},\"maxLevel\":" + won + ",\"currentLevel\":" + (won + 1) + more));
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
 			return session;
 		}
 	}

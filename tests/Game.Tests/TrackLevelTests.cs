@@ -23,13 +23,9 @@ namespace Game.Tests
 		[MemberData(nameof(Levels))]
 		public void ShippedLevelLoadsAndIsPlayed(int level)
 		{
-			string data = savedGame();
-			TextWriter console = Console.Out;
-			var log = new StringWriter();
-			Console.SetOut(log);
-			try
+			string played = logOf(() =>
 			{
-				dynamic session = StartTests.start(data);
+				dynamic session = StartTests.start(savedGame());
 				StartTests.run(session, "tap PlayButton", "frames 300", "tap level_" + level, "frames 100", "tap PlayButton", "frames 300");
 				string screen = session.Show();
 				Assert.Contains(string.Format("Level {0:00}", level), screen);
@@ -40,13 +36,8 @@ namespace Game.Tests
 				StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
 				Assert.NotEqual(moves, StartTests.movesLine(session.Show()));
 				StartTests.run(session, "quit");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
+			});
 			// From the level's load on, the log has no error and no exception.
-			string played = log.ToString();
 			played = played.Substring(played.IndexOf("Loading level 1_" + level, StringComparison.Ordinal));
 			Assert.DoesNotContain("[Error]", played);
 			Assert.DoesNotContain("Exception", played);
@@ -66,6 +57,19 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Theory]
+		// Level 13: its two dual alternators (broken in their reward state), five flans and four colour blocks.
+		[InlineData(13, "swap 0 5 0 4", "swap 0 4 1 4", "swap 2 2 2 3", "swap 5 4 6 4", "swap 3 0 3 1", "swap 4 1 4 2", "swap 3 4 4 4", "swap 4 3 4 4", "swap 5 3 6 3", "swap 3 1 3 2", "swap 0 0 0 1")]
+		// Level 14: its lava cake's three hits, the mini amulets' four and the large amulet's four.
+		[InlineData(14, "swap 3 5 3 6", "swap 3 1 4 1", "swap 3 2 4 2", "swap 1 1 2 1")]
+		public void LevelIsWonFromTheSavedGameThatPlaysIt(int level, params string[] swaps)
+		{
+			dynamic session = ChestTests.playNextLevel(WorldTests.FirstParkDone, level - 1);
+			StartTests.run(session, swaps.Concat(new[] { "frames 300" }).ToArray());
+			Assert.Contains("[TotemMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		[Fact]
 		public void LayeredBlockReadsBackTheHitsItIsWrittenWith()
 		{
@@ -80,6 +84,25 @@ namespace Game.Tests
 			BlockModel read = BlockModel.FromJsonData(LitJson.JsonMapper.ToObject(written.ToJson(true)));
 
 			Assert.Equal(3, ((LayeredBlockModel)read).Breaks);
+		}
+
+		/// <summary>
+		/// The game's log (written to the console) while the action runs.
+		/// </summary>
+		internal static string logOf(Action action)
+		{
+			TextWriter console = Console.Out;
+			var log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return log.ToString();
 		}
 
 		/// <summary>
