@@ -67,6 +67,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LevelSixteensWebBuilderFreesThePieceItWalksOff()
+		{
+			// The builder walks off its start (0, 5) at the first swap, leaving the red piece it stood on; two swaps later
+			// that piece lines up with two more in row 5, so the swap is taken and a move spent.
+			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
+				"swap 3 0 3 1", "swap 2 2 2 3", "swap 3 5 4 5", "swap 2 5 2 6");
+			Assert.Equal("moves 21", StartTests.movesLine(session.Show()));
+			StartTests.run(session, "quit");
+		}
+
+		[Theory]
+		// The popsicle, eight rocks and the six ice tiles the board holds.
+		[InlineData(4, "2 3 2 4", "5 4 6 4", "5 3 5 4", "3 1 3 2")]
+		// Twenty red and twenty green pieces, both colours of the level's default set.
+		[InlineData(7, "3 0 3 1", "5 3 6 3", "4 5 4 6", "1 1 1 2", "2 2 2 3", "1 3 2 3", "2 2 3 2")]
+		public void LevelIsWonFromTheSavedGameThatPlaysIt(int level, params string[] swaps)
+		{
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21",
+				"\"progress\":{\"1\":" + (level - 1) + "},\"maxLevel\":" + (level - 1) + ",\"currentLevel\":" + level));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap PlayButton", "tap PlayButton", "frames 300");
+			StartTests.run(session, swaps.Select(swap => "swap " + swap).Append("frames 300").ToArray());
+			Assert.Contains("[PostgameMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void LayeredBlockReadsBackTheHitsItIsWrittenWith()
 		{
 			UnityEngine.EngineHost.Reset();
