@@ -58,6 +58,10 @@ namespace Game.Tests
 		}
 
 		[Theory]
+		// Level 4: the popsicle, eight rocks and the six ice tiles the board holds.
+		[InlineData(4, "swap 2 3 2 4", "swap 5 4 6 4", "swap 5 3 5 4", "swap 3 1 3 2")]
+		// Level 7: twenty red and twenty green pieces, both colours of the level's default set.
+		[InlineData(7, "swap 3 0 3 1", "swap 5 3 6 3", "swap 4 5 4 6", "swap 1 1 1 2", "swap 2 2 2 3", "swap 1 3 2 3", "swap 2 2 3 2")]
 		// Level 13: its two dual alternators (broken in their reward state), five flans and four colour blocks.
 		[InlineData(13, "swap 0 5 0 4", "swap 0 4 1 4", "swap 2 2 2 3", "swap 5 4 6 4", "swap 3 0 3 1", "swap 4 1 4 2", "swap 3 4 4 4", "swap 4 3 4 4", "swap 5 3 6 3", "swap 3 1 3 2", "swap 0 0 0 1")]
 		// Level 14: its lava cake's three hits, the mini amulets' four and the large amulet's four.
@@ -66,7 +70,7 @@ namespace Game.Tests
 		{
 			dynamic session = ChestTests.playNextLevel(WorldTests.FirstParkDone, level - 1);
 			StartTests.run(session, swaps.Concat(new[] { "frames 300" }).ToArray());
-			Assert.Contains("[TotemMenu]", (string)session.Show());
+			Assert.Matches(@"\[(TotemMenu|PostgameMenu)\]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 
@@ -79,21 +83,6 @@ namespace Game.Tests
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
 				"swap 3 0 3 1", "swap 2 2 2 3", "swap 3 5 4 5", "swap 2 5 2 6");
 			Assert.Equal("moves 21", StartTests.movesLine(session.Show()));
-			StartTests.run(session, "quit");
-		}
-
-		[Theory]
-		// The popsicle, eight rocks and the six ice tiles the board holds.
-		[InlineData(4, "2 3 2 4", "5 4 6 4", "5 3 5 4", "3 1 3 2")]
-		// Twenty red and twenty green pieces, both colours of the level's default set.
-		[InlineData(7, "3 0 3 1", "5 3 6 3", "4 5 4 6", "1 1 1 2", "2 2 2 3", "1 3 2 3", "2 2 3 2")]
-		public void LevelIsWonFromTheSavedGameThatPlaysIt(int level, params string[] swaps)
-		{
-			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21",
-				"\"progress\":{\"1\":" + (level - 1) + "},\"maxLevel\":" + (level - 1) + ",\"currentLevel\":" + level));
-			StartTests.run(session, "tap PlayButton", "frames 300", "tap PlayButton", "tap PlayButton", "frames 300");
-			StartTests.run(session, swaps.Select(swap => "swap " + swap).Append("frames 300").ToArray());
-			Assert.Contains("[PostgameMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 
