@@ -167,7 +167,8 @@ namespace Host
                     if (sibling.name == target.name && sibling.gameObject.activeInHierarchy && ++seen == n) nth = sibling.gameObject;
                 target = nth;
             }
-            Collider collider = target?.GetComponentInChildren<Collider>();
+            // An enabled one: a ray meets no other.
+            Collider collider = target == null ? null : Array.Find(target.GetComponentsInChildren<Collider>(), c => c.enabled);
             Camera camera = GameManager.State == GameState.BOARD ? BoardUtil.BoardCamera
                 : GameManager.State == GameState.CONTENT_EVENT ? ContentEventMenuController.instance?.EventCam
                 : GameManager.State == GameState.SAFARI && SafariPanelController.instance != null ? SafariPanelController.instance.RenderCam : CameraManager.GetCamera();

@@ -4,7 +4,8 @@ namespace Game.Tests
 	using Xunit;
 
 	/// <summary>
-	/// The card tutorial's first chest: closed, it leads into the park, whose close goes back to the map.
+	/// The card tutorial's first chest: closed, it leads into the park, whose close goes back to the map; there an animal
+	/// that can rank up is pointed at.
 	/// </summary>
 	public class CardTutorialTests
 	{
@@ -24,6 +25,24 @@ namespace Game.Tests
 			screen = session.Show();
 			Assert.DoesNotContain("[SafariParkMenu]", screen);
 			Assert.Contains("playable: 1 2 3 4 5 6 7 8 9 10 11 12 13 14 15 16, stars", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void InTheParkAGiraffeThatCanRankUpPlaysTheRankUpStepWithItsArrowAndTakesATap()
+		{
+			// The giraffe unlocked at rank 1 with the two cards its rank-up costs, no chest opened yet: the timed chest leads
+			// into the park, where the giraffe's hunger controller points the tutorial at it.
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"state\":3}}", "\"state\":5}},\"animals\":{\"animalGiraffe\":true},"
+				+ "\"animalRank\":{\"animalGiraffe\":1},\"animalCards\":{\"animalGiraffe\":2}").Replace("\"GameIntro-12-2\":true", "\"GameIntro-12-2\":true,\"WinStreakTutorial-Intro\":true"));
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap CloseButton", "frames 100", "tap ChestButton", "frames 100", "tap LowChestButton", "frames 100",
+				"tap ScreenButton", "frames 200", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 100", "tap ScreenButton", "frames 200");
+			string screen = session.Show();
+			Assert.Contains("[SafariParkMenu]", screen);
+			Assert.Contains("[CardIntro-4]", screen);
+			Assert.Contains("[AnimalLevelTutorialArrow]", screen);
+			// The park's giraffe takes a tap: its box is on the park screen.
+			Assert.True(session.TouchWorld("PfGiraffe(Clone)"));
 			StartTests.run(session, "quit");
 		}
 	}
