@@ -104,6 +104,7 @@ public class ParkReward
 				{
 					PlayerState.AddGameBonus(items, _animalName + "ParkReward", false);
 					PlayerState.ChestCollected(rc.Name);
+					PlayerState.SetTimer(_animalName + "ParkReward");
 					Log.Debug(this, "Redeemed " + rc.Name);
 				}
 			}

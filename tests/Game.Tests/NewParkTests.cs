@@ -32,7 +32,10 @@ namespace Game.Tests
 			StartTests.run(session, "frames 60", "tap Panel", "frames 60", "tap SafariChest(Clone)", "frames 100");
 			Assert.Contains("Rewards/SafariParkReward(Clone)/Amount: 10", (string)session.Show());
 			StartTests.run(session, "tap CollectButton", "frames 100", "tap SafariChest(Clone)", "frames 100");
-			Assert.Contains("[SafariChestRewardErrorPopup]", (string)session.Show());
+			string screen = session.Show();
+			Assert.Contains("[SafariChestRewardErrorPopup]", screen);
+			// The time left counts from the reward's taking: its hour (GameConfig.json's NamedRewards), not yet gone.
+			Assert.Matches(@"\n  Timer: (01:00:00|00:59:\d\d)\n", screen);
 			StartTests.run(session, "tap SafariChestRewardErrorPopup/CloseButton", "frames 100", "tap CloseButton", "frames 300");
 			Assert.DoesNotContain("[SafariParkMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
