@@ -179,6 +179,11 @@ namespace Game.Tests
 			EngineHost.RunFrames(30);
 			Assert.True(EngineHost.Tap("FavouriteButton"));
 			Assert.Equal("animalGiraffe", PlayerState.GetFavoriteCreature());
+			// The lion, a new player's own, is chosen back.
+			MenuManager.GetMenu("MultiTaskMenu").GetComponentsInChildren<AnimalStreakSelectButton>()[0].GetComponent<Button>().onClick.Invoke();
+			EngineHost.RunFrames(30);
+			Assert.True(EngineHost.Tap("FavouriteButton"));
+			Assert.Equal("animalLion", PlayerState.GetFavoriteCreature());
 			MenuManager.PopNow("MultiTaskMenu");
 			EngineHost.RunFrames(5);
 		}
