@@ -52,7 +52,7 @@ namespace Host
                     break;
                 case "tap":
                     string name = line.Trim().Substring(4).Trim();
-                    if (!EngineHost.Tap(name) && !TapNth(name) && !TouchWorld(name)) _out.WriteLine("no button or world object on screen to tap: " + name);
+                    if (!(Seen(GameObject.Find(name)?.transform) && EngineHost.Tap(name)) && !TapNth(name) && !TouchWorld(name)) _out.WriteLine("no button or world object on screen to tap: " + name);
                     EngineHost.RunFrames(TapFrames);
                     break;
                 case "toggle":
@@ -144,7 +144,7 @@ namespace Host
             var buttons = new System.Collections.Generic.List<Button>();
             foreach (MenuManager.MenuEntry entry in MenuManager.GetMenuStack())
                 if (entry.MenuGameObject != null && entry.MenuGameObject.activeInHierarchy)
-                    buttons.AddRange(Array.FindAll(entry.MenuGameObject.GetComponentsInChildren<Button>(), b => b.name == name.Substring(0, hash)));
+                    buttons.AddRange(Array.FindAll(entry.MenuGameObject.GetComponentsInChildren<Button>(), b => b.name == name.Substring(0, hash) && Seen(b.transform)));
             if (n < 1 || n > buttons.Count || !buttons[n - 1].interactable) return false;
             buttons[n - 1].onClick.Invoke();
             return true;
@@ -227,6 +227,7 @@ namespace Host
             sb.Append('[').Append(menu.name).AppendLine("]");
             foreach (Transform t in menu.GetComponentsInChildren<Transform>())
             {
+                if (!Seen(t)) continue;
                 if (t.GetComponent<Button>() != null)
                 {
                     Text label = t.GetComponentInChildren<Text>();
@@ -240,6 +241,9 @@ namespace Host
                     sb.Append("  ").Append(Path(t, menu.transform)).Append(": ").Append(text.text).AppendLine();
             }
         }
+
+        // An object scaled to zero (itself or a parent) has no area on the screen: it shows nothing and takes no touch.
+        private static bool Seen(Transform t) => t != null && t.lossyScale.x != 0f && t.lossyScale.y != 0f;
 
         private static string Path(Transform t, Transform root) => t.parent == root || t.parent == null ? t.name : Path(t.parent, root) + "/" + t.name;
 

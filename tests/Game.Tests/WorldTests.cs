@@ -77,6 +77,17 @@ namespace Game.Tests
 			StartTests.run(session, "quit");
 		}
 
+		[Fact]
+		public void TheTimedChestsButtonScaledAwayBeforeItsLevelIsNeitherShownNorTapped()
+		{
+			dynamic session = start(AfterLevelOne);
+			StartTests.run(session, "tap PlayButton", "frames 300");
+			Assert.DoesNotContain("(ChestButton)", (string)session.Show());
+			StartTests.run(session, "tap ChestButton");
+			Assert.DoesNotContain("[TimedChestStore]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
 		/// <summary>A Session over a data folder holding the saved state.</summary>
 		internal static dynamic start(string state)
 		{
