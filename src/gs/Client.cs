@@ -54,6 +54,8 @@ namespace gs
 			_config = new DefaultConfiguration(Data.Opt<IDictionary<string, object>>(descriptor, "config0") ?? new Dictionary<string, object>());
 			// Connecting tells the server's time.
 			Send("time", null);
+			// The player's display data (its name), as the server keeps the player's record.
+			DisplayData = Data.Opt<IDictionary<string, object>>(Send("id.display", Data.Obj("ids", Data.Obj(ClientId, true))), "r.info." + ClientId);
 			ClanManager = new DefaultClanManager(this);
 			ChatManager = new DefaultChatManager(this);
 

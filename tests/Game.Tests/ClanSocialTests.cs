@@ -107,11 +107,13 @@ namespace Game.Tests
 			Assert.Contains("[NameEnterMenu]", (string)session.Show());
 			StartTests.run(session, "type NameInput Alex", "tap NameOkButton", "quit");
 
-			// On a new start the name is the player's, and the server shows it with the player's posts.
+			// On a new start the name is the player's, and the server shows it with the player's posts and gifts.
 			dynamic again = started(data);
 			StartTests.run(again, "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton", "tap ChatButton",
-				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "type MessageInput Hi", "tap SendButton");
-			Assert.Contains("ChatSent(Clone)/Name: Alex", (string)again.Show());
+				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "type MessageInput Hi", "tap SendButton", "tap DonateButton");
+			screen = again.Show();
+			Assert.Contains("ChatSent(Clone)/Name: Alex", screen);
+			Assert.Contains("ChatGiftRequest(Clone)/Message: Alex got the item.", screen);
 			StartTests.run(again, "quit");
 		}
 
