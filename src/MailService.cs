@@ -97,11 +97,13 @@ public class MailService : MonoBehaviour, IMailService
 	}
 
 	/// <summary>
-	/// Gives each mail's gift once, then deletes the mails from the server.
+	/// Gives each mail's gift once, then deletes the mails from the server. A gift that can't be
+	/// given now (lives full, a happy hour running) keeps its mail.
 	/// </summary>
 	public void AcceptMail(string[] mailIds)
 	{
-		List<Mail> accepted = _mailbox.Where(m => mailIds.Contains(m.MailId) && !m.IsRedeemed).ToList();
+		List<Mail> accepted = _mailbox.Where(m => mailIds.Contains(m.MailId) && !m.IsRedeemed
+			&& (m.Gift == null || m.Category == MailCategory.ChainedRequest || m.Gift.CanRedeem())).ToList();
 		foreach (Mail mail in accepted)
 		{
 			if (mail.Gift != null)
@@ -124,7 +126,7 @@ public class MailService : MonoBehaviour, IMailService
 		_mailbox.RemoveAll(m => m.IsRedeemed);
 		MailUpdatedEvent.Invoke();
 
-		ServiceManager.M3AClient.AsyncOp(new DeleteMessagesOp(mailIds), (ResponseCode status, EmptyGSResponse response) =>
+		ServiceManager.M3AClient.AsyncOp(new DeleteMessagesOp(accepted.Select(m => m.MailId).ToArray()), (ResponseCode status, EmptyGSResponse response) =>
 		{
 			foreach (Mail mail in accepted)
 			{

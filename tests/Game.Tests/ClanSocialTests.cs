@@ -45,10 +45,14 @@ namespace Game.Tests
 		public void MailIsListedInTheMessagesTabAndAcceptedOnce()
 		{
 			string data = clansOpen();
+			// A life short, so the mail's life can be given.
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"lives\":[\"s\",\"4\"]}");
 			dynamic session = started(data);
 			StartTests.run(session, "tap MessagesButton");
 			Assert.Contains("InboxMail(Clone)/Label: Maya: 1 ", (string)session.Show());
-			StartTests.run(session, "tap AcceptButton", "quit");
+			StartTests.run(session, "tap AcceptButton");
+			Assert.Contains("Lives/HeartGroup/Count: 5", (string)session.Show());
+			StartTests.run(session, "quit");
 
 			dynamic again = started(data);
 			StartTests.run(again, "tap MessagesButton");

@@ -49,8 +49,6 @@ namespace Game.Tests
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			dynamic session = startAtLevelThree(data);
-			Assert.Contains("[EventLivesIntroMenu]", (string)session.Show());
-			StartTests.run(session, "tap CloseButton");
 			Assert.Contains("[EventProgressionIntroMenu]", (string)session.Show());
 			StartTests.run(session, "tap CloseButton");
 			Assert.Contains("[EventContentIntroMenu]", (string)session.Show());
@@ -108,15 +106,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DuringTheHappyHourALevelIsPlayedWithNoLivesLeft()
+		public void TheHappyHourPastItsLevelShowsItsIntroAndALevelIsPlayedWithNoLivesLeft()
 		{
 			string data = Directory.CreateTempSubdirectory().FullName;
 			// No lives left, the last one just spent.
 			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"lives\":[\"s\",\"0\"],\"lives_ts\":[\"s\",\"" + now + "\"]}");
-			dynamic session = startAtLevelThree(data, IntrosSeenState);
-			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
-			Assert.Contains("MovesPanel/MainPanel/Text: 24", (string)session.Show());
+			dynamic session = startAtLevelThree(data, ParkDoneState.Replace("\"event_intro_happy_hour_1\":true,", ""));
+			Assert.Contains("[EventLivesIntroMenu]", (string)session.Show());
+			StartTests.run(session, "tap CloseButton", "tap level_20", "tap PlayButton", "frames 200");
+			Assert.Contains("MovesPanel/MainPanel/Text: 25", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 

@@ -101,6 +101,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALifeTheHappyHourWontGiveStaysInTheMail()
+		{
+			// Past the happy hour's level, a life short.
+			PlayerState.MaxLevelCompleted = 16;
+			ServiceManager.SocialEventsManager.Init();
+			DeviceState.SetLives(GameConfig.instance.DEFAULT_LIVES_COUNT - 1);
+			IMailService mail = ServiceManager.Mail;
+			bool updated = false;
+			mail.UpdateMail(code => updated = true);
+			Launch.Answered(() => updated);
+			// The life a new player finds in the mail.
+			Mail life = Assert.Single(mail.Mailbox, m => m.Gift is LivesItem);
+			life.Accept();
+			Assert.Equal(GameConfig.instance.DEFAULT_LIVES_COUNT - 1, DeviceState.GetLives());
+			updated = false;
+			mail.UpdateMail(code => updated = true);
+			Launch.Answered(() => updated);
+			Assert.Contains(mail.Mailbox, m => m.MailId == life.MailId);
+		}
+
+		[Fact]
 		public void CollectionEventRunsBetweenItsTimesAndGivesATiersRewardOnce()
 		{
 			SocialEventsManager events = ServiceManager.SocialEventsManager;
