@@ -42,6 +42,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheClansPackAndRankTabsListItsMembersAndTheClansWhileATeamChallengeRuns()
+		{
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton", "tap CloseButton", "tap ChatButton",
+				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "tap PackTabButton");
+			Assert.Contains("PackPanel/EventBoard/Board/ClanLeaderboardElement(Clone)/Name: Ines", (string)session.Show());
+			StartTests.run(session, "tap RankTabButton");
+			string screen = session.Show();
+			Assert.Contains("RankPanel/EventBoard/Board/ClanLeaderboardElement(Clone)/Name: Lion Pride", screen);
+			Assert.Contains("RankPanel/EventBoard/Board/ClanLeaderboardElement(Clone)/Name: Zebra Herd", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AClosedClansCardPlaysItsTutorialOnce()
+		{
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap ClanButton", "tap NextTabButton", "type SearchInput Zebra", "tap SearchButton", "tap ClanListElement(Clone)");
+			Assert.Contains("[PackTutorialPrivate]", (string)session.Show());
+			StartTests.run(session, "tap ContinueButton", "tap CloseClanInfoButton", "tap ClanListElement(Clone)");
+			string screen = session.Show();
+			Assert.Contains("ClanPack/ClanName: Zebra Herd", screen);
+			Assert.DoesNotContain("[PackTutorialPrivate]", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void MailIsListedInTheMessagesTabAndAcceptedOnce()
 		{
 			string data = clansOpen();
