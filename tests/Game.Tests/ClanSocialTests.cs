@@ -88,6 +88,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheEventsTabListsTheLiveEventsRunning()
+		{
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap EventsButton");
+			string screen = session.Show();
+			Assert.Contains("Title: Social panel events", screen);
+			Assert.Contains("EventsPanel/SocialEventItem(Clone)/Title: Event progression", screen);
+			Assert.Contains("EventsPanel/SocialEventItem(Clone)/Title: Event collection", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void FriendsShowOnTheMapTabAndOnTheLevelsLeaderboard()
 		{
 			dynamic session = started(clansOpen());
