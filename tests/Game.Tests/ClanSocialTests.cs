@@ -42,18 +42,61 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheClansPackAndRankTabsListItsMembersAndTheClansWhileATeamChallengeRuns()
+		{
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton", "tap CloseButton", "tap ChatButton",
+				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "tap PackTabButton");
+			Assert.Contains("PackPanel/EventBoard/Board/ClanLeaderboardElement(Clone)/Name: Ines", (string)session.Show());
+			StartTests.run(session, "tap RankTabButton");
+			string screen = session.Show();
+			Assert.Contains("RankPanel/EventBoard/Board/ClanLeaderboardElement(Clone)/Name: Lion Pride", screen);
+			Assert.Contains("RankPanel/EventBoard/Board/ClanLeaderboardElement(Clone)/Name: Zebra Herd", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void AClosedClansCardPlaysItsTutorialOnce()
+		{
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap ClanButton", "tap NextTabButton", "type SearchInput Zebra", "tap SearchButton", "tap ClanListElement(Clone)");
+			Assert.Contains("[PackTutorialPrivate]", (string)session.Show());
+			StartTests.run(session, "tap ContinueButton", "tap CloseClanInfoButton", "tap ClanListElement(Clone)");
+			string screen = session.Show();
+			Assert.Contains("ClanPack/ClanName: Zebra Herd", screen);
+			Assert.DoesNotContain("[PackTutorialPrivate]", screen);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void MailIsListedInTheMessagesTabAndAcceptedOnce()
 		{
 			string data = clansOpen();
+			// A life short, so the mail's life can be given.
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"lives\":[\"s\",\"4\"]}");
 			dynamic session = started(data);
 			StartTests.run(session, "tap MessagesButton");
 			Assert.Contains("InboxMail(Clone)/Label: Maya: 1 ", (string)session.Show());
-			StartTests.run(session, "tap AcceptButton", "quit");
+			StartTests.run(session, "tap AcceptButton");
+			Assert.Contains("Lives/HeartGroup/Count: 5", (string)session.Show());
+			StartTests.run(session, "quit");
 
 			dynamic again = started(data);
 			StartTests.run(again, "tap MessagesButton");
 			Assert.DoesNotContain("InboxMail", (string)again.Show());
 			StartTests.run(again, "quit");
+		}
+
+		[Fact]
+		public void TheEventsTabListsTheLiveEventsRunning()
+		{
+			dynamic session = started(clansOpen());
+			StartTests.run(session, "tap EventsButton");
+			string screen = session.Show();
+			Assert.Contains("Title: Social panel events", screen);
+			Assert.Contains("EventsPanel/SocialEventItem(Clone)/Title: Event progression", screen);
+			Assert.Contains("EventsPanel/SocialEventItem(Clone)/Title: Event collection", screen);
+			StartTests.run(session, "quit");
 		}
 
 		[Fact]
@@ -107,11 +150,13 @@ namespace Game.Tests
 			Assert.Contains("[NameEnterMenu]", (string)session.Show());
 			StartTests.run(session, "type NameInput Alex", "tap NameOkButton", "quit");
 
-			// On a new start the name is the player's, and the server shows it with the player's posts.
+			// On a new start the name is the player's, and the server shows it with the player's posts and gifts.
 			dynamic again = started(data);
 			StartTests.run(again, "tap ClanButton", "tap ClanListElement(Clone)", "tap RequestJoinButton", "tap ChatButton",
-				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "type MessageInput Hi", "tap SendButton");
-			Assert.Contains("ChatSent(Clone)/Name: Alex", (string)again.Show());
+				"tap AskButton", "tap AskLivesButton", "tap TutorialOkButton", "type MessageInput Hi", "tap SendButton", "tap DonateButton");
+			screen = again.Show();
+			Assert.Contains("ChatSent(Clone)/Name: Alex", screen);
+			Assert.Contains("ChatGiftRequest(Clone)/Message: Alex got the item.", screen);
 			StartTests.run(again, "quit");
 		}
 
