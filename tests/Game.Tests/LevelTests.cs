@@ -43,6 +43,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TwoSwapsThatMatchNothingBringTheCoaching()
+		{
+			dynamic session = levelOne(out _);
+			run(session, "swap 0 0 0 1", "swap 0 0 0 1", "frames 30");
+			Assert.Contains("[ForceTutSeq]", (string)session.Show());
+			run(session, "tap ContinueButton");
+			Assert.DoesNotContain("[ForceTutSeq]", (string)session.Show());
+			run(session, "quit");
+		}
+
+		[Fact]
 		public void PauseResumesAndQuitSpendsTheLife()
 		{
 			dynamic session = levelOne(out string data);
