@@ -95,6 +95,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMoveThatBreaksRedPiecesShowsTheirCountInTheLevel()
+		{
+			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, IntrosSeenState);
+			StartTests.run(session, "tap PlayButton", "frames 200", "tap PlayButton", "frames 200");
+			string screen = session.Show();
+			Assert.Contains("CollectionEventFeedback/GoalCount: \n", screen);
+			int[] swap = StartTests.findSwap(screen);
+			StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+			Assert.Matches(@"CollectionEventFeedback/GoalCount: \+[1-9]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void TheGateIntoTheNextAreaOpensTheProgressionChestOfALevelBeaten()
 		{
 			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, ParkDoneState);
