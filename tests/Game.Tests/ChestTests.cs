@@ -6,7 +6,7 @@ namespace Game.Tests
 
 	/// <summary>
 	/// The card chests on the map: the timed chest from the HUD's badge and the chest on a level's node, opened card
-	/// by card, through the host's Session over a saved game.
+	/// by card, and the lucky chest a level's start rolls, through the host's Session over a saved game.
 	/// </summary>
 	public class ChestTests
 	{
@@ -65,6 +65,46 @@ namespace Game.Tests
 			StartTests.run(session, "tap ScreenButton", "frames 100");
 			Assert.DoesNotContain("[CardChestOpenMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void TheLuckyChestRolledAtALevelsStartIsDismissedAndTheLevelPlays()
+		{
+			dynamic session = luckyChestLevel();
+			string screen = session.Show();
+			Assert.Contains("board 7x7, SHIFTING, LUCKY_CHEST", screen);
+			Assert.Contains("(ChestContinueButton)", screen);
+			StartTests.run(session, "tap ChestContinueButton", "frames 300");
+			screen = session.Show();
+			Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
+			int[] swap = StartTests.findSwap(screen);
+			StartTests.run(session, string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]));
+			Assert.NotEqual(StartTests.movesLine(screen), StartTests.movesLine(session.Show()));
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
+		public void GivingUpALevelWithItsLuckyChestWarnsThatTheChestIsLost()
+		{
+			dynamic session = luckyChestLevel();
+			// The chest dismissed, swaps that match neither red nor blue (the level's goals) spend its 25 moves.
+			StartTests.run(session, "tap ChestContinueButton", "frames 300", "swap 0 0 1 0", "swap 0 3 0 4", "swap 0 1 1 1", "swap 0 2 1 2",
+				"swap 0 3 1 3", "swap 0 2 1 2", "swap 0 4 0 5", "swap 0 4 1 4", "swap 4 4 4 5", "swap 1 3 1 4", "swap 1 6 2 6", "swap 0 4 1 4",
+				"swap 1 5 1 6", "swap 0 1 1 1", "swap 0 5 1 5", "swap 0 4 1 4", "swap 1 5 2 5", "swap 1 2 2 2", "swap 0 6 1 6", "swap 1 2 2 2",
+				"swap 0 1 1 1", "swap 1 4 2 4", "swap 1 3 2 3", "swap 0 4 1 4", "swap 1 3 2 3", "frames 100", "tap CloseButton", "frames 100");
+			Assert.Contains("[WarnChestInProgressPopup]", (string)session.Show());
+			// Its Close gives the level up.
+			StartTests.run(session, "tap WarnChestInProgressPopup/CloseButton", "frames 200");
+			Assert.Contains("[ReplayMenu]", (string)session.Show());
+			StartTests.run(session, "quit");
+		}
+
+		// Level 7 played from the map of the first park's saved game: its start (seed 1) rolls the lucky chest.
+		private static dynamic luckyChestLevel()
+		{
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone);
+			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_7", "frames 100", "tap PlayButton", "frames 300");
+			return session;
 		}
 
 		// From the saved state with level `won` the last won: the next level's Play, swaps that match until its goals are

@@ -31,13 +31,11 @@ namespace Game.Tests
 				"tap EndOfContentPreGameMenu/PregameBottom/PlayButton", "frames 300", "tap ContinueButton", "frames 100");
 			screen = session.Show();
 			Assert.Contains("Portrait/ScorePanel/Score: 0", screen);
-			// Swaps that match until out of moves; the turtle's two steps to the trophy bring the next board and a move.
-			for (int i = 0; i < 40 && !screen.Contains("[OutOfMovesMenu]"); i++)
-			{
-				int[] swap = StartTests.findSwap(screen);
-				StartTests.run(session, screen.Contains("AWAITING_MOVE") ? string.Format("swap {0} {1} {2} {3}", swap[0], swap[1], swap[2], swap[3]) : "frames 100");
-				screen = session.Show();
-			}
+			// Swaps that match until out of moves (seed 1, the round's start rolling the lucky chest's odds); the turtle's two
+			// steps to the trophy bring the next board and a move.
+			StartTests.run(session, "swap 3 2 3 3", "swap 2 5 2 6", "swap 0 1 1 1", "swap 3 5 4 5", "swap 3 3 3 4", "frames 100", "swap 0 5 0 6",
+				"swap 2 3 2 4", "swap 0 4 1 4", "swap 1 5 2 5", "swap 4 1 4 2", "swap 2 4 2 5", "swap 0 6 1 6", "swap 0 5 1 5", "swap 3 6 4 6", "swap 2 4 2 5");
+			screen = session.Show();
 			Assert.Contains("InfinitePath/Traveled: You traveled 2 steps!", screen);
 			// Close leaves no second out-of-moves menu behind (each board of the path registers its handlers once).
 			StartTests.run(session, "tap CloseButton", "frames 300");

@@ -30,6 +30,12 @@ namespace Game.Tests
 			+ "\"levels\":{\"20\":{\"score\":5000,\"stars\":3}},\"inventory\":{\"leaves\":30},\"progression_progression_1_1796083200_start\":19,"
 			+ "\"parkStep\":{\"giraffe_stage1\":true,\"giraffe_stage2\":true,\"giraffe_stage3\":true}},\"sid\":null,\"sv\":null}}";
 
+		// Level 3 replayed from its node by the player of ParkDoneState (its start draws the lucky chest's roll): swaps that
+		// meet its goal.
+		private static readonly string[] LevelThreeReplayed = { "tap level_3", "frames 401", "tap PlayButton", "frames 200", "swap 0 3 0 4",
+			"swap 6 5 6 6", "swap 4 6 4 7", "swap 4 5 5 5", "swap 0 1 1 1", "swap 0 6 1 6", "swap 4 3 4 4", "swap 3 6 3 7", "swap 0 6 0 7",
+			"swap 0 7 1 7", "swap 1 3 2 3", "swap 1 2 2 2", "swap 1 1 1 2", "swap 0 5 1 5", "frames 300" };
+
 		internal static dynamic startAtLevelThree(string data, string state = LevelTwoState)
 		{
 			if (!Directory.Exists(Path.Combine(data, "gs")))
@@ -256,8 +262,7 @@ namespace Game.Tests
 			// Level 20 won, the collection event's tiers reached; level 3 replayed from its node.
 			string state = ParkDoneState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30,");
 			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
-			StartTests.run(session, "tap level_3", "frames 200");
-			winLevelThree(session, false);
+			StartTests.run(session, LevelThreeReplayed);
 			Assert.Contains("[InputBlocker]", (string)session.Show());
 			StartTests.run(session, "tap purchase", "frames 100", "tap CloseButton", "frames 100");
 			// Billing answers unpaid: the purchase is cancelled, nothing given.
@@ -270,8 +275,7 @@ namespace Game.Tests
 		{
 			string state = ParkDoneState.Replace("\"first_launch\":1,", "\"first_launch\":1,\"collection_collection_1_1796083200_0\":10,\"collection_collection_1_1796083200_1\":30,");
 			dynamic session = startAtLevelThree(Directory.CreateTempSubdirectory().FullName, state);
-			StartTests.run(session, "tap level_3", "frames 200");
-			winLevelThree(session, false);
+			StartTests.run(session, LevelThreeReplayed);
 			// The sale closed unbought, then the level's leaderboard and its result.
 			StartTests.run(session, "tap close", "frames 100", "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Ana", "tap NameOkButton", "frames 200");
 			// Back on the map (its name asked first), the sale's badge counts down to its expiry.

@@ -19,7 +19,7 @@ namespace Game.Tests
 		// Two dual alternators break from one match beside both.
 		[InlineData(13, "2", "", "swap 4 5 4 6")]
 		// A lava cake (2x2) takes three hits.
-		[InlineData(14, "3", "", "swap 3 1 4 1", "swap 3 1 4 1", "swap 2 0 3 0", "swap 3 5 3 6", "swap 2 4 2 5", "swap 0 0 0 1", "swap 2 0 2 1", "swap 2 4 2 5")]
+		[InlineData(14, "3", "", "swap 3 1 4 1", "swap 3 2 4 2", "swap 1 1 2 1", "swap 0 1 1 1")]
 		// A zoom cloud slides away every third move, laying cover on the tiles it passes, and breaks from a match beside it.
 		[InlineData(16, "1", "", "swap 0 3 1 3", "swap 5 5 5 6", "swap 2 4 3 4", "swap 3 4 4 4", "swap 5 4 5 5", "swap 3 0 3 1", "swap 3 3 3 4")]
 		// A small snake (three tiles in a line) takes three hits.

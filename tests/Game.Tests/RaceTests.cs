@@ -16,10 +16,11 @@ namespace Game.Tests
 			dynamic session = WorldTests.start(WorldTests.FirstParkDone
 				.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":11},\"maxLevel\":11,\"currentLevel\":12"));
 			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "tap PlayButton", "frames 300",
-				"swap 2 1 3 1", "swap 3 3 4 3", "swap 4 3 4 4", "swap 5 0 5 1", "swap 2 3 2 4", "swap 2 0 3 0");
-			// The tortoise has walked from (0, 4) to (2, 4); the piece it passed on its start, swapped from there, lines up three.
+				"swap 1 3 1 4", "swap 2 6 3 6", "swap 2 1 3 1", "swap 4 3 5 3", "swap 5 1 6 1", "swap 4 3 5 3", "swap 5 3 5 4", "swap 5 4 5 5",
+				"swap 1 2 1 3");
+			// The tortoise has walked from (0, 4) to (4, 4); the piece it passed on its start, swapped from there, lines up three.
 			string before = session.Show();
-			Assert.Contains("  4  O  R  .  P", before);
+			Assert.Contains("  4  Y  G  P  P  .", before);
 			run(session, "swap 0 4 1 4");
 			Assert.NotEqual(movesLine(before), movesLine(session.Show()));
 			run(session, "quit");

@@ -32,6 +32,12 @@ namespace Game.Tests
 				dynamic session = StartTests.start(data);
 				StartTests.run(session, "tap PlayButton", "frames 300", "tap level_" + level, "frames 100", "tap PlayButton", "frames 300");
 				string screen = session.Show();
+				// A start may roll the lucky chest (levels 7 and 19 here): its Continue goes on with the start.
+				if (screen.Contains("LUCKY_CHEST"))
+				{
+					StartTests.run(session, "tap ChestContinueButton", "frames 300");
+					screen = session.Show();
+				}
 				Assert.Contains(string.Format("Level {0:00}", level), screen);
 				Assert.Contains("AWAITING_MOVE, PLAY_BOARD", screen);
 				string moves = StartTests.movesLine(screen);
@@ -59,9 +65,10 @@ namespace Game.Tests
 			// resolves those webs.
 			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
-				"swap 0 3 0 4", "swap 1 2 2 2", "swap 5 4 5 5", "swap 3 4 4 4", "swap 2 4 2 5");
+				"swap 0 3 0 4", "swap 1 2 2 2", "swap 5 5 6 5", "swap 2 5 3 5", "swap 4 4 4 5", "swap 0 3 0 4", "swap 5 5 6 5",
+				"swap 2 5 2 6", "swap 3 6 4 6", "swap 5 3 5 4");
 			Assert.Matches("[a-z]#", (string)session.Show());
-			StartTests.run(session, "swap 3 4 3 5", "frames 300");
+			StartTests.run(session, "swap 5 4 6 4", "frames 300");
 			Assert.Contains("[TotemMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
