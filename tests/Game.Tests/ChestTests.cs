@@ -87,11 +87,11 @@ namespace Game.Tests
 		public void GivingUpALevelWithItsLuckyChestWarnsThatTheChestIsLost()
 		{
 			dynamic session = luckyChestLevel();
-			// The chest dismissed, swaps that match neither red nor blue (the level's goals) spend its 25 moves.
-			StartTests.run(session, "tap ChestContinueButton", "frames 300", "swap 0 0 1 0", "swap 0 3 0 4", "swap 0 1 1 1", "swap 0 2 1 2",
-				"swap 0 3 1 3", "swap 0 2 1 2", "swap 0 4 0 5", "swap 0 4 1 4", "swap 4 4 4 5", "swap 1 3 1 4", "swap 1 6 2 6", "swap 0 4 1 4",
-				"swap 1 5 1 6", "swap 0 1 1 1", "swap 0 5 1 5", "swap 0 4 1 4", "swap 1 5 2 5", "swap 1 2 2 2", "swap 0 6 1 6", "swap 1 2 2 2",
-				"swap 0 1 1 1", "swap 1 4 2 4", "swap 1 3 2 3", "swap 0 4 1 4", "swap 1 3 2 3", "frames 100", "tap CloseButton", "frames 100");
+			// The chest dismissed, swaps that leave two of the level's 20 red pieces unbroken spend its 25 moves.
+			StartTests.run(session, "tap ChestContinueButton", "frames 300", "swap 5 3 5 4", "swap 4 2 5 2", "swap 0 4 0 5", "swap 1 1 1 2",
+				"swap 1 2 1 3", "swap 0 3 0 4", "swap 1 5 2 5", "swap 3 4 4 4", "swap 2 1 2 2", "swap 1 4 2 4", "swap 6 3 6 4", "swap 1 4 2 4",
+				"swap 1 3 2 3", "swap 0 4 0 5", "swap 3 2 3 3", "swap 5 1 6 1", "swap 0 6 1 6", "swap 2 4 3 4", "swap 4 2 4 3", "swap 4 2 5 2",
+				"swap 2 5 2 6", "swap 4 0 5 0", "swap 4 3 4 4", "swap 2 6 3 6", "swap 3 3 3 4", "frames 100", "tap CloseButton", "frames 100");
 			Assert.Contains("[WarnChestInProgressPopup]", (string)session.Show());
 			// Its Close gives the level up.
 			StartTests.run(session, "tap WarnChestInProgressPopup/CloseButton", "frames 200");

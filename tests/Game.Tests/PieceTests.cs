@@ -20,7 +20,7 @@ namespace Game.Tests
 		// Two dual alternators break from one match beside both, in their reward state: three loot each.
 		[InlineData(13, "2", "", 6, "swap 4 5 4 6")]
 		// A lava cake (2x2) takes three hits; the last drops its five loot.
-		[InlineData(14, "3", "", 5, "swap 3 1 4 1", "swap 3 1 4 1", "swap 2 0 3 0", "swap 3 5 3 6", "swap 2 4 2 5", "swap 0 0 0 1", "swap 2 0 2 1", "swap 2 4 2 5")]
+		[InlineData(14, "3", "", 5, "swap 3 5 3 6", "swap 4 1 5 1", "swap 2 4 2 5", "swap 2 4 2 5")]
 		// A zoom cloud slides away every third move, laying cover on the tiles it passes, and breaks from a match beside it.
 		[InlineData(16, "1", "", 0, "swap 0 3 1 3", "swap 5 5 5 6", "swap 2 4 3 4", "swap 3 4 4 4", "swap 5 4 5 5", "swap 3 0 3 1", "swap 3 3 3 4")]
 		// A small snake (three tiles in a line) takes three hits.
@@ -48,7 +48,7 @@ namespace Game.Tests
 				dynamic session = ChestTests.playNextLevel(WorldTests.FirstParkDone, 12);
 				StartTests.run(session, "swap 0 5 0 4");
 				Assert.Contains("alternators: 3,3 DUAL_ALT_PENALTY, 3,5 DUAL_ALT_PENALTY\n", (string)session.Show());
-				StartTests.run(session, "swap 0 4 1 4");
+				StartTests.run(session, "swap 0 3 1 3");
 				Assert.Contains("alternators: 3,3 DUAL_ALT_REWARD, 3,5 DUAL_ALT_REWARD\n", (string)session.Show());
 				// A third swap steps them to their penalty state again, and a match beside both breaks them there.
 				StartTests.run(session, "swap 0 2 0 3", "swap 4 5 4 6", "frames 60");

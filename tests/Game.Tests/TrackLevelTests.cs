@@ -68,9 +68,11 @@ namespace Game.Tests
 		// Level 4: the popsicle, eight rocks and the six ice tiles the board holds.
 		[InlineData(4, "swap 2 3 2 4", "swap 5 4 6 4", "swap 5 3 5 4", "swap 3 1 3 2")]
 		// Level 7: twenty red and twenty green pieces, both colours of the level's default set.
-		[InlineData(7, "swap 3 0 3 1", "swap 5 3 6 3", "swap 4 5 4 6", "swap 1 1 1 2", "swap 2 2 2 3", "swap 1 3 2 3", "swap 2 2 3 2")]
+		[InlineData(7, "swap 3 0 3 1", "swap 3 4 4 4", "swap 2 4 3 4", "swap 5 3 5 4", "swap 3 4 4 4", "swap 1 1 1 2", "swap 5 5 5 6", "swap 4 1 4 2", "swap 1 1 2 1",
+			"swap 3 3 3 4", "swap 3 0 3 1")]
 		// Level 13: its two dual alternators (broken in their reward state), five flans and four colour blocks.
-		[InlineData(13, "swap 0 5 0 4", "swap 0 4 1 4", "swap 2 2 2 3", "swap 5 4 6 4", "swap 3 0 3 1", "swap 4 1 4 2", "swap 3 4 4 4", "swap 4 3 4 4", "swap 5 3 6 3", "swap 3 1 3 2", "swap 0 0 0 1")]
+		[InlineData(13, "swap 4 5 4 6", "swap 0 4 0 5", "swap 2 2 2 3", "swap 5 4 5 5", "swap 2 4 2 5", "swap 2 3 2 4", "swap 4 3 4 4", "swap 4 1 4 2", "swap 6 4 6 5",
+			"swap 3 3 4 3", "swap 4 1 4 2", "swap 2 5 2 6", "swap 2 1 2 2", "swap 2 1 3 1")]
 		// Level 14: its lava cake's three hits, the mini amulets' four and the large amulet's four.
 		[InlineData(14, "swap 3 5 3 6", "swap 3 1 4 1", "swap 3 2 4 2", "swap 1 1 2 1")]
 		public void LevelIsWonFromTheSavedGameThatPlaysIt(int level, params string[] swaps)
@@ -84,11 +86,12 @@ namespace Game.Tests
 		[Fact]
 		public void LevelSixteensWebBuilderFreesThePieceItWalksOff()
 		{
-			// The builder walks off its start (0, 5) at the first swap, leaving the red piece it stood on; two swaps later
-			// that piece lines up with two more in row 5, so the swap is taken and a move spent.
+			// The first swap breaks the spider, which keeps the builder still that move; at the second it walks off its start
+			// (0, 5), leaving the red piece it stood on; the third drops that piece to (0, 2), and the fourth lines it up with
+			// two more in column 0, so the swap is taken and a move spent.
 			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
-				"swap 3 0 3 1", "swap 2 2 2 3", "swap 3 5 4 5", "swap 2 5 2 6");
+				"swap 3 0 3 1", "swap 4 3 5 3", "swap 0 3 0 4", "swap 0 0 1 0");
 			Assert.Equal("moves 21", StartTests.movesLine(session.Show()));
 			StartTests.run(session, "quit");
 		}
