@@ -50,9 +50,9 @@ namespace Game.Tests
 			// resolves those webs.
 			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
-				"swap 0 3 0 4", "swap 1 2 2 2", "swap 5 4 5 5", "swap 3 4 4 4", "swap 2 4 2 5");
+				"swap 5 5 5 6", "swap 0 3 1 3");
 			Assert.Matches("[a-z]#", (string)session.Show());
-			StartTests.run(session, "swap 3 4 3 5", "frames 300");
+			StartTests.run(session, "swap 5 3 6 3", "frames 300");
 			Assert.Contains("[TotemMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
@@ -75,14 +75,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LevelSixteensWebBuilderFreesThePieceItWalksOff()
+		public void LevelSixteensWebBuilderLeavesThePieceItWalksOffInItsCocoon()
 		{
-			// The builder walks off its start (0, 5) at the first swap, leaving the red piece it stood on; two swaps later
-			// that piece lines up with two more in row 5, so the swap is taken and a move spent.
+			// Each carrier starts over a cocoon, as each of its moves leaves it. The builder walks off (0, 5) onto (1, 5) at
+			// the first swap, and the red piece it stood on stays held in the cocoon there, not fallen out still locked; the
+			// match beside it at the next swap breaks the cocoon and frees the piece.
 			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
-				"swap 3 0 3 1", "swap 2 2 2 3", "swap 3 5 4 5", "swap 2 5 2 6");
-			Assert.Equal("moves 21", StartTests.movesLine(session.Show()));
+				"swap 0 3 0 4");
+			Assert.Contains("\n  5  r# g# ", (string)session.Show());
+			StartTests.run(session, "swap 2 5 2 6");
+			Assert.Contains("\n  5  R  ", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 
