@@ -56,9 +56,9 @@ namespace Game.Tests
 			// resolves those webs.
 			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
-				"swap 5 5 5 6", "swap 0 3 1 3");
+				"swap 3 0 3 1", "swap 2 2 3 2");
 			Assert.Matches("[a-z]#", (string)session.Show());
-			StartTests.run(session, "swap 5 3 6 3", "frames 300");
+			StartTests.run(session, "swap 0 3 1 3", "frames 300");
 			Assert.Contains("[TotemMenu]", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
@@ -87,13 +87,13 @@ namespace Game.Tests
 		{
 			// Each carrier starts over a cocoon, as each of its moves leaves it. The builder walks off (0, 5) onto (1, 5) at
 			// the first swap, and the red piece it stood on stays held in the cocoon there, not fallen out still locked; the
-			// match beside it at the next swap breaks the cocoon and frees the piece.
+			// matches beside it three swaps later break the cocoon, and the tile holds a free piece.
 			dynamic session = StartTests.start(ClanSocialTests.clansOpen());
 			StartTests.run(session, "tap PlayButton", "frames 300", "tap level_16", "frames 100", "tap PlayButton", "frames 300",
 				"swap 0 3 0 4");
-			Assert.Contains("\n  5  r# g# ", (string)session.Show());
-			StartTests.run(session, "swap 2 5 2 6");
-			Assert.Contains("\n  5  R  ", (string)session.Show());
+			Assert.Contains("\n  5  r# r# ", (string)session.Show());
+			StartTests.run(session, "swap 2 5 2 6", "swap 3 1 4 1", "swap 3 2 4 2");
+			Assert.Matches("\n  5  [BRGOPY]  ", (string)session.Show());
 			StartTests.run(session, "quit");
 		}
 
