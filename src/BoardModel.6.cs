@@ -852,10 +852,9 @@ public partial class BoardModel : MatchFinderBoardContext
                     spawn.RemoveWayPoint();
                 }
 
-                // The carrier's layer is cleared directly on the old tile, which is unlocked (a web
-                // there keeps it locked), before the carrier is added to the destination.
+                // The carrier's layer is cleared directly on the old tile before it is added to
+                // the destination.
                 spawn.Blocks[src.TileLayer] = null;
-                spawn.Lock(false, src.MyLockType);
 				destination.AddBlock(src);
             }
             else
