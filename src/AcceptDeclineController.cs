@@ -38,7 +38,7 @@ public class AcceptDeclineController : MonoBehaviour {
 
 	public void CloseButtonPressed() {
 		// Call Decline Callback
-		if ( null != _declineCallback && _declineCallback.Target != null ) {
+		if ( null != _declineCallback ) {
 			_declineCallback();
 		}
 
