@@ -64,6 +64,8 @@ public class ActionCollectionEventIntro : FSMBase
                     }
                 }
             }
+        } else {
+            ExitState();
         }
     }
 
