@@ -76,6 +76,10 @@ public class ActionDoorIn : FSMBase
                     this.ExitState();
                 }
             }
+            else
+            {
+                this.ExitState();
+            }
         }
         else
         {
