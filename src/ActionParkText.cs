@@ -2,11 +2,14 @@ public class ActionParkText : FSMBase
 {
 	public override void OnEnter()
 	{
-		// The exit comes from the animation callback. With no status menu, the state does not exit
-		// here.
+		// The exit comes from the animation callback. With no status menu, the state exits at once.
 		if ((bool)StatusMenu.instance)
 		{
 			StatusMenu.instance.AnimateWelcomeText(ExitState);
+		}
+		else
+		{
+			ExitState();
 		}
 	}
 
