@@ -133,6 +133,12 @@ public class ActionPatchProgression : FSMBase
 
     private void startParkOneIntro()
     {
+        // Nothing is locked unless the intro tutorial can actually be started to release it.
+        if (TutorialManager.instance == null || StatusMenu.instance == null)
+        {
+            return;
+        }
+
         CameraManager.Lock(true);
 
         if (PlayerManager.LocalPlayer != null && PlayerManager.LocalPlayer.PlayerAnimal != null)
