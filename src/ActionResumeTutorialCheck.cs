@@ -52,6 +52,10 @@ public class ActionResumeTutorialCheck : FSMBase
 			{
 				StatusMenu.instance.OpenTaskMenu();
 			}
+			else
+			{
+				ExitState();
+			}
         }
         else   if (showWinstreakFTUE())
         {
