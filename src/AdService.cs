@@ -279,17 +279,21 @@ public class AdService : MonoBehaviour
     
     private void playRewardedVideo(AdPlacement placement, Action<bool> callback)
     {
-        // The callback is stored before the checks, so the rejection paths also receive false
-        // through it.
+        // A request made while a video is running receives false directly, and the running
+        // video's callback and placement are kept.
+        if (_placement != AdPlacement.None)
+        {
+            Log.Warning(this, "Trying to play an ad while another ad is already running.");
+            Util.SafeInvoke(callback, false);
+            return;
+        }
+
+        // The callback is stored before the provider check, so that rejection path also receives
+        // false through it.
         _videoPlayCallback = callback;
 
         if (!ServiceManager.AdProvider.CanPlayRewardedVideo(placement))
         {
-            completeInterstitialPlay(false);
-        }
-        else if (_placement != AdPlacement.None)
-        {
-            Log.Warning(this, "Trying to play an ad while another ad is already running.");
             completeInterstitialPlay(false);
         }
         else
