@@ -185,7 +185,7 @@ abstract public class AlternatorModel : BlockModel
 
     public override BlockModel Copy()
     {
-        return JsonUtility.FromJson<AlternatorModel>(ToJson());
+        return (BlockModel)JsonUtility.FromJson(ToJson(), GetType());
     }
 
     /// <summary>
