@@ -29,7 +29,7 @@ public class AnimalDialogWalk : MonoBehaviour
 					_animal.ForceWalk(true);
 					// The target is computed when the turn finishes, from where the animal stands
 					// at that moment.
-					LeanTween.moveLocal(_animal.gameObject, _animal.transform.position + _walkOffset, _walkDuration)
+					LeanTween.move(_animal.gameObject, _animal.transform.position + _walkOffset, _walkDuration)
 						.setOnComplete(_animal.GoIdle);
 				});
 		}
