@@ -27,6 +27,8 @@ public class AnimalHungerController : MonoBehaviour
 	SafariSceneryController _sceneryData;
 	
 	bool _canRankUp;
+
+	int _bubbleFlip = 1;
 	
 	const string _feedAnimName = "HungerFedAnim";
 	
@@ -77,6 +79,8 @@ public class AnimalHungerController : MonoBehaviour
 					flip = 1;
 					break;
 			}
+
+			_bubbleFlip = flip;
 
 			if (HungryParent != null)
 			{
@@ -294,13 +298,8 @@ public class AnimalHungerController : MonoBehaviour
 		{
 			if( show )
 			{
-				// Re-showing works out the mirror from x <= -400, not from the position given to
-				// Init, and leaves the collider as it was.
-				const float xSwitch = -400.0f;
-
-				int flip = 1;
-				if(transform.position.x <= xSwitch)
-					flip = -1;
+				// Re-showing uses the mirror worked out in Init, matching the collider.
+				int flip = _bubbleFlip;
 
 				HungryParent.transform.localScale = Vector3.zero;
 				LeanTween.scale(HungryParent, new Vector3((_hungryObjectScale * flip), _hungryObjectScale, _hungryObjectScale), 0.15f);
