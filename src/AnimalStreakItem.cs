@@ -288,6 +288,7 @@ public class AnimalStreakItem : MonoBehaviour {
                 AnimalLabel != null) {
                 
                 if (animal.IsSpecialUnlock && !string.IsNullOrEmpty(animal.SpecialUnlockBannerSprite)) {
+                    ResetQuoteAnim(false);
                     AnimalLabel.text = Localizer.Key(animal.SpecialUnlockDescriptionKey);
 
                     SpecialAnimalBanner.sprite = GameResourceManager.instance.LoadSprite(animal.SpecialUnlockBannerSprite);
