@@ -212,8 +212,7 @@ public class AsyncOpChallengeManager : PriorityService, OOBSource, Persistable, 
 
 	/// <summary>
 	/// Rebuilds _pendingChallengeIds only when data is non-null. A repeated ChallengeId throws from
-	/// Dictionary.Add. The exclusion test reads _currentMatches as it is now, so this must run
-	/// before CheckPendingMatches replaces that map.
+	/// Dictionary.Add. The exclusion test reads _currentMatches as it is now.
 	/// </summary>
 	protected Dictionary<string, Challenge> ProcessUpcoming(IList<object> data)
 	{
@@ -273,14 +272,15 @@ public class AsyncOpChallengeManager : PriorityService, OOBSource, Persistable, 
 	}
 
 	/// <summary>
-	/// Starts an empty match map, so matches held so far are replaced. Each fetched match is added
-	/// back when its response arrives.
+	/// Starts an empty match map only when none is held, so matches held so far are kept. Each
+	/// fetched match is added when its response arrives.
 	/// </summary>
 	protected void CheckPendingMatches()
 	{
 		if(_pendingChallengeIds.Count > 0)
 		{
-			_currentMatches = new Dictionary<string, AsyncOpChallengeMatch>();
+			if(_currentMatches == null)
+				_currentMatches = new Dictionary<string, AsyncOpChallengeMatch>();
 			foreach(string id in _pendingChallengeIds)
 			{
 				FetchMatch(id);
