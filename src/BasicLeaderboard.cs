@@ -118,7 +118,7 @@ public class BasicLeaderboard : MonoBehaviour
             // Walks backwards so the list can be cleared in one step afterwards.
             for (int i = Items.Count - 1; i >= 0; --i)
             {
-                Destroy(Items[i]);
+                Destroy(Items[i].gameObject);
             }
 
             Items.Clear();
