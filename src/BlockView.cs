@@ -13,6 +13,7 @@ public class BlockView : FallingBlock
 
     private Transform _tileTransform;
     private PoolObject _attachment;    // Set when we've added a plus 2 to the block.
+    private UnityEngine.Object[] _defaultSprites;
     [HideInInspector]
     public bool HasMoved = false;
     private EffectController _blockIdleEffect;
@@ -140,6 +141,10 @@ public class BlockView : FallingBlock
         }
 
         // set default sprite
+        if (_defaultSprites != null)
+        {
+            SpritesFromAtlas = _defaultSprites;
+        }
         SetSprite(SpritesFromAtlas[0] as Sprite);
 
         UpdateMaterial(false);
@@ -280,6 +285,10 @@ public class BlockView : FallingBlock
     {
         if ((GameResourceManager.instance != null) && GameResourceManager.instance.BlockTable.ContainsKey(Model.BlockName()))
         {
+            if (_defaultSprites == null)
+            {
+                _defaultSprites = SpritesFromAtlas;
+            }
             SpritesFromAtlas = GameResourceManager.instance.BlockTable[Model.BlockName()].SpritesFromAtlas;
 
             if (SpritesFromAtlas != null && SpritesFromAtlas.Length > 0)
@@ -564,6 +573,7 @@ public class BlockView : FallingBlock
         if (_attachment != null)
         {
             _attachment.DespawnBlock();
+            _attachment = null;
         }
 
         if (_childSprite != null && _childSprite.transform.childCount > 0)
