@@ -175,7 +175,8 @@ public class BoardCharacterView : SortedModel
         {
             // A blocked step does not move the creature. It shows the breaking pose and always
             // raises AnimationCompletedEvent after moveSeconds.
-            setAnimationsForWalk(oldPos, newPos, 0, isBlocked, isLeftOfTrophy);
+            if (_thisAnimator != null)
+                setAnimationsForWalk(oldPos, newPos, 0, isBlocked, isLeftOfTrophy);
             LeanTween.delayedCall(gameObject, moveSeconds, new System.Action(() =>
             {
                 AnimationCompletedEvent.Invoke();
@@ -412,6 +413,8 @@ public class BoardCharacterView : SortedModel
     {
         if (_initialized)
         {
+            if (_creature != null)
+                LeanTween.cancel(_creature.gameObject);
             _creature = null;
             _thisAnimator = null;
             _initialized = false;
