@@ -652,7 +652,7 @@ public partial class BoardModel : MatchFinderBoardContext {
         // power-up nor a rainbow. When none turns up, the last drawn tile, possibly null, is
         // returned.
         for (int i = 0; i < maxTries; i++) {
-            returnTile = GetRandomTile(t => t != null && (t.Active || !t.HasSwappableBlock() || !BlockModel.CanShuffleBlock(t.SwappableBlock())), MAX_ITERATIONS);
+            returnTile = GetRandomTile(t => t != null && t.Active && t.HasSwappableBlock() && BlockModel.CanShuffleBlock(t.SwappableBlock()), MAX_ITERATIONS);
             if (returnTile != null) {
                 if (returnTile.HasSwappableBlock() && !returnTile.SwappableBlock().IsPowerUp
                     && returnTile.SwappableBlock().Type != BlockTypes.RAINBOW) {
