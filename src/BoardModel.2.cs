@@ -630,8 +630,10 @@ public partial class BoardModel : MatchFinderBoardContext
                         {
                             MetalRockModel blockAsRock = stationaryBlock as MetalRockModel;
                             // The hit direction is measured from sourceBreaker to the blocking
-                            // tile, so the metal rock's reaction needs the breaker's position.
-                            Vector3 hitVector = new Vector3(tileModel.X - sourceBreaker.X, tileModel.Y - sourceBreaker.Y, 0f);
+                            // tile, or taken from the line's direction when there is no breaker.
+                            Vector3 hitVector = sourceBreaker != null
+                                ? new Vector3(tileModel.X - sourceBreaker.X, tileModel.Y - sourceBreaker.Y, 0f)
+                                : new Vector3(dx, dy, 0f);
                             
                             blockAsRock.StationaryBlockBlockingEvent.Invoke(maxCascade, hitVector.normalized);
                         }
