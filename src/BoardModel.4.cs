@@ -195,7 +195,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 }
                 else
                 {
-                    BreakRocket( tm1, bm1, secondaryColors, animationDelay, bm1 );
+                    BreakRocket( tm1, bm2, secondaryColors, animationDelay, bm1 );
                 }
             }
             else if ( bm1.Type == BlockTypes.ROCKET && bm2.Type == BlockTypes.COLUMN_BREAKER || bm2.Type == BlockTypes.ROCKET && bm1.Type == BlockTypes.COLUMN_BREAKER )
@@ -216,7 +216,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 }
                 else
                 {
-                    BreakRocket( tm1, bm1, secondaryColors, animationDelay, bm1 );
+                    BreakRocket( tm1, bm2, secondaryColors, animationDelay, bm1 );
                 }
             }
             else if ( bm1.Type == BlockTypes.ROCKET && bm2.Type == BlockTypes.X_BREAKER || bm2.Type == BlockTypes.ROCKET && bm1.Type == BlockTypes.X_BREAKER )
@@ -237,7 +237,7 @@ public partial class BoardModel : MatchFinderBoardContext
                 }
                 else
                 {
-                    BreakRocket( tm1, bm1, secondaryColors, animationDelay, bm1 );
+                    BreakRocket( tm1, bm2, secondaryColors, animationDelay, bm1 );
                 }
             }
             else if ( bm1.Type == BlockTypes.ROCKET && bm2.Type == BlockTypes.BOMB_BREAKER || bm2.Type == BlockTypes.ROCKET && bm1.Type == BlockTypes.BOMB_BREAKER )
