@@ -573,6 +573,7 @@ public partial class BoardModel : MatchFinderBoardContext
                                 LayeredBlockModel larged = block as LargeObstacleModel;
                                 if (larged != null && !larged.LayerRemoved)
                                 {
+                                    larged.LayerRemoved = true;
                                     larged.Break(delay); 
                                     didSomething = true;
                                 }

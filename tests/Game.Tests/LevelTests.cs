@@ -136,7 +136,8 @@ namespace Game.Tests
 				.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":9},\"maxLevel\":9,\"currentLevel\":10"));
 			dynamic session = start(data);
 			run(session, "tap PlayButton", "frames 300", "tap PlayButton", "tap PlayButton", "frames 300",
-				"swap 0 2 1 2", "swap 1 0 1 1", "swap 2 3 2 4", "swap 3 3 4 3", "swap 4 0 5 0", "frames 300");
+				"swap 0 2 1 2", "swap 1 0 1 1", "swap 2 3 2 4", "swap 3 3 4 3", "swap 4 0 5 0", "swap 4 4 5 4", "swap 3 3 3 4", "swap 0 0 1 0", "swap 4 4 5 4",
+				"swap 0 4 1 4", "swap 1 3 2 3", "swap 0 3 1 3", "swap 1 3 2 3", "swap 0 5 1 5", "swap 2 5 3 5", "frames 300");
 			Assert.Contains("[PostgameMenu]", (string)session.Show());
 			run(session, "quit");
 			// Level 10 won (its spawner's two hippos broken), a streak of one: the lion's first tier, an extra move, comes onto level 11's board.

@@ -23,8 +23,9 @@ namespace Game.Tests
 		[InlineData(14, "3", "", 5, "swap 3 5 3 6", "swap 4 1 5 1", "swap 2 4 2 5", "swap 2 4 2 5")]
 		// A zoom cloud slides away every third move, laying cover on the tiles it passes, and breaks from a match beside it.
 		[InlineData(16, "1", "", 0, "swap 0 3 0 4", "swap 2 5 2 6", "swap 3 1 4 1", "swap 1 2 2 2")]
-		// A small snake (three tiles in a line) takes three hits.
-		[InlineData(18, "3", "", 0, "swap 5 5 6 5", "swap 5 2 5 3")]
+		// A small snake (three tiles in a line) takes three hits, one a match, though the match runs along all its tiles.
+		[InlineData(18, "3", "1", 0, "swap 5 5 6 5", "swap 5 2 5 3")]
+		[InlineData(18, "3", "", 0, "swap 5 5 6 5", "swap 5 2 5 3", "swap 4 3 4 4", "swap 4 3 4 4")]
 		public void PieceIsBrokenAsItsModelSays(int level, string before, string after, int loot, params string[] swaps)
 		{
 			string log = TrackLevelTests.logOf(() =>
