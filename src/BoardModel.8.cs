@@ -626,6 +626,10 @@ public partial class BoardModel : MatchFinderBoardContext
             tile2.SetSwappableBlock(block1);
 
             result = finder.IsSpecialMatch(block1.Type, block2.Type);
+
+            // restore back
+            tile1.SetSwappableBlock(block1);
+            tile2.SetSwappableBlock(block2);
         }
 
         return result;
@@ -649,6 +653,10 @@ public partial class BoardModel : MatchFinderBoardContext
             // Both tiles must be active and hold swappable blocks. The result is true if either
             // block is a power-up.
             result = block1.IsPowerUp || block2.IsPowerUp;
+
+            // restore back
+            tile1.SetSwappableBlock(block1);
+            tile2.SetSwappableBlock(block2);
         }
 
         return result;
