@@ -118,7 +118,8 @@ public class BoardRival : MonoBehaviour
 		_rivalAnimationEvents = GetComponentInChildren<BoardRivalAnimationEvents>();
 		_rivalMeshMaterials = GetComponentInChildren<RivalMeshMaterials>();
 		// Seeds the Z count and the swap counter with zero frozen moves.
-		onMovesChanged(0, _boardModel.GetSwapsUntilRivalMove());
+		if (_boardModel != null)
+			onMovesChanged(0, _boardModel.GetSwapsUntilRivalMove());
 	}
 	
 	private void onDespawned()
@@ -269,8 +270,13 @@ public class BoardRival : MonoBehaviour
 	{
 		if (IceChamberPrefab != null)
 		{
-			// Each call instantiates a new chamber, parented here and placed one unit toward the
-			// camera.
+			// Each call replaces any earlier chamber with a new one, parented here and placed one
+			// unit toward the camera.
+			if (_iceChamber != null)
+			{
+				Destroy(_iceChamber.gameObject);
+				_iceChamber = null;
+			}
 			GameObject iceChamberObj = GameObject.Instantiate(IceChamberPrefab);
 			if (iceChamberObj != null)
 			{
