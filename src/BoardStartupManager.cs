@@ -44,6 +44,11 @@ public class BoardStartupManager : MonoBehaviour
         ProfileTimer.StartTimer("LoadLevel");
     }
 
+    private void OnDestroy()
+    {
+        WorldEventManager.UnRegisterForEvent(WorldEventType.BOARD_ANIMAL_RETURNED, mapAnimalHasAppeared);
+    }
+
     public static BoardStartupState GetState()
     {
         return _state;
