@@ -166,24 +166,25 @@ public class BoosterController : MonoBehaviour
 				Board.ApplyBoosterAt(tm, SelectedBooster.Type);
 				BoosterActivatedEvent.Invoke(SelectedBooster.Type, tm.X, tm.Y);
 				// Consumption waits 1 s and is tied to this gameObject, so OnDestroy's
-				// LeanTween.cancel drops it. If the booster is deselected first, nothing is
-				// consumed and _usingBooster stays set.
+				// LeanTween.cancel drops it. The booster applied here is the one consumed,
+				// even if the selection changes first.
+				BoosterGameModel usedBooster = SelectedBooster;
 				LeanTween.delayedCall(base.gameObject, 1f, delegate
 				{
-					if (SelectedBooster != null)
+					if (usedBooster != null)
 					{
 						// Tutorial inventory is spent before real stock.
-						if (SelectedBooster.HasTutorialInventory)
+						if (usedBooster.HasTutorialInventory)
 						{
-							SelectedBooster.HasTutorialInventory = false;
+							usedBooster.HasTutorialInventory = false;
 						}
 						else
 						{
-							SelectedBooster.ConsumeOne();
+							usedBooster.ConsumeOne();
 						}
 						// For HAMMER the key is "boosters_lifetime.hammer.used".
-						PlayerState.IncrementInt("boosters_lifetime." + SelectedBooster.Type.ToString().ToLower() + ".used", 1);
-						BoosterUsedEvent.Invoke(SelectedBooster.Type);
+						PlayerState.IncrementInt("boosters_lifetime." + usedBooster.Type.ToString().ToLower() + ".used", 1);
+						BoosterUsedEvent.Invoke(usedBooster.Type);
 						_usingBooster = false;
 						DisableBoosters();
 					}
