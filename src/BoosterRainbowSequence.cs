@@ -172,7 +172,10 @@ public class BoosterRainbowSequence : BoosterSequence
                 }
                 
                 // Stop the current clip and face LeftRotation before the first hop.
-                _thisAnimation.Stop();
+                if(_thisAnimation != null)
+                {
+                    _thisAnimation.Stop();
+                }
                 AnimalRotation.transform.localRotation = Quaternion.Euler(LeftRotation);
 
                 float delayCounter = 0f;
