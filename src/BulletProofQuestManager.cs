@@ -18,7 +18,7 @@ public class BulletproofQuestManager : DefaultQuestManager, Lifecycle, QuestMana
     /// </summary>
     private IDictionary<string, object> _baseConfig;
     /// <summary>
-    /// Remote config captured on the first resolve and returned unchanged from then on.
+    /// Latest remote config found in questsConfigData; kept while the fallback is in use.
     /// </summary>
     private IDictionary<string, object> _gsConfig;
 
@@ -134,7 +134,7 @@ public class BulletproofQuestManager : DefaultQuestManager, Lifecycle, QuestMana
 
     private IDictionary<string, object> getGSConfig()
     {
-        if (_gsConfig == null)
+        if (questsConfigData != null && questsConfigData != _baseConfig)
         {
             _gsConfig = questsConfigData;
         }
@@ -192,8 +192,10 @@ public class BulletproofQuestManager : DefaultQuestManager, Lifecycle, QuestMana
 
             try
             {
-                checkCompletionRequirementParses(key, stateData);
-                cParse = true;
+                if (checkCompletionRequirementParses(key, stateData))
+                {
+                    cParse = true;
+                }
             }
             catch (Exception e)
             {
