@@ -183,7 +183,7 @@ public static class CameraManager
 		if(_camera != null)
 		{
 			var onSplineFOV = MayaToUnityFOV(GameConfig.instance.Cam.FOVPortrait);
-			if(_camera.fieldOfView == onSplineFOV)
+			if(_camera.fieldOfView != onSplineFOV)
 			{
 				retVal = true;
 			}
@@ -348,7 +348,7 @@ public static class CameraManager
 		}
 		else if(offset.pos != Vector3.zero && !IsParked)
 		{
-			_tweening = false;
+			CancelMove();
 			_onSpline = false;
 			// The spline is reset to 0 so that a later MoveOut returns to the path start.
 			_spline.SetSplinePosition(0);
@@ -419,6 +419,7 @@ public static class CameraManager
 
 	public static void MoveIn(Vector3 pos, Quaternion rot, float time, System.Action callback, LeanTweenType ease = LeanTweenType.easeInOutCubic)
 	{
+		CancelMove();
 		_onSpline = false;
 		UpdateFOV();
 		_moveCompleteCB = callback;
@@ -447,6 +448,7 @@ public static class CameraManager
 	{
 		if(_spline != null)
 		{
+			CancelMove();
 			_onSpline = true;
 			UpdateFOV();
 			_moveCompleteCB = callback;
