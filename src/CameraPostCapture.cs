@@ -133,6 +133,10 @@ public class CameraPostCapture : MonoBehaviour
             else
             {
                 // Missing textures or material end the capture without calling back.
+                if (_camera != null)
+                {
+                    _camera.targetTexture = null;
+                }
                 _captureActive = false;
             }
         }
