@@ -378,10 +378,10 @@ public class ChallengeService : MonoBehaviour, IChallengeService
                     }
                 }
 
-                foreach (var ev in currents)
-                {
-                    _current.Remove(ev);
-                }
+            }
+            foreach (var ev in currents)
+            {
+                _current.Remove(ev);
             }
         }
         else
@@ -399,6 +399,7 @@ public class ChallengeService : MonoBehaviour, IChallengeService
                 {
                     _upcoming = new Dictionary<string, SocialEvent>();
                 }
+                HashSet<string> staleUpcoming = new HashSet<string>(_upcoming.Keys);
 
                 for (int i = 0; i < upcoming.Count; i++)
                 {
@@ -408,6 +409,7 @@ public class ChallengeService : MonoBehaviour, IChallengeService
                         SocialEvent newEvent = GenerateEvent(challenge);
                         if (newEvent != null)
                         {
+                            staleUpcoming.Remove(newEvent.EventId);
                             // An active challenge should now come through as a match, so it is
                             // taken out of upcoming and never added there.
                             if (newEvent.IsActive())
@@ -447,6 +449,10 @@ public class ChallengeService : MonoBehaviour, IChallengeService
                             }
                         }
                     }
+                }
+                foreach (var id in staleUpcoming)
+                {
+                    _upcoming.Remove(id);
                 }
             }
             else
