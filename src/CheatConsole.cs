@@ -297,7 +297,8 @@ public class CheatConsole : MonoBehaviour
 	{
 		// Clearing instance lets a later console register itself and capture logs.
 		Application.logMessageReceived -= onUnityLog;
-		instance = null;
+		if (instance == this)
+			instance = null;
 	}
 }
 
