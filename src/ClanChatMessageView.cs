@@ -18,6 +18,7 @@ public class ClanChatMessageView : MonoBehaviour
 	public NameFieldDetection MessageLabel;
 	public Text TimestampLabel;
 	private bool _refreshOnEnable;
+	private bool _refreshDifference;
 
 	[Header("Received Chat Message")]
 	public ImageUpdater ProfilePic;
@@ -37,7 +38,7 @@ public class ClanChatMessageView : MonoBehaviour
 		if(_refreshOnEnable)
 		{
 			_refreshOnEnable = false;
-			StartCoroutine(LayoutRefresh());
+			StartCoroutine(LayoutRefresh(_refreshDifference));
 		}
 	}
 
@@ -92,6 +93,7 @@ public class ClanChatMessageView : MonoBehaviour
 			{
 				if (chatController.StandaloneChat && !chatController.StandaloneCanvas.activeInHierarchy)
 				{
+					_refreshDifference = _refreshOnEnable ? (_refreshDifference && difference) : difference;
 					_refreshOnEnable = true;
 				}
 				else {
