@@ -81,7 +81,7 @@ public class ClanEventController : MonoBehaviour
                     
                     GameObject lbEntry = Instantiate(LBEntryPrefab);
                     // Only placements whose Id belongs to a player in MyClan are parented and
-                    // counted. Other instances are never put under the scroll view.
+                    // counted. Other instances are destroyed.
                     if (lbEntry != null 
                          && ServiceManager.ClanService.MyClan != null 
                          && placements[i].Id != null 
@@ -99,6 +99,10 @@ public class ClanEventController : MonoBehaviour
                                 ServiceManager.ClanService.MyClan.ClanPlayers[placements[i].Id],
                                 tce.GetPlayerRewards(placements[i].Rank), tce.GoalName);
                         }
+                    }
+                    else if (lbEntry != null)
+                    {
+                        Destroy(lbEntry);
                     }
                 }
                 
