@@ -63,8 +63,8 @@ public class ClanEventInfoController : MonoBehaviour
         }
         else
         {
-            // With no events, the panel is hidden and ticks stop. They resume only when OnEnable
-            // runs again.
+            // With no events, the panel is hidden and ticks stop. They resume when OnEnable
+            // runs again or the team events change.
             if (MainPanel != null)
             {
                 MainPanel.SetActive(false);
@@ -170,6 +170,8 @@ public class ClanEventInfoController : MonoBehaviour
 
     private void reload(object obj)
     {
+        WorldEventManager.UnRegisterForEvent(WorldEventType.TICK, onTick);
+        WorldEventManager.RegisterForEvent(WorldEventType.TICK, onTick);
         RefreshData();
     }
 
