@@ -92,6 +92,8 @@ public class ClanGiftRequestPanel : MonoBehaviour
             TimerPanel.SetActive(false);
         }
 
+        WorldEventManager.UnRegisterForEvent(WorldEventType.TICK, onTick);
+
         if (GiftGivenLabel != null)
         {
             GiftGivenLabel.text = Localizer.Key(
