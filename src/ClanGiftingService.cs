@@ -218,7 +218,7 @@ public class ClanGiftingService : MonoBehaviour, IClanGiftingService
 				{
 					// The count is only used up after the server confirms, so failed sends do not
 					// count against the daily limit.
-					PlayerState.IncrementInt("GiftUsed." + item, 1);
+					PlayerState.IncrementInt("GiftUsed." + SerializedRedeemableItem.FromColonSeparatedString(item).Id, 1);
 					ServiceManager.ChatService.Fulfill(requestId);
 				}
 				

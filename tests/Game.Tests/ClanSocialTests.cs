@@ -188,7 +188,7 @@ namespace Game.Tests
 			ServiceManager.ClanGiftingService.FulfillRequest("gift_ines1", "lives:1", ok => donated = ok);
 			Launch.Answered(() => donated != null);
 			Assert.True(donated);
-			Assert.Equal(ServiceManager.ClanGiftingService.RemainingGifts("lives:1"), GameConfig.instance.ClanMaxGiftsDefault - 1);
+			Assert.Equal(ServiceManager.ClanGiftingService.RemainingGifts(GameConfig.instance.ClanGifts[0].Id), GameConfig.instance.ClanMaxGiftsDefault - 1);
 
 			// A clanmate donates to the player's request from their device: its post reaches the chat.
 			GameServer.Server.Call("p_ines", "gift.fulfill", Data.Obj("group", clans.MyClan.UniqueID, "request", asked));
