@@ -85,7 +85,7 @@ public class ClanInfoController : MonoBehaviour
             
             if (PlayerPackController != null && PackController != null)
             {
-                PlayerPackController.InitInfo(MyPlayerModel, MyClanModel);
+                PlayerPackController.InitInfo(MyPlayerModel, clan);
 
                 PlayerPackController.gameObject.SetActive(true);
                 PackController.gameObject.SetActive(false);
