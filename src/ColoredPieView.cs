@@ -63,8 +63,8 @@ public class ColoredPieView : LayeredBlockView
         // Read once at init, before any break. Later breaks lower Breaks, but _slices stays fixed
         // as the slice count.
         _slices = MyColoredPieModel.Breaks;
-        SetSpriteForBreaks();
         HideAllSlices();
+        SetSpriteForBreaks();
         SetBaseSprite();
         SetSliceSprites();
         // Locators depend on _slices, so they must be built after it is set.
@@ -286,9 +286,12 @@ public class ColoredPieView : LayeredBlockView
             EffectController effectController = ParticleManager.instance.CreateEffect(ParticleManager.instance.ColorPieSliceLightTrailEffect, startPos);
             if (effectController != null)
             {
-                // The trail starts at the break source tile and is parented to it, then pulled
-                // toward the slice locator.
-                effectController.transform.SetParent(breakSourceView.gameObject.transform);
+                // The trail starts at the break source tile and is parented to it when the tile
+                // exists, then pulled toward the slice locator.
+                if (breakSourceView != null)
+                {
+                    effectController.transform.SetParent(breakSourceView.gameObject.transform);
+                }
                 ParticleSystem[] particleSystems = effectController.GetComponentsInChildren<ParticleSystem>();
                 foreach (ParticleSystem particleSys in particleSystems)
                 {
