@@ -11,6 +11,8 @@ public class ComingSoonView : MonoBehaviour
 	
 	private Vector3 _currentCameraPosition;
 
+	private bool _fadingOut;
+
 	public void Start()
 	{
 		InitializeCamera();
@@ -84,8 +86,13 @@ public class ComingSoonView : MonoBehaviour
 	public void ShowText(bool show = true)
 	{
 		// Does nothing when the text is already in the requested state.
-		if(Text != null && Text.gameObject.activeInHierarchy != show)
+		if(Text != null && (Text.gameObject.activeInHierarchy != show || (show && _fadingOut)))
 		{
+			if(_fadingOut)
+			{
+				LeanTween.cancel(gameObject);
+			}
+			_fadingOut = !show;
 			if(show)
 			{
 				Text.gameObject.SetActive(true);
@@ -100,6 +107,10 @@ public class ComingSoonView : MonoBehaviour
 					Text.color = new Color(Text.color.r, Text.color.g, Text.color.b, value);
 				}
 			}).setOnComplete(() => {
+				if(!show)
+				{
+					_fadingOut = false;
+				}
 				if(!show && Text != null)
 				{
 					Text.gameObject.SetActive(false);
