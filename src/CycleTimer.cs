@@ -19,7 +19,7 @@ public class CycleTimer
 	public bool OnTick()
 	{
 		bool updated = false;
-		if(NextCycle > DateTime.UtcNow.Ticks)
+		if(NextCycle <= DateTime.UtcNow.Ticks)
 		{
 			updated = true;
 			NextCycle = DateTime.UtcNow.Ticks + _duration;
