@@ -508,9 +508,9 @@ public class DialogSceneController : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// The park is only unloaded when this controller's DialogType matches the current
-		// instance's, so a newer dialog of another type keeps its park loaded.
-		if (instance != null && DialogType == instance.DialogType)
+		// The park is only unloaded when this controller is the current instance, so a newer
+		// dialog keeps its park loaded.
+		if (instance == this)
 		{
 			instance = null;
 
@@ -526,9 +526,10 @@ public class DialogSceneController : MonoBehaviour
 
 		if (_renderTexture != null)
 		{
-			// DiscardContents only drops the texture's contents; the RenderTexture object is not
-			// destroyed here.
+			// The texture was created by this controller, so it is released and destroyed here.
 			_renderTexture.DiscardContents();
+			_renderTexture.Release();
+			Destroy(_renderTexture);
 			_renderTexture = null;
 		}
 	}

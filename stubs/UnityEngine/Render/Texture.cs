@@ -42,6 +42,8 @@ namespace UnityEngine
         public bool Create() => true;
 
         public void DiscardContents() { }
+
+        public void Release() { }
     }
 
     public static class ImageConversion
