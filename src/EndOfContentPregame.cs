@@ -69,7 +69,7 @@ public class EndOfContentPregame : MonoBehaviour {
 		EndingBottomContent.SetActive( false );
 
 		if ( type == ContentType.INFO ) {
-			PregameContent.SetActive( true );
+			InfoContent.SetActive( true );
 			InfoBottomContent.SetActive( true );
 			TitleText.text = Localizer.Key("congratulations");
 			setRewardsText();

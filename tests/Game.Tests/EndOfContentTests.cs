@@ -20,9 +20,12 @@ namespace Game.Tests
 			dynamic session = WorldTests.start(LastLevelWon);
 			StartTests.run(session, "tap PlayButton", "frames 300");
 			// The running event's intro, then the ended event's reward for second place (40, 12, 8).
-			Assert.Contains("[EndOfContentPreGameMenu]\n  Title: Congratulations", (string)session.Show());
-			StartTests.run(session, "tap CloseButton", "frames 200");
 			string screen = session.Show();
+			Assert.Contains("[EndOfContentPreGameMenu]\n  Title: Congratulations", screen);
+			// The intro is the info view, without the pre-game's content.
+			Assert.DoesNotContain("Pregame/", screen);
+			StartTests.run(session, "tap CloseButton", "frames 200");
+			screen = session.Show();
 			Assert.Contains("Subtitle: You placed 2!", screen);
 			Assert.Contains("Balances/Coins: 30", screen);
 
