@@ -95,7 +95,10 @@ public class FTUEAnimBoard : MonoBehaviour
 		// Showing activates first so the fade-in tweens can run. Hiding waits the 0.3 s fade
 		// length before deactivating, so the fade-out is seen.
 		if ( visible )
+		{
+			LeanTween.cancel( gameObject );
 			gameObject.SetActive( true );
+		}
 		else
 			LeanTween.delayedCall( gameObject, MIN_DURATION, ()=> gameObject.SetActive(false) );
 
