@@ -58,13 +58,13 @@ public class FTUENode : MonoBehaviour
         // it is hidden only when the state is HIDDEN.
         if (GameManager.Initialized && !CameraManager.IsTweening())
         {
-            if (_wftueMenu.gameObject.activeSelf == false && MenuState == WFTUEMenuState.CAN_SHOW)
+            if (_wftueMenu != null && _wftueMenu.gameObject.activeSelf == false && MenuState == WFTUEMenuState.CAN_SHOW)
             {
                 _wftueMenu.gameObject.SetActive(true);
                 MenuState = WFTUEMenuState.SHOWING;
             }
         }
-        else if (_wftueMenu.gameObject.activeSelf && MenuState == WFTUEMenuState.HIDDEN)
+        else if (_wftueMenu != null && _wftueMenu.gameObject.activeSelf && MenuState == WFTUEMenuState.HIDDEN)
         {
             _wftueMenu.gameObject.SetActive(false);
         }
@@ -104,6 +104,10 @@ public class FTUENode : MonoBehaviour
             _wftueMenu.SetText(Data.Sequence[_currentStep].Info);
             _wftueMenu.SetButtonActive(Data.Sequence[_currentStep].ContinueButton);
             DrawWFTUE();
+            if (MenuState == WFTUEMenuState.SHOWING)
+            {
+                _wftueMenu.gameObject.SetActive(true);
+            }
             CameraManager.Lock(true);
         }
     }
@@ -168,8 +172,8 @@ public class FTUENode : MonoBehaviour
                         _wftueMenu.HideArrow();
                     }
                 }
-                // A drawn step always leaves the menu inactive. Update (when CAN_SHOW) or the
-                // SetOrientation callback activates it again.
+                // A drawn step always leaves the menu inactive. Update (when CAN_SHOW),
+                // OnTutorialAdvance (when SHOWING) or the SetOrientation callback activates it again.
                 _wftueMenu.gameObject.SetActive(false);
             }
         }
