@@ -219,7 +219,10 @@ public class FTUEStoryPanel : MonoBehaviour
 
 		LeanTween.delayedCall(gameObject, time,
 		    delegate() {
-				_animalController.PlayAnim(AnimalConfig.instance.SafariDialogIdle);
+				if (_animalController != null)
+				{
+					_animalController.PlayAnim(AnimalConfig.instance.SafariDialogIdle);
+				}
 				_currentPanel.SetActive(true);
 			    _isTransitioning = false;
 		    }
