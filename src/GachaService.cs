@@ -246,7 +246,7 @@ public class GachaService : MonoBehaviour
 		RandomChestCategory chestCat = null;
 
 		// Get a value to choose by.
-		var completedLevel = PlayerState.MaxLevelCompleted >= _randomChest.LevelReq;
+		var completedLevel = _randomChest != null && PlayerState.MaxLevelCompleted >= _randomChest.LevelReq;
 
 		var cardsEnabled = GameConfig.instance.Mode.CardsEnabled;
 
