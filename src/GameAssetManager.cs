@@ -554,7 +554,7 @@ public class GameAssetManager : MonoBehaviour
         bool requestCancelled = false;
         foreach(var bundleReq in RequestedAssets)
         {
-            if(bundleReq != null && bundleReq.AssetName == assetName)
+            if(bundleReq != null && bundleReq.AssetName == assetName && bundleReq.Status != LoadStatusEnum.CANCELLED)
             {
                 // Request in limbo - cancel it
                 bundleReq.Status = LoadStatusEnum.CANCELLED;
@@ -650,6 +650,15 @@ public class GameAssetManager : MonoBehaviour
                         }
 
                         // Free Bundle
+                        if(bundle.Request != null)
+                        {
+                            if(bundle.Request.isValid)
+                            {
+                                WWWCount--;
+                            }
+                            bundle.Request.Dispose();
+                            bundle.Request = null;
+                        }
                         if(bundle.Bundle != null)
                         {
                             // Unload(true) also destroys objects already loaded from the bundle,
@@ -982,6 +991,18 @@ public class GameAssetManager : MonoBehaviour
                                 }
                                 else
                                 {
+                                    InternalAssetBundle existing = LoadedAssetBundles[top.BundleName];
+                                    if(existing != null && existing.Status == LoadStatusEnum.WAITING)
+                                    {
+                                        existing.KeepLoaded = true;
+                                        existing.Status = LoadStatusEnum.READY;
+                                        existing.Bundle = top.Request.assetBundle;
+                                        existing._refCount++;    // One for the keep loaded flag
+                                    }
+                                    else
+                                    {
+                                        top.Request.assetBundle.Unload(false);
+                                    }
                                     Log.Warning(typeof(GameAssetManager), top.BundleName + " finished background download. Already exists!");
                                 }
                             }
