@@ -154,7 +154,7 @@ public class GameResourceManager : UnityEngine.MonoBehaviour {
             } else if (LayeredBlockModel.IsLayeredBlock(name)) {
                 LayeredBlockModel layeredBlockModel = LayeredBlockModel.FromStringName(name);
                 if (layeredBlockModel != null) {
-                    blockView = BlockTable[layeredBlockModel.ShortName()];
+                    BlockTable.TryGetValue(layeredBlockModel.ShortName(), out blockView);
                 }
             }
             if (blockView != null) {
