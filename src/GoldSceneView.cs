@@ -62,6 +62,7 @@ public class GoldSceneView : MonoBehaviour {
 
     void OnDestroy() {
         LeanTween.cancel(gameObject);
+        WorldEventManager.UnRegisterForEvent(WorldEventType.PENGUIN_HATCHED, onPenguinHatched);
         // Drops a pending delayed victory trigger so it cannot fire after destruction.
         CancelInvoke();
     }
