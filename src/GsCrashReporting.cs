@@ -38,11 +38,11 @@ public class GsCrashReporting
 
     private void onHandleUnresolvedException(object sender, UnhandledExceptionEventArgs args) 
     {
-        // Non-Exception payloads are dropped. The exception's Source is logged as the message.
+        // Non-Exception payloads are dropped. The exception's Message is logged as the message.
         if (args != null && args.ExceptionObject != null && args.ExceptionObject is Exception)
         {
             Exception exception = (Exception) args.ExceptionObject;
-            handleException(exception.Source, exception.StackTrace);
+            handleException(exception.Message, exception.StackTrace);
         }
     }
 
