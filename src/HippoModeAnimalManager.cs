@@ -111,9 +111,12 @@ public class HippoModeAnimalManager
             {
                 if (board.LargeObstacles == null || board.LargeObstacles.Count == 0)
                 {
-                    // Without large obstacles, the spawner at SpawnerIndex is taken without a
-                    // range check. The list must then hold that index.
-                    locations.Add(this.AnimalSpawns[SpawnerIndex]);
+                    // Without large obstacles, the spawner at SpawnerIndex is taken, wrapping
+                    // the index into the list; an empty list yields no spawner.
+                    if (this.AnimalSpawns.Count > 0)
+                    {
+                        locations.Add(this.AnimalSpawns[SpawnerIndex % this.AnimalSpawns.Count]);
+                    }
                 }
                 else
                 {
