@@ -447,7 +447,9 @@ public class HippoModeManager
 
     public HippoModeManager Copy()
     {
-        return JsonUtility.FromJson<HippoModeManager>(ToJson());
+        HippoModeManager ret = FromJsonData(JsonMapper.ToObject(ToJson(true)));
+        ret.OnBoard = OnBoard;
+        return ret;
     }
 
     /// <summary>
