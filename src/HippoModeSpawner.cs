@@ -6,9 +6,9 @@ using LitJson;
 [System.Serializable]
 public class HippoModeSpawner
 {
-    private Vector2Int _origin;
-    private BlockTypes _type;
-    private BoardModel.Direction _direction;
+    [SerializeField] private Vector2Int _origin;
+    [SerializeField] private BlockTypes _type;
+    [SerializeField] private BoardModel.Direction _direction;
 
     public HippoModeSpawner()
     {
