@@ -581,6 +581,8 @@ public class HippoView : LargeObstacleView
         // Pending calls are dropped so a pooled view does not act on cleared state.
         Util.CancelInvoke(this, JumpToLilyPad);
         Util.CancelInvoke(this, spawnFrogs);
+        LeanTween.cancel(gameObject);
+        _isShaking = false;
 
         _frogs.Clear();
 
