@@ -434,9 +434,9 @@ public class InGameModel
         {
             TotalFocalPoints = MyLevelDefinition.FocalPoints.Count;
         }
-        // Passes false, so with focal points the first point also sets SHIFTING and raises the
+        // Passes true, so with focal points the first point is entered without SHIFTING or the
         // go-to event.
-        InitNextFocalPoint(false);
+        InitNextFocalPoint(true);
         MyBoardModel.SetRivalMovePattern(MyLevelDefinition.MovePattern);
         _myMovesModel = new MovesModel(this);
         if ( IsInfinitePath() )
