@@ -1009,7 +1009,7 @@ public class InGameView : MonoBehaviour
 			// If its the same position it doesn't matter, just show it.
 			if ((boardPos - boardObj.transform.position).sqrMagnitude <= float.Epsilon)
 			{
-				PositionBoard(true);
+				PositionBoard(bPortrait);
 				showCurrentFocalPieces();
 				BoardStartupManager.AdvanceState();
 			}
@@ -1018,7 +1018,7 @@ public class InGameView : MonoBehaviour
 				// Blocks and tiles stay hidden during the move and are shown again once the board
 				// arrives.
 				showNextFocalPieces();
-				PositionBoard(true, true);
+				PositionBoard(bPortrait, true);
 				LeanTween.move(boardObj, boardPos, 2.0f)
 						 .setOnComplete(() =>
 						 {
