@@ -27,8 +27,10 @@ public class InfinityBackground : MonoBehaviour
         {
             // Width is read once here; a later resize does not update it.
             width = rt1.rect.width;
+            rt1.offsetMax = rt1.offsetMax - rt1.offsetMin;
             rt1.offsetMin = new Vector2(0f, 0f);
             // The second image starts one width to the right so the two tile.
+            rt2.offsetMax = rt2.offsetMax - rt2.offsetMin + new Vector2(width, 0f);
             rt2.offsetMin = new Vector2(width, 0f);
         }
     }
