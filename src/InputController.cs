@@ -364,6 +364,10 @@ public class InputController : MonoBehaviour
 						}
 					}
 				}
+				else if (instance != null && instance._useMouse)
+				{
+					touching = eventSystem.IsPointerOverGameObject();
+				}
 			}
 			else
 			{
