@@ -181,13 +181,13 @@ public class IronSourceAdProvider : MonoBehaviour, IAdProvider
     void onInterstitialAdShowFail(IronSourceError error)
     {
         logError(error);
-        completeRewardedVideoPlay(false);
+        completeInterstitialPlay(false);
     }
 
     void onInterstitialAdShowSucceeded()
     {
         logDebug("onInterstitialAdShowSucceeded");
-        completeRewardedVideoPlay(true);
+        completeInterstitialPlay(true);
     }
 
     void onInterstitialAdLoadFailed(IronSourceError error)
@@ -295,11 +295,11 @@ public class IronSourceAdProvider : MonoBehaviour, IAdProvider
     {
         if (wasSuccessful)
         {
-            RewardedVideoSucceededEvent.Invoke();
+            InterstitialSucceededEvent.Invoke();
         }
         else
         {
-            RewardedVideoFailedEvent.Invoke();
+            InterstitialFailedEvent.Invoke();
         }
     }
 
