@@ -839,7 +839,10 @@ namespace LANVANIA.AssetManager
 			BusyEvent = new LANVANIAEvent();
 			IdleEvent = new LANVANIAEvent();
 
-			Instance  = null;
+			if (Instance == this)
+			{
+				Instance  = null;
+			}
 		}
 
 		#endregion
