@@ -255,7 +255,7 @@ public class GameAssetManager : MonoBehaviour
                 bool result = !isValid;
                 if(webReq != null)
                 {
-                    result = webReq.isError;
+                    result = webReq.isError || webReq.isHttpError;
                 }
                 else if(fileReq != null)
                 {

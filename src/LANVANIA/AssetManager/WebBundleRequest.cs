@@ -68,7 +68,7 @@ namespace LANVANIA.AssetManager
 				bool result = true;
 				if(webReq != null)
 				{
-					result = webReq.isNetworkError;
+					result = webReq.isNetworkError || webReq.isHttpError;
 				}
 				return result;
 			}

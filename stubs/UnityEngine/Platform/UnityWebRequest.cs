@@ -14,6 +14,7 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone { get; private set; }
         public bool isNetworkError { get { return isDone; } }
+        public bool isHttpError { get { return false; } }
         public bool isError { get { return isNetworkError; } }
         public string error { get { return isDone ? "offline" : null; } }
         public float downloadProgress { get { return 0f; } }
