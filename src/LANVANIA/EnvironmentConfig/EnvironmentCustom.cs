@@ -52,6 +52,7 @@ namespace LANVANIA.EnvironmentConfig
 			this.GSEndpoint = prototypeEnv.GSEndpoint;
 			this.FacebookAppId = prototypeEnv.FacebookAppId;
 			this.FacebookAppName = prototypeEnv.FacebookAppName;	
+			this.OGObjectUrl = prototypeEnv.OGObjectUrl;
 			this.Tag = prototypeEnv.Tag;
 		}	
 	}
