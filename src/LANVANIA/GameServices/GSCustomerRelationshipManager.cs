@@ -408,10 +408,12 @@ namespace LANVANIA.GameServices {
 								}
 								default:
 									Log.Error (typeof(GSCustomerRelationshipManager), "unknown deep_link type: " + type);
+									Util.SafeInvoke(callback);
 									break;
 							}
 						} else {
 							Log.Error (typeof(GSCustomerRelationshipManager), "deep_link missing inner type element");
+							Util.SafeInvoke(callback);
 						}
 						
 						ev.complete();
