@@ -125,9 +125,9 @@ namespace LANVANIA.GameServices
             {
                 HeatmapSpawnEvent currentEvent = _heatmapSpawnEvents[i];
 
-                // Takes the earliest spawn at this index, whether or not it already has a despawn
-                // move. HeatmapSpawnEvent is a class, so this assignment updates the stored event.
-                if (currentEvent.SpawnIndex == index)
+                // Takes the earliest spawn at this index that has no despawn move yet.
+                // HeatmapSpawnEvent is a class, so this assignment updates the stored event.
+                if (currentEvent.SpawnIndex == index && currentEvent.WasDespawned == false)
                 {
                     currentEvent.DespawnMove = movesMade;
 
