@@ -31,6 +31,7 @@ public class LargeAmuletView : LargeObstacleView {
     public override void InitFromBlockModel(BlockModel bm)
     {
         MyLargeAmuletModel = bm as LargeAmuletModel;
+        breaks = 0;
         base.InitFromBlockModel(bm);
     }
 
@@ -38,6 +39,15 @@ public class LargeAmuletView : LargeObstacleView {
     {
         base.RegisterForEvents();
         MyLargeAmuletModel.RegisterForExplodeEvent(new LargeAmuletModel.ExplodeHandler(Explode));
+    }
+
+    public override void UnregisterForEvents()
+    {
+        base.UnregisterForEvents();
+        if (MyLargeAmuletModel != null)
+        {
+            MyLargeAmuletModel.UnregisterForExplodeEvent(new LargeAmuletModel.ExplodeHandler(Explode));
+        }
     }
 
     public override void SetSpriteForBreaks()
@@ -162,7 +172,7 @@ public class LargeAmuletView : LargeObstacleView {
     protected override void OnDespawned()
     {
         base.OnDespawned();
-        MyLargeAmuletModel = null;
         UnregisterForEvents();
+        MyLargeAmuletModel = null;
     }
 }
