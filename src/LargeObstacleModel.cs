@@ -191,7 +191,7 @@ public abstract class LargeObstacleModel : LayeredBlockModel {
     public static LargeObstacleModel LargeObstacleFromJson(LitJson.JsonData jsonData) {
         LargeObstacleModel _lom = null;
         if (jsonData != null) {
-            if (jsonData.Keys.Contains("name")) {
+            if (jsonData.IsObject && jsonData.Keys.Contains("name")) {
                 _lom = GameResourceManager.instance.GetBlockModel((string)jsonData["name"]) as LargeObstacleModel;
                 if (jsonData.Keys.Contains(JSON_BREAKS)) {
                     _lom.Breaks = (int)jsonData[JSON_BREAKS];
