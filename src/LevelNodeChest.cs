@@ -21,12 +21,17 @@ public class LevelNodeChest : MonoBehaviour
 	private bool _isUnlocked = true;
 	private bool _zoomOnChest = false;
 	private bool _introPlayed = false;
+	private Vector3 _locatorScale = Vector3.one;
 
 
 
 	public void Awake ()
 	{
 		_animator = GetComponent<Animator>();
+		if(ChestLocator != null)
+		{
+			_locatorScale = ChestLocator.transform.localScale;
+		}
 	}
 
 	public void ShowChest(bool show)
@@ -104,7 +109,11 @@ public class LevelNodeChest : MonoBehaviour
 		// destroyed object as null.
 		AssetLoader.Spawn<AssetLoader>(gameObject, prefab, (chestObj) =>
 		{
-			if(chestObj != null && this != null)
+			if(this == null)
+			{
+				return;
+			}
+			if(chestObj != null)
 			{
 				_currentChest = chestObj;
 				Util.SetLayerAll(chestObj,LayerMask.NameToLayer("World"));
@@ -112,6 +121,7 @@ public class LevelNodeChest : MonoBehaviour
 				chestObj.transform.localPosition = Vector3.zero;
 				chestObj.transform.rotation = Quaternion.identity;
 				chestObj.transform.localScale = Vector3.one * 2.0f;
+				ChestLocator.transform.localScale = _locatorScale;
 
 				EffectController idleEffectController = ParticleManager.instance.CreateEffect(idleEffectData, ChestLocator.transform.position, new Quaternion());
 				if (idleEffectController != null)

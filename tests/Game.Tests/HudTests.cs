@@ -164,6 +164,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLevelNodeChestOnTheMapShowsItsChestAfterItsIntro()
+		{
+			// Level 9 won: the chest on level 10's node, spawned under its locator, shows once its intro has played.
+			dynamic session = WorldTests.start(WorldTests.FirstParkDone.Replace("\"progress\":{\"1\":20},\"maxLevel\":20,\"currentLevel\":21", "\"progress\":{\"1\":9},\"maxLevel\":9,\"currentLevel\":10"));
+			StartTests.run(session, "tap PlayButton", "frames 200");
+			dynamic locator = ParkScreenTests.find(session, "ChestLocator");
+			Assert.NotEqual(0, (int)locator.transform.childCount);
+			Assert.NotEqual(0f, (float)locator.transform.GetChild(0).lossyScale.x);
+			StartTests.run(session, "quit");
+		}
+
+		[Fact]
 		public void TheTaskMenusAnimalsTabMakesTheShownAnimalTheFavourite()
 		{
 			PlayerState.UnlockAnimal("animalGiraffe");
