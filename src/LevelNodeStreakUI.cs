@@ -122,7 +122,7 @@ public class LevelNodeStreakUI : MonoBehaviour
                         for (int i = 0; i < _instantRewards.Length; i++)
                         {
                             var item = RedeemableItem.Create(_instantRewards[i]);
-                            var rewardSprite = item.GetRewardSprite();
+                            var rewardSprite = item != null ? item.GetRewardSprite() : null;
                             // An icon whose sprite can't be resolved stays in whatever active
                             // state it already had.
                             if (rewardSprite != null)
@@ -169,7 +169,7 @@ public class LevelNodeStreakUI : MonoBehaviour
             }
             else
             {
-                Log.Warning(this, "Number of icon tiers " + RewardIconTiers.Length + " doesn't mach reward count " + _rewards.Length);
+                Log.Warning(this, "Number of icon tiers " + RewardIconTiers.Length + " doesn't mach reward count " + (_rewards != null ? _rewards.Length : 0));
             }
         }
     }
@@ -185,7 +185,7 @@ public class LevelNodeStreakUI : MonoBehaviour
 
         // The tier here is chosen from the countable rewards alone, even when the icons were
         // loaded from instant rewards.
-        if (RewardIconTiers != null && _rewards.Length - 1 < RewardIconTiers.Length)
+        if (RewardIconTiers != null && _rewards.Length > 0 && _rewards.Length - 1 < RewardIconTiers.Length)
         {
             var iconTierIndex = _rewards.Length - 1;
             var rewardIconTier = RewardIconTiers[iconTierIndex];
