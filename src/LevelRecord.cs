@@ -50,6 +50,10 @@ public class LevelRecord {
             lr.Attempts = Data.Get<int>(obj, "attempts");
         }
         
+        if (Data.Has<long>(obj, "updatedAt")) {
+            lr.Timestamp = Data.Get<long>(obj, "updatedAt");
+        }
+        
         return lr;
     }
     
