@@ -80,6 +80,7 @@ public class MapLevelWinStreakSegment : MonoBehaviour
                 UpdateEdgeEffect(0f);
                 EnableEdgeEffect(true, 0f);
                 SoundManager.PlaySFX("rainbow_trail");
+                if (!IntroGrow) UpdateMesh(1f);
                 LeanTween.value(this.gameObject, 0f, 1f, introDuration).setOnUpdate((float value) => 
                 {
                     // With IntroGrow false the vertices are not rebuilt here; only colors and UVs
