@@ -163,7 +163,7 @@ public static class MenuManager
   /// </summary>
   public static GameObject PushMenu(string menuName, bool singleton = true)
   {
-    return PushMenu(menuName, Vector3.zero, Quaternion.identity, 0.1f, true);
+    return PushMenu(menuName, Vector3.zero, Quaternion.identity, 0.1f, singleton);
   }
 
   /// <summary>
