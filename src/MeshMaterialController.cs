@@ -135,7 +135,7 @@ public class MeshMaterialController : MonoBehaviour {
       {
         // This is a substring test, so "Wood_orth" also matches a clone named
         // "DarkWood_orth(Clone)". The first match in array order wins.
-        if(_orthographicMaterials[i].name.Contains((materialName + "_orth")))
+        if(_orthographicMaterials[i] != null && _orthographicMaterials[i].name.Contains((materialName + "_orth")))
         {
           ret = _orthographicMaterials[i];
           break;
@@ -157,7 +157,7 @@ public class MeshMaterialController : MonoBehaviour {
     {
       for(int i = 0; i < _dialogSceneMaterials.Length; i++)
       {
-        if(_dialogSceneMaterials[i].name.Contains((materialName + "_dialog")))
+        if(_dialogSceneMaterials[i] != null && _dialogSceneMaterials[i].name.Contains((materialName + "_dialog")))
         {
           ret = _dialogSceneMaterials[i];
           break;
