@@ -154,7 +154,7 @@ public abstract class MobileAdcolonyProvider : IAdProvider
 		Log.Debug(this, string.Format("OnRewardsGranted: zone {0}, success {1}, name {2}, amount {3}", zoneId, success, name, amount));
         // This clears the playing ad, so the close that follows finds nothing and does not report
         // a second result.
-        completeVideoPlay(true);
+        completeVideoPlay(success);
 	}
 
     private void onClosed(InterstitialAd ad)
