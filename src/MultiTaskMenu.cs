@@ -283,7 +283,7 @@ public class MultiTaskMenu : MonoBehaviour {
 
                 // The particles are pulled toward the task's upgrade icon.
                 ParticleGravitateToPoint2D gravParticles = newEffect.GetComponent<ParticleGravitateToPoint2D>();
-                if(gravParticles != null && _currentAnimalTask.Icon != null) {
+                if(gravParticles != null && _currentAnimalTask != null && _currentAnimalTask.UpgradeButtonIcon != null) {
                     Vector3 tempIconPos = _currentAnimalTask.UpgradeButtonIcon.position;
                     tempIconPos.z -= leafTravelZOffset;
                     gravParticles.DestPoint = tempIconPos;
