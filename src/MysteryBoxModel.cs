@@ -55,6 +55,9 @@ public class MysteryBoxModel : TimedBlockModel
         // and true in Break.
         if (MyBoardModel != null)
             MyBoardModel.UnboxMystery(this, false);
+
+        if (_mysteryTimeupEvent != null)
+            _mysteryTimeupEvent(this);
     }
 
     protected override string TimedBlockToJson(bool compressed = false, JsonWriter wr = null)
