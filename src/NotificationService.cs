@@ -167,7 +167,7 @@ public class NotificationService : MonoBehaviour
 					_notificationSystem.Init();
 					_notificationSystem.ClearAllNotifications();
 				}
-				NotificationsEnabled = PlayerPrefsUtil.GetBool("notifications_enabled", true);
+				NotificationsEnabled = PlayerPrefsUtil.GetBool("notifications_enabled", false);
 				break;
 			default:
 				Log.Debug(this, "Value NotificationService._notificationSystem.Strategy = '" + _notificationSystem.Strategy + "' not implemented.");
