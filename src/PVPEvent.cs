@@ -148,7 +148,7 @@ public class PVPEvent : SocialEvent {
 		bool newHighScore = GameManager.PostGameInfo.newHighScore;
 		// Compares by reference to the social profile, or by client id for a player who is not
 		// socially connected.
-		bool isMyProfile = (socialFriend == ServiceManager.SocialService.MyProfile || ServiceManager.M3AClient.ClientId.Equals(socialFriend.Id) );
+		bool isMyProfile = (socialFriend != null && (socialFriend == ServiceManager.SocialService.MyProfile || ServiceManager.M3AClient.ClientId.Equals(socialFriend.Id)) );
 
 		if (!isMyProfile) return false;
 
