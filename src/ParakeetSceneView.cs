@@ -224,7 +224,7 @@ public class ParakeetSceneView : MonoBehaviour
 		if (TopBranchEnd != null && TopBranchStart != null && BottomBranchStart != null && BottomBranchEnd != null)
 		{
 			// The top branch gets the smaller half: 5 nests give 2 on top and 3 on the bottom.
-			// Each nest lies (i+1)/(count+1) of topDiff from its branch's start marker, so 2 nests
+			// Each nest lies (i+1)/(count+1) of its branch's vector from its start marker, so 2 nests
 			// sit at 1/3 and 2/3, never on a marker.
 			int topCount = numNests / 2;
 			int bottomCount = (numNests + 1) / 2; // the bottom branch may have one more nest if it is an uneven number between the two
@@ -238,10 +238,11 @@ public class ParakeetSceneView : MonoBehaviour
 			}
 
 			// Bottom branch
+			Vector3 bottomDiff = BottomBranchEnd.position - BottomBranchStart.position;
 			int bottomBuckets = bottomCount + 1;
 			for (int i = 0; i < bottomCount; i++)
 			{
-				positions[topCount + i] = BottomBranchStart.position + (i + 1) * topDiff / bottomBuckets;
+				positions[topCount + i] = BottomBranchStart.position + (i + 1) * bottomDiff / bottomBuckets;
 			}
 		}
 		else
