@@ -139,7 +139,7 @@ public class ParkController : MonoBehaviour
                 }
                 if (FavoriteIcon != null)
                 {
-                    FavoritedIcon.Init(_animalSelected, false);
+                    FavoriteIcon.Init(_animalSelected, false);
                     // setRepeat(2) with ping-pong gives one pulse out to 1.2 and back.
                     LeanTween.scale(FavoriteIcon.gameObject, Vector3.one * 1.2f, 0.2f).setRepeat(2).setLoopPingPong();
                 }
