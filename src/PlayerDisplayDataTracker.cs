@@ -66,11 +66,12 @@ public class PlayerDisplayDataTracker : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Drains the whole pending queue. Ids leave the queue before the request is made.
+	/// Drains the whole pending queue when PlayerIdAccess is set. Ids leave the queue before the
+	/// request is made.
 	/// </summary>
 	public void Fetch(System.Action callback)
 	{
-		string[] ids = new string[_pendingIds.Count];
+		string[] ids = new string[ServiceManager.M3AClient.PlayerIdAccess != null ? _pendingIds.Count : 0];
 		for(int i = 0; i < ids.Length && _pendingIds.Count > 0; i++) {
 			ids[i] = _pendingIds.Dequeue();
 		}
@@ -82,7 +83,7 @@ public class PlayerDisplayDataTracker : MonoBehaviour
 		// Null means "everything pending", the same as the parameterless overload.
 		if (ids == null)
 		{
-			ids = new string[_pendingIds.Count];
+			ids = new string[ServiceManager.M3AClient.PlayerIdAccess != null ? _pendingIds.Count : 0];
 			for(int i = 0; i < ids.Length && _pendingIds.Count > 0; i++) {
 				ids[i] = _pendingIds.Dequeue();
 			}
@@ -125,7 +126,7 @@ public class PlayerDisplayDataTracker : MonoBehaviour
 	/// </summary>
 	public void FacebookFetch(string[] ids,System.Action callback)
 	{
-		if (ids != null && ids.Length > 0) 
+		if (ids != null && ids.Length > 0 && ServiceManager.M3AClient.PlayerIdAccess != null) 
 		{
 			ServiceManager.M3AClient.PlayerIdAccess.FetchDisplay(generateTimestampedPlayers(ids), (List<PlayerData> data) =>
 				{
@@ -392,7 +393,7 @@ public class PlayerDisplayDataTracker : MonoBehaviour
 	{
 		updatePlayerName(null);
 		updatePlayer(null);
-		if (Players.ContainsKey(ServiceManager.M3AClient.ClientId))
+		if (ServiceManager.M3AClient.ClientId != null && Players.ContainsKey(ServiceManager.M3AClient.ClientId))
 		{
 			var profileUrl = Players[ServiceManager.M3AClient.ClientId].DisplayImage;
 			if (!string.IsNullOrEmpty(profileUrl))
