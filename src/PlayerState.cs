@@ -597,6 +597,10 @@ public static class PlayerState
 					}
 					else if (resource == ResourceType.Leaves)
 					{
+						foreach (RedeemableItem item in itemsToAward)
+						{
+							addItemInternal(item, false);
+						}
 						ServiceManager.Analytics.GameItemBuy(resource, totalCost, string.Empty, 0, 0, exchangeId);
 					}
 					else
