@@ -516,6 +516,7 @@ public class PostgameMenuController : BaseMenuController
 				{
 					// Cleared so that SafariPressed's own guard lets it through.
 					_otherButtonPressed = false;
+					_canClickSafari = true;
 					SafariPressed();
 				}
 				else
