@@ -156,6 +156,11 @@ public class PowerupPurchaseController : MonoBehaviour
         {
 			// Failure is treated as a currency shortfall. The CRM trigger is given showStore as
 			// its callback.
+			CanvasGroup cg = GetComponent<CanvasGroup>();
+			if (cg != null)
+			{
+				cg.interactable = true;
+			}
 			ServiceManager.CRM.CheckTrigger("out_of_currency", showStore);
         }
 	}
