@@ -142,10 +142,12 @@ public class RainbowPowerUpBannerController : PowerUpBannerController
                 
                 JumpAnimal(endPos, duration, height, time, true, trailDuration, trailWidth);
                 
-                // Snapped to the start scale so each hop scales from the configured size, whatever
-                // earlier tweens left.
-                _animal.transform.localScale = Vector3.one * currentScale;
-                LeanTween.scale(_animal, Vector3.one * nextScale, duration).setDelay(time);
+                // Each hop scales from its configured start size, whatever earlier tweens left.
+                if (ix == 0)
+                {
+                    _animal.transform.localScale = Vector3.one * currentScale;
+                }
+                LeanTween.scale(_animal, Vector3.one * nextScale, duration).setDelay(time).setFrom(Vector3.one * currentScale);
                 
                 if (JumpDataList[ix].gamePiece != null)
                 {
@@ -249,7 +251,7 @@ public class RainbowPowerUpBannerController : PowerUpBannerController
         trailEffect.transform.SetParent(_animal.transform);            
         trailEffect.transform.localPosition = Vector3.zero + new Vector3(0f, 0.25f, 0f); // Adjust trail slightly with estimated general pivot offset
 
-        TrailRenderer trailRenderer = GetComponentInChildren<TrailRenderer>(); 
+        TrailRenderer trailRenderer = trailEffect.GetComponentInChildren<TrailRenderer>(); 
         if (trailRenderer != null)
         {
             float originalWidth = trailRenderer.widthMultiplier;

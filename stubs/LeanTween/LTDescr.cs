@@ -28,6 +28,8 @@ public class LTDescr
     // The tweened value last set (float or Vector2), passed to the update callbacks.
     internal float _float;
     internal Vector2 _vector;
+    // The start value setFrom gives, in place of the object's value when the tween starts.
+    internal Vector3? _from;
 
     Action _onComplete;
     Action<object> _onCompleteObject;
@@ -40,6 +42,7 @@ public class LTDescr
     public LTDescr setEase(LeanTweenType ease) { _ease = ease; return this; }
     public LTDescr setEase(AnimationCurve curve) { animationCurve = curve; return this; }
     public LTDescr setDelay(float delay) { this.delay = delay; return this; }
+    public LTDescr setFrom(Vector3 from) { _from = from; return this; }
 
     // A parameterless delegate { } fits both forms; the plain Action one is taken, as the game's compiler did.
     [OverloadResolutionPriority(1)]

@@ -139,7 +139,9 @@ public static class LeanTween
     {
         Transform tr = gameObject.transform;
         Vector3 from = default;
-        return add(gameObject, time, r => tr.localScale = Vector3.LerpUnclamped(from, to, r), () => from = tr.localScale);
+        LTDescr d = null;
+        d = add(gameObject, time, r => tr.localScale = Vector3.LerpUnclamped(from, to, r), () => from = d._from ?? tr.localScale);
+        return d;
     }
 
     public static LTDescr scale(RectTransform rectTransform, Vector3 to, float time)
