@@ -207,6 +207,10 @@ public class RewardsMenu : MonoBehaviour {
             translateRewardsTween.delay = 0;
         }
 
+        if (RewardCluster == null || RewardCluster.ActiveLayout == null) {
+            finishAnimation();
+        }
+
     }
 
     protected virtual void finishAnimation() {
