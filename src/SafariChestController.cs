@@ -31,6 +31,7 @@ public class SafariChestController : MonoBehaviour
     /// called.
     /// </summary>
     private bool _playingIntro;
+    private bool _registeredForTick;
 
     /// <summary>
     /// A null data argument leaves the chest untouched, with no tick registration.
@@ -64,7 +65,11 @@ public class SafariChestController : MonoBehaviour
                 }
             }
 
-            WorldEventManager.RegisterForEvent(WorldEventType.TICK, OnTick);
+            if (!_registeredForTick)
+            {
+                WorldEventManager.RegisterForEvent(WorldEventType.TICK, OnTick);
+                _registeredForTick = true;
+            }
             // Run one tick at once so the label is filled before the first TICK event arrives.
             OnTick();
         }
@@ -282,12 +287,13 @@ public class SafariChestController : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops the pending ClearAnim call and any scale tweens so none act on a destroyed object.
+    /// Stops the pending ClearAnim call, the tick handler and any scale tweens so none act on a destroyed object.
     /// </summary>
     private void OnDestroy()
     {
         Util.CancelInvoke(this, ClearAnim);
         LeanTween.cancel(gameObject);
+        WorldEventManager.UnRegisterForEvent(WorldEventType.TICK, OnTick);
 
         if (AnimController != null)
         {
