@@ -221,8 +221,8 @@ public class SafariData
 	/// </summary>
 	public bool IsComplete()
 	{
-		bool isComplete = true;
-		if(!_isComplete && IsUnlocked())
+		bool isComplete = _isComplete || IsUnlocked();
+		if(!_isComplete && isComplete)
 		{
 			if(UnlockNodes != null)
 			{
