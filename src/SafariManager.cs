@@ -327,7 +327,7 @@ public static class SafariManager
                                 GameObject levelNodeInstance = levelNodes.Spawn(levelNodePrefab, levelNodeTransform.pos, levelNodeTransform.rot);
                                 if (levelNodeInstance != null)
                                 {
-                                    levelNodeInstance.transform.position = levelNodeTransform.pos;
+                                    levelNodeInstance.transform.position = levelNodeTransform.pos + CurrentData.ParkOffset;
                                     // The node's own rotation is replaced by a fixed -90 degree
                                     // yaw, so every event level node faces the same way.
                                     levelNodeInstance.transform.rotation
@@ -1118,8 +1118,8 @@ public static class SafariManager
         if (loader != null && subObjectNames != null && string.IsNullOrEmpty(prefabName) == false)
         {
             int failedCounter = 0;
-            int toLoadCounter = subObjectNames.Length;
-            for (int i = 0; i < toLoadCounter; i++)
+            int toLoadCounter = subObjectNames.Count(n => string.IsNullOrEmpty(n) == false);
+            for (int i = 0; i < subObjectNames.Length; i++)
             {
                 string subObj = subObjectNames[i];
                 if (string.IsNullOrEmpty(subObj) == false)
@@ -1149,6 +1149,12 @@ public static class SafariManager
 
                     });
                 }
+            }
+
+            // With no name to load no spawn answers, so the callback runs here.
+            if (toLoadCounter == 0 && cb != null)
+            {
+                cb.Invoke(returnObjs);
             }
         }
     }
