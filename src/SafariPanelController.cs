@@ -1505,6 +1505,10 @@ public class SafariPanelController : MonoBehaviour
 
 		instance = null;
 
+		WorldEventManager.UnRegisterForEvent(WorldEventType.SOFT_CURRENCY_CHANGED, UpdateCurrency);
+		WorldEventManager.UnRegisterForEvent(WorldEventType.TUTORIAL_PLAYED, onTutorialPlayed);
+		WorldEventManager.UnRegisterForEvent(WorldEventType.TUTORIAL_COMPLETED, onTutorialDone);
+
 		if (DeviceManager.instance != null)
 		{
 			DeviceManager.instance.DeviceOrientationChangedEvent.UnRegister(OnOrientationChange);
