@@ -92,7 +92,8 @@ public class SafariSceneryController : MonoBehaviour
 	// Initialize the scenery node
 	public void Init(SafariNodeData node, PRTransform animalLocation, PRTransform signLocation, PRTransform propCameraLocation, PRTransform cardLocation, PRTransform boosterLocation, SafariData currentData)
 	{
-		if (gameObject.GetComponent<SceneryMeshCombiner>() == null)
+		_combiner = gameObject.GetComponent<SceneryMeshCombiner>();
+		if (_combiner == null)
 		{
 			_combiner = gameObject.AddComponent<SceneryMeshCombiner>();
 		}
@@ -147,7 +148,7 @@ public class SafariSceneryController : MonoBehaviour
 			InteractLocator = Util.FindChildRecursive(this.gameObject, _sceneryInteractName);
 		}
 
-		if (node.subObjects != null
+		if (node != null && node.subObjects != null
 			&& node.subObjects.Length > 0)
 		{
 			if (currentData.Model != null
@@ -503,6 +504,7 @@ public class SafariSceneryController : MonoBehaviour
 		if(SceneryNode != null && !String.IsNullOrEmpty(AchievementID) && SceneryNode.Stages != null && SceneryNode.Stages.Count == 1)
 		{
 			CompleteStage(SceneryNode.Stages[0]);
+			Util.CancelInvoke(this, playUpgradeAnimation);
 			WorldEventManager.TriggerEvent(WorldEventType.ACHIEVEMENT_CHECK);
 			if (playAnimation)
 			{
