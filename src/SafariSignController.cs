@@ -429,5 +429,8 @@ public class SafariSignController : MonoBehaviour {
 		Util.CancelInvoke(this, Show);
 		Util.CancelInvoke(this, CheckTutorial);
 		LeanTween.cancel(gameObject);
+		WorldEventManager.UnRegisterForEvent(WorldEventType.TUTORIAL_PLAYED, ShowTutorialArrow);
+		WorldEventManager.UnRegisterForEvent(WorldEventType.TUTORIAL_COMPLETED, OnTutComplete);
+		WorldEventManager.UnRegisterForEvent(WorldEventType.PARK_UNLOCK_DISMISSED, OnParkUnlockComplete);
 	}
 }
