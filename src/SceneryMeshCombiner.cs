@@ -35,7 +35,7 @@ public class SceneryMeshCombiner : MonoBehaviour
 			for(int i = 0; i < meshFilters.Length; i++)
 			{
 				// Only the first unreadable mesh is reported.
-				if(meshFilters[i].mesh != null && meshFilters[i].mesh.isReadable == false)
+				if(meshFilters[i].sharedMesh != null && meshFilters[i].sharedMesh.isReadable == false)
 				{
 					Log.Error(this, string.Format("Error: ({0}) Scenery meshes must be readable. Enable read/write in the .ma model settings.", gameObject.name));
 					break;
