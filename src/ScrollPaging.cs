@@ -108,7 +108,7 @@ public class ScrollPaging : MonoBehaviour, IEndDragHandler, IBeginDragHandler
                     }
 
                     // set starting element
-                    if(_startingElement < childCount)
+                    if(_startingElement <= childCount)
                     {
                         if (_horizontal)
                         {
@@ -210,9 +210,9 @@ public class ScrollPaging : MonoBehaviour, IEndDragHandler, IBeginDragHandler
             {
                 velocity = _scrollRect.velocity.y;
             }
-            // Only releases whose axis speed is above 0 and at most 1 snap here. Faster ones keep
+            // Only releases whose axis speed is at most 1 snap here. Faster ones keep
             // their inertia and are snapped by ScrollChanged once they slow down.
-            if (Mathf.CeilToInt(Mathf.Abs(velocity)) == 1)
+            if (Mathf.CeilToInt(Mathf.Abs(velocity)) <= 1)
             {
                 SnapToElement();
             }
