@@ -131,7 +131,7 @@ public class ScrollPagingSnappy : MonoBehaviour, IEndDragHandler, IBeginDragHand
                 _dots = new List<GameObject>();
             }
 
-            GameObject itemContainer = Instantiate(NavDotRef) as GameObject;
+            GameObject itemContainer = Instantiate(NavPrefab) as GameObject;
 
             if (itemContainer != null) 
             {
