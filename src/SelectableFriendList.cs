@@ -32,6 +32,7 @@ public class SelectableFriendList : MonoBehaviour
 
     public void Init(FriendList<SocialFriend> friends)
     {
+        ClearElements();
         if (friends != null)
         {
             _allFriends = friends;
@@ -40,6 +41,20 @@ public class SelectableFriendList : MonoBehaviour
             _selectedElements = new List<FriendElement>(_allFriends.Count);
         }
         RefreshLayout();
+    }
+
+    private void ClearElements()
+    {
+        foreach (FriendElement element in _friendElements)
+        {
+            if (element != null)
+            {
+                element.OnElementSelected -= OnFriendToggled;
+                Destroy(element.gameObject);
+            }
+        }
+        _friendElements.Clear();
+        _selectedElements.Clear();
     }
 
     private void RefreshLayout()
