@@ -32,6 +32,7 @@ public class SendLivesController : BaseMenuController {
       // Every enable starts on the all-friends tab, whatever tab was last shown.
       if (GameFriendToggle != null) {
         GameFriendToggle.isOn = false;
+        GameFriendToggle.gameObject.SetActive(true);
         AllFriendList.gameObject.SetActive(true);
         GameFriendList.gameObject.SetActive(false);
       }
@@ -39,6 +40,7 @@ public class SendLivesController : BaseMenuController {
     else { // Not connected
       if (GameFriendToggle != null) {
         // Remove game/invite friends toggle
+        GameFriendToggle.isOn = false;
         GameFriendToggle.gameObject.SetActive(false);
         // When not connected, the toggle is hidden and the all list shows requestable app friends
         // instead.
