@@ -153,6 +153,10 @@ public class SocialMapWorldController : MonoBehaviour
         if (_thisController != null && DetailItemPanel != null)
         {
             destroyItemsInPanel();
+            if (SendAllButton != null)
+            {
+                SendAllButton.SetActive(false);
+            }
 
             socialPlayers = new List<SocialPlayer>();
 
@@ -269,6 +273,7 @@ public class SocialMapWorldController : MonoBehaviour
                 }
                 else if (socialPlayers != null && socialPlayers.Count > 0 && SendAllButton != null)
                 {
+                    _panelBuffer = 30.0f;
                     DetailItemPanel.sizeDelta = new Vector3(DetailItemPanel.sizeDelta.x, totalFriendHeight + _panelBuffer);
 
                     RectTransform rectTransform = SendAllButton.GetComponent<RectTransform>();
