@@ -199,6 +199,7 @@ public class SocialPanelController : MonoBehaviour
     /// <param name="inToView">If set to <c>true</c> in to view.</param>
     public void AnimateMainPanel(bool inToView) {
         if (inToView) {            
+            Util.CancelInvoke(this, TabChanged);
             // Opens only while MainPanel is inactive. Switching tabs on an open panel does not
             // replay the sound, the clip or the state change.
             if (MainPanel != null && !MainPanel.activeInHierarchy && PanelAnimator != null) {
