@@ -603,11 +603,11 @@ public class SpawnerModel
                 }
 
                 // With no positive match, a "0" entry is used if present; otherwise the table
-                // reverts to _originalSpawnTableCopy, which only the copy constructor sets. The
+                // reverts to _originalSpawnTableCopy when the copy constructor has set it. The
                 // list is assigned by reference.
                 if (DynamicSpawnTable.ContainsKey (thresholdKey)) {
                     SpawnTable = DynamicSpawnTable [thresholdKey];
-                } else if (thresholdKey == "0"){
+                } else if (thresholdKey == "0" && _originalSpawnTableCopy != null){
                     // Restore to the original spawn table 
                     SpawnTable = _originalSpawnTableCopy;
                 }
@@ -672,12 +672,12 @@ public class SpawnerModel
                             BlockModel bm = ForcedQueue[i];
                             if (bm is LayeredBlockModel) {
                                 LayeredBlockModel lbm = bm as LayeredBlockModel;
-                                lbm.ToJson(compressed, wr);
+                                lbm.ToJson(compressed, writer);
                             } else if ( bm is TimedBlockModel) {
                                 TimedBlockModel tbm = bm as TimedBlockModel;
-                                tbm.ToJson(compressed,wr);
+                                tbm.ToJson(compressed,writer);
                             } else {
-                                bm.ToJson(compressed, wr);
+                                bm.ToJson(compressed, writer);
                             }
                         }
                     }
@@ -699,12 +699,12 @@ public class SpawnerModel
                             BlockModel bm = RestrictedEntries[i];
                             if (bm is LayeredBlockModel) {
                                 LayeredBlockModel lbm = bm as LayeredBlockModel;
-                                lbm.ToJson (compressed, wr);
+                                lbm.ToJson (compressed, writer);
                             } else if ( bm is TimedBlockModel) {
                                 TimedBlockModel tbm = bm as TimedBlockModel;
-                                tbm.ToJson(compressed,wr);
+                                tbm.ToJson(compressed,writer);
                             } else {
-                                bm.ToJson (compressed, wr);
+                                bm.ToJson (compressed, writer);
                             }
                         }
                     }
