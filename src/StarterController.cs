@@ -15,6 +15,7 @@ public class StarterController : MonoBehaviour
 	
 	private Vector3 _origScale;
 	private float _scaleAnimTime = 0.3f;
+	private Vector3 _lastScrollPos;
 
 	public void Init(ScrollPaging scrolling, StarterSelectController controller)
 	{
@@ -46,13 +47,14 @@ public class StarterController : MonoBehaviour
 			// position.
 			LeanTween.delayedCall(gameObject, 0.1f, () =>
 			{
-				ScrollEnded(Vector3.zero);
+				ScrollEnded(_lastScrollPos);
 			});
 		}
 	}
 
 	private void ScrollEnded(Vector3 pos)
 	{
+		_lastScrollPos = pos;
 		if (_starterController != null)
 		{
 			// Uses the absolute offset, so a scroll of -300 selects the item at local x 300.
