@@ -184,7 +184,7 @@ public class StoreItemController : MonoBehaviour
             RefreshLivesIcon();
 
             if (BundleIcon != null && _storeController != null && _storeController.BundleIcons != null &&
-                _storeController.BundleIcons.Length > 0 && !isPiggyBank)
+                _storeController.BundleIcons.Length > 0 && !isPiggyBank && product.ProductDefinition != null)
             {
                 // The icon is chosen by matching the sprite name to the bundle's BundleIcon. Each
                 // match also spawns a particle effect on the icon.
