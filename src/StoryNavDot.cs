@@ -90,11 +90,11 @@ public class StoryNavDot : MonoBehaviour
         if (_image != null && SelectedDotTex != null)
         {
             // Crowned pages keep a crown sprite instead of the plain dot in both states.
-            if (_pageModel.CrownName == "crownSilver")
+            if (_pageModel != null && _pageModel.CrownName == "crownSilver")
             {
                 _image.sprite = CrownSilverSel;
             }
-            else if (_pageModel.CrownName == "crownGold")
+            else if (_pageModel != null && _pageModel.CrownName == "crownGold")
             {
                 _image.sprite = CrownSel;
             }
@@ -123,11 +123,11 @@ public class StoryNavDot : MonoBehaviour
     {
         if (_image != null && BasicDotTex != null)
         {
-            if(_pageModel.CrownName == "crownSilver")
+            if(_pageModel != null && _pageModel.CrownName == "crownSilver")
             {
                 _image.sprite = CrownSilverDes;
             }
-            else if(_pageModel.CrownName == "crownGold")
+            else if(_pageModel != null && _pageModel.CrownName == "crownGold")
             {
                 _image.sprite = CrownDes;
             }
