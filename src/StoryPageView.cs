@@ -622,13 +622,13 @@ public class StoryPageView : MonoBehaviour
 
                         // _chestObject is assigned in the asynchronous spawn callback in
                         // spawnChest, not here.
-                        var chestController = _chestObject.GetComponent<CardChestController>();
+                        var chestController = _chestObject != null ? _chestObject.GetComponent<CardChestController>() : null;
                         if (chestController != null)
                         {
                             chestController.PlayChestIdleEffect();
                         }
                         
-                        var chestAnimator = _chestObject.GetComponentInChildren<Animator>();
+                        var chestAnimator = _chestObject != null ? _chestObject.GetComponentInChildren<Animator>() : null;
                         if (chestAnimator != null &&
                             chestAnimator.HasState(0, Animator.StringToHash("Chest_Idle")))
                         {
