@@ -63,10 +63,11 @@ public static class TestUtil
         {
             Assert.That(colors.Length > 1, "Cannot create a stable area with a single color!");
             int colorIndex = 0;
-            // Max is exclusive on both axes. The colour index runs up each column and carries on
-            // into the next one. With two colours and height 3, columns read A,B,A then B,A,B.
+            // Max is exclusive on both axes. The colour index runs up each column, and each column
+            // starts one colour later than the one before. With two colours and height 3, columns read A,B,A then B,A,B.
             for (int x = min.x; x < max.x; x++)
             {
+                colorIndex = (x - min.x) % colors.Length;
                 for (int y = min.y; y < max.y; y++)
                 {
                     CreateMatchBlock(board, x, y, colors[colorIndex], BlockTypes.MATCH);
