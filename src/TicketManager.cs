@@ -132,11 +132,11 @@ public class TicketManager
                     int ticketsEarned = (int)timeElapsedSinceLastCollect.TotalSeconds / MinutesToTicketRecharge;
                     int leftoverSeconds = (int)timeElapsedSinceLastCollect.TotalSeconds % MinutesToTicketRecharge;
                     
-                    // Reaching the cap stops the timer; the add below can still push the count
-                    // past the cap.
+                    // Reaching the cap stops the timer; the add below is limited to the cap.
                     if ((GetTickets() + ticketsEarned) >= getMaxTickets())
                     {
                         SetTicketsTS(0);
+                        ticketsEarned = getMaxTickets() - GetTickets();
                     }
                     else
                     {
