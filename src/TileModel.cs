@@ -743,9 +743,9 @@ public class TileModel
 
     public void RemoveObstacleCarrier()
     {
-        if ((Blocks[CONTAINER_LAYER] != null) && (Blocks[CONTAINER_LAYER].Type == BlockTypes.OBSTACLE_CARRIER))
+        if ((Blocks[OBSTACLE_BUILDER_LAYER] != null) && (Blocks[OBSTACLE_BUILDER_LAYER].Type == BlockTypes.OBSTACLE_CARRIER))
         {
-            Blocks[CONTAINER_LAYER] = null;
+            Blocks[OBSTACLE_BUILDER_LAYER] = null;
         }
     }
 
