@@ -106,7 +106,7 @@ public abstract class TimedBlockModel : BlockModel
 
   public override BlockModel Copy()
   {
-    TimedBlockModel copy = JsonUtility.FromJson<TimedBlockModel>(ToJson());
+    TimedBlockModel copy = (TimedBlockModel)JsonUtility.FromJson(ToJson(), GetType());
     return copy;
   }
 
