@@ -99,10 +99,11 @@ public class TotemController : MonoBehaviour
                     if ( isPlayer )
                     {
                         // Example: with 5 scores and the player at index 3, the rank is 2.
-                        // sortedIndex keeps the player's raw index for MovePlayerCharacter.
+                        // sortedIndex keeps the number of friends placed before the player for
+                        // MovePlayerCharacter.
                         playerRank = result.LevelScores.Length - i;
 
-                        sortedIndex = i;
+                        sortedIndex = FriendAnimals.Count;
                     }
                     else if( p != null )
                     {
@@ -194,9 +195,9 @@ public class TotemController : MonoBehaviour
     }
 
     /// <summary>
-    /// playerRankIndex is the player's raw index in the score list. Friend indices count from the
-    /// bottom of the stack, so the value is flipped through compHeight, which is the last friend
-    /// index.
+    /// playerRankIndex is the number of friends placed before the player in the score list.
+    /// Friend indices count from the bottom of the stack, so the value is flipped through
+    /// compHeight, which is the last friend index.
     /// </summary>
     public void MovePlayerCharacter( int playerRank , int playerRankIndex )
     {
