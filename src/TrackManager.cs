@@ -138,6 +138,8 @@ public static class TrackManager
         FirstLevel = -1;
         LastLevel = -1;
 
+        destroyChests();
+
         //delete query assets
         if (LoaderObject != null && LoaderObject.GetComponent<TrackLoader>() != null)
         {
