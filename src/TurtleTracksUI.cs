@@ -185,16 +185,15 @@ public class TurtleTracksUI : MonoBehaviour
     {
         if(bg != null && rt != null)
         {
-            Vector2 startPos = rt.anchoredPosition;
-            // A shift only changes anchoredPosition, so each call moves a full ShiftAmount from
-            // wherever the object is now.
-            Vector2 endPos = new Vector2(startPos.x - ShiftAmount, startPos.y);
-
-            LeanTween.value(bg, startPos, endPos, ShiftDuration)
+            float moved = 0f;
+            // A shift only changes anchoredPosition, so each call moves a full ShiftAmount on top
+            // of any shift still running.
+            LeanTween.value(bg, 0f, ShiftAmount, ShiftDuration)
                 .setEase(LeanTweenType.easeInOutSine)
-                .setOnUpdate((Vector2 value) =>
+                .setOnUpdate((float value) =>
                 {
-                    rt.anchoredPosition = value;
+                    rt.anchoredPosition = new Vector2(rt.anchoredPosition.x - (value - moved), rt.anchoredPosition.y);
+                    moved = value;
                 });
         }
     }
