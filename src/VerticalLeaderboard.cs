@@ -200,6 +200,9 @@ public class VerticalLeaderboard : BasicLeaderboard
             // With no rows to pass only the score ticks, so a shorter time is used; this also
             // shortens later runs on this instance.
             ANIMATE_TIME = 0.2f;
+
+            // No rise runs, so scrolling is re-enabled here.
+            if (ScrollRect != null) ScrollRect.enabled = true;
         }
 
         //Animate Player Score
