@@ -2,7 +2,7 @@ using UnityEngine;
 
 
     /// <summary>
-    /// Enables the assigned camera in LateUpdate only when Camera.allCameras is empty.
+    /// Enables the assigned camera in LateUpdate only when Camera.allCameras holds no other camera.
     /// </summary>
     public class VoidCamera : MonoBehaviour
     {
@@ -12,7 +12,8 @@ using UnityEngine;
         {
             if (_camera != null)
             {
-                _camera.enabled = (0 == Camera.allCameras.Length);
+                int own = _camera.isActiveAndEnabled ? 1 : 0;
+                _camera.enabled = (own == Camera.allCameras.Length);
             }
         }
     }
