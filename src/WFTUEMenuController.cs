@@ -282,7 +282,7 @@ public class WFTUEMenuController : MonoBehaviour {
                 float right = screenPoint.x + halfWidth;
                 float up = screenPoint.y + halfHeight;
                 float down = screenPoint.y - halfHeight;
-                DrawLightbox(left, -right, -up, down);
+                DrawLightbox(left, -(cSize.x - right), -(cSize.y - up), down);
                 // Overrides the 0.6 set by DrawLightbox and makes the blockers fully transparent.
                 SetLightboxAlpha(0f);
             }
