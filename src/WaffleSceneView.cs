@@ -57,6 +57,8 @@ public class WaffleSceneView : MonoBehaviour
 
 	private bool _waffleLandEffectIsPlaying;
 
+	private bool _tiersHidden;
+
 	// MARK - LOADING STUFF
 	protected void Start()
 	{
@@ -167,11 +169,12 @@ public class WaffleSceneView : MonoBehaviour
 		// Hide waffle tiers (after a delay so that last waffle can collect)
 		if ( _barrel )
 		{
-			// The last waffle lands 1.0s after its break, so this short delay is meant to let that
-			// collect finish first.
+			// The last waffle lands 1.0s after its break, after this short delay, so its collect
+			// sets no tier once the tiers are hidden.
 			const float HIDE_TIERS_DELAY = 0.17f;
 			LeanTween.delayedCall(gameObject, HIDE_TIERS_DELAY, () =>
 			{
+				_tiersHidden = true;
 				_barrel.HideAllTiers();
 			});
 		}
@@ -253,7 +256,7 @@ public class WaffleSceneView : MonoBehaviour
 					if ( null != goalModel.MyGoal && goalModel.MyGoal.Value > 0 ) 
 					{
 						float ratio = (float) goalModel.Progress / (float) goalModel.MyGoal.Value;
-						if( _barrel != null )
+						if( _barrel != null && !_tiersHidden )
 						{
 							// Maps progress to tiers 0 to 3, for example 5 of 12 gives 1.25 and
 							// tier 1; a full goal gives 3.
