@@ -3333,7 +3333,7 @@ public class BoardView : MonoBehaviour
             sequence.transform.SetParent(BoardUtil.BoardRoot.transform);
             sequence.transform.localPosition = Vector3.zero;
             WinStreakBoosterSequence winStreakBoosterSequence = sequence.GetComponent<WinStreakBoosterSequence>();
-            if (winStreakBoosterSequence != null && jumpDataList != null && jumpDataList.Count > 0)
+            if (winStreakBoosterSequence != null)
             {
                 winStreakBoosterSequence.Init(jumpDataList);
             }

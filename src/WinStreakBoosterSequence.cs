@@ -44,7 +44,7 @@ public class WinStreakBoosterSequence : BoosterSequence {
     }
 
     /// <summary>
-    /// With a null or empty list nothing is set, and later steps skip their jump work.
+    /// With a null or empty list there is nothing to play, and the sequence is destroyed at once.
     /// </summary>
     public void Init(List<BoardModel.BoosterRainbowJumpData> jumpDataList) {
         if (jumpDataList != null && jumpDataList.Count > 0) {
@@ -56,6 +56,8 @@ public class WinStreakBoosterSequence : BoosterSequence {
             setTargetPosition(_targetTile.transform.position);
             _targetPosition.z = _zValue;
             initAnimal();
+        } else {
+            Destroy(gameObject);
         }
     }
 
