@@ -97,7 +97,7 @@ public class WinStreakInProgressMenu : AcceptDeclineController
 			{
 				SpriteArrayObject spriteArray = CloudObject.GetComponent<SpriteArrayObject>();
                 CountablePregameItem[] rewards = _data.WinStreak.GetRewardsForStreak(wins);
-				float rewardCount = rewards.Length;
+				float rewardCount = rewards != null ? rewards.Length : 0;
 
 				/* Resize Cloud Background */
 				float width = 0.0f;
