@@ -122,8 +122,8 @@ public class ZoomCloudModel : ObstacleCarrierModel
           currTile.RemoveWayPoint();
         }
 
-        // The cloud leaves its tile before sliding. It is added again only to the last tile it
-        // reaches.
+        // The cloud leaves its tile before sliding. It is added again to the last tile it
+        // reaches, or put back on its own tile if it reaches none.
         currTile.Blocks[TileLayer] = null;
 
         int offset = 0;
@@ -143,6 +143,10 @@ public class ZoomCloudModel : ObstacleCarrierModel
         {
           lastTile.AddBlock(this, false, true);
           ZoomEvent.Invoke(lastTile);
+        }
+        else
+        {
+          currTile.Blocks[TileLayer] = this;
         }
       } else {
         Log.Warning(typeof(ZoomCloudModel), "zoom cloud cannot move");
