@@ -1,6 +1,7 @@
 namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
+	using System;
 	using System.IO;
 	using Xunit;
 
@@ -277,8 +278,9 @@ namespace Game.Tests
 			StartTests.run(session, LevelThreeReplayed);
 			// The sale closed unbought, then the level's leaderboard and its result.
 			StartTests.run(session, "tap close", "frames 100", "tap CloseButton", "frames 100", "tap NextButton", "frames 300", "type NameInput Ana", "tap NameOkButton", "frames 200");
-			// Back on the map (its name asked first), the sale's badge counts down to its expiry.
-			Assert.Contains("EventBadges/CrmSaleTimedBadge(Clone)/Timer: 26681d", (string)session.Show());
+			// Back on the map (its name asked first), the sale's badge counts down to its expiry (the server's 2100-01-01).
+			int daysLeft = (int)(new DateTime(2100, 1, 1, 0, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow).TotalDays;
+			Assert.Contains("EventBadges/CrmSaleTimedBadge(Clone)/Timer: " + daysLeft + "d", (string)session.Show());
 			// The task menu closed: the sale's badge brings the server's settings link, whose ok opens the menu.
 			StartTests.run(session, "tap CloseButton", "frames 100", "tap CrmSaleBadgeButton", "frames 100", "tap ok", "frames 200");
 			Assert.Contains("[SettingsMenu]", (string)session.Show());
