@@ -132,7 +132,7 @@ public class FTUETalkingPanel : MonoBehaviour
 		if (tutMgr != null)
 		{
 			// If neither condition holds, nothing happens and the panel stays open.
-			if (tutMgr.FTUEAnimal != null || !tutMgr.IsAnimalLOL())
+			if (tutMgr.FTUEAnimal != null || !tutMgr.IsAnimalLoading())
 			{
 				if (TutorialManager.instance != null && Controller != null && !Controller.KeepAnimal)
 				{

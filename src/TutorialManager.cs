@@ -78,7 +78,7 @@ public class TutorialManager : MonoBehaviour
 		return IsPlayingTutorial() && instance.CurrentlyPlaying.name == tutorialName;
 	}
 
-	public bool IsAnimalLOL()
+	public bool IsAnimalLoading()
 	{
 		return _animalLoading;
 	}

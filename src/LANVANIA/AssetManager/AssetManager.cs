@@ -299,7 +299,7 @@ namespace LANVANIA.AssetManager
 			// bundles that are not yet cached are fetched.
 			bool preCache = preLoad || BundleToURL.ContainsKey(bundleName) && !IsCached(bundleName);
 
-			if (preCache && !IsBundleLOL(bundleName) && !LoadEditorDirect)
+			if (preCache && !IsBundleLoadedOrLoading(bundleName) && !LoadEditorDirect)
 			{
 				var uid = UIDCount++;;
 
@@ -499,7 +499,7 @@ namespace LANVANIA.AssetManager
 			{
 				if(task.CanRun() && task.Status != RequestTask.LoadStatus.COMPLETE && task.Status != RequestTask.LoadStatus.CANCELLED)
 				{
-					if(task.Status == RequestTask.LoadStatus.LOADING_ASSET || IsAssetLOL(task.AssetName))
+					if(task.Status == RequestTask.LoadStatus.LOADING_ASSET || IsAssetLoadedOrLoading(task.AssetName))
 					{
 						// While another request for this asset is still running, the task retries
 						// on later frames.
@@ -516,7 +516,7 @@ namespace LANVANIA.AssetManager
 						Requests.Add(task.AssetName, LoadAsset(task));
 						task.Status = RequestTask.LoadStatus.LOADING_ASSET;
 					}
-					else if(task.Status == RequestTask.LoadStatus.LOADING_BUNDLE || IsBundleLOL(task.BundleName))
+					else if(task.Status == RequestTask.LoadStatus.LOADING_BUNDLE || IsBundleLoadedOrLoading(task.BundleName))
 					{
 						if (LoadedBundles.ContainsKey(task.BundleName))
 						{
@@ -547,7 +547,7 @@ namespace LANVANIA.AssetManager
 					// A bundle that has just started loading is in Requests, so this catches
 					// LoadBundle returning null: a remote, uncached bundle while downloads are not
 					// allowed.
-					if(task.Status == RequestTask.LoadStatus.LOADING_BUNDLE && !IsBundleLOL(task.BundleName))
+					if(task.Status == RequestTask.LoadStatus.LOADING_BUNDLE && !IsBundleLoadedOrLoading(task.BundleName))
 					{
 						Log.Warning(this, "AssetManager: Bundle failed to load: " + task.BundleName);
 
@@ -563,7 +563,7 @@ namespace LANVANIA.AssetManager
 							task.Status = RequestTask.LoadStatus.COMPLETE;
 						}
 					}
-					else if(task.Status == RequestTask.LoadStatus.LOADING_ASSET && !IsAssetLOL(task.AssetName))
+					else if(task.Status == RequestTask.LoadStatus.LOADING_ASSET && !IsAssetLoadedOrLoading(task.AssetName))
 					{
 						Log.Warning(this, "AssetManager: Asset failed to load: " + task.AssetName);
 
@@ -978,12 +978,12 @@ namespace LANVANIA.AssetManager
 			return result;
 		}
 
-		public bool IsBundleLOL(string bundleName)
+		public bool IsBundleLoadedOrLoading(string bundleName)
 		{
 			return LoadedBundles.ContainsKey(bundleName) || Requests.ContainsKey(bundleName);
 		}
 
-		public bool IsAssetLOL(string assetName)
+		public bool IsAssetLoadedOrLoading(string assetName)
 		{
 			return LoadedAssets.ContainsKey(assetName) || Requests.ContainsKey(assetName);
 		}
