@@ -215,10 +215,10 @@ public class ClanInfoController : MonoBehaviour
 
     private void SendPlayerReport()
     {
-        string whoreplayer = ServiceManager.PlayerDisplayDataTracker.GetDisplayName(MyPlayerModel.UniqueID);
-        if (whoreplayer != null)
+        string reportedName = ServiceManager.PlayerDisplayDataTracker.GetDisplayName(MyPlayerModel.UniqueID);
+        if (reportedName != null)
         {
-            Log.Info(this, whoreplayer + " was reported...");
+            Log.Info(this, reportedName + " was reported...");
         }
     }
     
