@@ -638,7 +638,7 @@ namespace LANVANIA.GameServices
 			// Region and join permission go out as ints, matching the integer filters in Search.
 			props["region"] = (int)model.Region;
 			props["joinPermission"] = (int)model.JoinPermissions;
-			props["visibility"] = (int)1;
+			props["visibility"] = 1;
 			return props;
 		}
 
