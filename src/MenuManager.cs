@@ -233,16 +233,16 @@ public static class MenuManager
       if(menu == null)
       {
         string menuPath = "Menus/" + menuName;
-        var male = Resources.Load(menuPath) as GameObject;
-        if (male != null)
+        var menuPrefab = Resources.Load(menuPath) as GameObject;
+        if (menuPrefab != null)
         {
-          menu = GameObject.Instantiate(male,pos,rot);
+          menu = GameObject.Instantiate(menuPrefab,pos,rot);
           if(menu != null)
           {
             SetMaterials(menu);
             // Uses the prefab name, not Unity's "(Clone)" name, so the exact-name lookups in
             // GetMenu and PopMenu match menuName.
-            menu.name = male.name;
+            menu.name = menuPrefab.name;
             MenuStack.AddLast(new MenuEntry(menu.name, menu));
 
             float fadeLength = fadeTime;
