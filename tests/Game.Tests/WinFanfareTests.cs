@@ -6,9 +6,9 @@ namespace Game.Tests
 	using Xunit;
 
 	/// <summary>
-	/// Mends to what the first commit's code does, played as a user plays through the host's Session.
+	/// A level's win fanfare, played as a user plays through the host's Session.
 	/// </summary>
-	public class MendTests
+	public class WinFanfareTests
 	{
 		[Fact]
 		public void SwapsTypedDuringTheWinFanfareAreNotTaken()
