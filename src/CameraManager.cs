@@ -419,6 +419,7 @@ public static class CameraManager
 
 	public static void MoveIn(Vector3 pos, Quaternion rot, float time, System.Action callback, LeanTweenType ease = LeanTweenType.easeInOutCubic)
 	{
+		// Cancelled before the callback is stored, so the old tween's completion cannot run the new one.
 		CancelMove();
 		_onSpline = false;
 		UpdateFOV();
@@ -429,13 +430,6 @@ public static class CameraManager
 
 	public static void MoveInOut(Vector3 pos, Quaternion rot, float moveTime, float duration)
 	{
-		// This cancel happens before MoveIn stores its callback, so the old tween's completion
-		// cannot fire and clear the new one.
-		if(_tweening)
-		{
-			CancelMove();
-		}
-				
 		MoveIn(pos, rot, moveTime, delegate() {
 
 			LeanTween.delayedCall_NoObject(duration, delegate() {

@@ -31,7 +31,6 @@ public class SafariChestController : MonoBehaviour
     /// called.
     /// </summary>
     private bool _playingIntro;
-    private bool _registeredForTick;
 
     /// <summary>
     /// A null data argument leaves the chest untouched, with no tick registration.
@@ -65,11 +64,9 @@ public class SafariChestController : MonoBehaviour
                 }
             }
 
-            if (!_registeredForTick)
-            {
-                WorldEventManager.RegisterForEvent(WorldEventType.TICK, OnTick);
-                _registeredForTick = true;
-            }
+            // Taken off first, so an Init on a reused chest keeps one handler.
+            WorldEventManager.UnRegisterForEvent(WorldEventType.TICK, OnTick);
+            WorldEventManager.RegisterForEvent(WorldEventType.TICK, OnTick);
             // Run one tick at once so the label is filled before the first TICK event arrives.
             OnTick();
         }
