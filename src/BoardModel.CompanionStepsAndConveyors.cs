@@ -131,8 +131,8 @@ public partial class BoardModel : MatchFinderBoardContext
     {
         //Initializes the turnsFromGoal variable to 0.
         int turnsFromGoal = 0;
-        //If the SwapsMade is 0 or above, the rival pattern isn't null, the pattern length is higher than 0, and the RivalIndex is lower than the count.
-        if(SwapsMade >= 0 && RivalStepPattern != null && RivalStepPattern.Length > 0 && RivalIndex < CurrentRivalPathForFocalPoint.Count)
+        //If the SwapsMade is 0 or above, the rival pattern isn't null, the pattern length is higher than 0, the pattern has a step above 0 (else the rival never reaches its goal), and the RivalIndex is lower than the count.
+        if(SwapsMade >= 0 && RivalStepPattern != null && RivalStepPattern.Length > 0 && Array.Exists(RivalStepPattern, step => step > 0) && RivalIndex < CurrentRivalPathForFocalPoint.Count)
         {
             //Sets the cachedSwapsMade variable to pass the next step when moving.
             int cachedSwapsMade = SwapsMade;

@@ -128,7 +128,7 @@ namespace Game.Tests
 		/// The pieces the level and its matches are made of, as the board root's resource manager
 		/// holds them: a view per piece name with its model.
 		/// </summary>
-		private static void addPieces()
+		internal static void addPieces()
 		{
 			GameResourceManager resources = new GameObject("GameResourceManager").AddComponent<GameResourceManager>();
 			addPiece(resources, "any", new BlockModel(BlockColors.NONE, BlockTypes.MATCH));
@@ -145,7 +145,7 @@ namespace Game.Tests
 			}
 		}
 
-		private static void addPiece(GameResourceManager resources, string name, BlockModel model)
+		internal static void addPiece(GameResourceManager resources, string name, BlockModel model)
 		{
 			BlockView view = new GameObject(name).AddComponent<BlockView>();
 			view.Model = model;

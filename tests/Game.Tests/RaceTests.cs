@@ -25,5 +25,23 @@ namespace Game.Tests
 			Assert.NotEqual(movesLine(before), movesLine(session.Show()));
 			run(session, "quit");
 		}
+
+		[Fact]
+		public void ARivalWhosePatternHasNoStepLeavesNoTurnsToCount()
+		{
+			// Level 12 with a rival whose pattern has no step: the level's start counts the race's moves from that pattern,
+			// and a rival that never steps has no turns to its goal to count.
+			UnityEngine.EngineHost.Reset();
+			BoardTests.addPieces();
+			BoardTests.addPiece(GameResourceManager.instance, "any_shoe", new ShoeBreakerModel());
+			BoardTests.addPiece(GameResourceManager.instance, "companion", new BlockModel(BlockColors.NONE, BlockTypes.COMPANION));
+			BoardTests.addPiece(GameResourceManager.instance, "rival", new BlockModel(BlockColors.NONE, BlockTypes.RIVAL));
+			LevelDefinition level = JsonLoadingUtil.LoadLevelFromJson(new ResourceLevel(LevelConfig.GetLevelName(12), false).GetJson());
+			level.MovePattern = "00";
+			InGameModel game = new InGameModel();
+			Assert.True(System.Threading.Tasks.Task.Run(() => game.InitFromBoardModel(level.BoardModel, level)).Wait(10000), "the level's start never ends");
+			Assert.Equal(BoardModel.CompanionMode.RACE, game.MyBoardModel.MyCompanionMode);
+			Assert.Equal(0, game.MyMovesModel.MovesLeft);
+		}
 	}
 }
