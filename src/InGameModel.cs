@@ -471,6 +471,8 @@ public class InGameModel
         bm.SetInitialColorRatio();
         ReplaceAnyBlocksByFocalPoint();
         bm.CountGoals();
+        // A new board starts again from its first focal point.
+        _currentFocalPoint = 0;
         InitNextFocalPoint();
         MyBoardModel.SetRivalMovePattern(MyLevelDefinition.MovePattern);
 

@@ -94,6 +94,32 @@ namespace Game.Tests
 			}
 		}
 
+		// A level of focal points whose board is built again, as the infinite path builds each next board: the new board
+		// starts at the first point, not past the last (at once over) nor at the second.
+		[Theory]
+		[InlineData(1)]
+		[InlineData(2)]
+		public void ABoardBuiltAgainStartsAtTheFirstFocalPoint(int points)
+		{
+			EngineHost.Reset();
+			addPieces();
+			LevelDefinition level = JsonLoadingUtil.LoadLevelFromJson(new ResourceLevel(LevelConfig.GetLevelName(1), false).GetJson());
+			BoardModel next = JsonLoadingUtil.LoadLevelFromJson(new ResourceLevel(LevelConfig.GetLevelName(1), false).GetJson()).BoardModel;
+			level.FocalPoints = new System.Collections.Generic.List<BoardFocalPointModel>();
+			for (int i = 0; i < points; i++)
+			{
+				level.FocalPoints.Add(new BoardFocalPointModel(new Vector2Int(0, 0), 7, 7, null));
+			}
+			level.BoardModel.FocalPoints = next.FocalPoints = level.FocalPoints;
+			InGameModel game = new InGameModel();
+			game.InitFromBoardModel(level.BoardModel, level);
+
+			game.InitFromNewBoard(next, level);
+
+			Assert.Same(level.FocalPoints[0], game.MyFocalPoint);
+			Assert.NotEqual(BoardModel.TopBoardState.GAMEOVER, next.TopState);
+		}
+
 		/// <summary>
 		/// Reads the level file, joins its board to a new InGameModel as InGameRoot does and lets the
 		/// board settle, with the pieces recoloured to a pattern that has no match: (x + 2y) mod 5
