@@ -30,7 +30,7 @@ public class BlockValuePair
     }
 
     /// <summary>
-    /// Compressed form is {"b": block, "p": value}. When wr is passed, output goes to that writer
+    /// Compressed form is {"b": block, "p": value}, without "b" when Block is null. When wr is passed, output goes to that writer
     /// and the returned string is empty, since sb is never written.
     /// </summary>
     public string ToJson(bool compressed = false, JsonWriter wr = null)
@@ -44,9 +44,9 @@ public class BlockValuePair
 
             writer.WriteObjectStart();
 
-            writer.WritePropertyName(JSON_BLOCK);
             if (Block != null)
             {
+                writer.WritePropertyName(JSON_BLOCK);
                 Block.ToJson(compressed, writer);
             }
 

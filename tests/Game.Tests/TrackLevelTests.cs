@@ -113,6 +113,22 @@ namespace Game.Tests
 			Assert.Equal(3, ((LayeredBlockModel)read).Breaks);
 		}
 
+		[Fact]
+		public void LootWithoutAPieceIsCopiedWithItsBoard()
+		{
+			// Level 8's reward loot with its piece left out: the board's copy, written in the compact form and read back,
+			// keeps the entry without a piece.
+			UnityEngine.EngineHost.Reset();
+			string json = System.Text.RegularExpressions.Regex.Replace(new ResourceLevel(LevelConfig.GetLevelName(8), false).GetJson(),
+				"\"b\":\\s*\\{\\s*\"name\":\\s*\"any_rocket\"\\s*\\},", "");
+			BoardModel board = JsonLoadingUtil.LoadLevelFromJson(json).BoardModel;
+
+			BoardModel copy = BoardModel.Copy(board);
+
+			Assert.Null(copy.RewardLoots[0].Block);
+			Assert.Equal(1f, copy.RewardLoots[0].Value);
+		}
+
 		/// <summary>
 		/// The game's log (written to the console) while the action runs.
 		/// </summary>
