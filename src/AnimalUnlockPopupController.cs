@@ -65,6 +65,13 @@ public class AnimalUnlockPopupController : MonoBehaviour {
         float totalRuntime = 0f;
 		if( ac != null && UnlockBackground != null && BlobShadow != null)
 		{				
+            // An earlier sequence's cleanup destroyed the unlock camera; a new one is made for
+            // this animal, as Start made the first.
+            if( _animalUnlockCamera == null && _worldCamera != null)
+            {
+                Start();
+            }
+
 			ApplyColor( ac.GetAnimalName());
 
             UnlockBackground.SetActive( true);		    
@@ -267,8 +274,8 @@ public class AnimalUnlockPopupController : MonoBehaviour {
 
     /// <summary>
     /// Runs after the sequence and again from OnDestroy, so each step checks for null and nulls its
-    /// field, which lets it run twice. The unlock camera is destroyed here, so a second unlock has
-    /// no camera of its own until Start runs on a new instance.
+    /// field, which lets it run twice. The unlock camera is destroyed here; a second unlock on this
+    /// popup makes a new one.
     /// </summary>
     void PostSequenceCleanup()
     {

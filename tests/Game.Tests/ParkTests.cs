@@ -61,6 +61,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EachAnimalUnlockOnTheSamePopupHasACameraThatDrawsTheAnimal()
+		{
+			CameraManager.Init();
+			AnimalUnlockPopupController popup = Object.Instantiate(Resources.Load<GameObject>("Menus/AnimalUnlockPopup")).GetComponent<AnimalUnlockPopupController>();
+			// An animal with its animation and its mesh, as the park's are.
+			GameObject giraffe = new GameObject("PfGiraffe");
+			giraffe.AddComponent<Animation>();
+			SkinnedMeshRenderer mesh = new GameObject("body").AddComponent<SkinnedMeshRenderer>();
+			mesh.transform.SetParent(giraffe.transform);
+			AnimalController animal = giraffe.AddComponent<AnimalController>();
+			EngineHost.RunFrames(1);
+
+			for (int unlock = 0; unlock < 2; unlock++)
+			{
+				float length = popup.ShowAnimalUnlockPopUp("Giraffe", animal);
+				// The mesh drawn on the unlock layer, by the camera the popup's canvas renders through.
+				Camera camera = popup.AnimalUnlockCanvas.worldCamera;
+				Assert.True(camera != null);
+				Assert.Equal(1 << LayerMask.NameToLayer("AnimalUnlock"), camera.cullingMask);
+				Assert.Equal(LayerMask.NameToLayer("AnimalUnlock"), mesh.gameObject.layer);
+				EngineHost.RunFrames(Mathf.CeilToInt(length * 30) + 10);
+				Assert.Equal(LayerMask.NameToLayer("World"), mesh.gameObject.layer);
+			}
+			CameraManager.Shutdown();
+		}
+
+		[Fact]
 		public void LevelNodesLoadFromTrackInfoAndTheNextLevelAfterTheHighestCompletedIsSelected()
 		{
 			PlayerState.MaxLevelCompleted = 3;
