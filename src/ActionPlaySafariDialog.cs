@@ -70,6 +70,7 @@ public class ActionPlaySafariDialog : FSMBase
         }
 
         MenuManager.MenuKilledEvent.UnRegister(dialogCompleted);
+        MenuManager.MenuKilledEvent.UnRegister(tutorialKilled);
         base.OnExit();
     }
 
@@ -82,8 +83,22 @@ public class ActionPlaySafariDialog : FSMBase
         }
     }
 
+    private void tutorialKilled(object param)
+    {
+        MenuManager.MenuKilledEvent.UnRegister(tutorialKilled);
+        playDialog();
+    }
+
     private void playDialog()
     {
+        // While another tutorial plays, the dialog would only be queued behind it and its menu not
+        // yet open, so it waits for that tutorial's menus to be gone and is played after them.
+        if (TutorialManager.IsPlayingTutorial())
+        {
+            MenuManager.MenuKilledEvent.Register(tutorialKilled);
+            return;
+        }
+
         // The listener is registered before the dialog is played, so its kill event can be caught.
         MenuManager.PushMenu("LetterBoxingMenu", true);
 

@@ -61,6 +61,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AParkDialogStartedWhileATutorialPlaysShowsItsTextAndAnimalAfterThatTutorial()
+		{
+			MenuManager.Init();
+			GameManager.ActionFSM = FSMManager.CreateFSM();
+			new GameObject("TutorialManager").AddComponent<TutorialManager>();
+			TutorialManager.instance.PlayTutorial("GameIntro-9");
+			SafariDialog dialog = new SafariDialog { Id = "giraffe_dialog1", DescriptionLocKey = "giraffe_taskUI_01", AnimalType = SafariDialogAnimalType.TutorialAnimal };
+			GameManager.ActionFSM.PushState(new ActionPlaySafariDialog(SafariConfig.instance.WorldList[1].UnlockNodes[0], dialog), true);
+			EngineHost.RunFrames(2);
+
+			TutorialManager.instance.EndCurrentTutorial();
+			EngineHost.RunFrames(2);
+			FTUETalkingPanel panel = MenuManager.GetMenu("GenericSafariDialogReversed").GetComponent<FTUETalkingPanel>();
+			Assert.Equal("Giraffe task UI 01", panel.TypingText.TextLabel.text);
+			Assert.Equal("animalLion", panel.TutorialAnimalOverride);
+			GameManager.ActionFSM.Shutdown();
+		}
+
+		[Fact]
 		public void EachAnimalUnlockOnTheSamePopupHasACameraThatDrawsTheAnimal()
 		{
 			CameraManager.Init();
