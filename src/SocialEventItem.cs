@@ -89,4 +89,8 @@ public class SocialEventItem : MonoBehaviour {
       TimerLabel.text = Util.GetTimerString(timeLeft);
     }
   }
+
+  private void OnDestroy() {
+    WorldEventManager.UnRegisterForEvent(WorldEventType.TICK, onTick);
+  }
 }

@@ -100,6 +100,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheEventsTabOpenedAgainLeavesNoTimerToTheRowsItDestroyed()
+		{
+			Launch.WithServices();
+			PlayerState.MaxLevelCompleted = 15;
+			ServiceManager.SocialEventsManager.Init();
+			UnityEngine.GameObject tab = new UnityEngine.GameObject("EventsPanel");
+			tab.SetActive(false);
+			SocialEventPanelController events = tab.AddComponent<SocialEventPanelController>();
+			events.ScrollView = tab.AddComponent<UnityEngine.RectTransform>();
+			events.DefaultEventPrefab = UnityEngine.Resources.Load<UnityEngine.GameObject>("Prefabs/SocialEventItem");
+			List<Action<object>> ticks = ((Dictionary<WorldEventType, List<Action<object>>>)typeof(WorldEventManager)
+				.GetField("_handlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))[WorldEventType.TICK];
+			int before = ticks.Count;
+			// Each opening destroys the rows of the one before and makes its own.
+			for (int i = 0; i < 3; i++)
+			{
+				tab.SetActive(true);
+				UnityEngine.EngineHost.RunFrames(1);
+				tab.SetActive(false);
+			}
+			int rows = tab.transform.childCount;
+			Assert.True(rows > 0);
+			Assert.Equal(before + rows, ticks.Count);
+		}
+
+		[Fact]
 		public void FriendsShowOnTheMapTabAndOnTheLevelsLeaderboard()
 		{
 			dynamic session = started(clansOpen());
