@@ -119,7 +119,7 @@ public class ClanEventInfoController : MonoBehaviour
                 }
             }
             
-            ServiceManager.ChallengeService.GetClanLeaderboard(teamEvent.EventId, updatePlacement);
+            ServiceManager.ChallengeService.GetMatchLeaderboard(teamEvent.EventId, updatePlacement);
         }
         else if (MainPanel != null)
         {

@@ -142,6 +142,39 @@ namespace Game.Tests
 		[Fact]
 		public void AClanMemberGetsTheServersTeamChallengeAndItsRedPiecesCountForTheClan()
 		{
+			TeamCollectionEvent team = joinedWithChallenge();
+			ServiceManager.SocialEventsManager.StartLevel(3, false);
+			for (int i = 0; i < 12; i++)
+			{
+				ServiceManager.SocialEventsManager.Collect(i % 2 == 0 ? "red" : "blue");
+			}
+			ServiceManager.SocialEventsManager.CompleteLevel(true, 3, false);
+			System.Collections.Generic.List<ChallengeLeaderboardData> board = null;
+			ServiceManager.ChallengeService.GetMatchLeaderboard(team.EventId, (ok, data) => board = data);
+			Launch.Answered(() => board != null);
+			ChallengeLeaderboardData mine = Assert.Single(board, entry => entry.Id == ServiceManager.ClanService.MyClan.UniqueID);
+			Assert.Equal(126, mine.Score);
+		}
+
+		[Fact]
+		public void TheClanChatsChallengePanelShowsTheClansRankAndTotal()
+		{
+			joinedWithChallenge();
+			UnityEngine.GameObject panel = new UnityEngine.GameObject("ClanEventInfo");
+			panel.SetActive(false);
+			ClanEventInfoController info = panel.AddComponent<ClanEventInfoController>();
+			info.RankLabel = new UnityEngine.GameObject("Rank").AddComponent<UnityEngine.UI.Text>();
+			info.CollectedLabel = new UnityEngine.GameObject("Collected").AddComponent<UnityEngine.UI.Text>();
+			panel.SetActive(true);
+			Launch.Answered(() => info.RankLabel.text != string.Empty);
+			// Lion Pride leads the clans with the 120 pieces the server's data gives it.
+			Assert.Equal("Clan rank: <color=#411C00FF>1</color>", info.RankLabel.text);
+			Assert.Equal("<color=#411C00FF>120</color> collected", info.CollectedLabel.text);
+		}
+
+		// A player past level 15 who joins Lion Pride through the game's services and gets the server's team challenge.
+		private static TeamCollectionEvent joinedWithChallenge()
+		{
 			Launch.WithServices();
 			GameConfig.instance.Mode.ClansEnabled = true;
 			((LANVANIA.GameServices.M3AClient)ServiceManager.M3AClient).CheckClanFlag();
@@ -163,18 +196,7 @@ namespace Game.Tests
 			UnityEngine.EngineHost.RunFrames(2);
 			TeamCollectionEvent team = Assert.IsType<TeamCollectionEvent>(Assert.Single(ServiceManager.ChallengeService.CurrentTeamEvents));
 			Assert.True(team.IsActive());
-
-			ServiceManager.SocialEventsManager.StartLevel(3, false);
-			for (int i = 0; i < 12; i++)
-			{
-				ServiceManager.SocialEventsManager.Collect(i % 2 == 0 ? "red" : "blue");
-			}
-			ServiceManager.SocialEventsManager.CompleteLevel(true, 3, false);
-			System.Collections.Generic.List<ChallengeLeaderboardData> board = null;
-			ServiceManager.ChallengeService.GetMatchLeaderboard(team.EventId, (ok, data) => board = data);
-			Launch.Answered(() => board != null);
-			ChallengeLeaderboardData mine = Assert.Single(board, entry => entry.Id == ServiceManager.ClanService.MyClan.UniqueID);
-			Assert.Equal(126, mine.Score);
+			return team;
 		}
 
 		[Fact]
