@@ -266,7 +266,8 @@ public class ChallengeService : MonoBehaviour, IChallengeService
     /// The cache is reset to an empty list before the clan search. A call made while the search is
     /// pending receives that empty list. Placements whose clan the search doesn't return are
     /// dropped, and order follows the placements. On a search error the cache stays empty and the
-    /// waiting callback is not called.
+    /// waiting callback is not called. A failed fetch hands the waiting callback the cache as it is,
+    /// null before any fetch has succeeded.
     /// </summary>
     private void getMatchLeaderboardCallback(bool success, List<ChallengeLeaderboardData> placements)
     {
@@ -308,6 +309,11 @@ public class ChallengeService : MonoBehaviour, IChallengeService
                     }
                 }
             });
+        }
+        else
+        {
+            Util.SafeInvoke(_cachedLeaderboardCallback, _cachedLeaderboard);
+            _cachedLeaderboardCallback = null;
         }
     }
 

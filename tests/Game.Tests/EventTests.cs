@@ -172,6 +172,19 @@ namespace Game.Tests
 			Assert.Equal("<color=#411C00FF>120</color> collected", info.CollectedLabel.text);
 		}
 
+		[Fact]
+		public void ABoardOfClansThatTheServerRefusesIsStillAnswered()
+		{
+			TeamCollectionEvent team = joinedWithChallenge();
+			// The leader kicks the player meanwhile: the server refuses the match's board.
+			GameServer.Server.Call("p_ravi", "clan.kick", gs.data.Data.Obj("id", ServiceManager.ClanService.MyClan.UniqueID, "user", ServiceManager.M3AClient.ClientId));
+			bool answered = false;
+			System.Collections.Generic.List<ClanLeaderboardData> clans = new System.Collections.Generic.List<ClanLeaderboardData>();
+			ServiceManager.ChallengeService.GetClansWithMatchLeaderboard(team.EventId, board => { answered = true; clans = board; });
+			Launch.Answered(() => answered);
+			Assert.Null(clans);
+		}
+
 		// A player past level 15 who joins Lion Pride through the game's services and gets the server's team challenge.
 		private static TeamCollectionEvent joinedWithChallenge()
 		{
