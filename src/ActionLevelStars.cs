@@ -55,7 +55,7 @@ public class ActionLevelStars : FSMBase
 
                 GameManager.PostGameInfo.updateStars = false;
 
-                this.ExitState();
+                LeanTween.delayedCall_NoObject(time, ExitState);
     
             }
             else

@@ -201,6 +201,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AWinsStarUpdateHoldsTheReturnToTheMapForItsMove()
+		{
+			GameManager.PostGameInfo = new PostGameInfo { level = 1, wonGame = true, updateStars = true };
+
+			GameManager.ActionFSM.PushState(new ActionLevelStars(), true);
+			EngineHost.RunFrames(2);
+			Assert.True(GameManager.ActionFSM.ContainsStateInStack("ActionLevelStars"));
+			EngineHost.RunFrames(30);
+			Assert.False(GameManager.ActionFSM.ContainsStateInStack("ActionLevelStars"));
+		}
+
+		[Fact]
 		public void AWinAddedToTheFavouritesStreakShowsItsProgressAndGivingUpWarns()
 		{
 			PlayerState.MaxLevelCompleted = GameConfig.instance.WinStreakEarlyLevel;
