@@ -2,6 +2,7 @@ namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
 	using System.Collections.Generic;
+	using System.Reflection;
 	using UnityEngine;
 	using gs;
 	using gs.data;
@@ -29,6 +30,26 @@ namespace Game.Tests
 
 			Launch.WithServices(folder);
 
+			Assert.Equal(12, PlayerState.MaxLevelCompleted);
+		}
+
+		[Fact]
+		public void AServerUpdateAskedBeforeInitDoesNotStopLaterOnes()
+		{
+			// A new program's client, asked to update before its init.
+			string folder = Launch.NewInstall();
+			foreach (FieldInfo service in typeof(ServiceManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+			{
+				service.SetValue(null, null);
+			}
+			ServiceManager.M3AClient.UpdateServer();
+			EngineHost.RunFrames(1);
+
+			ServiceManager.M3AClient.InitService(null);
+			PlayerState.MaxLevelCompleted = 12;
+			EngineHost.RunFrames(1);
+
+			Launch.WithServices(folder);
 			Assert.Equal(12, PlayerState.MaxLevelCompleted);
 		}
 

@@ -951,12 +951,12 @@ namespace LANVANIA.GameServices
             yield return new WaitForEndOfFrame();
             if (IsGSInitialized)
             {
-                // The pending flag and the coroutine handle are cleared only when the Update was
-                // actually sent.
+                // The pending flag is cleared only when the Update was actually sent.
                 gs.GS.Api.Update();
                 _updateServer = false;
-                _updateServerCoroutine = null;
             }
+            // The handle is cleared either way, so a later UpdateServer starts a new coroutine.
+            _updateServerCoroutine = null;
         }
 
         public void GetPVPEvents(Action<IDictionary<string, object>> success, Action<gs.APIError> failure)
