@@ -19,7 +19,7 @@ public class StateGameWorld : FSMBase
 			GameManager.State = GameState.WORLD;
 			ServiceManager.SocialEventsManager.DisplayDialog();
 		}
-		// The menu-state handler is registered here but never unregistered in OnExit or OnSuspend.
+		// The menu-state handler stays registered while suspended; OnExit unregisters it.
 		WorldEventManager.RegisterForEvent( WorldEventType.MENU_STATE_CHANGED, onWorldStateChanged );
 		ServiceManager.CRM.GuiEvent.Register( OnCrmGuiEvent );
 		ServiceManager.CRM.CheckTrigger( "back_to_map", null );
@@ -102,6 +102,7 @@ public class StateGameWorld : FSMBase
 	{
 		base.OnExit();
 		ServiceManager.CRM.GuiEvent.UnRegister( OnCrmGuiEvent );
+		WorldEventManager.UnRegisterForEvent( WorldEventType.MENU_STATE_CHANGED, onWorldStateChanged );
 		TrackManager.Shutdown();
 		CameraManager.Shutdown();
 		if (DeviceManager.instance != null)
