@@ -30,8 +30,8 @@ public class BlockValuePair
     }
 
     /// <summary>
-    /// Compressed form is {"b": block, "p": value}, without "b" when Block is null. When wr is passed, output goes to that writer
-    /// and the returned string is empty, since sb is never written.
+    /// Compressed form is {"b": block, "p": value}, without "b" when Block is null. When wr is
+    /// passed, output goes to that writer and the returned string is empty, since sb is never written.
     /// </summary>
     public string ToJson(bool compressed = false, JsonWriter wr = null)
     {
