@@ -2,7 +2,6 @@ namespace Game.Tests
 {
 	// Inside the namespace, so Xunit's Assert wins over the game's own global Assert.
 	using System.Collections.Generic;
-	using System.Reflection;
 	using UnityEngine;
 	using gs;
 	using gs.data;
@@ -38,10 +37,7 @@ namespace Game.Tests
 		{
 			// A new program's client, asked to update before its init.
 			string folder = Launch.NewInstall();
-			foreach (FieldInfo service in typeof(ServiceManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-			{
-				service.SetValue(null, null);
-			}
+			Launch.EmptyServices();
 			ServiceManager.M3AClient.UpdateServer();
 			EngineHost.RunFrames(1);
 

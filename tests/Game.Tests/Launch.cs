@@ -22,9 +22,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A new start over a new data folder, or again over the given one, with the services
-		/// started as SplashController starts them. ServiceManager keeps each service in a static
-		/// field for the life of the program, and the game has no way to empty them (their setters'
-		/// hotswap does nothing): they are emptied here, as a new program starts with them.
+		/// started as SplashController starts them.
 		/// </summary>
 		public static string WithServices(string folder = null)
 		{
@@ -37,12 +35,22 @@ namespace Game.Tests
 				EngineHost.Reset();
 				Application.persistentDataPath = folder;
 			}
+			EmptyServices();
+			ServiceManager.M3AClient.InitService(null);
+			return folder;
+		}
+
+		/// <summary>
+		/// ServiceManager keeps each service in a static field for the life of the program, and the
+		/// game has no way to empty them (their setters' hotswap does nothing): they are emptied
+		/// here, as a new program starts with them.
+		/// </summary>
+		public static void EmptyServices()
+		{
 			foreach (FieldInfo service in typeof(ServiceManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
 			{
 				service.SetValue(null, null);
 			}
-			ServiceManager.M3AClient.InitService(null);
-			return folder;
 		}
 
 		/// <summary>
